@@ -1,0 +1,7 @@
+namespace LandeLor.Game.Sh
+{
+	[System.Serializable]
+	public class ShEnemyPool : LandeLor.Core.Pool<ShEnemyObject>
+	{
+	}
+}

@@ -1,0 +1,99 @@
+using System.Collections;
+using LandeLor.Game.Common;
+using LandeLor.Game.Dy.EventCommon;
+using LanbeTix.Gfx;
+
+namespace LandeLor.Game.Dy.EventBig1081
+{
+	public class IconActEvChara : BaseMemAttachUIObject
+	{
+		private AbsoluteLayout m_absLytRoot;
+
+		public override bool InitializeFromLayout ( Layout layout, TexUVListManager uvMan )
+		{
+			base.InitializeFromLayout ( layout, uvMan );
+
+			m_absLytRoot = layout.Root;
+			m_animInOutAbs = layout.FindViewByExId ( "root_member_list_icon_act_eff1" ) as AbsoluteLayout;
+
+			return true;
+		}
+
+		public override IEnumerator Co_Restart()
+		{
+			AddRefreshCount ();
+
+			m_animInOutAbs.StartSiblingAnimDefault ();
+
+			SubRefreshCount ();
+
+			yield break;
+		}
+
+		public override IEnumerator Co_Clear()
+		{
+			AddRefreshCount ();
+
+			if ( syncMaster == this ) {
+				syncMaster = null;
+			}
+
+			SubRefreshCount ();
+
+			yield break;
+		}
+
+		public override void SetValue( int _value )
+		{
+		}
+
+		public override void EnableUI()
+		{
+			m_absLytRoot.enabled = true;
+			gameObject.SetActive ( true );
+		}
+
+		public override void DisableUI()
+		{
+			m_absLytRoot.enabled = false;
+			gameObject.SetActive ( false );
+
+			if ( syncMaster == this ) {
+				syncMaster = null;
+			}
+		}
+
+		public override bool IsEnableUI()
+		{
+			return m_absLytRoot.enabled;
+		}
+
+		private static IconActEvChara	syncMaster	= null;
+		
+		public override void SyncAnim()
+		{
+			if ( null != syncMaster ) {
+				AbsoluteLayout absLytMaster = syncMaster.m_animInOutAbs.Parent as AbsoluteLayout;
+				AbsoluteLayout absLytFollow = m_animInOutAbs.Parent as AbsoluteLayout;
+
+				for ( int i = 0; i < absLytFollow.viewCount; ++i ) {
+					var animMaster = absLytMaster [ i ].FrameAnimation;
+
+					absLytFollow[ i ].FrameAnimation.AnimCount = animMaster.AnimCount;
+				}
+			}
+		}
+		
+		protected override void onUpdateSync ()
+		{
+			if ( null == syncMaster && IsEnableUI () ) {
+				syncMaster = this;
+			}
+		}
+
+		public override UIAssetManager.Type GetAssetType()
+		{
+			return UIAssetManager.Type.EvBig1081IconActEvChara;
+		}
+	}
+}

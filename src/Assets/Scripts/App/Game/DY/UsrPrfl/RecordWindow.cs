@@ -1,0 +1,106 @@
+using LandeLor.Game.Common;
+using LandeLor.Net;
+using LanbeTix;
+using System.Collections;
+
+namespace LandeLor.Game.Dy {
+	public class RecordWindow : WindowBase {
+		//================================================
+		// シリアライズメンバ
+		//================================================
+		[UnityEngine.SerializeField]
+		RecordWindowView m_myView;
+
+		//================================================
+		// プライベート
+		//================================================
+		// ウィンドウを開く
+		protected override IEnumerator Co_Open() {
+			LanbeTix.Singleton<IndicatorController>.Instance.Show();
+
+			if(!m_myView.isReady) {
+				m_myView.Setup(null);
+				while(!m_myView.isReady) {
+					yield return null;
+				}
+			}
+
+			// コールバック登録
+			m_myView.onClickPagePrev = OnClick_PagePrev;
+			m_myView.onClickPageNext = OnClick_PageNext;
+			m_myView.onClickClose = OnClick_Close;
+
+			m_myView.Restart();
+			while(m_myView.doRefreshing) {
+				yield return null;
+			}
+
+			// アピール
+			m_myView.AppearMain();
+			while(m_myView.isPlayTransition) {
+				yield return null;
+			}
+			m_myView.AppearSub();
+			while(m_myView.isPlayTransition) {
+				yield return null;
+			}
+
+			LanbeTix.Singleton<IndicatorController>.Instance.Hide();
+
+			StartCoroutine(Co_UpdateView(1));
+		}
+		// ウィンドウを閉じる
+		protected override IEnumerator Co_Close() {
+			m_myView.LeaveSub();
+			while(m_myView.isPlayTransition) {
+				yield return null;
+			}
+			m_myView.LeaveMain();
+			while(m_myView.isPlayTransition) {
+				yield return null;
+			}
+			m_myView.Clear();
+			while(m_myView.doRefreshing) {
+				yield return null;
+			}
+		}
+		// 履歴リストの更新
+		IEnumerator Co_UpdateView(int _page) {
+			LanbeTix.SingletonBehaviour<MenuTouchManager>.Instance.SetEnableApply(1, false);
+			// 履歴リストを取得
+			NetEventGetEventRecord net = new NetEventGetEventRecord(_page);
+			yield return StartCoroutine(LanbeTix.SingletonBehaviour<NetController>.Instance.CoroutineRequest(net));
+			if(net.returnCode == 0) {
+				m_myView.RefreshList(net.retPage, net.retMaxPage, net.retHistoryList);
+				while(m_myView.isRefreshing_) {
+					yield return null;
+				}
+			}
+			LanbeTix.SingletonBehaviour<MenuTouchManager>.Instance.SetEnableApply(1, true);
+		}
+
+		//================================================
+		// コールバック
+		//================================================
+		// 閉じる
+		public void OnClick_Close() {
+			this.CloseOwn();
+		}
+		// 前ページ表示ボタン
+		public void OnClick_PagePrev() {
+			int nextPage = m_myView.currentPage - 1;
+			if(nextPage < 1) {
+				nextPage = 1;
+			}
+			StartCoroutine(Co_UpdateView(nextPage));
+		}
+		// 次ページ表示ボタン
+		public void OnClick_PageNext() {
+			int nextPage = m_myView.currentPage + 1;
+			if(m_myView.maxPage < nextPage) {
+				nextPage = m_myView.maxPage;
+			}
+			StartCoroutine(Co_UpdateView(nextPage));
+		}
+	}
+}

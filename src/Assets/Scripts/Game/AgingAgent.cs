@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace LandeLor.Game
+{
+    public class AgingAgent : MonoBehaviour
+    {
+    }
+}

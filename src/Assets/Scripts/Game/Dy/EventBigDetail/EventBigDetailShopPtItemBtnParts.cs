@@ -1,0 +1,87 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+using LanbeTix;
+using LanbeTix.Gfx;
+
+namespace LandeLor.Game.Dy
+{
+	public class EventBigDetailShopPtItemBtnParts : AnimButtonBaseEx
+	{
+		/// <summary>パーツタイプ</summary>
+		public enum PartsType
+		{
+			Illegal,    //!< ダメ絶対
+			Reward,     //!< 交換
+			Shop,       //!< ショップ
+		}
+
+		#region field
+
+		/// <summary> 内部用タイプ </summary>
+		[SerializeField]
+		PartsType m_partsType = PartsType.Illegal;
+
+		/// <summary> ルート </summary>
+		[SerializeField]
+		EventBigDetailItemBase m_root = null;
+
+		#endregion
+
+		#region Propaty
+
+		public PartsType partsType { get { return m_partsType; } }
+
+		#endregion
+
+		#region Public Functions
+
+		/// <summary>
+		/// レイアウトから初期化
+		/// </summary>
+		public override bool InitializeFromLayout(Layout layout, TexUVListManager uvMan)
+		{
+			base.InitializeFromLayout(layout, uvMan);
+
+			return true;
+		}
+
+		/// <summary> 状態遷移コールバック </summary>
+		/// <param name="preState"> 前状態 </param>
+		/// <param name="nextState"> 次状態 </param>
+		protected override void CallbackChangeState(State preState, State nextState)
+		{
+			base.CallbackChangeState(preState, nextState);
+
+			// OFF->OffIdle
+			if (preState == State.Off && nextState == State.OffIdle)
+			{
+				CallbackDecide();
+			}
+		}
+
+		#endregion
+
+		#region Private Functions
+
+		/// <summary> 決定 </summary>
+		private void CallbackDecide()
+		{
+			if (m_root == null)
+			{
+				return;
+			}
+
+			switch (m_partsType)
+			{
+				case PartsType.Reward:
+					m_root.OnClick_Exchange();
+					break;
+				case PartsType.Shop:
+					m_root.OnClick_GoShopPt();
+					break;
+			}
+		}
+		#endregion
+	}
+}

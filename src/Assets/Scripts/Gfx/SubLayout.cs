@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace LanbeTix.Gfx
+{
+	public class SubLayout : Layout
+	{
+		public SubLayout() : base(true)
+		{
+		}
+	}
+}

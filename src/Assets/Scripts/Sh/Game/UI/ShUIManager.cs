@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace LandeLor.Game.Sh
+{
+    public class ShUIManager : MonoBehaviour
+    {
+        public ShUIDemoComponent demoMissionClear;
+    }
+}

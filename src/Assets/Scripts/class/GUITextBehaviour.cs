@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[RequireComponent(typeof(GUIText))]
+public class GUITextBehaviour : LanbeTix.GUITextBehaviour
+{
+}

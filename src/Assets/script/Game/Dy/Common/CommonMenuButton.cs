@@ -1,0 +1,29 @@
+using UnityEngine;
+using LanbeTix.Gfx;
+using LandeLor.Game.Menu;
+
+namespace LandeLor.Game.Dy
+{
+    /// <summary>
+    /// メニューボタンの作成
+    /// PrefabConvert.
+    /// </summary>
+    public class CommonMenuButton : AnimButtonBaseEx
+    {
+        [SerializeField] CommonMenu m_commonMenu;
+        [SerializeField] int m_number = -1;
+
+        // 番号
+        public int number {
+            get { return m_number; }
+        }
+
+        protected override void CallbackChangeState(State preState, State nextState)
+		{
+            base.CallbackChangeState( preState, nextState );
+            if( preState == State.Off && nextState == State.OffIdle ) {
+                m_commonMenu.OnClick_HomeOnlyButton(m_number);
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace LandeLor.Game.Dy
+{
+	using System;
+	using UnityEngine.Events;
+
+	[Serializable]
+	public class TransmitEventZero : UnityEvent { }
+}

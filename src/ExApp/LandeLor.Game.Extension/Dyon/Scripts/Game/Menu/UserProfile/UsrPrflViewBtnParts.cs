@@ -1,0 +1,6 @@
+namespace LandeLor.Game.Dy
+{
+	public class UsrPrflViewBtnParts : AnimButtonBaseEx
+	{
+	}
+}

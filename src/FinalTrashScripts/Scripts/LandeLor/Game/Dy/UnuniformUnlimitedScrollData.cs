@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class UnuniformUnlimitedScrollData : MonoBehaviour {
+
+	void Start () {
+		
+	}
+	
+	void Update () {
+		
+	}
+}

@@ -1,0 +1,11 @@
+namespace LitJson
+{
+	internal enum Condition
+	{
+		InArray,
+		InObject,
+		NotAProperty,
+		Property,
+		Value
+	}
+}

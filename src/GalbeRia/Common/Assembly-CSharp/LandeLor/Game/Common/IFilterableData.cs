@@ -1,0 +1,14 @@
+namespace LandeLor.Game.Common
+{
+	public interface IFilterableData
+	{
+		int rarity
+		{
+			get;
+		}
+		int rank
+		{
+			get;
+		}
+	}
+}

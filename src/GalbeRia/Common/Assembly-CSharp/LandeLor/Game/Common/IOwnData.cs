@@ -1,0 +1,19 @@
+namespace LandeLor.Game.Common
+{
+	public interface IOwnData
+	{
+		long dataID
+		{
+			get;
+		}
+		long getDate
+		{
+			get;
+		}
+		bool isNew
+		{
+			get;
+			set;
+		}
+	}
+}

@@ -1,0 +1,15 @@
+namespace LandeLor.Net {
+    public enum BannerSceneType {
+		None = 0,
+		Home,
+		Gacha,
+		Battle,
+		Training,
+		Closet,
+		VersionUp,
+		Shop,				// スクラッチ
+		MCShop,				// マジカル通販
+		EventBigDetail,		// イベント ビックバナー詳細
+        PvpDetail,			// 対人戦 詳細
+	}
+}

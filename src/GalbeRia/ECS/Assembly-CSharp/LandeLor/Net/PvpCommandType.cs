@@ -1,0 +1,10 @@
+namespace LandeLor.Net
+{
+	// コマンド種別定義
+	public enum PvpCommandType {
+		Assault = 0,			// 突撃
+		RightTurn = 1,			// 右旋回
+		LeftTurn = 2,			// 左旋回
+		Intercept = 3,			// 迎撃
+	}
+}

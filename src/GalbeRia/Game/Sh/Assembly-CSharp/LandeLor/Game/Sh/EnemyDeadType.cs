@@ -1,0 +1,9 @@
+namespace LandeLor.Game.Sh
+{
+	public enum EnemyDeadType
+	{
+		Immediately = 0,
+		Sink,
+		Slide
+	}
+}

@@ -1,0 +1,8 @@
+namespace LandeLor.Game.Sh
+{
+	public enum MissionEventType
+	{
+		Action = 0,
+		Wave
+	}
+}

@@ -1,0 +1,11 @@
+namespace LanbeTix {
+	public enum PurchaseErrorCode {
+		None = 0,
+		Uninitialize,
+		Disable,
+		ServiceStart,
+		ReceivedReceipt,
+		IllegalProduct,
+		Other
+	}
+}

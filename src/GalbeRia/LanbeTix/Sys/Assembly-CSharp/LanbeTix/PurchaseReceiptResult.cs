@@ -1,0 +1,9 @@
+namespace LanbeTix {
+	public enum PurchaseReceiptResult {
+		None = 0,
+		Sending,
+		Succeeded,
+		AlreadyReceived,
+		Error
+	}
+}

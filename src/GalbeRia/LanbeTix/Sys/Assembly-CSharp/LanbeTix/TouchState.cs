@@ -1,0 +1,8 @@
+namespace LanbeTix {
+    public enum TouchState
+    {
+        BEGAN,
+        ENDED,
+        MOVED
+    }
+}

@@ -1,0 +1,6 @@
+namespace LanbeTix.Gfx 
+{
+	public interface ILayoutUGUIPaste {
+		bool InitializeFromLayout(Layout layout, TexUVListManager uvMan);
+	}
+}

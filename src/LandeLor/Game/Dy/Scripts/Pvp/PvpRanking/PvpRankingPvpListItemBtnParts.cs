@@ -1,0 +1,85 @@
+using UnityEngine;
+using LanbeTix.Gfx;
+
+namespace LandeLor.Game.Dy.Pvp
+{
+    /// <summary>
+    /// PVPランキングリストのメニューのボタンパーツ
+    /// </summary>
+    public class PvpRankingPvpListItemBtnParts : AnimButtonBaseEx
+    {
+        #region Define
+        /// <summary>
+        /// パーツ識別子
+        /// </summary>
+        public enum PartsType
+        {
+            Illegal = 0,                   // 異常値
+
+            Team,                          // チーム編成（チームの詳細へ）
+        }
+        #endregion // Define
+
+        #region Variable
+        [SerializeField]
+        private PartsType m_partsType = PartsType.Illegal;      // パーツ識別子
+        [SerializeField]
+        private PvpRankingPvpListItem m_root = null;            // ルート
+        #endregion // Variable
+
+        #region Property
+        public PartsType partsType { get { return m_partsType; } }
+        #endregion // Property
+
+        #region Initialize
+        /// <summary>
+        /// 初期化
+        /// </summary>
+        /// <param name="layout"></param>
+        /// <param name="uvMan"></param>
+        /// <returns></returns>
+        public override bool InitializeFromLayout(Layout layout, TexUVListManager uvMan)
+        {
+            // 親の初期化
+            base.InitializeFromLayout(layout, uvMan);
+
+            return true;
+        }
+        #endregion // Initialize
+
+        #region OverrideFunction
+        /// <summary>
+        /// 状態変更コールバック
+        /// </summary>
+        /// <param name="preState"> 変更前の状態 </param>
+        /// <param name="nextState"> 変更後の状態 </param>
+        protected override void CallbackChangeState(State preState, State nextState)
+        {
+            base.CallbackChangeState(preState, nextState);
+
+            // OffからOffIdleへ変更時
+            if (preState == State.Off && nextState == State.OffIdle)
+            {
+                CallbackDecide();
+            }
+        }
+        #endregion // OverrideFunction
+
+        #region Function
+        private void CallbackDecide()
+        {
+            if (m_root == null) { return; }
+
+            switch (m_partsType)
+            {
+                case PartsType.Team:
+                    // チーム編成（チームの詳細へ）
+                    m_root.OnClick_Team();
+                    break;
+                default:
+                    break;
+            }
+        }
+        #endregion // Function
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace LandeLor.Net
+{
+	public class NetEventPointRewardData
+	{
+		public int point = 0;
+		public List<NetGetItemData> rewardList = new List<NetGetItemData>();
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace LandeLor.Game.Dy
+{
+	//------------------------------------------------------------------
+	public class EventMenuSetting : ScriptableObject
+	{
+	};
+}

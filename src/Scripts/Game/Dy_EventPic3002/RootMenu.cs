@@ -1,0 +1,154 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using LanbeTix;
+using LanbeTix.Gfx;
+using LandeLor.Game.Common;
+using LandeLor.Game.Dy.EventPic.Base;
+using LandeLor.Net;
+
+namespace LandeLor.Game.Dy.EventPic.P3002
+{
+	public class RootMenu : BaseRootMenu
+	{ 
+        eNetResult m_net_resut_on_execute_start = eNetResult.None; // execute start 内で使用する NET 結果
+
+        RootMenuView m_myView = null;
+        RootMenuView myView
+        {
+            get{
+                if( m_myView == null )
+                {
+                    m_myView = m_menuView as RootMenuView;
+                }
+                return m_myView;
+            }
+        }
+
+        protected override IEnumerator ExecuteStart()
+		{
+            var sdb = Database.Instance.school;
+            var sortieData = sdb.sortieData;
+
+            // 必要な情報を sortieData に入れる
+            sortieData.playAreaID.questType = 5;
+            sortieData.playAreaID.eventID = sdb.joinOpenEventData.EventID;
+            sortieData.playAreaID.worldIndex = 1;
+            sortieData.playAreaID.stageIndex = 1;
+
+            // event_info を取得
+            m_net_resut_on_execute_start = eNetResult.None;
+            StartCoroutine(co_networking_on_execute_start( sortieData.playAreaID.stageID, (eNetResult e) => { m_net_resut_on_execute_start = e; } ));
+            yield return StartCoroutine( co_loadinfo_on_execute_start() );
+            while(m_net_resut_on_execute_start == eNetResult.None ){ yield return null; }
+            if (m_net_resut_on_execute_start == eNetResult.Fail) { yield break; }
+            // ここまで＝成功
+
+            yield return StartCoroutine(base.ExecuteStart());
+        }
+
+        protected override IEnumerator ExecuteEntryTransition()
+        {
+            if(m_net_resut_on_execute_start == eNetResult.Fail) { yield break; }
+
+            myView.Rebuild();
+            while (myView.isRefreshing_)
+            {
+                yield return null;
+            }
+
+            // オープニングイベントのBGM選択
+            var bgmSetting = m_soundSetting.GetSoundSetting("BGM_RootMenu");
+            if (bgmSetting != null)
+            {
+                DyScene.Instance.PlayBGM(bgmSetting.BgmID, false);
+            }
+
+            yield return StartCoroutine(base.ExecuteEntryTransition());
+        }
+
+        protected override IEnumerator ExecuteExitTransition()
+        {
+            if(m_net_resut_on_execute_start == eNetResult.Success){
+                yield return StartCoroutine(base.ExecuteExitTransition());
+            }
+
+            var nextTrans = this.nextTransition;
+            
+            if (nextTrans == UIAssetManager.Type.PREV)
+            {
+                nextTrans = TransitionRoot.GetCrntTransition();
+            }
+
+            if (nextTrans == UIAssetManager.Type.ActiveWakeup)
+            {
+                GameManager.FadeOut(0.4f);
+                while (GameManager.IsFading())
+                {
+                    yield return null;
+                }
+            }
+        }
+
+        IEnumerator Co_GoToRoom()
+        {
+            SingletonBehaviour<MenuTouchManager>.Instance.SetEnableApply(1, false);
+
+            var netInfo = new NetEventGetActiveEventInfo( 3002 );
+            yield return StartCoroutine(Co_RequestNet(netInfo));
+
+            SingletonBehaviour<MenuTouchManager>.Instance.SetEnableApply(1, true);
+
+            if (isLatestRequestNetSuccess)
+            {
+                int charaID = netInfo.retActiveEventCharacterID;
+                if( charaID < 0 )
+                {
+                    OpenSystemPopup("warning_active_drink_disable");
+                }
+                else
+                {
+                    DyScene.Instance.IsNeedGenerateGroup = true;
+                    DyScene.Instance.MenuTransition(UIAssetManager.Type.ActiveHeroDrink, true, new object[] { charaID });
+                }
+
+            }
+        }
+
+        public override void OnClick_UseEventItem()
+        {
+            if (0 < activeEventItemOwnQuantity)
+            {
+                OpenSystemConfirmPopup("confirm_active_drink",(bool _ret)=>{
+                    if (_ret)
+                    {
+                        StartCoroutine(Co_GoToRoom());
+                    }
+                });
+            }
+            else
+            {
+                OpenSystemConfirmPopup("warning_active_drink_item", (bool _ret) =>
+                {
+                    if (_ret)
+                    {
+                        SingletonMonoBehaviour<WindowManager>.Instance.OpenOver(
+                            UIAssetManager.Type.ShopWindow,
+                            (WindowBase _window) =>
+                            {
+                                var ctrlWindow = _window as ShopWindow;
+                                ctrlWindow.onClosed = () =>
+                                {
+                                    ctrlWindow.onClosed = null;
+                                    // アイテム所有数を再取得
+                                    myView.RefreshHaveEventItem();
+                                };
+                            }
+                       );
+                    }
+                });
+            }
+        }
+    }
+}

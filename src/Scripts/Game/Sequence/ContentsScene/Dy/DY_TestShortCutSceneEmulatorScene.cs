@@ -1,0 +1,17 @@
+using UnityEngine;
+using LanbeTix;
+using LanbeTix.Gfx;
+using LandeLor.Game.Common;
+using LandeLor.Game.Menu;
+using LandeLor.Game.Menu.Story;
+
+namespace LandeLor.Game.Dy
+{
+	/// <summary>
+	/// ショートカットシーンの動作確認用ページ
+	/// </summary>
+	public class TestShCutSceneEmuScene : TransitionRoot
+	{
+
+	}
+}

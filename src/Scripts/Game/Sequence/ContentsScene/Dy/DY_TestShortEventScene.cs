@@ -1,0 +1,18 @@
+using UnityEngine;
+using UnityEngine.UI;
+using LanbeTix;
+using LanbeTix.Gfx;
+using LandeLor.Game.Common;
+using LandeLor.Game.Menu;
+using LandeLor.Game.Menu.Story;
+
+namespace LandeLor.Game.Dy
+{
+	/// <summary>
+	/// ショートイベントの動作確認用ページ
+	/// </summary>
+	public class TestShortEventScene : TransitionRoot
+	{
+
+	}
+}

@@ -1,0 +1,11 @@
+namespace LandeLor.Game.Dy
+{
+    using UnityEngine;
+    using UnityEngine.UI;
+    using LanbeTix;
+    using LandeLor.Game.Common;
+
+    public class DyDebugEventViewer : DyDebugMenu.ChildMenu
+    {
+    }
+}

@@ -1,0 +1,14 @@
+namespace LandeLor.Game.Dy
+{
+    using UnityEngine;
+    using UnityEngine.UI;
+    using LanbeTix;
+    using LandeLor.Game.Common;
+
+    /// <summary>
+    ///     サウンドテスト.
+    /// </summary>
+    public class DyDebugSoundTest : DyDebugMenu.ChildMenu
+    {
+    }
+}

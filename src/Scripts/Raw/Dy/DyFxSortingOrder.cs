@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace LandeLor.Game.Dy
+{
+	public class DyFxSortingOrder : MonoBehaviour
+	{
+	}
+}

@@ -1,0 +1,85 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using LandeLor.Game.Common;
+using LandeLor.Net;
+
+namespace LandeLor.Game.Dy.EventBig1071
+{
+	public class BoarWindow : BaseWindow
+	{
+		[SerializeField]
+		private BoarWindowView	m_myView;
+
+
+
+		public void SetGetItemList( List<NetCampusExecute.NetCampusGetItemData> _dataList )
+		{
+			m_myView.SetGetItemList( _dataList );
+		}
+
+		public void SetSoundSetting( OpenEventSoundSetting _soundSetting )
+		{
+			m_myView.SetSoundSetting( _soundSetting );
+		}
+
+		protected override IEnumerator Co_Open()
+		{
+			if( !m_myView.isReady ) {
+				m_myView.Setup( null );
+				while( !m_myView.isReady ) {
+					yield return null;
+				}
+			}
+
+			m_myView.Restart();
+			while( m_myView.doRefreshing ) {
+				yield return null;
+			}
+
+			m_myView.AppearMain();
+			while( m_myView.isPlayTransition ) {
+				yield return null;
+			}
+
+			StartCoroutine( Co_WatchFinish() );
+		}
+
+		protected override IEnumerator Co_Close()
+		{
+			m_myView.LeaveMain();
+			while( m_myView.isPlayTransition ) {
+				yield return null;
+			}
+			m_myView.Clear();
+			while( m_myView.doRefreshing ) {
+				yield return null;
+			}
+		}
+
+		IEnumerator Co_WatchFinish()
+		{
+			while( !m_myView.FlagStartPlayResult ) {
+				yield return null;
+			}
+
+			m_myView.PlayFinalTapAnim();
+			yield return null;
+
+			while( m_myView.IsPlayingAnyAninms() ) {
+				yield return null;
+			}
+
+			CloseOwn();
+		}
+			
+		public override void OnClick_Execute( BaseMenuBtnParts.CategoryType _cate, int _index )
+		{
+			switch( _cate ) {
+			case BaseMenuBtnParts.CategoryType.BoarTap:
+				m_myView.OnClick_Item();
+				break;
+			}
+		}
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class TestAddForceList : MonoBehaviour
+{
+    [SerializeField]
+    private TestAddForce[] m_list = null;
+}
