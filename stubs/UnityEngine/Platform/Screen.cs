@@ -1,0 +1,58 @@
+// Stand-in for UnityEngine.Screen, SleepTimeout and SystemInfo (Unity engine): the screen's size (a host sets it;
+// 1280 x 720 until then), the sleep setting, and facts about the machine read from .NET.
+using System;
+
+namespace UnityEngine
+{
+	/// <summary>The screen the game draws to.</summary>
+	public static class Screen
+	{
+		static int s_width = 1280;
+		static int s_height = 720;
+
+		/// <summary>Width in pixels (a host may set it).</summary>
+		public static int width
+		{
+			get { return s_width; }
+			set { s_width = value; }
+		}
+
+		/// <summary>Height in pixels (a host may set it).</summary>
+		public static int height
+		{
+			get { return s_height; }
+			set { s_height = value; }
+		}
+
+		/// <summary>Seconds without input before the device dims (SleepTimeout.NeverSleep: never).</summary>
+		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+	}
+
+	/// <summary>The values of Screen.sleepTimeout with a meaning of their own.</summary>
+	public static class SleepTimeout
+	{
+		public const int NeverSleep = -1;
+		public const int SystemSetting = -2;
+	}
+
+	/// <summary>Facts about the machine the game runs on.</summary>
+	public static class SystemInfo
+	{
+		/// <summary>The machine's name (there is no phone model here).</summary>
+		public static string deviceModel
+		{
+			get { return Environment.MachineName; }
+		}
+
+		public static string operatingSystem
+		{
+			get { return System.Runtime.InteropServices.RuntimeInformation.OSDescription; }
+		}
+
+		/// <summary>Memory in megabytes.</summary>
+		public static int systemMemorySize
+		{
+			get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024L * 1024L)); }
+		}
+	}
+}
