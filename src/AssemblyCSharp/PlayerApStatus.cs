@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using LandeLor.Game.Common;
 using LandeLor.Game.Menu;
-using LandeLor.Game.Event.EventQuestMenu;
 using LanbeTix;
 using LanbeTix.Gfx;
 

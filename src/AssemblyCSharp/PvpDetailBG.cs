@@ -3,7 +3,6 @@ using UnityEngine;
 using LanbeTix;
 using LanbeTix.Gfx;
 using LandeLor.Game.Common;
-using LandeLor.Game.Event.EventQuestMenu;
 using LandeLor.Game.Menu;
 
 namespace LandeLor.Game.Dy.Pvp

@@ -3,7 +3,6 @@ using UnityEngine;
 using LanbeTix;
 using LanbeTix.Gfx;
 using LandeLor.Game.Menu;
-using LandeLor.Game.Event.EventQuestMenu;
 using LandeLor.Net;
 using LandeLor.Game.Common;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using LandeLor.Game.Menu;
-using LandeLor.Game.Event.EventQuestMenu;
 using LandeLor.Game.Common;
 using LanbeTix;
 using LanbeTix.Gfx;

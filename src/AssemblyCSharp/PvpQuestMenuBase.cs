@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using LandeLor.Game.Common;
-using LandeLor.Game.Event.EventQuestMenu;
 
 namespace LandeLor.Game.Dy.Pvp
 {

@@ -538,11 +538,11 @@ namespace LandeLor.Game.Sh
             HitProcType procType = playerBullet.player.weapon.hitProcType;
             switch(procType)
             {
-            case HitProcType.Normal:
+            case HitProcType.Bullet:
                 Damage_Bullet(playerBullet, hitPosition);
                 break;
 
-            case HitProcType.Time:
+            case HitProcType.Time_Near:
             default:
                 Damage_Time(playerBullet, hitPosition);
                 break;

@@ -34,6 +34,14 @@ namespace LandeLor.Net{
 		/** 暗号処理用 */
 		protected static CipherRsa rsa { get; private set; }
 
+		/** キーペア読み込み（設定またはリソースから） */
+		static NetBase()
+		{
+			publicKey = AppEnv.GetRsaPublicKey();
+			privateKey = AppEnv.GetRsaPrivateKey();
+			rsa = new CipherRsa(privateKey);
+		}
+
 		/** タイムアウトコールバック */
 		public Action<UrlRequest> timeOutCallback{ get; set; }
 
@@ -339,6 +347,11 @@ namespace LandeLor.Net{
 			}
 			++mAnalyzeKey;
 			return value;
+		}
+		/** 戻り値を順番にアクセスして取得する（得られないときは型の初期値）*/
+		protected T NextResultValue<T>()
+		{
+			return NextResultValue(default(T));
 		}
 		/** 配列 */
 		protected Dictionary<object, object> NextResultArray()

@@ -1,6 +1,6 @@
 namespace LandeLor.Game.Dy
 {
-	public class AlbmOpEdView : LandeLor.Game.UIObject
+	public class AlbmOpEdView : LandeLor.Game.Dy.UIObject
 	{
 		public override bool InitializeFromLayout(LanbeTix.Gfx.Layout layout, LanbeTix.Gfx.TexUVListManager uvMan)
 		{

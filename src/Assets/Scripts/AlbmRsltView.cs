@@ -1,6 +1,6 @@
 namespace LandeLor.Game.Dy
 {
-	public class AlbmRsltView : LandeLor.Game.UIObject
+	public class AlbmRsltView : LandeLor.Game.Dy.UIObject
 	{
 		[UnityEngine.SerializeField]
 		private LoadImageIcon m_uiImage;

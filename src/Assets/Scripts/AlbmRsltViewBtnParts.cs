@@ -1,6 +1,6 @@
 namespace LandeLor.Game.Dy
 {
-	public class AlbmRsltViewBtnParts : LandeLor.Game.Common.AnimButtonBaseEx
+	public class AlbmRsltViewBtnParts : LandeLor.Game.Dy.AnimButtonBaseEx
 	{
 		public enum PartsType
 		{

@@ -3,13 +3,10 @@ using UnityEngine.UI;
 using LanbeTix;
 using LandeLor.Game.Common;
 using LandeLor.Game.Menu;
-using LandeLor.Game.SchoolSchedule;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using LandeLor.Game.Extension;
-using LandeLor.Game.Menu.OpenEvent;
 using LandeLor.Game.Dy.EventCommon;
 using LandeLor.Net;
 

@@ -5,10 +5,7 @@ using LandeLor.Game.Common;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using LandeLor.Game.Extension;
 using LandeLor.Net;
-using LandeLor.Game.SchoolSchedule;
-using LandeLor.Game.Menu.OpenEvent;
 using LandeLor.Game.Dy.EventPic.Base;
 using LandeLor.Game.Dy.EventCommon;
 

@@ -18,6 +18,20 @@ namespace LandeLor.Game.Common
 			Double,
 		}
 
+		/// <summary>ボタンの位置(onClick の番号).</summary>
+		public enum ButtonPos
+		{
+			LEFT = 0,
+			RIGHT = 1,
+		}
+
+		/// <summary>ボタンの番号(onClick の番号. 1ボタンの窓は右の枠を使う).</summary>
+		public enum ButtonIndex
+		{
+			Double_Left = (int)ButtonPos.LEFT,
+			Single_or_Double_Right = (int)ButtonPos.RIGHT,
+		}
+
 		public enum WindowType
 		{
 			TitleBody,

@@ -17,7 +17,7 @@ namespace LandeLor.Game.Common
 		[SerializeField] private NumberButtonType m_partsType;
 		[SerializeField] private PopupWindow m_root;
 
-		private Action m_updater;
+		private System.Action m_updater;
 		private float m_targetTime;
 		private float m_deltaTime;
 

@@ -119,6 +119,7 @@ namespace LandeLor.Game.Common
 			Defense,	// 防御力
 			Evasion,	// 回避力
 			Precision,	// 命中力
+			NONE = None,	// なし(旧名)
 		}
 
 		// 一覧画面用の定義

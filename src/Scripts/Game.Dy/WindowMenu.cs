@@ -1,6 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using LandeLor.Game.Menu;
+using LandeLor.Game.Common;
 
 namespace LandeLor.Game.Dy
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using LandeLor.Game.Dy.DyConst;
+using static LandeLor.Game.Dy.DyConst;
 using LandeLor.Game.Common;
 
 namespace LandeLor.Net

@@ -57,6 +57,11 @@ namespace LandeLor.Net
             
         }
 
+        public NetEventGetRanking ( int _eventID )
+            : this ( _eventID, string.Empty )
+        {
+        }
+
         public NetEventGetRanking ( int _eventID, string _areaID )
             : base( "event/getRanking" )
         {

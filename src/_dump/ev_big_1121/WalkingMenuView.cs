@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using LandeLor.Game.Common;
 using LanbeTix;
-using LandeLor.Game.Dy.EventBig1121.TravelQuest;
 using LanbeTix.Gfx;
 
 namespace LandeLor.Game.Dy.EventBig1121 {

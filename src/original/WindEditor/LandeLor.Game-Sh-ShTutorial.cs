@@ -192,7 +192,7 @@ namespace LandeLor.Game.Sh {
 
 		//プレイヤー操作待ち
 		private void Update_Wave2_WaitPlay() {
-			if (ShUIController.Instance.mode != ShUIController.Mode.Battle) {
+			if (ShUIController.Instance.mode != ShUIController.Mode.Play) {
 				return;
 			}
 			SingletonBehaviour<ShUIFormationController>.Instance.formButton.onClick = null;

@@ -28,6 +28,11 @@ namespace UnityEngine
 			get { return m_gameObject; }
 		}
 
+		internal override Object NameOwner
+		{
+			get { return m_gameObject != null ? (Object)m_gameObject : this; }
+		}
+
 		public Transform transform
 		{
 			get { return m_gameObject != null ? m_gameObject.transform : null; }

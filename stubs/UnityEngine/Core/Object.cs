@@ -17,10 +17,16 @@ namespace UnityEngine
 		internal bool m_destroyed;
 		string m_name = "";
 
+		/// <summary>The object's name; a component's name is its game object's.</summary>
 		public string name
 		{
-			get { return m_name; }
-			set { m_name = value ?? ""; }
+			get { return NameOwner.m_name; }
+			set { NameOwner.m_name = value ?? ""; }
+		}
+
+		internal virtual Object NameOwner
+		{
+			get { return this; }
 		}
 
 		public int GetInstanceID()

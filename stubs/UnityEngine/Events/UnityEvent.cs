@@ -55,6 +55,30 @@ namespace UnityEngine.Events
 		}
 	}
 
+	/// <summary>An event with three arguments.</summary>
+	[Serializable]
+	public abstract class UnityEvent<T0, T1, T2> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0, T1, T2> call)
+		{
+			AddCall(call);
+		}
+
+		public void RemoveListener(UnityAction<T0, T1, T2> call)
+		{
+			RemoveCall(call);
+		}
+
+		public void Invoke(T0 arg0, T1 arg1, T2 arg2)
+		{
+			InvokePersistentCalls(new object[] { arg0, arg1, arg2 });
+			foreach (Delegate call in GetCalls())
+			{
+				((UnityAction<T0, T1, T2>)call)(arg0, arg1, arg2);
+			}
+		}
+	}
+
 	/// <summary>An event with four arguments.</summary>
 	[Serializable]
 	public abstract class UnityEvent<T0, T1, T2, T3> : UnityEventBase

@@ -5,7 +5,6 @@ using LandeLor.Game;
 using LandeLor.Game.Common;
 using LanbeTix;
 using LandeLor.Game.Menu;
-using LandeLor.Game.Techo;
 using ViewMeshParameter = LandeLor.Game.Common.EffectTextureFrameAnimation.ViewMeshParameter;
 using MeshType = LandeLor.Game.Common.EffectTextureFrameAnimation.ViewMeshParameter.MeshType;
 

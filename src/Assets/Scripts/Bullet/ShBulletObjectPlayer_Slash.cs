@@ -3,7 +3,6 @@ using picoFSM;
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Menu;
-using LandeLor.Game.Techo;
 using LanbeTix;
 using ViewMeshParameter = LandeLor.Game.Common.EffectTextureFrameAnimation.ViewMeshParameter;
 using MeshType = LandeLor.Game.Common.EffectTextureFrameAnimation.ViewMeshParameter.MeshType;

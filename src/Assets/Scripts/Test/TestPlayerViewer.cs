@@ -754,7 +754,7 @@ namespace LandeLor.Test
 			SetButtonInterct(m_CosLvButtons, lv - 1);
 		}
 
-		private void SetButtonInterct( Button[] btns, int n )
+		private void SetButtonInterct( UnityEngine.UI.Button[] btns, int n )
 		{
 			for(int i = 0; i < btns.Length; i++ ){
 				btns[i].interactable = true;

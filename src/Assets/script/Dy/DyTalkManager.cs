@@ -131,6 +131,39 @@ namespace LandeLor.Game.Dy
 			Rare,
 			MaxRare,
 		}
+		/// <summary>
+		/// 個別コミュのリアクション (名前が台本のセクション名。TAP_/SWYPE_ は触った部位の名前から引く)
+		/// </summary>
+		public enum eCommuSingleReaction {
+			INIT = -1,
+			TAP_HEAD,
+			TAP_CHEEK,
+			TAP_BREAST,
+			TAP_SHOULDER,
+			TAP_STOMACH,
+			TAP_WAIST,
+			SWYPE_HEAD,
+			SWYPE_CHEEK,
+			SWYPE_BREAST,
+			SWYPE_SHOULDER,
+			SWYPE_STOMACH,
+			SWYPE_WAIST,
+			PINCH_SHOULDER,
+			START_HEAD,
+			LOOP_HEAD,
+			END_HEAD,
+			START_BREAST,
+			LOOP_BREAST,
+			END_BREAST,
+			START_SHOULDER,
+			LOOP_SHOULDER,
+			END_SHOULDER,
+			START_WAIST,
+			LOOP_WAIST,
+			END_WAIST,
+			RESULT00,
+			RESULT01,
+		}
 		public static readonly int SHORT_EVENT_COUNT = LanbeTix.Utility.EnumCount<eShortEvent>();
 		public static readonly int GACHA_TYPE_COUNT = LanbeTix.Utility.EnumCount<eGachaType>();
 
@@ -761,7 +794,7 @@ namespace LandeLor.Game.Dy
 			MenuTouchManager.Instance.SetEnableApply(1, false);
 
 			Net.NetEventGetEventItemResult net = new Net.NetEventGetEventItemResult(sdb.currentHomeBigEventData.eventID, count);
-			yield return StartCoroutine(NetController.Instance.CoroutineRequest(net));
+			yield return StartCoroutine(Net.NetController.Instance.CoroutineRequest(net));
 
 			// 送信失敗
 			if (net.returnCode == -12802) {

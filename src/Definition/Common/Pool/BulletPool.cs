@@ -1,7 +1,7 @@
 namespace LandeLor.Game.Common
 {
 	[System.Serializable]
-	public class BulletPool : LandeLor.Core.Pool<ShBulletObject>
+	public class BulletPool : LandeLor.Core.Pool<Sh.ShBulletObject>
 	{
 	}
 }

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using LanbeTix;
 using LandeLor.Game.Dy;
-using LandeLor.Game.Receipt;
 using LandeLor.Net;
 
 namespace LandeLor.Game.Common

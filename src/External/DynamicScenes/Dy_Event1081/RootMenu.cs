@@ -8,7 +8,7 @@ using LanbeTix;
 using LandeLor.Game.Menu;
 
 namespace LandeLor.Game.Dy.EventBig1081 {
-	public class RootMenu : LandeLor.Game.Menu.BaseMenu {
+	public class RootMenu : BaseMenu {
 		public RootMenu() :
 			base() {
 		}

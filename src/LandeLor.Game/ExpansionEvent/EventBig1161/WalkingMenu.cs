@@ -386,7 +386,7 @@ namespace LandeLor.Game.Dy.EventBig1161
 				// 通信エラーならインジケーターを解除
 				if( isNetError )
 				{
-					SingletonBehaviour<IndicatorController>.Instance.Hide ();
+					Singleton<IndicatorController>.Instance.Hide ();
 				}else
 				{
 					/// ホームへ遷移

@@ -1,4 +1,3 @@
-using LandeLor.Game.Dx;
 using LandeLor.Game.Dy;
 using System;
 using System.Text;

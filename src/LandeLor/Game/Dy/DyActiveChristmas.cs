@@ -5,10 +5,9 @@ using System.Text;
 using System.Linq;
 using UnityEngine;
 using LanbeTix;
-using LanbeTix.Math;
+using static LanbeTix.Math;
 using LandeLor.Game.Common;
 using LandeLor.Game.Menu;
-using LandeLor.Game.Live;
 using LandeLor.Net;
 
 namespace LandeLor.Game.Dy

@@ -1,4 +1,4 @@
-using LanbeTix.Guide;
+using LanbeTix;
 using UnityEngine;
 
 // 学園：成長

@@ -100,7 +100,7 @@ namespace LandeLor.Game.Dy {
     /// セットアップ処理
     /// </summary>
     /// <param name="src">Source.</param>
-    public void Setup(GameObject src) {
+    public void Setup(GameObject src = null) {
       if (m_isSetuped == false && m_workSetup == null) {
         m_workSetup = Co_SetupImp(src);
         StartCoroutine(m_workSetup);

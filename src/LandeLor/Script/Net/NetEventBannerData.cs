@@ -1,21 +1,5 @@
 namespace LandeLor.Net
 {
-	public enum BannerActionType
-	{
-		Scene,
-		WebBrowser,
-		ExternalBrowser
-	}
-
-	public enum BannerSceneType
-	{
-		NONE,
-		MENU_BANNER,
-		TITLE_BANNER,
-		SECOND_BANNER,
-		THIRD_BANNER,
-	}
-
 	public class NetEventBannerData
 	{
 		public int bannerID = -1;

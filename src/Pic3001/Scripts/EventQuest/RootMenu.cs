@@ -85,7 +85,7 @@ namespace LandeLor.Game.Dy.EventPic3001 {
 			// ------------------------------------------------
 			// エリア情報をとりに行く
 
-			sortieData.playAreaID.questType = (int)EnumEventQuestType.EVENT;
+			sortieData.playAreaID.questType = (int)DyConst.QuestType.PickUp;
 			sortieData.playAreaID.eventID = this.eventID;
 			sortieData.playAreaID.worldIndex = 1;
 			sortieData.playAreaID.stageIndex = 1;
@@ -213,13 +213,13 @@ namespace LandeLor.Game.Dy.EventPic3001 {
 		private IEnumerator Co_GoToRoom() {
 
 			// ボタンを取得できなくするおまじない.
-			SingletonBehaviour<MenuTouchManager>.Instance.SetEnableApply((int)LTouchEnableBits.LayoutButton, false);
+			SingletonBehaviour<MenuTouchManager>.Instance.SetEnableApply((int)MenuDefines.Layer.List, false);
 
 			var netInfo = new NetEventGetActiveEventInfo(this.eventID);
 			yield return base.StartCoroutine(Co_RequestNet(netInfo));
 
 			// ボタンを取得できるようにしておかしな挙動にならないおまじない.
-			SingletonBehaviour<MenuTouchManager>.Instance.SetEnableApply((int)LTouchEnableBits.LayoutButton, true);
+			SingletonBehaviour<MenuTouchManager>.Instance.SetEnableApply((int)MenuDefines.Layer.List, true);
 
 			if (!this.isLatestRequestNetSuccess) {
 				yield break;
@@ -243,7 +243,7 @@ namespace LandeLor.Game.Dy.EventPic3001 {
 		private void OpenSystemPopup(string _text_id) {
 
 			// ボタンを取得できなくするおまじない.
-			SingletonBehaviour<MenuTouchManager>.Instance.SetEnableApply((int)LTouchEnableBits.LayoutButton, false);
+			SingletonBehaviour<MenuTouchManager>.Instance.SetEnableApply((int)MenuDefines.Layer.List, false);
 
 			// テキスト変換.
 			string text = null;
@@ -265,7 +265,7 @@ namespace LandeLor.Game.Dy.EventPic3001 {
 				sysPop.onClosed = null;
 
 				// ボタンを取得できるようにしておかしな挙動にならないおまじない.
-				SingletonBehaviour<MenuTouchManager>.Instance.SetEnableApply((int)LTouchEnableBits.LayoutButton, true);
+				SingletonBehaviour<MenuTouchManager>.Instance.SetEnableApply((int)MenuDefines.Layer.List, true);
 			};
 			sysPop.Open();
 		}
@@ -276,7 +276,7 @@ namespace LandeLor.Game.Dy.EventPic3001 {
 		private void OpenSystemConfirmPopup(string _text_id, System.Action<bool> _callback) {
 
 			// ボタンを取得できなくするおまじない.
-			SingletonBehaviour<MenuTouchManager>.Instance.SetEnableApply((int)LTouchEnableBits.LayoutButton, false);
+			SingletonBehaviour<MenuTouchManager>.Instance.SetEnableApply((int)MenuDefines.Layer.List, false);
 
 			// テキスト変換
 			string text = null;
@@ -306,7 +306,7 @@ namespace LandeLor.Game.Dy.EventPic3001 {
 				sysPop.onClosed = null;
 
 				// ボタンを取得できるようにしておかしな挙動にならないおまじない.
-				SingletonBehaviour<MenuTouchManager>.Instance.SetEnableApply((int)LTouchEnableBits.LayoutButton, true);
+				SingletonBehaviour<MenuTouchManager>.Instance.SetEnableApply((int)MenuDefines.Layer.List, true);
 				if (_callback != null) {
 					_callback(is_yes);
 				}

@@ -1161,7 +1161,7 @@ namespace LandeLor.Game.Dy.EventBig1121
 		/// <returns></returns>
 		protected override IEnumerator Co_CatchNetExceptionError(NetConst.ReturnCode _returnCode, NetBase _net = null)
 		{
-			for(; !Singleton<NetController>.Instance.isCompleted; ) { yield return null; }
+			for(; !SingletonBehaviour<NetController>.Instance.isCompleted; ) { yield return null; }
 			bool isCatch = false;
 
 			// ここで処理するものを判定

@@ -125,7 +125,7 @@ namespace LandeLor.Game.Sh
             TransitionRoot pre = TransitionRoot.crnt;
             if (dest == UIAssetManager.Type.PREV)
             {
-                TransitionRoot.PrevTransition();
+                TransitionRoot.PrevTransition(isDestroy);
             }
             else
             {

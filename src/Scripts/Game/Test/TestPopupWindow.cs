@@ -3,7 +3,6 @@ using UnityEngine;
 using LanbeTix;
 using LandeLor.Game;
 using LandeLor.Game.Common;
-using LandeLor.Core.ModelViewer;
 using LandeLor.Core;
 
 namespace LandeLor.Test

@@ -1,7 +1,6 @@
 using UnityEngine;
 using LanbeTix;
 using LandeLor.Game;
-using LandeLor.Core.ModelViewer;
 using LandeLor.Game.Common;
 using LandeLor.Core;
 

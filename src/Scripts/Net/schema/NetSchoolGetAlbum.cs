@@ -48,6 +48,7 @@ namespace LandeLor.Net
 		{
 			InCharacter = 0,
 			Friend = 1,
+			Entry = 2,		// 入学エピソード
 		}
 	}
 

@@ -172,6 +172,7 @@ namespace LandeLor.Net
 			Friendly = 0,
 			Opposition = 1,
 			None,
+			LE = Friendly,	// 友好（仲良し）
 		}
 	}
 }

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using LandeLor.Game.Common;
 using LanbeTix;
-using LanbeTix.Math;
+using static LanbeTix.Math;
 using LanbeTix.Gfx;
 
 namespace LandeLor.Game.Sh

@@ -2,8 +2,6 @@ using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Game.Menu;
-using LandeLor.Game.Player;
-using LandeLor.Game.Utility;
 using LanbeTix;
 using LanbeTix.Net;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
-using LandeLor.Game.Player;
 using LanbeTix;
 
 namespace LandeLor.Net

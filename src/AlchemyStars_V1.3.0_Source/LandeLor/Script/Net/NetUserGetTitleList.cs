@@ -2,18 +2,15 @@ using System.Collections.Generic;
 using UnityEngine;
 using LanbeTix;
 using LandeLor.Game.Common;
-using LandeLor.Game.Common.Menu;
 using LandeLor.Game.Menu;
-using LandeLor.Game.Extension;
 using System;
-using LandeLor.Game.Title;
 
 namespace LandeLor.Net {
 	public class NetTitleData {
 		public long			getDate					= 0;	//取得日
 		public int			titleID					= -1;	//称号ID
 		public int			charaID					= -1;	//育成時のキャラクター(ポートレート用)
-		public DyConst.Rarity	rarity;					//育成時のレアリティ(エフェクト分け用)
+		public Game.Dy.DyConst.Rarity	rarity;					//育成時のレアリティ(エフェクト分け用)
 		public string		eventName				= string.Empty;	//育成時のイベント名
 	};
 
@@ -65,7 +62,7 @@ namespace LandeLor.Net {
 				data.getDate					= GetElementValue<long>( aryItemData, 0 );
 				data.titleID					= (int)GetElementValue<long>( aryItemData, 1 );
 				data.charaID					= (int)GetElementValue<long>( aryItemData, 2 );
-				data.rarity						= (DyConst.Rarity)(int)GetElementValue<long>( aryItemData, 3 );
+				data.rarity						= (Game.Dy.DyConst.Rarity)(int)GetElementValue<long>( aryItemData, 3 );
 				data.eventName					= GetElementValue<string>( aryItemData, 4 );
 
 				retTitleList.Add( data );

@@ -1,9 +1,7 @@
 using UnityEngine;
 using LanbeTix;
 using LandeLor.Game.Common;
-using LandeLor.Game.Common.Menu;
 using LandeLor.Game.Menu;
-using LandeLor.Game.Extension;
 using LandeLor.Net;
 
 namespace LandeLor.Net {
@@ -34,7 +32,7 @@ namespace LandeLor.Net {
 		{
 			base.AnalyzeResult();
 
-			if( returnCode == NetConst.ReturnCode.NONE ){
+			if( returnCode == (long)NetConst.ReturnCode.NONE ){
 				UserData.Instance.nickname	= reqNickname;
 			}
 

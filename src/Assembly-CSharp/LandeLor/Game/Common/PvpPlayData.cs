@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
-using LandeLor.Game.Dy.DyConst;
+using LanbeTix;
+using static LandeLor.Game.Dy.DyConst;
 
 namespace LandeLor.Game.Common
 {

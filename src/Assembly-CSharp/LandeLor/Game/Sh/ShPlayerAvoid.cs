@@ -218,7 +218,7 @@ namespace LandeLor.Game.Sh
 			{
 				var enemy = mInSearchRangeEnemyList[i];
 
-				if ( EnemyFlags1.HasFlag( enemy.enemyDB.flags1, EnemyFlags1.EnemyAttract ) )
+				if ( EnemyFlags1.HasFlag( enemy.enemyDB.flags1, EnemyFlags1.AvoidBonus ) )
 				{
 					++result;
 				}

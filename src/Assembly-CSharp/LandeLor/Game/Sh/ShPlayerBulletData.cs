@@ -4,7 +4,7 @@ namespace LandeLor.Game.Sh
 	
 	public class ShPlayerBulletData : MonoBehaviour
 	{
-		public BulletPool[]		bulletPrefabs;
+		public Common.BulletPool[]		bulletPrefabs;
 		public ShPlayerSpShot	spShotPrefab;
 		
 		

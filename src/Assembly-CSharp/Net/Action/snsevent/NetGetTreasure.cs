@@ -33,6 +33,8 @@ namespace LandeLor.Net
 			TwoPairNabe       = 8,    // ツーペア鍋
 			OnePairNabe       = 9,    // ワンペア鍋
 			BarabaraNabe      = 10,   // バラバラ鍋
+			OFF               = None, // 完了報酬なし
+			COMPLETE          = 1,    // 完成（鍋以外のイベントでの完成）
 		}
 
 		/// <summary>

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using LandeLor.Game.Common;
-using LandeLor.Game.Dy.DyConst;
+using static LandeLor.Game.Dy.DyConst;
 using LanbeTix.Gfx;
 
 namespace LandeLor.Net

@@ -1,6 +1,5 @@
 namespace LandeLor.Net
 {
-	using UnityEngine.Assertions;
 
 	using LandeLor.Game.Common;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 namespace LandeLor.Net
 {
-	using UnityEngine.Assertions;
 
 	using LandeLor.Game.Common;
 	

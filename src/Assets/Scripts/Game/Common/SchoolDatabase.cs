@@ -1296,7 +1296,7 @@ namespace LandeLor.Game.Common
         /// </summary>
         /// <param name="_menu">復帰先のメニュー</param>
         /// <param name="_args">メニュー引数</param>
-        public void SetReturnMenuFromShooter(UIAssetManager.Type _menu, object[] _args)
+        public void SetReturnMenuFromShooter(UIAssetManager.Type _menu, object[] _args = null)
         {
             this.m_returnMenu = _menu;
             this.m_returnMenuArgs.Clear();
@@ -1318,7 +1318,7 @@ namespace LandeLor.Game.Common
         /// </summary>
         /// <param name="_menu">復帰先のメニュー</param>
         /// <param name="_args">メニュー引数</param>
-        public void SetReserveReturnMenuFromShooter(UIAssetManager.Type _menu, object[] _args)
+        public void SetReserveReturnMenuFromShooter(UIAssetManager.Type _menu, object[] _args = null)
         {
             this.m_reserveReturnMenu = _menu;
             if (_args != null)

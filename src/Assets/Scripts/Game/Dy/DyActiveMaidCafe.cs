@@ -5,7 +5,6 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.Events;
 using LandeLor.Game.Common;
-using LandeLor.Game.Event;
 using LandeLor.Net;
 using LanbeTix;
 

@@ -1,5 +1,6 @@
 using System.Collections;
 using LandeLor.Net;
+using LandeLor.Game.Common;
 
 namespace LandeLor.Game.Dy
 {

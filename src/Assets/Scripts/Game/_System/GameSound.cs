@@ -275,7 +275,7 @@ namespace LandeLor.Game.Common
 		/// <summary>
 		/// SEをループ再生
 		/// </summary>
-		public static void PlayLoopSE(SeID seID , int channel)
+		public static void PlayLoopSE(SeID seID , int channel = 0)
 		{
 			SoundController.PlayLoopSe ( ( int )seID, channel);
 		}
@@ -283,7 +283,7 @@ namespace LandeLor.Game.Common
 		/// <summary>
 		/// SEのループを停止
 		/// </summary>
-		public static void StopLoopSE(int channel)
+		public static void StopLoopSE(int channel = 0)
 		{
 			SoundController.StopLoopSe ( channel );
 		}

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 using LanbeTix;
-using LanbeTix.Math.Tween;
+using static LanbeTix.Math.Tween;
 
 namespace LandeLor.Game.Sh
 {

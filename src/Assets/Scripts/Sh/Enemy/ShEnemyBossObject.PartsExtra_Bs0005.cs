@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using LanbeTix;
-using LanbeTix.Math.Tween;
+using static LanbeTix.Math.Tween;
 
 namespace LandeLor.Game.Sh
 {

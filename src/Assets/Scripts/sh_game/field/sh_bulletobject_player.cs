@@ -692,7 +692,7 @@ namespace LandeLor.Game.Sh
 			}
 
 			// 出現中は当たらない.
-			if( ((LandeLor.Game.Common.UserLayer)enemy.collision.gameObject.layer) == LandeLor.Game.Common.UserLayer.NoHit )
+			if( ((LandeLor.Game.Common.UserLayer)enemy.collision.gameObject.layer) == LandeLor.Game.Common.UserLayer.Ignore )
 			{
 				return	false;
 			}

@@ -3,9 +3,9 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using LanbeTix;
-using LanbeTix.Math;
+using static LanbeTix.Math;
 using LanbeTix.Gfx;
-using LanbeTix.Graph;
+using LanbeTix;
 
 namespace LanbeTix.Gfx
 {

@@ -7,7 +7,7 @@ using LanbeTix.uGUI;
 using LanbeTix;
 using LandeLor.Core;
 using LandeLor.Game.Common;
-using LanbeTix.ms;
+using LanbeTix;
 using System;
 using Object = UnityEngine.Object;
 

@@ -4,7 +4,6 @@ using System . Collections ;
 using System . Collections . Generic ;
 using LanbeTix ;
 using LanbeTix . Gfx ;
-using LanbeTix . Gfx .Xml ;
 using LandeLor . Game ;
 using LandeLor . Game . Menu ;
 using LandeLor . Game . Common ;

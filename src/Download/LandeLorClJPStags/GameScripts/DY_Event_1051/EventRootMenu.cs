@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using LanbeTix;
 using LandeLor.Game.Common;
-using LandeLor.Game.Common.DialogOption;
 using LandeLor.Net;
 
 namespace LandeLor.Game.Dy.EventBig1051

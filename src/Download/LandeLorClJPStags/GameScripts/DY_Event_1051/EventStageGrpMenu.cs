@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using LanbeTix;
 using LandeLor.Game.Common;
-using LandeLor.Game.Common.DialogOption;
 using LandeLor.Net;
 
 namespace LandeLor.Game.Dy.EventBig1051

@@ -54,15 +54,15 @@ namespace LandeLor.Game.Dy.EventBig1011
 			return StandType.FortuneTelling;
 		}
 
-		public static LandeLor.Game.Common.DyConst.ePlace ConvPlace2DyPlace( Const.PlaceType _place ) {
+		public static LandeLor.Game.Dy.DyConst.ePlace ConvPlace2DyPlace( Const.PlaceType _place ) {
 			switch( _place ) {
-			case PlaceType.InnerCourt:		return LandeLor.Game.Common.DyConst.ePlace.INNER_COURT_SFES;
-			case PlaceType.Corridor:		return LandeLor.Game.Common.DyConst.ePlace.CORRIDOR_SFES;
-			case PlaceType.Gymnasium:		return LandeLor.Game.Common.DyConst.ePlace.GYMNASIUM;
+			case PlaceType.InnerCourt:		return LandeLor.Game.Dy.DyConst.ePlace.INNER_COURT_SFES;
+			case PlaceType.Corridor:		return LandeLor.Game.Dy.DyConst.ePlace.CORRIDOR_SFES;
+			case PlaceType.Gymnasium:		return LandeLor.Game.Dy.DyConst.ePlace.GYMNASIUM;
 			}
 
 			Debug.LogError("unknown type. " + _place );
-			return LandeLor.Game.Common.DyConst.ePlace.INNER_COURT_SFES;
+			return LandeLor.Game.Dy.DyConst.ePlace.INNER_COURT_SFES;
 		}
 	}
 

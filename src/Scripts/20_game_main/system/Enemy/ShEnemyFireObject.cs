@@ -82,7 +82,7 @@ namespace LandeLor.Game.Sh
 				bulletObj.startOffset = offset;
 				fireStart3D.y = 0f;
 				bulletObj.position = fireStart3D;
-				var sheet = Database.Instance.battle.GetDbBulletEnemy((int)bulletType_);
+				var sheet = Common.Database.Instance.battle.GetDbBulletEnemy((int)bulletType_);
 				bulletObj.moveDirection = ShBulletObject.GetAngleDirection((int)firstAngle);
 				bulletObj.SetTarget(target_);
 				bulletObj.SetupParameter(sheet);
@@ -151,7 +151,7 @@ namespace LandeLor.Game.Sh
 					Vector3 dir = (playerPos - fireStart3D).normalized;
 					var quaternion = Quaternion.AngleAxis(firstAngle, Vector3.up);
 					bulletObj.moveDirection = quaternion * dir;
-					var sheet = Database.Instance.battle.GetDbBulletEnemy((int)bulletType_);
+					var sheet = Common.Database.Instance.battle.GetDbBulletEnemy((int)bulletType_);
 					bulletObj.SetupParameter(sheet);
 					bulletObj.Ready();
 					firstAngle += intervalAngle;

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using LandeLor.Game.Common;
+using LanbeTix;
 
 namespace LandeLor.Game.Dy.EventBig1161
 {

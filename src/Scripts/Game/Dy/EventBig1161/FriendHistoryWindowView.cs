@@ -9,6 +9,15 @@ namespace LandeLor.Game.Dy.EventBig1161
 {
 	public class FriendHistoryWindowView : UIObject
 	{
+		/// <summary>
+		/// ボタンの番号 (FriendHistoryWindow.OnClick_Execute の index。0 は閉じる)
+		/// </summary>
+		private enum BtnIndex
+		{
+			Close = 0,
+			Friend = 1,
+		}
+
 		[SerializeField]
 		private FriendHistoryWindow m_masterMenu = null;
 

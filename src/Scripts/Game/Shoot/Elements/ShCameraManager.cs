@@ -1,6 +1,6 @@
 using UnityEngine;
 using LanbeTix;
-using LanbeTix.Math;
+using static LanbeTix.Math;
 using System;
 
 namespace LandeLor.Game.Sh

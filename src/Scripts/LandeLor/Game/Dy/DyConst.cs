@@ -272,6 +272,16 @@ namespace LandeLor.Game.Dy
         }
 
         /// <summary>
+        ///     場所の表示テキスト取得.
+        /// </summary>
+        public static string GetPlaceText(ePlace place)
+        {
+            string key = string.Format("SCHOOL_PLACE_{0:D2}", (int)place);
+            string text = Singleton<MessageManager>.Instance.GetMessage("day", key);
+            return text;
+        }
+
+        /// <summary>
         ///     アイテムID取得.
         /// </summary>
         public static int GetItemID(int type, int index)
@@ -373,7 +383,27 @@ namespace LandeLor.Game.Dy
             BigEvent,   //  ビッグイベント
             Chara,      //  キャラクエスト
             Num,        //  最大数
-            Illegal     //  無効値
+            Illegal,    //  無効値
+            PickUpEvent = PickUp,       //  ピックアップ(旧名)
+            Character = Chara,          //  キャラクエスト(旧名)
+            JoinOpenEvent = BigEvent,   //  参加中のビッグイベント(旧名)
+        }
+
+        /// <summary>
+        /// クエストタイプ(旧定義).
+        /// </summary>
+        public enum eQuestType
+        {
+            Normal = QuestType.Normal,
+            Daily = QuestType.Daily,
+            VS = QuestType.VS,
+            Team = QuestType.Team,
+            Event = QuestType.Event,
+            PickUp = QuestType.PickUp,
+            Friend = QuestType.Friend,
+            Tutorial = QuestType.Tutorial,
+            EventBigQuest = QuestType.BigEvent,
+            Chara = QuestType.Chara,
         }
 
         #region AreaIDOrder
@@ -421,6 +451,8 @@ namespace LandeLor.Game.Dy
         {
             Normal,         //  通常
             Depress,        //  意気消沈
+            Work = Normal,      //  通常(旧名)
+            NORMAL = Normal,    //  通常(旧名)
         }
 
         #endregion CharacterState
@@ -483,6 +515,8 @@ namespace LandeLor.Game.Dy
         {
             None = 0,
             Spa = 1,
+            Normal = None,      //  通常(旧名)
+            COND_NORMAL = None, //  通常(旧名)
         }
 
         #endregion EventCondition
@@ -633,7 +667,8 @@ namespace LandeLor.Game.Dy
             COUNT,
 
             // 不正
-            NONE = -1
+            NONE = -1,
+            None = NONE,
         }
 
         #endregion eTime
@@ -678,6 +713,7 @@ namespace LandeLor.Game.Dy
             None,
             Good,
             Bad,
+            TYPE_IVENT = None,  //  イベントによる出会い(メンバー無し)
         }
 
         #endregion MeetingType
@@ -706,6 +742,7 @@ namespace LandeLor.Game.Dy
             A,       ///> A
             B,       ///> B
             C,       ///> C
+            F,       ///> F(結果無し)
         }
 
         #endregion BattleRankType
@@ -802,6 +839,8 @@ namespace LandeLor.Game.Dy
             A,      //  Ａ
             S,      //  Ｓ
             Num,    //  Ｓ
+            Mid = A,    //  中レア(演出区分)
+            Prime = S,  //  最高レア(演出区分)
         }
 
         #endregion Rarity
@@ -934,6 +973,7 @@ namespace LandeLor.Game.Dy
             ///     装飾品.
             /// </summary>
             Accessory = 2,
+            Accessary = Accessory,
 
             /// <summary>
             ///     翼.

@@ -2,7 +2,6 @@ using System.Text;
 using LanbeTix;
 using LanbeTix.Gfx;
 using UnityEngine;
-using LanbeTix.Gfx.Animation;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy.EventPic.Base;
 

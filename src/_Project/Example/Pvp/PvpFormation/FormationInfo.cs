@@ -1,10 +1,8 @@
 using UnityEngine;
-using LandeLor.Game.Common.CMD;
 using LanbeTix.Gfx;
 using System;
 using LandeLor.Game.Common;
 using System.Collections.Generic;
-using LanbeTix.Gfx.Tween;
 using LanbeTix;
 using LandeLor.Game.Menu;
 

@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using LanbeTix;
 using LandeLor.Game.Common;
-using LandeLor.Game.Common.Menu;
 using LandeLor.Game.Menu;
-using LandeLor.Game.Extension;
 using LandeLor.Net;
 
 namespace LandeLor.Net {

@@ -1,9 +1,7 @@
 using UnityEngine;
 using LanbeTix;
 using LandeLor.Game.Common;
-using LandeLor.Game.Common.Menu;
 using LandeLor.Game.Menu;
-using LandeLor.Game.Extension;
 using LandeLor.Net;
 
 namespace LandeLor.Net {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using LanbeTix;
-using LandeLor.Game.Extension;
 
 namespace LandeLor.Net {
 	// ---------------------------------------------

@@ -1,5 +1,5 @@
 using UnityEngine;
-using LanbeTix.Gfx.LayoutUGUIRuntime;
+using static LanbeTix.Gfx.LayoutUGUIRuntime;
 
 namespace LandeLor.Game.Common
 {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using LanbeTix.Gfx;
 using LanbeTix;
 using LandeLor.Game.Common;
 

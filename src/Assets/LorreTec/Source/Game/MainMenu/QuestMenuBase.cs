@@ -7,7 +7,7 @@ namespace LandeLor.Game.Dy
 {
 	public class QuestMenuBase : MenuBase
 	{
-		protected override IEnumerator Co_CatchNetExceptionError(Network.NetConst.ReturnCode _returnCode, Network.NetBase _net)
+		protected override IEnumerator Co_CatchNetExceptionError(Network.NetConst.ReturnCode _returnCode, Network.NetBase _net = null)
 		{
 			yield return StartCoroutine(base.Co_CatchNetExceptionError(_returnCode, _net));
 

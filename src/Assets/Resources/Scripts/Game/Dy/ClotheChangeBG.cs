@@ -3,6 +3,7 @@ using LanbeTix.Gfx;
 using LanbeTix.Script;
 using UnityEngine;
 using LandeLor.Game.Menu;
+using LandeLor.Game.Common;
 
 namespace LandeLor.Game.Dy
 {

@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using LandeLor.Game.Menu;
-using LandeLor.Game.PlayTutorial;
-using LandeLor.Game.Menu.Web;
 using LandeLor.Net;
 
 using LanbeTix;

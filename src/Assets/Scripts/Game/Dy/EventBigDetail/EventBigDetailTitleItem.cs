@@ -5,8 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using LandeLor.Game.Menu;
-using LandeLor.Game.PlayTutorial;
-using LandeLor.Game.Menu.Web;
 using LandeLor.Game.Common;
 using LandeLor.Net;
 

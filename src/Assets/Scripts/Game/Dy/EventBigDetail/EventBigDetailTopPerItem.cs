@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using LandeLor.Game.Menu;
-using LandeLor.Game.PlayTutorial;
-using LandeLor.Game.Menu.Web;
 using LandeLor.Net;
 
 using LanbeTix;

@@ -1,8 +1,6 @@
 using LanbeTix.Gfx;
 using LanbeTix;
-using LanbeTix.Gfx.Wrappers;
 using UnityEngine;
-using UnityEngine.Profiling;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using LandeLor.Game.Common;

@@ -2,7 +2,6 @@ using UnityEngine;
 using LanbeTix;
 using LanbeTix.Gfx;
 using System.Text;
-using LanbeTix.Gfx.Wrappers;
 using LandeLor.Game.Common;
 
 namespace LandeLor.Game.Dy

@@ -5,7 +5,6 @@ using LanbeTix.Gfx;
 using LandeLor.Net;
 using LandeLor.Game.Common;
 using LandeLor.Game.Menu;
-using LandeLor.Game.Title;
 using UnityEngine.UI;
 
 namespace LandeLor.Game.Dy

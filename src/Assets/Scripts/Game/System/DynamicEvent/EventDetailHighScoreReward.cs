@@ -7,7 +7,6 @@ using LandeLor.Net;
 using LandeLor.Game.Common;
 using LandeLor.Game.Menu;
 using UnityEngine.UI;
-using LandeLor.Game.Title;
 
 namespace LandeLor.Game.Dy
 {

@@ -273,7 +273,7 @@ namespace LandeLor.Game.Dy
           }
           else
           {
-            if (characterData.state == CharacterDefine.eState.Normal)
+            if (characterData.state == DyConst.CharacterState.Normal)
             {
               // 正常
               starNormalList.Add(characterData.id);

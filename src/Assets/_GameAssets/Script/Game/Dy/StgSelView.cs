@@ -5,12 +5,12 @@ using System.Collections.Generic;
 
 using LanbeTix;
 using LanbeTix.Gfx;
-using LanbeTix.Math;
+using static LanbeTix.Math;
 using LandeLor.Game.Common;
 using LandeLor.Game.Menu;
 using LandeLor.Net;
 
-using DyConst = LandeLor.Game.Common.DyConst;
+using DyConst = LandeLor.Game.Dy.DyConst;
 
 namespace LandeLor.Game.Dy {
 	//===================================================================================

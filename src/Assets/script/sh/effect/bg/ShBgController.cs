@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using LanbeTix;
-using LanbeTix.Math;
+using static LanbeTix.Math;
 using LanbeTix.Gfx;
 using LandeLor.Game.Common;
 using LandeLor.Core;

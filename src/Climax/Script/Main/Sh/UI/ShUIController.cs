@@ -53,9 +53,9 @@ namespace LandeLor.Game.Sh
 		[SerializeField]
 		ShUIPause			m_pause;
 		[SerializeField]
-		Button		m_btnPauseRetire;
+		UnityEngine.UI.Button		m_btnPauseRetire;
 		[SerializeField]
-		Button		m_btnPauseBack;
+		UnityEngine.UI.Button		m_btnPauseBack;
 
 		[SerializeField]
 		ShUIScore			m_score;

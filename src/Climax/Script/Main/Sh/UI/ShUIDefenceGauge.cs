@@ -4,7 +4,8 @@ using UnityEngine.UI;
 
 using LandeLor.Core;
 using LandeLor.Game.Common;
-using LanbeTix.Math.Tween;
+using static LanbeTix.Math.Tween;
+using static LanbeTix.Math;
 
 namespace LandeLor.Game.Sh
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using LanbeTix;
 using LanbeTix.Gfx;
 using UnityEngine.UI;
-using LandeLor.Game.Common.DataConst;
+using static LandeLor.Game.Common.DataConst;
 
 namespace LandeLor.Game.Dy
 {

@@ -5,7 +5,6 @@ using LanbeTix;
 using LanbeTix.Gfx;
 
 using LandeLor.Core;
-using LandeLor.Core.Scenario;
 using LandeLor.Net;
 using LandeLor.Game.Common;
 

@@ -5,7 +5,6 @@ using LanbeTix.Gfx;
 using LanbeTix.Scene;
 
 using LandeLor.Core;
-using LandeLor.Core.Scenario;
 using LandeLor.Net;
 using LandeLor.Game.Common;
 using System;
@@ -22,7 +21,7 @@ namespace LandeLor.Game.Dy.Pvp
 		/// </summary>
 		public static float GetDeg2Rad(float _deg)
 		{
-			return _deg * (float)(Math.PI / 180.0f);
+			return _deg * (float)(System.Math.PI / 180.0f);
 		}
 
 		/// <summary>
@@ -30,7 +29,7 @@ namespace LandeLor.Game.Dy.Pvp
 		/// </summary>
 		public static float GetRad2Deg(float _rad)
 		{
-			return _rad * (float)(180.0f / Math.PI);
+			return _rad * (float)(180.0f / System.Math.PI);
 		}
 	}
 }

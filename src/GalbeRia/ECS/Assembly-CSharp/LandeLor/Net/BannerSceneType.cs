@@ -1,6 +1,7 @@
 namespace LandeLor.Net {
     public enum BannerSceneType {
 		None = 0,
+		NONE = None,
 		Home,
 		Gacha,
 		Battle,

@@ -3,6 +3,7 @@ using LandeLor.Game.Common;
 using System.Collections;
 using LandeLor.Net;
 using LanbeTix;
+using Gfx = LanbeTix.Gfx;
 
 namespace LandeLor.Game.Dy
 {

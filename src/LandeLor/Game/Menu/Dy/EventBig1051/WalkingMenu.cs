@@ -89,7 +89,7 @@ namespace LandeLor.Game.Dy.EventBig1051
 			// NOTE: Movie動画制御UI
 			for (int i = 0; i < this.childMenus.Count; ++i)
 			{
-				BaseMenu.TransitionRoot child = this.childMenus[i];
+				TransitionRoot child = this.childMenus[i];
 				if (child.transitionName == Common.UIAssetManager.Type.CmnMovie)
 				{
 					this.m_movieUI = child.GetComponent<CmnMovie>();

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using LandeLor.Game.Common;
 using LanbeTix;
-using LanbeTix.Math;
+using static LanbeTix.Math;
 
 namespace LandeLor.Game.Sh {
 	/// <summary>

@@ -1,7 +1,7 @@
 using UnityEngine;
 using LandeLor.Game.Common;
 using LanbeTix;
-using LanbeTix.Math;
+using static LanbeTix.Math;
 
 namespace LandeLor.Game.Sh {
 	public class ShBulletObjectEnemy_Choco : ShBulletObjectEnemy {

@@ -5,6 +5,12 @@ using UnityEngine;
 
 namespace LandeLor.Game.Common
 {
+/// <summary>
+/// Loads the message sheets (TextAssets "message_&lt;sheet&gt;_jp_00000000": system from Resources, the others from
+/// bundles) and registers each as a LanbeTix.MessageManager bank named after the sheet. A sheet is UTF-8 text,
+/// one message per line: label TAB column0 TAB column1 ... (\n, \t, \\ stand for a line break, a tab, a backslash;
+/// empty lines and lines starting with # are skipped).
+/// </summary>
 public class MessageLoader : LanbeTix.SingletonBehaviour<MessageLoader>, IDisposable
 {
 	public enum eSheet

@@ -1,3 +1,4 @@
+using LandeLor.Game.Common;
 namespace LandeLor.Game.Dy
 {
 	/// <summary>

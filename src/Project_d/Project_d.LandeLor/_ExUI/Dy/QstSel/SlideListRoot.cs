@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using LanbeTix;
-using LanbeTix.Math;
+using static LanbeTix.Math;
 
 namespace LandeLor.Game.Dy
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using LandeLor.Game.Common;
-using LandeLor.Game.Common.Character;
+using static LandeLor.Game.Common.Character;
 
 namespace LandeLor.Game.Dy.EventBig1051 {
 	/// <summary>

@@ -3,7 +3,7 @@ using System.Text;
 using UnityEngine;
 using System;
 using LandeLor.Game.Common;
-using LandeLor.Game.Common.Character;
+using static LandeLor.Game.Common.Character;
 using LanbeTix;
 using LandeLor.Game.Menu;
 

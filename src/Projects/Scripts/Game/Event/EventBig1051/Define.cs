@@ -1,6 +1,6 @@
 using LandeLor.Net;
 using LandeLor.Game.Common;
-using LandeLor.Game.Common.Character;
+using static LandeLor.Game.Common.Character;
 
 namespace LandeLor.Game.Dy.EventBig1051 {
 	public static class Const {

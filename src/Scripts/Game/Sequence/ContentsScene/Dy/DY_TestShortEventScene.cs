@@ -4,7 +4,6 @@ using LanbeTix;
 using LanbeTix.Gfx;
 using LandeLor.Game.Common;
 using LandeLor.Game.Menu;
-using LandeLor.Game.Menu.Story;
 
 namespace LandeLor.Game.Dy
 {

@@ -59,7 +59,7 @@ namespace LandeLor.Game.Dy
 		/// </summary>
 		protected override IEnumerator ExecutePreTransition()
 		{
-			CharaDatabase dbChara = Database.Instance.chara;
+			CharacterDatabase dbChara = Database.Instance.chara;
 			dbChara.ClearData_();
 
 			yield break;

@@ -5,6 +5,7 @@ using System;
 using System.Linq;
 using LandeLor.Game.Common;
 using LandeLor.Net;
+using LanbeTix;
 
 namespace LandeLor.Game.Dy
 {

@@ -784,7 +784,7 @@ namespace LandeLor.Game.Common
 
 			INetBattleResult net = null;
 			bool bExploreBattle = false;
-			if(sdb.sortieData.playAreaID.questType == (int)Quest.Type.EVENT && BigEventID.IsExploreBattle(sdb.sortieData.playAreaID.eventID))
+			if(sdb.sortieData.playAreaID.questType == (int)LandeLor.Net.Quest.Type.EVENT && BigEventID.IsExploreBattle(sdb.sortieData.playAreaID.eventID))
 			{
 				//探索戦闘の場合、こちらの通信を行う
 				bExploreBattle = true;

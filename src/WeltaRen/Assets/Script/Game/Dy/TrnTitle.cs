@@ -1,6 +1,6 @@
 using LandeLor.Game.Common;
 using LanbeTix.Gfx;
-using LanbeTix.Sequence;
+using LanbeTix;
 using UnityEngine.UI;
 using UnityEngine;
 

@@ -3,8 +3,7 @@ using LanbeTix.Gfx;
 using LandeLor.Game.Menu;
 using LandeLor.Game.Common;
 using LandeLor.Game.UI;
-using LanbeTix.Sequence;
-using Database;
+using LanbeTix;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
@@ -20,7 +19,7 @@ namespace LandeLor.Game.Dy
         private ManualNumberDigit m_uiSavedValue = null;
 
         [SerializeField]
-        private Text m_uiGainValue = null;
+        private UnityEngine.UI.Text m_uiGainValue = null;
 
         [SerializeField]
         RectTransform m_animViewRT = null;

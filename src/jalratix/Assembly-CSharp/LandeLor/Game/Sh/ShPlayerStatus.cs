@@ -157,7 +157,7 @@ namespace LandeLor
 					var db_skill = SkillDatabase.Instance.FindSkill(db_costume.passiveSkill);
 					if (null == db_skill) return;
 
-					if (db_skill.skill_type != (int)SkillType.Passive) return;
+					if (db_skill.skill_type != (int)SkillType.Costume) return;
 
 					skillCostume = db_skill;
 				}
@@ -409,7 +409,7 @@ namespace LandeLor
 						this.barrier--;
 						this.damage = 0;
 
-						LanbeTix.SingletonBehaviour<ShFxController>.Instance.Emit(FxID.Skill_Barrier, player.GetMuzzlePosition(), isUi: false);
+						LanbeTix.SingletonBehaviour<ShFxController>.Instance.Emit(FxID.Skill_Barrier, player.GetMuzzlePosition(), false);
 						return false;
 					}
 
@@ -535,7 +535,7 @@ namespace LandeLor
 						preventDead++;
 					}
 
-					float ratio = (100 + inputList[(int)SkillEffect.DamageMul]) / ShPlayerStatus.MAX_SPSKILL;
+					float ratio = (100 + inputList[(int)SkillEffect.InitialHP]) / ShPlayerStatus.MAX_SPSKILL;
 					initialLife *= ratio;
 					life *= ratio;
 				}

@@ -7,7 +7,6 @@ using LanbeTix.Gfx;
 using LandeLor.Net;
 using LandeLor.Game.Common;
 using LandeLor.Game.Menu;
-using LandeLor.Game.Menu.Present;
 
 namespace LandeLor.Game.Dy
 {

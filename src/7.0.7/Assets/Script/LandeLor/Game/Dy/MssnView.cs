@@ -4,12 +4,10 @@ using System.Collections;
 using System.Collections.Generic;
 using LanbeTix;
 using LanbeTix.Gfx;
-using LanbeTix.Resource;
+using LanbeTix;
 using LandeLor.Game;
-using LandeLor.Game.Event;
 using LandeLor.Game.Common;
 using LandeLor.Game.Menu;
-using LandeLor.Game.Message;
 using LandeLor.Net;
 using NetConst = LandeLor.Net.NetConst;
 

@@ -4,7 +4,6 @@ using LanbeTix;
 using LanbeTix.Gfx;
 using LanbeTix.Scene;
 using LandeLor.Game.Menu;
-using LandeLor.Game.Event;
 using LandeLor.Game.Common;
 
 namespace LandeLor.Game.Dy

@@ -5,9 +5,7 @@ using LanbeTix.Gfx;
 using LandeLor.Net;
 using LandeLor.Game;
 using LandeLor.Game.Menu;
-using LandeLor.Game.Result;
 using LandeLor.Game.Common;
-using LandeLor.Game.Message;
 
 namespace LandeLor.Game.Dy
 {

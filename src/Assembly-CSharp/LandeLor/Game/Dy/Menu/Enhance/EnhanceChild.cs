@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using LandeLor.Game.Common;
 
 namespace LandeLor.Game.Dy
 {

@@ -5,9 +5,7 @@ using System.Collections.Generic;
 using LanbeTix;
 using LanbeTix.Gfx;
 using LandeLor.Game.Common;
-using LandeLor.Game.Chara;
 using LandeLor.Game.Menu;
-using LandeLor.Game.UserProfile;
 using SubjectManager = LandeLor.Game.Quest.SubjectManager;
 
 namespace LandeLor.Game.Dy

@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using LanbeTix;
 using LanbeTix.Gfx;
 using LandeLor.Game.Common;
-using LandeLor.Game.Chara;
 using LandeLor.Game.Menu;
-using LandeLor.Game.UserProfile;
 using LandeLor.Net;
 using SubjectManager = LandeLor.Game.Quest.SubjectManager;
 

@@ -464,7 +464,7 @@ namespace LandeLor.Game.Dy
                 else
                 {
                     int index = es.GetCharacterIndex(m_part.Get());
-                    DyMessageManager.eBank bankSet = es.GetMessageBank(index);
+                    string bankSet = es.GetMessageBank(index);
                     message = MessageManager.Instance.GetMessage(bankSet, m_label);
                 }
                 int length = DyUtility.GetLengthRichText(message);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using LanbeTix;
 using LanbeTix.Gfx;
-using LanbeTix.Gfx.BackportUGUI;
 using LandeLor.Game.Common;
 using LandeLor.Net;
 

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using LanbeTix;
 using LanbeTix.Gfx;
-using LanbeTix.Gfx.BackportUGUI;
 using LandeLor.Game.Common;
 using LandeLor.Net;
 

@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using LanbeTix.Gfx;
 using UnityEngine.UI;
 using LanbeTix;
 using LandeLor.Game.Common;

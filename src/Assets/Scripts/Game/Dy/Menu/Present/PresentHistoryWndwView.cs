@@ -5,7 +5,6 @@ using LandeLor.Game.Common;
 using LandeLor.Net;
 using LanbeTix;
 using LanbeTix.Gfx;
-using LanbeTix.Gfx.BackportUGUI;
 using UI = UnityEngine.UI;
 
 namespace LandeLor.Game.Dy

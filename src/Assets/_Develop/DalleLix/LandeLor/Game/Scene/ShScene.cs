@@ -248,7 +248,7 @@ namespace LandeLor.Game.Sh
 				ShUIPauseButton pauseButton = SingletonBehaviour<ShUIController>.Instance.pauseButton;
 				if (!pauseButton.gameObject.activeSelf) return;					//ボタン表示していないのであればむし
 				if (!pauseButton.gameObject.activeInHierarchy) return;			//ボタン表示していないのであればむし
-				if (SingletonBehaviour<ShUIController>.Instance.mode != ShUIController.Mode.Actioning) return;		//フォーメーション表示中は止めない
+				if (SingletonBehaviour<ShUIController>.Instance.mode != ShUIController.Mode.Play) return;		//フォーメーション表示中は止めない
 				if (!SingletonBehaviour<ShUIFormationController>.Instance.formButton.enabledDown) return;			//ボタン効かないときは止めない
 	
 				if (pauseButton.IsInteractive())

@@ -11,5 +11,6 @@ namespace LandeLor.Game.Common
 		HeavyGun		= 6,
 		Funnel			= 7,
 		Sword			= 8,
+		NONE			= Off,
 	}
 }

@@ -2,10 +2,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using LandeLor.Game.Common;
 using LandeLor.Game.Menu;
-using LandeLor.Game.Net;
+using LandeLor.Net;
 using LanbeTix;
 using LanbeTix.Gfx;
-using LanbeTix.Math;
+using static LanbeTix.Math;
 
 namespace LandeLor.Game.Dy.Pvp
 {

@@ -3,10 +3,10 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using LandeLor.Game.Common;
-using LandeLor.Game.Net;
+using LandeLor.Net;
 using LanbeTix;
 using LanbeTix.Gfx;
-using LanbeTix.Math;
+using static LanbeTix.Math;
 
 namespace LandeLor.Game.Dy.Pvp
 {

@@ -1,7 +1,7 @@
 using LanbeTix.Gfx;
 using LandeLor.Game.Common;
 using LandeLor.Game.Menu;
-using LandeLor.Game.Net;
+using LandeLor.Net;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using LanbeTix;

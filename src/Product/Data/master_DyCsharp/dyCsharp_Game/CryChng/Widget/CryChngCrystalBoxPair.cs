@@ -1,7 +1,7 @@
 using System.Collections;
 using LandeLor.Game.Common;
 using LanbeTix;
-using LanbeTix.Math;
+using static LanbeTix.Math;
 
 namespace LandeLor.Game.Dy
 {

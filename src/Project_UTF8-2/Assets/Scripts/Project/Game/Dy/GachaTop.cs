@@ -7,7 +7,6 @@ using LanbeTix.Gfx;
 using LandeLor.Game.Common;
 using LandeLor.Game.Menu;
 using LandeLor.Net;
-using LandeLor.Game.Camera;
 
 namespace LandeLor.Game.Dy
 {

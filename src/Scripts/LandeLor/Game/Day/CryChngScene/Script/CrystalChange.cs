@@ -9,6 +9,7 @@ using LandeLor.Game.Common;
 using LandeLor.Game.Menu;
 using LandeLor.Game.UI;
 using LandeLor.Net;
+using CommonMenu4 = LandeLor.Game.Dy.CommonMenu2;
 
 
 namespace LandeLor.Game.Dy

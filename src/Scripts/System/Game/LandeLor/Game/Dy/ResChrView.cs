@@ -290,9 +290,9 @@ namespace LandeLor.Game.Dy
 			}
 
 			//	ボタンの再構築
-			if( m_sortieData.latestClearAreaID.questType == ( int )StageData.QuestType.SCHOOL_EVENT ){
+			if( m_sortieData.latestClearAreaID.questType == ( int )DyConst.QuestType.BigEvent ){
 				RefreshButtonBigEvent();
-			}else if( m_sortieData.latestClearAreaID.questType == ( int )StageData.QuestType.PICK_UP ){
+			}else if( m_sortieData.latestClearAreaID.questType == ( int )DyConst.QuestType.PickUp ){
 				RefreshButtonPickUpEvent();
 			}else {
 				RefreshButton();
@@ -428,17 +428,17 @@ namespace LandeLor.Game.Dy
 			if( m_sortieData.playAreaID.areaID != string.Empty &&
 				m_sortieData.latestClearAreaID.stageIndex == m_sortieData.playAreaID.stageIndex &&
 				m_sortieData.endEventID <= 0 &&
-				m_sortieData.latestClearAreaID.questType != ( int )StageData.QuestType.BIG_EVENT
+				m_sortieData.latestClearAreaID.questType != ( int )DyConst.QuestType.Event
 			){
 				SetupExecuteButton( execButtonIndex, ResChrViewBtnParts.ExecuteType.NextQuest );
 				execButtonIndex--;
 			}
 			if( m_sortieData.endEventID <= 0 ){
-				if( m_sortieData.latestClearAreaID.questType == ( int )StageData.QuestType.MAIN ||
-					m_sortieData.latestClearAreaID.questType == ( int )StageData.QuestType.DAILY ||
-					m_sortieData.latestClearAreaID.questType == ( int )StageData.QuestType.CHALLENGE ||
-					m_sortieData.latestClearAreaID.questType == ( int )StageData.QuestType.BIG_EVENT ||
-					m_sortieData.latestClearAreaID.questType == ( int )StageData.QuestType.PICK_UP
+				if( m_sortieData.latestClearAreaID.questType == ( int )DyConst.QuestType.Normal ||
+					m_sortieData.latestClearAreaID.questType == ( int )DyConst.QuestType.Daily ||
+					m_sortieData.latestClearAreaID.questType == ( int )DyConst.QuestType.VS ||
+					m_sortieData.latestClearAreaID.questType == ( int )DyConst.QuestType.Event ||
+					m_sortieData.latestClearAreaID.questType == ( int )DyConst.QuestType.PickUp
 				){
 					SetupExecuteButton( execButtonIndex, ResChrViewBtnParts.ExecuteType.RestartQuest );
 					execButtonIndex--;

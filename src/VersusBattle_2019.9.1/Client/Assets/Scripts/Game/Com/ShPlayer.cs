@@ -857,7 +857,7 @@ namespace LandeLor.Game.Sh
       }
       if( !Damage( delta, isShield, true, true ) ) { return false; }
       if( !IsDead() ) {
-        if( EnemyFlags1.HasFlag( enemy.enemyDB.flags1, EnemyFlags1.ParalyzeAttack ) ) {
+        if( EnemyFlags1.HasFlag( enemy.enemyDB.flags1, EnemyFlags1.HitParalyze ) ) {
           EmitDamageFx( SingletonBehaviour<ShFxController>.Instance.GetPlayerDamagedFxPrefab( EnemyBulletEffect.Paralyze ) );
           ChangeAction( PlayerActionId.Paralyze, true );
         } else {

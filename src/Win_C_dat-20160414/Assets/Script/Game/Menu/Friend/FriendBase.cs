@@ -1,4 +1,5 @@
 using System.Collections;
+using LandeLor.Game.Common;
 
 namespace LandeLor.Game.Dy
 {

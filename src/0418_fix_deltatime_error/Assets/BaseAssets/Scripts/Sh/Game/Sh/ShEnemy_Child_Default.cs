@@ -39,7 +39,7 @@ namespace LandeLor.Game.Sh
 			if ( null == this.bodyAnimator ) {
 				return;
 			}
-			if ( !this.bodyAnimator.HasState( 0, stateName ) ) {
+			if ( !this.bodyAnimator.HasState( 0, Animator.StringToHash( stateName ) ) ) {
 				return;
 			}
 			this.bodyAnimator.Play( stateName );

@@ -37,7 +37,7 @@ namespace LandeLor.Game.Sh
 
         public override void Create() {
             base.Create();
-			ShBulletManager.Instance.RegisterEnemyExtraPool( ( int )EnemyBulletType.ClosedFlower, this.bulletPool );
+			ShBulletManager.Instance.RegisterEnemyExtraPool( ( int )EnemyBulletType.Namako, this.bulletPool );
 			var r = GetComponentInChildren<MeshRenderer>();
 			mMaterial = r.sharedMaterial;
 			mTimer = new ShDemoTimer();
@@ -71,14 +71,14 @@ namespace LandeLor.Game.Sh
 			p.x += r;
 			position = p;
 			if( mTimer.IsElapsed() ) {
-				var b = ShBulletManager.Instance.AllocExtraForEnemy( ( int )EnemyBulletType.ClosedFlower ) as ShBulletObjectEnemy_Namako;
+				var b = ShBulletManager.Instance.AllocExtraForEnemy( ( int )EnemyBulletType.Namako ) as ShBulletObjectEnemy_Namako;
 				if ( null != b ) {
 					b.owner = this;
 					b.position = position;
 					b.startNode = null;
 					b.startOffset = Vector3.zero;
 					b.moveDirection = Vector3.forward;
-					DbBulletEnemy db = Database.Instance.battle.GetDbBulletEnemy( ( int )EnemyBulletType.ClosedFlower );
+					DbBulletEnemy db = Database.Instance.battle.GetDbBulletEnemy( ( int )EnemyBulletType.Namako );
 					b.SetupParameter( db );
 					b.Ready();
 					b.onFree = OnFreeBullet;

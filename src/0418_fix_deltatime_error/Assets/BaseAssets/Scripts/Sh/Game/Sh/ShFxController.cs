@@ -111,7 +111,7 @@ namespace LandeLor.Game.Sh
 			for (int i = 0; i < m_limitTable.Length; ++i)
 			{
 				var data = m_limitTable[i];
-                FxLimiter limiter = new FxLimiter(data);
+                FxLimiter limiter = new FxLimiter(data.prefab.name, data.limit);
 				mLimiterDic.Add(limiter.name, limiter);
 			}
 		}

@@ -6,7 +6,6 @@ using LandeLor.Game.Common;
 using LandeLor.Net;
 using LanbeTix.Gfx;
 
-using Cmn;
 
 namespace LandeLor.Game.Dy.EventBig1041
 {

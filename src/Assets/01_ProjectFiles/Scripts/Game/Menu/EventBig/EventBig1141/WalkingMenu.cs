@@ -6,8 +6,6 @@ using LanbeTix.Gfx;
 using LandeLor.Net;
 using LandeLor.Game.Menu;
 using LandeLor.Game.Common;
-using LandeLor.Game.Common.tbl;
-using LandeLor.Game.Common.Ab;
 using LandeLor.Game.Dy.EventCommon;
 
 namespace LandeLor.Game.Dy.EventBig1141

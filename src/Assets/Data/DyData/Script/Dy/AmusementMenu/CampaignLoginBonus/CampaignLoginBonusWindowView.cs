@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using LandeLor.Game.Common;
 using LanbeTix;
-using LandeLor.Game.Chara;
 using LanbeTix.Gfx;
 
 namespace LandeLor.Game.Dy

@@ -7,7 +7,7 @@ using LandeLor.Game.Common;
 
 namespace LandeLor.Game.Dy
 {
-	public class ClassWindowView : LandeLor.Game.Common.UIObject
+	public class ClassWindowView : LandeLor.Game.Dy.UIObject
 	{
 		private enum ListItemType
 		{

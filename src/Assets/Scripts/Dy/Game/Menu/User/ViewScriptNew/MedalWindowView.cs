@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace LandeLor.Game.Dy
 {
-	public class MedalWindowView : LandeLor.Game.Common.UIObject
+	public class MedalWindowView : LandeLor.Game.Dy.UIObject
 	{
 		private enum ListItemType
 		{

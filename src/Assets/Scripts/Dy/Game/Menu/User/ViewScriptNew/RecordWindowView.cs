@@ -7,7 +7,7 @@ using LandeLor.Game.Common;
 
 namespace LandeLor.Game.Dy
 {
-	public class RecordWindowView : LandeLor.Game.Common.UIObject
+	public class RecordWindowView : LandeLor.Game.Dy.UIObject
 	{
 		private enum ListItemType
 		{

@@ -114,7 +114,7 @@ namespace LandeLor.Game.Sh
 		private Renderer[] mFxRenderers = null;
 		private MaterialPropertyBlock mFxMpb = null;
 		private BoxCollider mAttackColli = null;
-		private BlinkComponent mDamageBlinker = null;
+		private Common.BlinkComponent mDamageBlinker = null;
 		private MaterialPropertyBlock mBodyMpb = null;
 		private bool mPrevPause = false;
 		private int mCurrentAnimId = 0;
@@ -208,7 +208,7 @@ namespace LandeLor.Game.Sh
 			}
 			ClearPlayerDamageList();
 
-			mDamageBlinker = GetComponent<BlinkComponent>();
+			mDamageBlinker = GetComponent<Common.BlinkComponent>();
 			mBodyMpb = new MaterialPropertyBlock();
 			mFxMpb = new MaterialPropertyBlock();
 

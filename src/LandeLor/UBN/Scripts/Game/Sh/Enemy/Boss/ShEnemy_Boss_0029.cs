@@ -13,7 +13,7 @@ namespace LandeLor.Game.Sh
 		private const int FLAG_SHOT_MOVE_END = 4;
 
 		[SerializeField]
-		private BulletPool m_bulletPool = null;
+		private Common.BulletPool m_bulletPool = null;
 		[SerializeField]
 		private EnemyBulletType m_bulletType;
 		[SerializeField]

@@ -2,12 +2,9 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using LandeLor.Game.Common;
-using LandeLor.Game.Pvp;
-using LandeLor.Game.RemoteGameEvent;
 using LandeLor.Net;
 using LanbeTix;
 using LanbeTix.Gfx;
-using LanbeTix.Gfx.UI;
 
 using LandeLor.Game.Menu;
 using System.Text;

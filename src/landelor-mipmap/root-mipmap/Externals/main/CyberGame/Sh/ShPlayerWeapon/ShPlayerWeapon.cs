@@ -102,15 +102,15 @@ namespace LandeLor.Game.Sh {
 				var result = true;
 
 				switch( hitProcType ) {
-				case HitProcType.Normal://まあ普通です。
+				case HitProcType.Bullet://まあ普通です。
 					break;
 
-				case HitProcType.Scissors:
+				case HitProcType.Time_Near:
 				//撃って吹く飛び道具じゃないので遮断します。
 					result = false;
 					break;
 
-				case HitProcType.Left:
+				case HitProcType.Time_Area:
 					result = false;
 					break;
 

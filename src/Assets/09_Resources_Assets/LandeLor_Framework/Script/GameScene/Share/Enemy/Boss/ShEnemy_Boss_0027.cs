@@ -4,7 +4,7 @@ namespace LandeLor.Game.Sh
     using System.Collections.Generic;
     using UnityEngine;
     using LanbeTix;
-    using LanbeTix.Math;
+    using static LanbeTix.Math;
     using EasingFunc = LanbeTix.Math.Tween.EasingFunc;
 
     public class ShEnemy_Boss_0027 : ShEnemyBossObject
@@ -74,7 +74,7 @@ namespace LandeLor.Game.Sh
         private float mTimeCurrent;
         private float mTimeRate;
         private BoxCollider mAttackColli;
-        private BlinkComponent mDamageBlinker;
+        private Common.BlinkComponent mDamageBlinker;
         private MaterialPropertyBlock mBodyMpb;
         private bool mPrevPause;
 
@@ -134,7 +134,7 @@ namespace LandeLor.Game.Sh
                 this.mPlayerDamagedList.Add(false);
             }
             ClearPlayerDamageList();
-            this.mDamageBlinker = GetComponent<BlinkComponent>();
+            this.mDamageBlinker = GetComponent<Common.BlinkComponent>();
             this.mBodyMpb = new MaterialPropertyBlock();
         }
 

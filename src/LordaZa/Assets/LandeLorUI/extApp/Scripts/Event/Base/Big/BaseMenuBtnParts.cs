@@ -1,4 +1,5 @@
 using UnityEngine;
+using LanbeTix.Gfx;
 using LandeLor.Game.Common;
 
 namespace LandeLor.Game.Dy.EventBig1121 {

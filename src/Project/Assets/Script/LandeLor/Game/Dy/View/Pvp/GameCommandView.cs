@@ -707,7 +707,7 @@ namespace LandeLor.Game.Dy.Pvp
 					}
 				}
 				// ヒットSE.
-				gameView.PlayOtherSE(PvpSeID.Hit);
+				gameView.PlayOtherSE(Game.PvpSeID.Hit);
 
 				// ダメージ数値.
 				List<int> multipleHitList = new List<int>();

@@ -95,7 +95,7 @@ namespace LandeLor.Game.Dy.EventBig1131
 		{
 			int ExtNo;
 			{
-				UGuiImgFontAssetManager.ExtCharacter ext_chara = UGuiImgFontAssetManager.GetExtCharaInfo("pt");
+				UGuiImgFontAssetManager.extChara ext_chara = UGuiImgFontAssetManager.GetExtCharaInfo("pt");
 				ExtNo = ext_chara.ExtCharaNo;
 			}
 			if (null != m_rptxtEvPointHave) {
