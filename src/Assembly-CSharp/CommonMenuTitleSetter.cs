@@ -123,6 +123,12 @@ namespace LandeLor.Game.Dy
 			SetTitle(title, BG);
 		}
 
+		// 表示を切り替える (強化画面: 強化対象 0:衣装 1:武器 を指定、通常強化)
+		public void SetTitle(UIAssetManager.Type _menu, int _target)
+		{
+			SetTitle(_menu, new int[] { _target, 0 });
+		}
+
 		// 表示を切り替える
 		public void SetTitle(Title _title, BG _bg)
 		{

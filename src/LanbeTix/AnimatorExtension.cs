@@ -12,7 +12,7 @@ namespace LanbeTix
 		}
 
 		/// <summary>Plays the layer's current state again from the normalized time.</summary>
-		public static void PlayCurrent(this Animator animator, int layer, float normalizedTime)
+		public static void PlayCurrent(this Animator animator, int layer, float normalizedTime = 0f)
 		{
 			AnimatorStateInfo info = animator.GetCurrentAnimatorStateInfo(layer);
 			animator.Play(info.shortNameHash, layer, normalizedTime);

@@ -430,6 +430,14 @@ namespace LandeLor.Game.Sh
             }
 
         }
+        /// <summary>
+        /// プールへの返却 (プールの FreeAll から)
+        /// </summary>
+        public override void Free()
+        {
+            ReturnToPool();
+        }
+
         public void ReturnFromCutScene()
         {
             transform.SetParent(poolParent, false);

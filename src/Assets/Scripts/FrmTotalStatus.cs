@@ -43,12 +43,12 @@ namespace LandeLor.Game.Dy
 
                 for (int i = 0; i < m_charaStatusList.Count; ++i)
                 {
-                    sum += m_charaStatusList[i].totalHP;
+                    sum += (int)m_charaStatusList[i].totalHP;
                 }
 
                 if (partnerData != null)
                 {
-                    sum += partnerData.characterStatus.supportHP;
+                    sum += (int)partnerData.characterStatus.supportHP;
                 }
                 return sum;
             }
@@ -62,11 +62,11 @@ namespace LandeLor.Game.Dy
 
                 for (int i = 0; i < m_charaStatusList.Count; ++i)
                 {
-                    sum += m_charaStatusList[i].totalAttack;
+                    sum += (int)m_charaStatusList[i].totalAttack;
                 }
                 if (partnerData != null)
                 {
-                    sum += partnerData.characterStatus.supportAttack;
+                    sum += (int)partnerData.characterStatus.supportAttack;
                 }
                 return sum;
             }
@@ -80,11 +80,11 @@ namespace LandeLor.Game.Dy
 
                 for (int i = 0; i < m_charaStatusList.Count; ++i)
                 {
-                    sum += m_charaStatusList[i].totalDefense;
+                    sum += (int)m_charaStatusList[i].totalDefense;
                 }
                 if (partnerData != null)
                 {
-                    sum += partnerData.characterStatus.supportDefense;
+                    sum += (int)partnerData.characterStatus.supportDefense;
                 }
                 return sum;
             }
@@ -98,11 +98,11 @@ namespace LandeLor.Game.Dy
 
                 for (int i = 0; i < m_charaStatusList.Count; ++i)
                 {
-                    sum += m_charaStatusList[i].totalEvasion;
+                    sum += (int)m_charaStatusList[i].totalEvasion;
                 }
                 if (partnerData != null)
                 {
-                    sum += partnerData.characterStatus.supportEvasion;
+                    sum += (int)partnerData.characterStatus.supportEvasion;
                 }
                 return sum;
             }
@@ -116,11 +116,11 @@ namespace LandeLor.Game.Dy
 
                 for (int i = 0; i < m_charaStatusList.Count; ++i)
                 {
-                    sum += m_charaStatusList[i].totalPrecision;
+                    sum += (int)m_charaStatusList[i].totalPrecision;
                 }
                 if (partnerData != null)
                 {
-                    sum += partnerData.characterStatus.supportPrecision;
+                    sum += (int)partnerData.characterStatus.supportPrecision;
                 }
                 return sum;
             }

@@ -517,6 +517,20 @@ namespace LandeLor.Game.Dy {
 			Unload(charaList);
 		}
 
+		/// <summary>
+		/// 読み込み情報リスト (CharaLoadInfo) の並び: 先頭がメインキャラ
+		/// </summary>
+		public enum SlotIndex {
+			Slot00 = 0,	// メインキャラ
+		}
+
+		/// <summary>
+		/// 画面ごとの体アニメーターの番号 (Load / UnloadAnimator の bodyAnimIndex)
+		/// </summary>
+		public enum eLoadCoroutineType {
+			FRIEND = 12,	// フレンドの編成表示 (TeamShowWindowView が 12 で読み込む)
+		}
+
 		/**
 		 * アニメーション解除.
 		 * @param	index	アニメーションインデックス
@@ -657,6 +671,10 @@ namespace LandeLor.Game.Dy {
 		public void InstantiateHitObj(DyPlayer player) {
 			m_hitList.InstantiateHitObj(player.PlayerHit);
 			player.PlayerHit.SetActiveWholeCollider(false);
+		}
+
+		public void InstantiateHitObj(DyPlayerHit playerHit) {
+			m_hitList.InstantiateHitObj(playerHit);
 		}
 
 		public void DestroyHitObj(DyPlayer player) {

@@ -83,7 +83,7 @@ namespace LanbeTix.Gfx
 		/// <summary>
 		/// GameObject と子孫の画像のタッチ判定の有無
 		/// </summary>
-		public static void SetImageRaycastTarget(GameObject go, bool enable)
+		public static void SetImageRaycastTarget(this GameObject go, bool enable)
 		{
 			foreach (var graphic in go.GetComponentsInChildren<Graphic>(true)) {
 				if (graphic is RawImage || graphic is Image) {

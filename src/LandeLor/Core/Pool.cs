@@ -20,6 +20,9 @@ namespace LandeLor.Core
 		List<T> mObjects;
 		long mAllocCount;
 
+		/// <summary>プールの名前 (識別用).</summary>
+		public string name { get; set; }
+
 		/// <summary>複製元.</summary>
 		public T prefab
 		{
@@ -63,6 +66,8 @@ namespace LandeLor.Core
 			{
 				T obj = UnityEngine.Object.Instantiate(m_prefab, parent.transform, false);
 				obj.name = prefix + i.ToString();
+				obj.poolIndex = i;
+				obj.poolParent = parent.transform;
 				obj.Create();
 				obj.gameObject.SetActive(false);
 				mObjects.Add(obj);
@@ -125,6 +130,17 @@ namespace LandeLor.Core
 			obj.mAllocStamp = ++mAllocCount;
 			obj.Alloc();
 			return obj;
+		}
+
+		/// <summary>確保中のオブジェクトを全てプールへ返却する.</summary>
+		public void FreeAll()
+		{
+			ForEach((obj) => {
+				if (obj.isAllocated)
+				{
+					obj.Free();
+				}
+			});
 		}
 
 		/// <summary>全オブジェクトに対して処理する.</summary>

@@ -15,6 +15,19 @@ namespace LandeLor.Core
 		/// <summary>確保中か.</summary>
 		public bool isAllocated { get; private set; }
 
+		/// <summary>使用中か (isAllocated と同じ. false でプールへ戻った扱いになる).</summary>
+		public bool use
+		{
+			get { return isAllocated; }
+			set { isAllocated = value; }
+		}
+
+		/// <summary>プール内での番号 (生成順).</summary>
+		public int poolIndex { get; internal set; }
+
+		/// <summary>プールが生成した時の親 (カットシーン等から戻す先).</summary>
+		public Transform poolParent { get; internal set; }
+
 		/// <summary>プールに生成された時に一度だけ呼ばれる.</summary>
 		public virtual void Create()
 		{

@@ -130,7 +130,7 @@ namespace LandeLor.Game.Dy
 			this.m_prevEquipData = _tempDatabase.GetSelectEquipData();
 			this.m_nextEquipData = _tempDatabase.GetResultEquipData();
 
-			this.m_equipStatus.useType = ( m_prevEquipData.id == m_nextEquipData.id ) ? CmnEquipStatusItem.UseType.EnhanceResult : CmnEquipStatusItem.UseType.EnhanceResultAfterEquip;
+			this.m_equipStatus.useType = ( m_prevEquipData.id == m_nextEquipData.id ) ? CmnEquipStatusItem.UseType.VersionUpResult : CmnEquipStatusItem.UseType.GradeUpResult;
 			this.m_equipStatus.equipData = this.m_prevEquipData;
 			this.m_equipStatus.nextEquipData = this.m_nextEquipData;
 			this.m_equipStatus.UpdateDisplay();

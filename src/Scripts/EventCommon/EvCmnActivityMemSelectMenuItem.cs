@@ -382,7 +382,7 @@ namespace LandeLor.Game.Dy.EventCommon
 			if (m_vbLotteryUp != null && null != m_numRareDrop)
 			{
 				m_vbLotteryUp.enabled = (LotteryRate > 0);
-				m_numRareDrop.SetNumber(LotteryRate / 100, isZeroFill: false);
+				m_numRareDrop.SetNumber(LotteryRate / 100, false);
 			}
 			if (null != m_imgTask1)
 			{

@@ -164,6 +164,8 @@ namespace LandeLor.Game.Dy
 			RESULT00,
 			RESULT01,
 		}
+		/// <summary>個別コミュのリアクションの数 (INIT を除く)</summary>
+		public static readonly int COMMU_SINGLE_REACTION_COUNT = LanbeTix.Utility.EnumCount<eCommuSingleReaction>() - 1;
 		public static readonly int SHORT_EVENT_COUNT = LanbeTix.Utility.EnumCount<eShortEvent>();
 		public static readonly int GACHA_TYPE_COUNT = LanbeTix.Utility.EnumCount<eGachaType>();
 
@@ -1407,6 +1409,40 @@ namespace LandeLor.Game.Dy
 		}
 
 		public bool IsInFinishShortEvent { get; private set; }
+
+		/// <summary>
+		/// 個別コミュのリアクションがタップによるものか
+		/// </summary>
+		public static bool IsCommuSingleTapReaction( eCommuSingleReaction reaction ) {
+			return reaction >= eCommuSingleReaction.TAP_HEAD && reaction <= eCommuSingleReaction.TAP_WAIST;
+		}
+
+		/// <summary>
+		/// 個別コミュのリアクション (台本の同名セクション) があるか
+		/// </summary>
+		public bool IsExistCommuSingleReaction( eCommuSingleReaction reaction ) {
+			return m_scheduler.IsExistSectionInMainScript(reaction.ToString());
+		}
+
+		/// <summary>
+		/// 個別コミュのリアクション (台本の同名セクション) を開始する。無ければ false
+		/// </summary>
+		public bool SetCommuSingleReaction( eCommuSingleReaction reaction, bool isEnableTapSkip ) {
+			string section = reaction.ToString();
+			if (!m_scheduler.IsExistSectionInMainScript(section)) {
+				return false;
+			}
+			m_scheduler.IsEnableTapSkip = isEnableTapSkip;
+			m_scheduler.ExecuteSectionInMainScript(section);
+			return true;
+		}
+
+		/// <summary>
+		/// 個別コミュのリアクションを再生中か
+		/// </summary>
+		public bool IsInCommuSingleReaction {
+			get { return m_scheduler.IsExecuting; }
+		}
 
 		public void SetCameraMotionEffectCallback( int index, System.Action callback ) {
 			m_scheduler.SetCameraMotionEffectCallback(index, callback);

@@ -35,6 +35,17 @@ namespace LandeLor.Game.Dy.EventBig1101
 			this.IsCallNextTransition = true;
 		}
 
+		/// <summary>
+		/// 遷移先へ渡す引数を並べて書く形 (MenuTransition( dest, isDestroy, a, b, ... ))
+		/// </summary>
+		protected void MenuTransition( UIAssetManager.Type _dest, bool _isDestroy, object _arg0, params object[] _args )
+		{
+			object[] args = new object[ 1 + _args.Length ];
+			args[ 0 ] = _arg0;
+			_args.CopyTo( args, 1 );
+			MenuTransition( _dest, _isDestroy, args );
+		}
+
 		//=============================================
 		//  ボタンイベント
 		//=============================================

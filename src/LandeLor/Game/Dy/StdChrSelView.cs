@@ -608,7 +608,7 @@ namespace LandeLor.Game.Dy
 			_item.showMode		= m_paramSwitchButton.currentParam;
 			_item.characterData	= _data;
 			_item.isShowNew		= _data.haveNewEquip || _data.haveNewCrystal;
-			_item.selectType	= selectedCharacterID == _data.id? CmnCharaItem.SelectType.Selected: CmnCharaItem.SelectType.NotSelect;
+			_item.selectType	= selectedCharacterID == _data.id? CmnCharaItem.SelectType.Select: CmnCharaItem.SelectType.None;
 			_item.SetEnableTouch( selectedCharacterID != _data.id );
 
 			//上位から設定

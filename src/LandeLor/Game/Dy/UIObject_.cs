@@ -17,6 +17,8 @@ namespace LandeLor.Game.Dy {
     //! 退出アニメ名
     protected const string ANIM_GO_SHOW_LABEL = "go_out_01";
     protected const string ANIM_ST_SHOW_LABEL = "st_out_01";
+    //! 既定アニメ名 (ViewBase と同じ)
+    protected const string ANIMLABEL_DEFAULT = ViewBase.ANIMLABEL_DEFAULT;
 
     /// <summary>
     /// レイアウトランタイム
@@ -143,10 +145,12 @@ namespace LandeLor.Game.Dy {
     /// <returns>The co load UIO bject pref.</returns>
     /// <param name="assetID">Asset I.</param>
     /// <param name="callback">Callback.</param>
+    /// <param name="isLanguageWithString">言語ごとの文字列を含むプレハブか (単一言語のビルドなので同じプレハブを読む)</param>
     protected IEnumerator Co_LoadUIObjectPref(
       UIAssetManager.Type assetID,
       Action<GameObject> callback,
-      bool doReset = true
+      bool doReset = true,
+      bool isLanguageWithString = false
     ) {
       GameObject go = null;
       GameManager.Instance.uiAssetManager.LoadPrefab(

@@ -253,22 +253,22 @@ namespace LandeLor.Game.Dy.Pvp
 					break;
 				
 				case PvpConst.CombatEffectType.PrecisionUp:
-					kinds = (int)PvpConst.CombatEffectKind.Accuracy;
+					kinds = (int)PvpConst.CombatEffectKind.Precision;
 					isUP = true;
 					break;
 
 				case PvpConst.CombatEffectType.PrecisionDown:
-					kinds = (int)PvpConst.CombatEffectKind.Accuracy;
+					kinds = (int)PvpConst.CombatEffectKind.Precision;
 					isUP = false;
 					break;
 				
 				case PvpConst.CombatEffectType.AttackBigUp:
-					kinds = (int)PvpConst.CombatEffectKind.AttackBigUp;
+					kinds = (int)PvpConst.CombatEffectKind.AttackBig;
 					isUP = true;
 					break;
 
 				case PvpConst.CombatEffectType.DefenseBigDown:
-					kinds = (int)PvpConst.CombatEffectKind.DefenseBigDown;
+					kinds = (int)PvpConst.CombatEffectKind.DefenseBig;
 					isUP = false;
 					break;
 				}

@@ -398,7 +398,7 @@ namespace LandeLor.Game.Dy
 			base.Finish();
 
 			// メニュー遷移エフェクト
-			DyScene.Instance.MenuTransitionProgressTime(isOpen: true);
+			DyScene.Instance.MenuTransitionProgressTime(true);
 		}
 
 		/// <summary>

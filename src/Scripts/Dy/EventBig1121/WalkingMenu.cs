@@ -808,7 +808,7 @@ namespace LandeLor.Game.Dy.EventBig1121
 				});
 				for(; !isFinish; ) { yield return null; }
 			}
-			else if(resultStand == Const.eResultType.Tree)
+			else if(resultStand == Const.eResultType.CherryBlossom)
 			{
 				// 木をタッチ連打
 				bool isFinish = false;

@@ -12,6 +12,16 @@ namespace LandeLor.Game.Dy
 	/// </summary>
 	public class Formation : FormationBase
 	{
+		/// <summary>
+		/// 遷移引数 (TransitionArgs) の並び
+		/// </summary>
+		public enum Args
+		{
+			IS_BATTLE = 0,				// バトルから戻った編集か (bool)
+			BATTLE_PLAYER_MANAGER,		// バトルで使ったプレイヤーマネージャ (DyPlayerManager)
+			MAX,
+		}
+
 		//====================================================
 		// 変数(nonSerialized)
 		//====================================================

@@ -228,6 +228,14 @@ namespace LandeLor.Game.Dy
 
 
 
+		public void DisposePool( eType type )
+		{
+			DisposePool( (int) type );
+		}
+
+
+
+
 		public List<int> CreatePool( DyFxCustomList customList, List<int> capaList )
 		{
 			var regList = new List<int>( customList.Count );
@@ -276,6 +284,14 @@ namespace LandeLor.Game.Dy
 
 
 
+		public DyFxParticleObject Alloc( eType type )
+		{
+			return Alloc( (int) type );
+		}
+
+
+
+
 		public DyFxParticleObject AllocForce( int register )
 		{
 			return m_dicPool[ register ].AllocForce();
@@ -306,6 +322,14 @@ namespace LandeLor.Game.Dy
 		public void Clear( int register )
 		{
 			ForEach( register, eff => { eff.gameObject.SetActive( false ); eff.Free(); } );
+		}
+
+
+
+
+		public void Clear( eType type )
+		{
+			Clear( (int) type );
 		}
 
 

@@ -94,7 +94,7 @@ namespace LandeLor.Game.Dy
 					StdStatusParamVar param = m_paramList[i] as StdStatusParamVar;
 					if (param == null) { continue; }
 
-					if (param.mode == StdStatusParam.Param.Offense)
+					if (param.mode == StdStatusParam.Param.Attack)
 					{ param.SetVariationValue(nextAttack - attack); }
 					else if (param.mode == StdStatusParam.Param.Defense)
 					{ param.SetVariationValue(nextDefense - defense); }

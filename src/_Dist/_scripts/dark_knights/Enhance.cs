@@ -9,6 +9,14 @@ namespace LandeLor.Game.Dy
 {
 	public class Enhance : TransitionRoot
 	{
+		/// <summary>
+		/// 強化メニュー共通の一時データ
+		/// </summary>
+		public EnhTempDatabase tempDatabase
+		{
+			get { return SingletonBehaviour<Database>.Instance.school.enhTempDatabase; }
+		}
+
 		protected override IEnumerator ExecuteEntryTransition()
 		{
 			if (IsBackTrans)

@@ -182,7 +182,7 @@ namespace LandeLor.Game.Dy
 					LanbeTix.Singleton<LanbeTix.MessageManager>.Instance.GetMessage("big_event_1131", "active_guide_feed"),
 					true
 				};
-				NextChildTransition(LandeLor.Game.Common.UIAssetManager.Type.ActiveTrickOrTreatGuide, isImmediate: true, param);
+				NextChildTransition(LandeLor.Game.Common.UIAssetManager.Type.ActiveTrickOrTreatGuide, true, param);
 				ActiveTrickOrTreatGuide guide = null;
 				while (guide == null)
 				{
@@ -244,7 +244,7 @@ namespace LandeLor.Game.Dy
 					LanbeTix.Singleton<LanbeTix.MessageManager>.Instance.GetMessage("big_event_1131", "active_guide_eat"),
 					false
 				};
-				NextChildTransition(LandeLor.Game.Common.UIAssetManager.Type.ActiveTrickOrTreatGuide, isImmediate: true, param);
+				NextChildTransition(LandeLor.Game.Common.UIAssetManager.Type.ActiveTrickOrTreatGuide, true, param);
 				m_touchInfo = new DyPlayerManager.PlayerTouchInfo();
 				DyPlayerManager pm = DyScene.Instance.PlayerManager;
 				while (true)
@@ -278,7 +278,7 @@ namespace LandeLor.Game.Dy
 				}
 				DyScene.Instance.TalkManager.ClearFukidashi(true);
 				Init();
-				NextChildTransition(LandeLor.Game.Common.UIAssetManager.Type.CommuSingle, isImmediate: true, new object[3]
+				NextChildTransition(LandeLor.Game.Common.UIAssetManager.Type.CommuSingle, true, new object[3]
 				{
 					GetDisplayTime(),
 					CommuSingleScene.HeartType.Halloween,
@@ -379,7 +379,7 @@ namespace LandeLor.Game.Dy
 			DyPlayerManager playerManager = DyScene.Instance.PlayerManager;
 			playerManager.DestroyHitObj(m_player);
 			base.Finish();
-			DyScene.Instance.PrevTransition(isImmediate: true);
+			DyScene.Instance.PrevTransition(true);
 			GameManager.Instance.fullscreenFader.Fade(0f, 0f);
 		}
 

@@ -198,7 +198,7 @@ namespace LandeLor.Game.Dy
 							UnityEngine.Debug.LogWarning( "not exist event main character list. event id = " + evt.ID );
 						}else{
 							for( int cid = 0; cid < evt.mainCharacterList.Length; cid++ ){
-								if( evt.mainCharacterList[cid] == _charaID ){
+								if( (int)evt.mainCharacterList[cid] == _charaID ){
 									flag = true;
 									break;
 								}

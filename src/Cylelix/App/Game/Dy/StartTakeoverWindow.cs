@@ -70,7 +70,7 @@ namespace LandeLor.Game.Dy
 		/// </summary>
 		public override void OnClick_Back()
 		{
-			DyScene.Instance.PrevTransition(isPop: true, args: null);
+			DyScene.Instance.PrevTransition(isDestroy: true, args: null);
 		}
 	}
 

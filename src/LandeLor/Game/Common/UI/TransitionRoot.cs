@@ -797,7 +797,7 @@ namespace LandeLor.Game.Dy
 		/// </summary>
 		/// <param name="transition">子供として遷移するメニュー</param>
 		/// <param name="isDestroy">子供メニューが現在の子メニューのとき、大切にするか破棄するか</param>
-		public void NextChildTransition( UIAssetManager.Type transition, bool isDestroy, object[] args = null, bool isSpreadMask = true )
+		public void NextChildTransition( UIAssetManager.Type transition, bool isDestroy = true, object[] args = null, bool isSpreadMask = true )
 		{
 			TransitionRoot next = null;
 			if( 0 < childTransitionHistory.Count ){
@@ -979,7 +979,7 @@ namespace LandeLor.Game.Dy
 		/// <summary>
 		/// 以下、履歴管理用のstaticメソッド
 		/// </summary>
-		public static void PrevTransition( bool isDestroy, object[] args = null )
+		public static void PrevTransition( bool isDestroy = true, object[] args = null )
 		{
 			if( crnt == null ){
 				return;
@@ -1015,7 +1015,7 @@ namespace LandeLor.Game.Dy
 		/// </summary>
 		/// <param name="isDestroy">If set to <c>true</c> is destroy.</param>
 		/// <param name="args">Arguments.</param>
-		public static void PrevTransitionParent( bool isDestroy, object[] args = null )
+		public static void PrevTransitionParent( bool isDestroy = true, object[] args = null )
 		{
 			if( crnt == null ){
 				return;

@@ -56,6 +56,7 @@ namespace LandeLor.Game.Dy
 
 		public DyPlayerManager PlayerManager { get; set; }
 		public DyTalkManager TalkManager{ get; set; }
+		public DyTalkExile TalkExile { get; set; }
 		public DyCameraControl CameraControl{ get; set; }
 		public DyFxManager FxManager { get; set; }
 		public DyEventItemManager EventItemManager { get; set; }
@@ -527,13 +528,24 @@ namespace LandeLor.Game.Dy
             StartCoroutine(CoroutineStartTransition(true, isUpdatePhase));
 		}
 
-		public void MenuTransition( UIAssetManager.Type dest, bool isDestroy, object[] args = null )
+		public void MenuTransition( UIAssetManager.Type dest, bool isDestroy = true, object[] args = null )
 		{
 			if( dest == UIAssetManager.Type.Home ) {
 				SingletonBehaviour< MenuTouchManager >.Instance.SetEnableApply( 1, false );
 			}
 
 			StartCoroutine( CoroutineMenuTransition( dest, isDestroy, false, false, false, 0, "", args ) );
+		}
+
+		/// <summary>
+		/// 遷移先へ渡す引数を並べて書く形 (MenuTransition( dest, isDestroy, a, b, ... ))
+		/// </summary>
+		public void MenuTransition( UIAssetManager.Type dest, bool isDestroy, object arg0, params object[] args )
+		{
+			object[] all = new object[ 1 + args.Length ];
+			all[ 0 ] = arg0;
+			args.CopyTo( all, 1 );
+			MenuTransition( dest, isDestroy, all );
 		}
 
 		public void MenuTransitionFromProgressTime( UIAssetManager.Type dest, bool isDestroy, object[] args = null )
@@ -733,7 +745,7 @@ namespace LandeLor.Game.Dy
 			TransitionRoot.ChangeChildOverTransition( dest, args, isSpreadMask );
 		}
 
-		public void PrevTransition( bool isDestroy, object[] args = null )
+		public void PrevTransition( bool isDestroy = true, object[] args = null )
 		{
 			MenuTransition( UIAssetManager.Type.PREV, isDestroy, args );
 		}

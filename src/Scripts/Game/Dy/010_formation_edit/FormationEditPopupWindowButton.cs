@@ -62,6 +62,18 @@ namespace LandeLor.Game.Dy
 			set;
 		}
 
+		/// <summary>
+		/// 表示設定 (_isImpossible が true のときは押せない表示にする)
+		/// </summary>
+		public void SetVisible(bool _visible, bool _isImpossible)
+		{
+			this.SetVisible(_visible);
+			if (_isImpossible)
+			{
+				this.SetImpossibleTouch();
+			}
+		}
+
 		protected override void CallbackChangeState(AnimButtonBaseEx.State preState, AnimButtonBaseEx.State nextState)
 		{
 			base.CallbackChangeState(preState, nextState);

@@ -25,6 +25,14 @@ namespace LandeLor.Game.Dy
         public const int GROUP_PVP          = 67;
         public const int GROUP_360_MOVIE    = 69;
 
+        /// <summary>
+        /// イベントグループの種別 (GetGroup の値).
+        /// </summary>
+        public enum Type
+        {
+            FRIEND = 68,    // フレンドミッションのイベント (アルバムのフレンド).
+        }
+
         //-----------------------------------------------------------
         public enum Folder
         {

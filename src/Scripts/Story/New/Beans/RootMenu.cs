@@ -124,7 +124,7 @@ namespace LandeLor.Game.Dy.EventBig1151
 		protected override IEnumerator co_networking_on_execute_start(string _battleStage, System.Action<BaseRootMenu.eNetResult> _callback)
 		{
 			m_net_activeEvInfo = null;
-			netGetEventData = null;
+			this.netGetEventData = null;
 			NetEventGetEvent netEvent = new NetEventGetEvent( NetEventGetEvent.SceneType.None );
 			yield return this.StartCoroutine( Co_RequestNet( netEvent ) );
 			if( !isLatestRequestNetSuccess )

@@ -43,7 +43,7 @@ namespace LandeLor.Game.Dy
 			{
 				return execGachaData.costItemID == 1000001
 							? CurrencyIcon.CurrencyType.MC
-							: CurrencyIcon.CurrencyType.Koban;
+							: CurrencyIcon.CurrencyType.Ticket_Mini;
 			}
 
 			return CurrencyIcon.CurrencyType.MC_Mini;

@@ -542,7 +542,7 @@ namespace LandeLor.Game.Dy
             if (null == m_event_detail_setting)
                 return UIAssetManager.Type.UNDEFINED;
 
-            EventDetailSetting.MenuInfo[] menuInfo = m_event_detail_setting.MenuSettings;
+            EventDetailSetting.MenuInfo[] menuInfo = m_event_detail_setting.MenuSettings.ToArray();
             foreach (EventDetailSetting.MenuInfo ele in menuInfo)
             {
                 if (ele.MenuType == _menu)
@@ -551,6 +551,14 @@ namespace LandeLor.Game.Dy
 
             return UIAssetManager.Type.UNDEFINED;
         }
+        /// <summary>
+        /// 各ページの通信の例外時: 共通の例外エラー処理を行う
+        /// </summary>
+        public void OnCallbackNetExceptionError(UrlRequest _urlReq)
+        {
+            StartCoroutine(Co_CatchNetExceptionError(NetState.returnCode));
+        }
+
         public static void OnCallbackFailedNetBase(UrlRequest _urlReq)
         {
         }

@@ -1735,7 +1735,8 @@ namespace LandeLor.Game.Dy
 		/// <param name="parent">親対象</param>
 		/// <param name="parentView">親対象View</param>
 		/// <param name="child">子Trans対象</param>
-		public static void SetParent( Transform parent, AbsoluteLayout parentView, Transform child, bool isWorldPosStays = false )
+		/// <param name="isCopyScale">親対象のスケールを子にコピーするか</param>
+		public static void SetParent( Transform parent, AbsoluteLayout parentView, Transform child, bool isWorldPosStays = false, bool isCopyScale = false )
 		{
 			if( parent == null )
 				return;
@@ -1750,6 +1751,9 @@ namespace LandeLor.Game.Dy
 				Debug.LogWarning( "already setted parent." );
 
 			LayoutUGUIUtility.AddView( parent.gameObject, parentView, child.gameObject );
+
+			if( isCopyScale )
+				child.localScale = parent.localScale;
 
 			RectTransform rectTransform = child as RectTransform;
 			if( rectTransform != null )

@@ -427,6 +427,13 @@ namespace LandeLor.Game.Dy
 			m_currentControlParam = controlNo;
 		}
 
+		/// <summary>現在のカメラから固定カメラを引き継ぎ、目標を少しずらす (今のロールのモードと操作を引き継ぐ)</summary>
+		/// <param name="offset">ずらす量</param>
+		public void ContinueRollFromCurrent(Vector3 offset)
+		{
+			ContinueRollFromCurrent(offset, m_mode == eMode.MOTION_ROLL, m_currentControlParam);
+		}
+
 		/// <summary>特殊イベント用のFOVを設定</summary>
 		public void SetCameraSpecialEvent()
 		{

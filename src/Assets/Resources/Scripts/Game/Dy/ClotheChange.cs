@@ -233,7 +233,7 @@ namespace LandeLor.Game.Dy
 				if(equipData.equipID == m_ecr.nextStatus.wearDressID && 0 <= m_ecr.targetCharacterID && m_ecr.targetCharacterID < equipData.charaSerifList.Count)
 				{
 					var charaTaste = equipData.charaSerifList[m_ecr.targetCharacterID];
-					serifTaste = charaTaste.taste;
+					serifTaste = (ClthChngConst.CostumeTaste)charaTaste.taste;
 					break;
 				}
 			}
@@ -298,7 +298,7 @@ namespace LandeLor.Game.Dy
 				if(equipData.equipID == m_ecr.nextStatus.wearDressID && 0 <= m_ecr.targetCharacterID && m_ecr.targetCharacterID < equipData.charaSerifList.Count)
 				{
 					var charaTaste = equipData.charaSerifList[m_ecr.targetCharacterID];
-					serifTaste = charaTaste.taste;
+					serifTaste = (ClthChngConst.CostumeTaste)charaTaste.taste;
 					break;
 				}
 			}

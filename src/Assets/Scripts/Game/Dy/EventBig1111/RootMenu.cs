@@ -88,7 +88,7 @@ public class RootMenu : BaseRootMenu {
 		myView.eventPointHave			= m_netGetEventData.retEventPointHave;
 		myView.StrFmtActiveEventCond	= string.Empty;
 
-		MessageBank	msgBank	= MessageManager.Instance.GetBank(BaseRootMenu.MessageBankName);
+		MessageBank	msgBank	= MessageManager.Instance.GetBank(base.MessageBankName);
 		if (null != msgBank) {
 			myView.StrFmtActiveEventCond	= msgBank.GetMessageByLabel("info_active_event_value", 0);
 		}

@@ -88,12 +88,12 @@ namespace LandeLor.Game.Dy
 
 	public class DisplayLoading
 	{
-		public static IEnumerator Coroutine(FileUpdateManager.InstallType[] type, System.Action<bool> callback)
+		public static IEnumerator Coroutine(FileUpdateManager.InstallType[] type, System.Action<bool> callback = null)
 		{
 			return CoroutineInner(type, null, callback);
 		}
 
-		public static IEnumerator Coroutine(FileUpdateManager.InstallType type, System.Action<bool> callback)
+		public static IEnumerator Coroutine(FileUpdateManager.InstallType type, System.Action<bool> callback = null)
 		{
 			return CoroutineInner(new FileUpdateManager.InstallType[] { type }, null, callback);
 		}

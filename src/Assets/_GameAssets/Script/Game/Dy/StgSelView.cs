@@ -46,7 +46,7 @@ namespace LandeLor.Game.Dy {
 
 		bool m_isRebuilding = false;		// 再構築中か
 
-		StgSelConst.ShowMode m_currentShowMode = StgSelConst.ShowMode.Normal;
+		StgSelConst.ShowMode m_currentShowMode = StgSelConst.ShowMode.Basic;
 
 		//=======================================================================
 		// プロパティ

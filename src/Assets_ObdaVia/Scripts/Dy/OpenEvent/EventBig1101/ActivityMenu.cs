@@ -174,7 +174,7 @@ namespace LandeLor.Game.Dy.EventBig1101 {
             if (null != m_soundSetting) {
                 var bgmSetting = m_soundSetting.GetSoundSetting("BGM_ActivityMenu");
                 if (bgmSetting != null) {
-                    DyScene.Instance.PlayBGM(bgmSetting.BgmID, bLoop: false);
+                    DyScene.Instance.PlayBGM(bgmSetting.BgmID, false);
                 }
             }
 
@@ -362,7 +362,7 @@ namespace LandeLor.Game.Dy.EventBig1101 {
                 if (IsValidActiveEvent(netInfo)) {
                     // アリス特殊
                     // 更新反映後遷移:アリス特殊
-                    DyScene.Instance.MenuTransition(LandeLor.Game.Common.UIAssetManager.Type.ActiveOldMaid, _isDirect: true,_args: new object[] { netInfo.retActiveEventCharaID });
+                    DyScene.Instance.MenuTransition(LandeLor.Game.Common.UIAssetManager.Type.ActiveOldMaid, true,new object[] { netInfo.retActiveEventCharaID });
                     // 以後フローはスルー
                     yield break;
                 } else {
@@ -654,7 +654,7 @@ namespace LandeLor.Game.Dy.EventBig1101 {
             // 探索アイテム獲得処理
             switch (resultStand) {
             // お宝ボックス
-            case Const.eResultType.Box: {
+            case Const.eResultType.Trump: {
                     bool isFinish = false;
                     LanbeTix.SingletonMonoBehaviour<LandeLor.Game.Common.WindowManager>.Instance
                         .OpenOver(LandeLor.Game.Common.UIAssetManager.Type.EvBig1101Cards, (LandeLor.Game.Common.WindowBase _window) => {

@@ -51,6 +51,13 @@ namespace LandeLor.Game.Common
 		protected int m_eventConditionParamCoef;
 		public int eventConditionParamCoef{ get{ return m_eventConditionParamCoef; } set{ m_eventConditionParamCoef = value; } }
 
+		/// <summary>
+		/// コミュシングル (つまんで) の制限時間 (秒)。ミニゲームの制限時間と同じく既定は 99 秒
+		/// </summary>
+		[SerializeField]
+		protected int m_commuSingleTime = 99;
+		public int commuSingleTime{ get{ return m_commuSingleTime; } set{ m_commuSingleTime = value; } }
+
 		public void Make(byte[] bytes, ref int current)
 		{
 			for (int i = 0; i < friendEquipCoefCount; ++i) m_friendEquipCoef[i] = DbLoader.GetInt(bytes, ref current);

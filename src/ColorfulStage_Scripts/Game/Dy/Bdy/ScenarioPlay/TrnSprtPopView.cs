@@ -305,7 +305,7 @@ namespace LandeLor.Game.Dy
 			{
 				CharacterData charaData = m_charaDataList[dataIndex];
 				CmnCharaListItem charaItem = go.GetComponent<CmnCharaListItem>();
-				charaItem.selectType = m_supportCharacterID == charaData.id ? CmnCharaItem.SelectType.On : CmnCharaItem.SelectType.Off;
+				charaItem.selectType = m_supportCharacterID == charaData.id ? CmnCharaItem.SelectType.Select : CmnCharaItem.SelectType.None;
 
 				CmnCharaItem.TrainingTargetType trainingTargetType = CmnCharaItem.TrainingTargetType.None;
 				if (m_trainingCharacterID == charaData.id)

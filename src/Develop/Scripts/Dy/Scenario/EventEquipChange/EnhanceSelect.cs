@@ -72,7 +72,7 @@ namespace LandeLor.Game.Dy {
       CommonMenu2 comMenu = DyScene.Instance.CommonMenu4Menu;
       if (comMenu != null) {
         int[] args = new int[] {
-          tempDatabase.enhanceType == EnhSelView.UseType.Custom ? 0 : 1,
+          tempDatabase.enhanceType == EnhSelView.UseType.Costume ? 0 : 1,
           tempDatabase.eventID
         };
 
@@ -132,7 +132,7 @@ namespace LandeLor.Game.Dy {
           m_ecr.closetCharacterID = -1;
           m_ecr.weaponType = WeaponType.Off;
           m_ecr.page = 1;
-          if (useType == EnhSelView.UseType.Custom) {
+          if (useType == EnhSelView.UseType.Costume) {
             m_ecr.equipType = DyConst.ItemType.Dress;
             m_ecr.closetCharacterID = m_ecr.targetCharacterID;
             if (TutorialManager.IsValid) {
@@ -262,7 +262,7 @@ namespace LandeLor.Game.Dy {
       m_ecr.ClearData();
       m_ecr.page = 1;
 
-      if (myView.useType == EnhSelView.UseType.Custom) {
+      if (myView.useType == EnhSelView.UseType.Costume) {
         // クローゼット対象キャラ.
         if (m_ecr.targetCharacterID == _id) {
           // 選択中のキャラだったら、選択を解除する.

@@ -29,7 +29,7 @@ namespace LandeLor.Game.Dy
 				CommonMenu2 comMenu = DyScene.Instance.CommonMenu4Menu;
 				if(comMenu != null)
 				{
-					comMenu.titleSetter.SetTitle(this.transitionName, new int[]{(this.tempDatabase.enhanceType == DyConst.EnhanceType.Version) ? 0 : 1, tempDatabase.eventID} );
+					comMenu.titleSetter.SetTitle(this.transitionName, new int[]{(this.tempDatabase.enhanceType == EnhSelView.UseType.Costume) ? 0 : 1, tempDatabase.eventID} );
 				}
 			}
 		}

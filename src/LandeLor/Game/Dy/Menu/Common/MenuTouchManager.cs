@@ -14,6 +14,160 @@ namespace LandeLor.Game.Dy
         private const int FULL_OFF = 0;
 
 
+        /// <summary>
+        /// タッチ制御の対象 (メニューのタッチレイヤー)
+        /// </summary>
+        public enum Target
+        {
+            All = (int)MenuDefines.Layer.List,
+        }
+
+        /// <summary>
+        /// ガチャ画面でのタッチ制御レイヤー
+        /// </summary>
+        public enum eTouchType
+        {
+            Gacha = (int)MenuDefines.Layer.List,
+        }
+
+        /// <summary>
+        /// ウィンドウ表示中のタッチ制御レイヤー
+        /// </summary>
+        public enum TouchType
+        {
+            WindowRoot = (int)MenuDefines.Layer.List,
+        }
+
+        /// <summary>
+        /// チュートリアル例外時のタッチ制御レイヤー
+        /// </summary>
+        public enum eTouchControlType
+        {
+            EXCEPTION_TUTORIAL = (int)MenuDefines.Layer.List,
+        }
+
+        /// <summary>
+        /// タグ表示中に無効にするレイヤー
+        /// </summary>
+        public enum TouchDisable
+        {
+            TAG_DISPLAY = (int)MenuDefines.Layer.List,
+        }
+
+        /// <summary>
+        /// ポップアップ表示中のタッチ制御レイヤー
+        /// </summary>
+        public enum Key
+        {
+            Popup = (int)MenuDefines.Layer.List,
+        }
+
+        /// <summary>
+        /// メニュー遷移中に無効にするレイヤー
+        /// </summary>
+        public enum NotEnableBit
+        {
+            TRANSITION_MENU = (int)MenuDefines.Layer.List,
+        }
+
+        /// <summary>
+        /// ウィンドウ表示中のタッチ制御レイヤー
+        /// </summary>
+        public enum ApplyFlag
+        {
+            GreeTouch = (int)MenuDefines.Layer.List,
+        }
+
+        /// <summary>
+        /// 編成画面でのタッチ制御レイヤー
+        /// </summary>
+        public enum UsageType
+        {
+            Formation = (int)MenuDefines.Layer.List,
+        }
+
+        /// <summary>
+        /// 通信・システム処理中のタッチ制御レイヤー
+        /// </summary>
+        public enum Request
+        {
+            System = (int)MenuDefines.Layer.List,
+        }
+
+        /// <summary>
+        /// 通常のタッチ領域のレイヤー
+        /// </summary>
+        public enum TouchArea
+        {
+            General = (int)MenuDefines.Layer.List,
+        }
+
+        /// <summary>
+        /// メニュー操作・排他制御のタッチレイヤー
+        /// </summary>
+        public enum ApplyType
+        {
+            Menu = (int)MenuDefines.Layer.List,
+            Exclusion = (int)MenuDefines.Layer.List,
+        }
+
+        /// <summary>
+        /// 共通のタッチ制御レイヤー
+        /// </summary>
+        public enum EnableApply
+        {
+            Common = (int)MenuDefines.Layer.List,
+        }
+
+        /// <summary>
+        /// 操作ブロック用のタッチ制御レイヤー
+        /// </summary>
+        public enum CategoryType
+        {
+            Block = (int)MenuDefines.Layer.List,
+        }
+
+        /// <summary>
+        /// 詳細画面表示中に無効にするタッチ制御レイヤー
+        /// </summary>
+        public enum EnableType
+        {
+            Detail = (int)MenuDefines.Layer.List,
+        }
+
+        /// <summary>
+        /// メニュー操作全体のタッチ制御レイヤー
+        /// </summary>
+        public enum Operation
+        {
+            ALL = (int)MenuDefines.Layer.List,
+        }
+
+        /// <summary>
+        /// 通信中の入力排他制御のタッチレイヤー
+        /// </summary>
+        public enum ExclusionControl
+        {
+            EXC_REVERSE_INPUT_REASON_NETWORKING = (int)MenuDefines.Layer.List,
+        }
+
+        /// <summary>
+        /// イベントメニューのタッチ制御レイヤー
+        /// </summary>
+        public enum ApplyCategory
+        {
+            EventMenu = (int)MenuDefines.Layer.List,
+        }
+
+        /// <summary>
+        /// メニュー画面のタッチ制御レイヤー
+        /// </summary>
+        public enum SceneIndex
+        {
+            Menu = (int)MenuDefines.Layer.List,
+        }
+
+
         // touch target object.
         private List<IMenuTouchObject> m_touchObjList = new List<IMenuTouchObject>();
 
@@ -180,6 +334,14 @@ namespace LandeLor.Game.Dy
         {
             SetEnable(touchLayer, isEnable);
             Apply();
+        }
+
+        /// <summary>
+        /// 指定レイヤー (レイヤー番号を値に持つ列挙) でのタッチ受付設定してから更新
+        /// </summary>
+        public void SetEnableApply(Enum touchLayer, bool isEnable)
+        {
+            SetEnableApply(Convert.ToInt32(touchLayer), isEnable);
         }
 
         /// <summary>

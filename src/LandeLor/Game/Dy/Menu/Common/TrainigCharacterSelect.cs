@@ -353,8 +353,8 @@ namespace LandeLor.Game.Dy
                 m_uiCharaParam.showMode = showMode;
                 m_uiCharaParam.isForceShowCondition = true;
                 m_uiCharaParam.characterData = characterData;
-                m_uiCharaParam.selectType = (isSelectedTraining) ? CmnCharaItem.SelectType.Selected : CmnCharaItem.SelectType.Unselect;
-                m_uiCharaParam.trainingType = (isSelectedTraining) ? CmnCharaItem.TrainingTargetType.Selectd : CmnCharaItem.TrainingTargetType.Unselect;
+                m_uiCharaParam.selectType = (isSelectedTraining) ? CmnCharaItem.SelectType.Select : CmnCharaItem.SelectType.None;
+                m_uiCharaParam.trainingType = (isSelectedTraining) ? CmnCharaItem.TrainingTargetType.Training : CmnCharaItem.TrainingTargetType.None;
                 m_uiCharaParam.UpdateDisplay();
             }
 

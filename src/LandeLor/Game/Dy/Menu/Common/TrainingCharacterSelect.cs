@@ -110,7 +110,7 @@ namespace LandeLor.Game.Dy
 
         protected override IEnumerator Co_SuccessCure(int _characterID)
         {
-            myView.Refresh(isCalcDispPosList: false);
+            myView.Refresh(_isReset: false);
             while (myView.isRefreshing_)
             {
                 yield return null;
@@ -126,7 +126,7 @@ namespace LandeLor.Game.Dy
             tempDatabase.ApplyFilterSort(_filterKey, _sortKey, _sortOrder);
             myView.SetFilterSortKey(_filterKey, _sortKey, _sortOrder);
             myView.SetFilterSortCharacterData(tempDatabase.fsCharacterList);
-            myView.Refresh(isCalcDispPosList: true);
+            myView.Refresh(_isReset: true);
             while (myView.isRefreshing_)
             {
                 yield return null;
@@ -222,7 +222,7 @@ namespace LandeLor.Game.Dy
             {
                 tempDatabase.trainingCharacterID = myView.selectedCharacterID;
 
-                DyScene.Instance.MenuTransition(UIAssetManager.Type.TrainingSelect, isPush: true);
+                DyScene.Instance.MenuTransition(UIAssetManager.Type.TrainingSelect, isDestroy: false);
             }
         }
 

@@ -62,7 +62,7 @@ namespace LandeLor.Game.Common
 
 		private float GetDeltaTime()
 		{
-			return ShTimeBehaviour.deltaTime_Pause;
+			return Sh.ShTimeBehaviour.deltaTime_Pause;
 		}
 
 		private void OnTop()

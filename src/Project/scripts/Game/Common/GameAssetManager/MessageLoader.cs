@@ -151,7 +151,7 @@ public class MessageLoader : LanbeTix.SingletonBehaviour<MessageLoader>, IDispos
 	{
 		LanbeTix.Singleton<LanbeTix.MessageManager>.Instance.ReleaseBank(sheet.ToString());
 	}
-	public void ReleaseWithout(eSheet[] sheets)
+	public void ReleaseWithout(params eSheet[] sheets)
 	{
 		for (int i = 0; i < SHEET_COUNT; i++) {
 			eSheet s = (eSheet)i;

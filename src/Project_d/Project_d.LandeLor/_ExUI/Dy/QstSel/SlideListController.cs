@@ -105,7 +105,7 @@ namespace LandeLor.Game.Dy
 				{
 					var listRoot = m_rootList[cnt];
 
-					if (listRoot.arrangement == QuestListRoot.ArrangementType.HORIZONTAL)
+					if (listRoot.arrangement == QuestListRoot.Arrangement.Horizon)
 					{
 						if (contentSize.x < listRoot.contentSize.x)
 						{

@@ -467,8 +467,8 @@ namespace LandeLor.Game.Dy
 			_item.showMode = DyConst.ParamDispMode.Condition;
 			_item.characterData = _data;
 
-			_item.selectType = (selectedCharacterID != _data.id) ? CmnCharaItem.SelectType.None : CmnCharaItem.SelectType.Frame;
-			_item.trainingType = (selectedCharacterID != _data.id) ? CmnCharaItem.TrainingTargetType.Off : CmnCharaItem.TrainingTargetType.On;
+			_item.selectType = (selectedCharacterID != _data.id) ? CmnCharaItem.SelectType.None : CmnCharaItem.SelectType.Select;
+			_item.trainingType = (selectedCharacterID != _data.id) ? CmnCharaItem.TrainingTargetType.None : CmnCharaItem.TrainingTargetType.Training;
 
 			_item.SetEnableTouch(selectedCharacterID != _data.id);
 

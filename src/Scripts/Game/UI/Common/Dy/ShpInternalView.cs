@@ -363,7 +363,7 @@ namespace LandeLor.Game.Dy
 				NetExchangeItemData itemData = m_exchangeDataList[dataIndex];
 				
 				ShpListItem item = go.GetComponent<ShpListItem>();
-				item.mode = ( m_currentTabType == TabType.MC ) ? ShpListItem.Mode.Mc : ShpListItem.Mode.Jewel;
+				item.mode = ( m_currentTabType == TabType.MC ) ? ShpListItem.Mode.MC : ShpListItem.Mode.Jewel;
 				item.index = dataIndex;
 				item.itemData = itemData;
 				item.UpdateDisp();

@@ -18,7 +18,7 @@ namespace LandeLor.Game.Dy.EventBig1081
             yield return this.StartCoroutine(base.ExecuteStart());
         }
 
-        protected virtual void MenuTransition(UIAssetManager.Type _dest, bool _isDestroy, object[] _args = null)
+        protected virtual void MenuTransition(UIAssetManager.Type _dest, bool _isDestroy = false, object[] _args = null)
         {
             if (this.IsCallNextTransition)
             {
@@ -28,6 +28,17 @@ namespace LandeLor.Game.Dy.EventBig1081
             DyScene.Instance.MenuTransition(_dest, _isDestroy, _args);
 
             this.IsCallNextTransition = true;
+        }
+
+        /// <summary>
+        /// 遷移先へ渡す引数を並べて書く形 (MenuTransition( dest, isDestroy, a, b, ... ))
+        /// </summary>
+        protected void MenuTransition( UIAssetManager.Type _dest, bool _isDestroy, object _arg0, params object[] _args )
+        {
+            object[] args = new object[ 1 + _args.Length ];
+            args[ 0 ] = _arg0;
+            _args.CopyTo( args, 1 );
+            MenuTransition( _dest, _isDestroy, args );
         }
 
         public virtual void OnClick_Transition(BaseMenuBtnParts.CategoryType _cate) { }

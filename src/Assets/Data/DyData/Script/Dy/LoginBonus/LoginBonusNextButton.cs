@@ -6,7 +6,7 @@ namespace LandeLor.Game.Dy
 {
     public class LoginBonusNextButton : AnimButtonBaseEx
     {
-        public Action onClick;
+        public System.Action onClick;
 
         protected override void CallbackChangeState(State preState, State nextState)
         {

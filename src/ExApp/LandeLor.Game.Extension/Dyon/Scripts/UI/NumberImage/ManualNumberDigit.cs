@@ -123,12 +123,13 @@ namespace LandeLor.Game.Dy
 			return true;
 		}
 
-		public virtual void SetNumber(int _value, bool _fill_zero = false)
+		public virtual void SetNumber(int _value, bool _fill_zero = false, bool enableAnim = true)
 		{
-			SetNumber(crntUVKey, _value, _fill_zero);
+			SetNumber(crntUVKey, _value, _fill_zero, enableAnim);
 		}
 
-		public virtual void SetNumber(int _uvKey, int _value, bool _fill_zero = false)
+		/// <param name="enableAnim">false のとき桁数のアニメーションを再生しない</param>
+		public virtual void SetNumber(int _uvKey, int _value, bool _fill_zero = false, bool enableAnim = true)
 		{
 			m_crntUVKey = _uvKey;
 			LanbeTix.Utility.SepalateDigit(_value, m_digit);
@@ -139,7 +140,7 @@ namespace LandeLor.Game.Dy
 				_value = (int)UnityEngine.Mathf.Pow(10f, (float)m_numberImageList.Length) - 1;
 			}
 			int digitCount = SetNumberDigit(m_crntUVKey, _value, _fill_zero);
-			if (m_absLyt != null)
+			if (m_absLyt != null && enableAnim)
 			{
 				if (isOverflow)
 				{

@@ -15,7 +15,7 @@ namespace LandeLor.Game.Dy.EventBig1121
         }
 
         protected virtual void MenuTransition(
-            UIAssetManager.Type _dest, bool _isDestroy,
+            UIAssetManager.Type _dest, bool _isDestroy = false,
             object[] _args = null)
         {
             if(IsCallNextTransition) return;

@@ -119,7 +119,7 @@ namespace LandeLor.Game.Dy.EventBig1161
                 // 指定ビューにペアレント.
                 RectTransform attachRT = m_attachCharaList[i];
                 AbsoluteLayout attachAbs = layoutRuntime.FindViewBase(attachRT) as AbsoluteLayout;
-                DyUtility.SetParent(attachRT, attachAbs, item.rectTransform, WorldPositionStays: false);
+                DyUtility.SetParent(attachRT, attachAbs, item.rectTransform, false);
             }
         }
 
@@ -143,7 +143,7 @@ namespace LandeLor.Game.Dy.EventBig1161
                 m_wonderChanceCountEffectUI.DisableUI();
 
                 RectTransform rtfAttach = layoutRuntime.FindRectTransform(m_absLytWonderChanceCount);
-                DyUtility.SetParent(rtfAttach, m_absLytWonderChanceCount, loadGmObj.transform, WorldPositionStays: false);
+                DyUtility.SetParent(rtfAttach, m_absLytWonderChanceCount, loadGmObj.transform, false);
             }
         }
         #endregion

@@ -23,6 +23,8 @@ namespace LandeLor.Game.Dy
             Training,       // 育成専用
             Friend,         // フレンド情報削除用
 			Formation,		// ジェネレーションアーチファクト編成用
+			Dy_Decide = Formation,	// 編成画面 (出撃メンバー決定)
+			Other = Formation,		// 編成画面 (メニューからの編成)
 		}
         #region serialize variables
 

@@ -96,7 +96,7 @@ namespace LandeLor.Game.Dy
 
 					yield return StartCoroutine(Co_SetupPlace());
 
-					GchTpView.ExecMode execMode = GameManager.isLowMemory ? GchTpView.ExecMode.UsedBanner : GchTpView.ExecMode.Normal;
+					GchTpView.ExecMode execMode = GameManager.isLowMemory ? GchTpView.ExecMode.Low : GchTpView.ExecMode.High;
 					
 					myView.SetExecMode(execMode);
 

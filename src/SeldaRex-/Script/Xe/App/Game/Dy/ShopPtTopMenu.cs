@@ -193,7 +193,7 @@ namespace LandeLor.Game.Dy
 		/// </summary>
 		public void OnClick_Store()
 		{
-			DyScene.Instance.MenuTransition(UIAssetManager.Type.Shop, isPush: true, args: null);
+			DyScene.Instance.MenuTransition(UIAssetManager.Type.Shop, isDestroy: false, args: null);
 		}
 
 		/// <summary>
@@ -202,7 +202,7 @@ namespace LandeLor.Game.Dy
 		public void OnClick_ExchangeShop(NetExchangeShopData _data)
 		{
 			var args = new object[]{_data.shopType, _data.eventID, _data.shopSubType};
-			DyScene.Instance.MenuTransition(UIAssetManager.Type.ShopPtExchange, isPush: true, args: args);
+			DyScene.Instance.MenuTransition(UIAssetManager.Type.ShopPtExchange, isDestroy: false, args: args);
 		}
 	}
 

@@ -141,7 +141,7 @@ namespace LandeLor.Game.Dy
 		}
 
 		// 登場演出再生.
-		public void Appear(float _delayTime, float _leaveWaitTime = -1.0f)
+		public void Appear(float _delayTime = 0.0f, float _leaveWaitTime = -1.0f)
 		{
 			if (m_workTrans != null)
 			{

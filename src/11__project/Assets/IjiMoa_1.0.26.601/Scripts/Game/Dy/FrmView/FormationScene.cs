@@ -566,7 +566,7 @@ namespace LandeLor.Game.Dy
 			CmnSortListPopupMenu.configStatus.useType = CmnSortListPopup.UseType.Auto;
 			CmnSortListPopupMenu.configStatus.autoKeys.AddRange(FrmConst.AUTO_KEYS);
 			CmnSortListPopupMenu.configStatus.onClickOk = this.OnClick_AutoPopupOK;
-			this.TransitionRoot.ChangeChildOverTransition(LandeLor.Game.Common.UIAssetManager.Type.CmnSortListPopup, null, true);
+			TransitionRoot.ChangeChildOverTransition(LandeLor.Game.Common.UIAssetManager.Type.CmnSortListPopup, null, true);
 		}
 
 		/// <summary>

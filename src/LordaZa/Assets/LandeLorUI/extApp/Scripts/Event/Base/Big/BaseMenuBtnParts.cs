@@ -25,6 +25,16 @@ namespace LandeLor.Game.Dy.EventBig1121 {
 		}
 
 		/// <summary>
+		/// ウィンドウ内ボタンの番号 (BtnIndex)
+		/// </summary>
+		public enum eBtnIndex {
+			/// <summary>閉じる</summary>
+			eBtn_Close = 0,
+			/// <summary>1番目のボタン</summary>
+			eBtn_1,
+		}
+
+		/// <summary>
 		/// ボタンのタイプ
 		/// </summary>
 		public enum CategoryType {

@@ -45,6 +45,19 @@ namespace LandeLor.Game.Dy {
 			private set;
 		}
 
+		/// <summary>
+		/// ときめき度 (ハートゲージの値)
+		/// </summary>
+		public float Tokimeki
+		{
+			get {
+				return HeartGauge;
+			}
+			set {
+				SetHeartGauge(value);
+			}
+		}
+
 		public bool IsHeartGaugeMax
 		{
 			get {

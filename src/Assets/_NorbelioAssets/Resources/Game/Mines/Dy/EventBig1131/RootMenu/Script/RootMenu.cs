@@ -104,7 +104,7 @@ namespace LandeLor.Game.Dy.EventBig1131
 			var bgmSetting = this.m_soundSetting.GetSoundSetting("BGM_RootMenu");
 			if(bgmSetting != null)
 			{
-				DyScene.Instance.PlayBGM(bgmSetting.BgmID, loop: false);
+				DyScene.Instance.PlayBGM(bgmSetting.BgmID, false);
 			}
 			yield return StartCoroutine(base.ExecuteEntryTransition());
 		}
