@@ -47,6 +47,17 @@ namespace UnityEngine
 		/// <summary>The seconds each Tick() advances by default.</summary>
 		public static float frameTime = 1f / 30f;
 
+		/// <summary>
+		/// A prefab asset: an object outside the scene (no Awake, Start or Update, not found by Find) that
+		/// Instantiate copies into the scene, as a prefab the host builds in code.
+		/// </summary>
+		public static GameObject NewPrefab(string name)
+		{
+			GameObject go = new GameObject(name);
+			go.m_isPrefabAsset = true;
+			return go;
+		}
+
 		/// <summary>Registers what builds a scene: SceneManager.LoadScene(name) calls it after clearing the old scene.</summary>
 		public static void RegisterScene(string name, Action build)
 		{
@@ -73,7 +84,7 @@ namespace UnityEngine
 			{
 				foreach (GameObject go in s_gameObjects.ToArray())
 				{
-					if (go.transform.m_parent == null && !go.m_dontDestroyOnLoad)
+					if (go.transform.m_parent == null && !go.m_dontDestroyOnLoad && !go.m_isPrefabAsset)
 					{
 						go.DestroyNow();
 					}
@@ -284,9 +295,10 @@ namespace UnityEngine
 			s_gameObjects.Remove(go);
 		}
 
+		/// <summary>The game objects in the scene (not those of prefab assets).</summary>
 		internal static IEnumerable<GameObject> AllGameObjects()
 		{
-			return s_gameObjects.ToArray();
+			return s_gameObjects.FindAll(go => !go.IsInPrefabAsset);
 		}
 
 		internal static void Track(MonoBehaviour mb)

@@ -12,6 +12,7 @@ namespace UnityEngine
 		internal readonly List<Component> m_components = new List<Component>();
 		internal bool m_activeSelf = true;
 		internal bool m_dontDestroyOnLoad;
+		internal bool m_isPrefabAsset;
 		Transform m_transform;
 
 		public GameObject() : this("New Game Object")
@@ -74,19 +75,25 @@ namespace UnityEngine
 			get { return m_activeSelf; }
 		}
 
+		/// <summary>Active in the scene: itself and every parent active, and not part of a prefab asset.</summary>
 		public bool activeInHierarchy
 		{
 			get
 			{
 				for (Transform t = m_transform; t != null; t = t.m_parent)
 				{
-					if (!t.gameObject.m_activeSelf)
+					if (!t.gameObject.m_activeSelf || t.gameObject.m_isPrefabAsset)
 					{
 						return false;
 					}
 				}
 				return !m_destroyed;
 			}
+		}
+
+		internal bool IsInPrefabAsset
+		{
+			get { return m_transform.root.gameObject.m_isPrefabAsset; }
 		}
 
 		public void SetActive(bool value)

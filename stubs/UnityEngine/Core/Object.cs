@@ -282,9 +282,8 @@ namespace UnityEngine
 				Component copy;
 				if (c is Transform)
 				{
-					Transform st = (Transform)c;
+					go.transform.CopyLocalFrom((Transform)c);
 					copy = go.transform;
-					((Transform)copy).CopyLocalFrom(st);
 				}
 				else
 				{

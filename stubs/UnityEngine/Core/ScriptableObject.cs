@@ -4,7 +4,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-	/// <summary>A data asset that lives outside the scene.</summary>
+	/// <summary>A data asset that lives outside the scene. Awake and OnEnable run when it is created, as in Unity.</summary>
 	public class ScriptableObject : Object
 	{
 		public static T CreateInstance<T>() where T : ScriptableObject
@@ -16,7 +16,22 @@ namespace UnityEngine
 		{
 			ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
 			so.name = "";
+			so.SendMessage("Awake");
+			so.SendMessage("OnEnable");
 			return so;
+		}
+
+		void SendMessage(string message)
+		{
+			for (Type t = GetType(); t != null && t != typeof(ScriptableObject); t = t.BaseType)
+			{
+				System.Reflection.MethodInfo m = t.GetMethod(message, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+				if (m != null)
+				{
+					m.Invoke(this, null);
+					return;
+				}
+			}
 		}
 	}
 

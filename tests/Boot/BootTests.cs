@@ -1,0 +1,25 @@
+using LandeLor.Game;
+using UnityEngine;
+using Xunit;
+
+namespace LandeLor.Tests.Boot
+{
+	/// <summary>Boot: the boot scene loads the system messages and common UI, then opens the Day scene.</summary>
+	public class BootTests : GameTest
+	{
+		[Fact]
+		public void BootSceneOpensTheDayScene()
+		{
+			GameWorld.WriteMessageSheet(this, "system", "title\tLandeLor");
+			bool dayLoaded = false;
+			Engine.RegisterScene("Boot", () =>
+			{
+				GameWorld.Start();
+				new GameObject("BootScene").AddComponent<BootScene>();
+			});
+			Engine.RegisterScene("Day", () => dayLoaded = true);
+			Engine.LoadScene("Boot");
+			RunUntil(() => dayLoaded, 30f, "the Day scene");
+		}
+	}
+}

@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace LandeLor.Tests
+{
+	/// <summary>
+	/// Base of the tests: a fresh engine world, and a scratch folder for the device's storage, preferences and
+	/// Resources.
+	/// </summary>
+	public abstract class GameTest : IDisposable
+	{
+		protected readonly string m_dir;
+		protected readonly System.Collections.Generic.List<string> m_log = new System.Collections.Generic.List<string>();
+		readonly Action<string, string> m_logListener;
+
+		protected GameTest()
+		{
+			Engine.Reset();
+			m_logListener = (message, level) => { lock (m_log) { m_log.Add(level + ": " + message); } };
+			Debug.logMessageReceived += m_logListener;
+			m_dir = Path.Combine(Path.GetTempPath(), "landelor-test-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(m_dir);
+			Application.persistentDataPath = Path.Combine(m_dir, "data");
+			Directory.CreateDirectory(Application.persistentDataPath);
+			PlayerPrefs.path = Path.Combine(m_dir, "playerprefs.txt");
+			PlayerPrefs.Reload();
+			Resources.root = Path.Combine(m_dir, "Resources");
+			Directory.CreateDirectory(Resources.root);
+		}
+
+		/// <summary>Writes a UTF-8 text file under the Resources folder.</summary>
+		public void WriteResourceText(string path, string extension, string text)
+		{
+			WriteResource(path, extension, System.Text.Encoding.UTF8.GetBytes(text));
+		}
+
+		/// <summary>Writes a file under the Resources folder (path without extension, as Resources.Load takes it).</summary>
+		public void WriteResource(string path, string extension, byte[] bytes)
+		{
+			string file = Path.Combine(Resources.root, path + extension);
+			Directory.CreateDirectory(Path.GetDirectoryName(file));
+			File.WriteAllBytes(file, bytes);
+		}
+
+		/// <summary>Ticks frames until the condition holds; fails the test if it doesn't within the time.</summary>
+		/// <summary>What the game logged so far (for failure messages).</summary>
+		protected string LogText()
+		{
+			lock (m_log)
+			{
+				System.Collections.Generic.List<string> distinct = new System.Collections.Generic.List<string>();
+				foreach (string line in m_log)
+				{
+					if (!distinct.Contains(line) && distinct.Count < 30)
+					{
+						distinct.Add(line);
+					}
+				}
+				return string.Join("\n", distinct);
+			}
+		}
+
+		protected void RunUntil(Func<bool> condition, float seconds = 60f, string what = "condition")
+		{
+			DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+			while (!condition())
+			{
+				if (DateTime.UtcNow > end)
+				{
+					throw new TimeoutException("Timed out waiting for " + what + "\n" + LogText());
+				}
+				Engine.Tick();
+				System.Threading.Thread.Sleep(1);
+			}
+		}
+
+		public virtual void Dispose()
+		{
+			Debug.logMessageReceived -= m_logListener;
+			Engine.Reset();
+			try
+			{
+				Directory.Delete(m_dir, true);
+			}
+			catch (IOException)
+			{
+			}
+		}
+	}
+}
