@@ -18,6 +18,20 @@ namespace LanbeTix
 			sb.Append(text);
 		}
 
+		/// <summary>
+		/// A hash of the text that is the same in every run (FNV-1a), for what is saved across launches:
+		/// string.GetHashCode differs from one process to the next on this runtime.
+		/// </summary>
+		public static int GetStableHashCode(this string text)
+		{
+			uint hash = 2166136261;
+			foreach (char c in text)
+			{
+				hash = (hash ^ c) * 16777619;
+			}
+			return (int)hash;
+		}
+
 		/// <summary>Whether the text is null, empty or only white space.</summary>
 		public static bool IsNullOrWhiteSpace(this string text)
 		{

@@ -226,10 +226,14 @@ namespace LanbeTix
 			return es.IsPointerOverGameObject();
 		}
 
-		// ---- device storage (a relative path is under Application.persistentDataPath) ----
+		// ---- device storage (a file:// URL as AppEnv.GetStoragePath gives, or a path; a relative path is under Application.persistentDataPath) ----
 
 		static string StoragePath(string path)
 		{
+			if (path.StartsWith("file://"))
+			{
+				path = path.Substring("file://".Length);
+			}
 			return Path.IsPathRooted(path) ? path : Path.Combine(Application.persistentDataPath, path);
 		}
 

@@ -30,6 +30,7 @@ namespace LandeLor.Tests
 		{
 			public long returnCode;
 			public long serviceMode;
+			/// <summary>The client data version (common slot 5); -1: the server's (GameServer.clientDataVersion).</summary>
 			public long clientDataVersion = -1;
 			public object[] fields = new object[0];
 		}
@@ -40,6 +41,39 @@ namespace LandeLor.Tests
 		readonly Thread m_thread;
 
 		public long serverTime = 1700000000;
+
+		/// <summary>The client data version the server serves (every reply carries it in common slot 5).</summary>
+		public long clientDataVersion;
+
+		static readonly System.Security.Cryptography.RSA s_keys = System.Security.Cryptography.RSA.Create(2048);
+
+		/// <summary>
+		/// The login id's key pair for the whole test run: written as PEM files that LANDELOR_RSA_PUBLIC_KEY and
+		/// LANDELOR_RSA_PRIVATE_KEY name (the game reads them once, when the first request class is used).
+		/// </summary>
+		static GameServer()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "landelor-test-keys-" + Environment.ProcessId);
+			Directory.CreateDirectory(dir);
+			string publicKey = Path.Combine(dir, "public.pem");
+			string privateKey = Path.Combine(dir, "private.pem");
+			File.WriteAllText(publicKey, s_keys.ExportSubjectPublicKeyInfoPem());
+			File.WriteAllText(privateKey, s_keys.ExportPkcs8PrivateKeyPem());
+			Environment.SetEnvironmentVariable("LANDELOR_RSA_PUBLIC_KEY", publicKey);
+			Environment.SetEnvironmentVariable("LANDELOR_RSA_PRIVATE_KEY", privateKey);
+		}
+
+		/// <summary>Sets up the key pair (see the static constructor); call before any request class is used.</summary>
+		public static void UseTestKeys()
+		{
+		}
+
+		/// <summary>A login id as the server sends it: encrypted with the client's public key (PKCS#1), base64.</summary>
+		public static string EncryptLoginId(string loginId)
+		{
+			byte[] bytes = s_keys.Encrypt(System.Text.Encoding.UTF8.GetBytes(loginId), System.Security.Cryptography.RSAEncryptionPadding.Pkcs1);
+			return Convert.ToBase64String(bytes);
+		}
 
 		public GameServer()
 		{
@@ -152,7 +186,7 @@ namespace LandeLor.Tests
 			map[2L] = reply.serviceMode;
 			map[3L] = "";
 			map[4L] = serverTime;
-			map[5L] = reply.clientDataVersion;
+			map[5L] = reply.clientDataVersion >= 0 ? reply.clientDataVersion : clientDataVersion;
 			for (int i = 0; i < reply.fields.Length; i++)
 			{
 				map[(long)(6 + i)] = reply.fields[i];

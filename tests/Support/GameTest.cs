@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 namespace LandeLor.Tests
@@ -14,9 +16,16 @@ namespace LandeLor.Tests
 		protected readonly System.Collections.Generic.List<string> m_log = new System.Collections.Generic.List<string>();
 		readonly Action<string, string> m_logListener;
 
+		static GameTest()
+		{
+			GameServer.UseTestKeys();
+		}
+
 		protected GameTest()
 		{
 			Engine.Reset();
+			ReleaseSingletons();
+			LandeLor.Net.NetState.Reset();
 			m_logListener = (message, level) => { lock (m_log) { m_log.Add(level + ": " + message); } };
 			Debug.logMessageReceived += m_logListener;
 			m_dir = Path.Combine(Path.GetTempPath(), "landelor-test-" + Guid.NewGuid().ToString("N"));
@@ -27,6 +36,41 @@ namespace LandeLor.Tests
 			PlayerPrefs.Reload();
 			Resources.root = Path.Combine(m_dir, "Resources");
 			Directory.CreateDirectory(Resources.root);
+		}
+
+		static List<FieldInfo> s_singletonFields;
+
+		/// <summary>
+		/// Lets go of the game's plain singletons (LanbeTix.Singleton&lt;T&gt;: message banks, DB loader, popups...) that a
+		/// test before left, as a fresh start of the app has none.
+		/// </summary>
+		static void ReleaseSingletons()
+		{
+			if (s_singletonFields == null)
+			{
+				List<FieldInfo> fields = new List<FieldInfo>();
+				foreach (Type t in typeof(LanbeTix.Singleton<>).Assembly.GetTypes())
+				{
+					if (t.IsClass && !t.IsAbstract && !t.IsGenericTypeDefinition && !t.ContainsGenericParameters && t.GetConstructor(Type.EmptyTypes) != null)
+					{
+						try
+						{
+							fields.Add(typeof(LanbeTix.Singleton<>).MakeGenericType(t).GetField("s_instance", BindingFlags.Static | BindingFlags.NonPublic));
+						}
+						catch (ArgumentException)
+						{
+						}
+					}
+				}
+				s_singletonFields = fields;
+			}
+			foreach (FieldInfo f in s_singletonFields)
+			{
+				if (f.GetValue(null) != null)
+				{
+					f.DeclaringType.GetMethod("Release").Invoke(null, null);
+				}
+			}
 		}
 
 		/// <summary>Writes a UTF-8 text file under the Resources folder.</summary>
@@ -43,9 +87,8 @@ namespace LandeLor.Tests
 			File.WriteAllBytes(file, bytes);
 		}
 
-		/// <summary>Ticks frames until the condition holds; fails the test if it doesn't within the time.</summary>
 		/// <summary>What the game logged so far (for failure messages).</summary>
-		protected string LogText()
+		protected virtual string LogText()
 		{
 			lock (m_log)
 			{
@@ -61,6 +104,20 @@ namespace LandeLor.Tests
 			}
 		}
 
+		/// <summary>Fails if the game logged an exception or an error (they are logged, not thrown, in coroutines and Update).</summary>
+		protected void AssertNoErrors()
+		{
+			lock (m_log)
+			{
+				string error = m_log.Find(line => line.StartsWith("Exception") || line.StartsWith("Error"));
+				if (error != null)
+				{
+					throw new Xunit.Sdk.XunitException("The game logged: " + error);
+				}
+			}
+		}
+
+		/// <summary>Ticks frames until the condition holds; fails the test if it doesn't within the time.</summary>
 		protected void RunUntil(Func<bool> condition, float seconds = 60f, string what = "condition")
 		{
 			DateTime end = DateTime.UtcNow.AddSeconds(seconds);

@@ -11,6 +11,8 @@ namespace LandeLor.Tests
 	/// are filled as the editor would have them (a child object with the component for a component field, a new
 	/// asset for a ScriptableObject, a blank placeholder for art). It is built as a prefab asset (outside the
 	/// scene), so nothing runs until it is instantiated, as with a prefab.
+	/// A field named "...Prefab" refers to another prefab asset (built the same way, not a child); a script's own
+	/// LayoutUGUIRuntime sits on its object and gets a blank layout holding the views its scripts ask for (BlankLayout).
 	/// </summary>
 	public static class Prefab
 	{
@@ -20,10 +22,35 @@ namespace LandeLor.Tests
 		/// <summary>A prefab asset holding a wired T (Instantiate it to run it).</summary>
 		public static T Build<T>(string name = null, int depth = 3) where T : Component
 		{
-			GameObject go = Engine.NewPrefab(name ?? typeof(T).Name);
-			T c = go.AddComponent<T>();
+			return (T)Build(typeof(T), name, depth);
+		}
+
+		/// <summary>A prefab asset holding a wired component of the type.</summary>
+		public static Component Build(Type type, string name = null, int depth = 3)
+		{
+			GameObject go = Engine.NewPrefab(name ?? type.Name);
+			if (IsUI(type))
+			{
+				go.AddComponent<RectTransform>();
+			}
+			Component c = go.AddComponent(type);
 			Wire(c, depth);
+			FillLayouts(go);
 			return c;
+		}
+
+		/// <summary>Gives each layout runtime of the object that has no layout data a blank layout (BlankLayout).</summary>
+		public static void FillLayouts(GameObject go)
+		{
+			foreach (LanbeTix.Gfx.LayoutUGUIRuntime runtime in go.GetComponentsInChildren<LanbeTix.Gfx.LayoutUGUIRuntime>(true))
+			{
+				FieldInfo data = typeof(LanbeTix.Gfx.LayoutUGUIRuntime).GetField("m_layoutData", BindingFlags.Instance | BindingFlags.NonPublic);
+				TextAsset asset = (TextAsset)data.GetValue(runtime);
+				if (asset == null || asset.bytes.Length == 0)
+				{
+					BlankLayout.Fill(runtime);
+				}
+			}
 		}
 
 		/// <summary>Builds T and instantiates it into the scene (Awake, OnEnable run).</summary>
@@ -32,6 +59,19 @@ namespace LandeLor.Tests
 			T c = UnityEngine.Object.Instantiate(Build<T>(name, depth));
 			c.name = name ?? typeof(T).Name;
 			return c;
+		}
+
+		/// <summary>A list of count children of the owner, each with a wired T (for a list field of parts).</summary>
+		public static List<T> List<T>(Transform owner, string name, int count) where T : Component
+		{
+			List<T> list = new List<T>();
+			for (int i = 0; i < count; i++)
+			{
+				T c = Part(owner, name + "_" + i, typeof(T)).gameObject.AddComponent<T>();
+				Wire(c, 1);
+				list.Add(c);
+			}
+			return list;
 		}
 
 		/// <summary>Fills the empty serialized references of an object (and of what it creates, depth levels down).</summary>
@@ -46,8 +86,10 @@ namespace LandeLor.Tests
 					{
 						continue;
 					}
-					if (f.GetValue(target) != null && !(f.GetValue(target) is UnityEngine.Object && !(UnityEngine.Object)f.GetValue(target)))
+					object current = f.GetValue(target);
+					if (current != null && !(current is UnityEngine.Object && !(UnityEngine.Object)current) && !(current is IList && ((IList)current).Count == 0))
 					{
+						// Set already (an empty list the field starts with is what the prefab's list replaces).
 						continue;
 					}
 					Func<Transform, object> make;
@@ -79,8 +121,13 @@ namespace LandeLor.Tests
 			{
 				return Activator.CreateInstance(type);
 			}
+			bool isPrefab = name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase);
 			if (type == typeof(GameObject))
 			{
+				if (isPrefab)
+				{
+					return Engine.NewPrefab(name);
+				}
 				return owner != null ? Child(owner, name).gameObject : null;
 			}
 			if (type == typeof(Transform) || type == typeof(RectTransform))
@@ -88,6 +135,11 @@ namespace LandeLor.Tests
 				if (owner == null)
 				{
 					return null;
+				}
+				if (name.TrimStart('m', '_').Equals("rectTransform", StringComparison.OrdinalIgnoreCase))
+				{
+					// The script's own RectTransform.
+					return owner.gameObject.AddComponent<RectTransform>();
 				}
 				Transform child = Child(owner, name);
 				return type == typeof(RectTransform) ? (object)child.gameObject.AddComponent<RectTransform>() : child;
@@ -102,7 +154,24 @@ namespace LandeLor.Tests
 				{
 					return null;
 				}
-				Component c = Child(owner, name).gameObject.AddComponent(type);
+				if (isPrefab)
+				{
+					return Build(type, name, depth - 1);
+				}
+				if (type == typeof(LanbeTix.Gfx.LayoutUGUIRuntime) && owner.GetComponent<LanbeTix.Gfx.ILayoutUGUIPaste>() != null)
+				{
+					return owner.GetComponent(type) ?? owner.gameObject.AddComponent(type);
+				}
+				for (Transform t = owner.parent; t != null; t = t.parent)
+				{
+					// A reference back to a script above (a part's owner): the one the prefab holds there.
+					Component above = t.GetComponent(type);
+					if (above != null)
+					{
+						return above;
+					}
+				}
+				Component c = Part(owner, name, type).gameObject.AddComponent(type);
 				Wire(c, depth - 1);
 				return c;
 			}
@@ -137,9 +206,28 @@ namespace LandeLor.Tests
 			return null;
 		}
 
+		/// <summary>Where a part of the type sits: a child of the owner (a uGUI part inside its own holder view, as a layout's art places it).</summary>
+		static Transform Part(Transform owner, string name, Type type)
+		{
+			Transform at = Child(owner, name);
+			if (owner is RectTransform && IsUI(type))
+			{
+				at = Child(at, name + "_part");
+			}
+			return at;
+		}
+
+		/// <summary>A script that lives in a uGUI hierarchy (its object has a RectTransform).</summary>
+		static bool IsUI(Type type)
+		{
+			return typeof(LanbeTix.Gfx.ILayoutUGUIPaste).IsAssignableFrom(type) || typeof(LanbeTix.Gfx.LayoutUGUIRuntime).IsAssignableFrom(type)
+				|| typeof(UnityEngine.EventSystems.UIBehaviour).IsAssignableFrom(type);
+		}
+
+		/// <summary>A child object (with a RectTransform under a uGUI object).</summary>
 		static Transform Child(Transform owner, string name)
 		{
-			GameObject go = new GameObject(name);
+			GameObject go = owner is RectTransform ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
 			go.transform.SetParent(owner, false);
 			return go.transform;
 		}

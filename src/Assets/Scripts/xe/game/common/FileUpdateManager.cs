@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using LanbeTix;
 
 namespace LandeLor.Game.Common
 {
@@ -141,7 +142,7 @@ namespace LandeLor.Game.Common
 			int crntVersion = PlayerPrefs.GetInt(PREF_BASE_VERSION, -1);
 			var info =new FileInfo(BASE_FILEINFO_BASENAME, fileName, (int)version, false, 0);
 			info.crntVersion = crntVersion;
-			int hash = info.baseName.GetHashCode();
+			int hash = info.baseName.GetStableHashCode();
 			m_dicFileInfo.Add(hash, info);
 
 			this.LoadFileInfoInner(BASE_FILEINFO_BASENAME);
@@ -224,7 +225,7 @@ namespace LandeLor.Game.Common
 					info.realName = info.realName.Replace("*", string.Empty);
 					m_listWildCardInfo.Add(info);
 				} else {
-					int hash = info.baseName.GetHashCode();
+					int hash = info.baseName.GetStableHashCode();
                     FileInfo oldInfo;
                     if (m_dicFileInfo.TryGetValue(hash, out oldInfo))
                     {
@@ -354,7 +355,7 @@ namespace LandeLor.Game.Common
 
 			bool isAdd = false;
 			for (int i = 0; i < fileList.Count; i++) {
-				int hash = fileList[i].GetHashCode();
+				int hash = fileList[i].GetStableHashCode();
 				FileInfo info;
 				if( m_dicFileInfo.TryGetValue(hash, out info) ) {
 					info.isInstall = true;
@@ -460,7 +461,7 @@ namespace LandeLor.Game.Common
 		public bool GetRealFileName(string baseName, out string realName)
 		{
 			FileInfo info = null;
-			if (m_dicFileInfo != null && m_dicFileInfo.TryGetValue( baseName.GetHashCode(), out info ) && info.baseName != null)
+			if (m_dicFileInfo != null && m_dicFileInfo.TryGetValue( baseName.GetStableHashCode(), out info ) && info.baseName != null)
 			{
 				realName = info.realName;
 				return info.IsNeedUpdate;
@@ -483,7 +484,7 @@ namespace LandeLor.Game.Common
 					}
 					else
 					{
-						m_dicFileInfo.Add( baseName.GetHashCode(), wildTmpData );
+						m_dicFileInfo.Add( baseName.GetStableHashCode(), wildTmpData );
 					}
 
 					return wildTmpData.IsNeedUpdate;
@@ -500,7 +501,7 @@ namespace LandeLor.Game.Common
 
 			FileInfo info;
 
-			if( m_dicFileInfo.TryGetValue( fileName.GetHashCode(), out info ) ) {
+			if( m_dicFileInfo.TryGetValue( fileName.GetStableHashCode(), out info ) ) {
 				info.UpdateVersion();
 				this.UpdateVersionInner( info );
 			}
@@ -548,7 +549,7 @@ namespace LandeLor.Game.Common
 				yield return null;
 
 				FileInfo info;
-				if ( m_dicFileInfo.TryGetValue( fileList[i].GetHashCode(), out info ) ) {
+				if ( m_dicFileInfo.TryGetValue( fileList[i].GetStableHashCode(), out info ) ) {
 					info.ResetVersion();
 					info.isInstall = false;
 					this.UpdateVersionInner(info);

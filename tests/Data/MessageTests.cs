@@ -1,0 +1,63 @@
+using System.Text;
+using LanbeTix;
+using LandeLor.Game.Common;
+using LandeLor.Game.Dy;
+using UnityEngine;
+using Xunit;
+
+namespace LandeLor.Tests.Data
+{
+	/// <summary>Message banks (MessageLoader, MessageManager) and the system text CSV (SystemTextManager).</summary>
+	public class MessageTests : GameTest
+	{
+		[Fact]
+		public void CommonSheetFromItsBundleServesTheGamesTexts()
+		{
+			using (FileServer files = new FileServer())
+			{
+				byte[] sheet = Encoding.UTF8.GetBytes("level_number\tLv.{0}\nok\tOK\n");
+				files.Put("message/message_common_jp_00000000", FileServer.Bundle(("message_common_jp_00000000", sheet)));
+				GameWorld.Start();
+				Singleton<MessageManager>.Instance.ReleaseBank("common");
+				MessageLoader.Instance.Request(MessageLoader.eSheet.common);
+				RunUntil(() => !MessageLoader.Instance.IsLoading, 30f, "the common sheet");
+
+				Assert.Equal("Lv.12", DyUtility.GetLevelText(12));
+			}
+		}
+
+		[Theory]
+		[InlineData("title", 0, "LandeLor")]
+		[InlineData("two_lines", 0, "one\ntwo\\three\tfour")]
+		[InlineData("columns", 1, "second")]
+		[InlineData("columns", 2, "")]
+		[InlineData("again", 0, "replaced")]
+		[InlineData("# comment", 0, "")]
+		[InlineData("missing", 0, "")]
+		public void SheetLinesAreLabelTabTexts(string label, int column, string text)
+		{
+			string sheet = "\uFEFFtitle\tLandeLor\r\n# comment\tnot a message\r\n\r\ntwo_lines\tone\\ntwo\\\\three\\tfour\n"
+				+ "columns\tfirst\tsecond\nagain\tfirst\nagain\treplaced\n";
+			MessageBank bank = Singleton<MessageManager>.Instance.RegisterBank("test", Encoding.UTF8.GetBytes(sheet));
+
+			Assert.Equal(text, bank.GetMessageByLabel(label, column));
+		}
+
+		[Fact]
+		public void SystemTextIsReadFromTheVersionedCsv()
+		{
+			using (FileServer files = new FileServer())
+			{
+				files.Put("system/text/system_text_00000003", Encoding.UTF8.GetBytes(
+					"greeting,\"Hello, teacher\"\nthree,a,b\nquote,\"say \"\"hi\"\"\"\n"));
+				SystemTextManager.Create(new GameObject("System"));
+				SystemTextManager.Instance.Load(3);
+				RunUntil(() => !SystemTextManager.Instance.isLoading, 30f, "the system text");
+
+				Assert.Equal("Hello, teacher", SystemTextManager.Instance.GetValue("greeting"));
+				Assert.Equal("say \"hi\"", SystemTextManager.Instance.GetValue("quote"));
+				Assert.Equal(string.Empty, SystemTextManager.Instance.GetValue("three"));
+			}
+		}
+	}
+}
