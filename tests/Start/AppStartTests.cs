@@ -70,9 +70,7 @@ namespace LandeLor.Tests.Start
 			title.GetComponent<TtlView>().OnClick_Start();
 
 			EnterName("my badword");
-			PopupWindow popup = GameManager.Instance.systemPopup;
-			RunUntil(() => popup.visible && popup.bodyText == "NG word", 30f, "the NG word warning");
-			RunUntil(() => { popup.Close(); return !popup.visible; }, 30f, "the warning to close");
+			AnswerPopup("NG word", PopupWindow.ButtonIndex.Single_or_Double_Right);
 			EnterName("Akari");
 			RunUntil(() => !AppStart.IsExecuting(), 30f, "the start to complete");
 

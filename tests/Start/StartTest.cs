@@ -59,7 +59,7 @@ namespace LandeLor.Tests.Start
 		protected void ServeAccount(string nickname)
 		{
 			m_server.On("auth/login", r => new object[] { "session-1", nickname, 1L, 100L, 80L });
-			m_server.On("auth/getAccountShiftCode", r => new object[] { "SHIFT-1", "pw" });
+			m_server.On("auth/getAccountShiftCode", r => new object[] { "SHIFT-1", "" });
 			m_server.On("user/status", r => new object[] { 0L, 0L, 0L, 0L, 10L, 0L, 0L, 0L, 0L, (long)UserData.TutorialPhase.END, 3L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, "", 9L, -1L, -1L, "", nickname, "", 0L, 0L, 0L });
 			m_server.On("user/getItemList", r => new object[] { new object[0] });
 			m_server.On("closet/getCharacterList", r => new object[] { new object[0] });
@@ -93,6 +93,18 @@ namespace LandeLor.Tests.Start
 			T window = null;
 			RunUntil(() => (window = TransitionManager.Get(type) as T) != null && window.IsVisible && !window.IsExecTransition && ready(window), 30f, type.ToString());
 			return window;
+		}
+
+		/// <summary>Waits for the system popup to be open with the body text, then presses its button (ButtonIndex).</summary>
+		protected void AnswerPopup(string body, PopupWindow.ButtonIndex button)
+		{
+			PopupWindow popup = GameManager.Instance.systemPopup;
+			RunUntil(() => popup.visible && popup.bodyText == body, 30f, "the popup \"" + body + "\"");
+			// (It opens over a frame.)
+			Engine.Tick();
+			Engine.Tick();
+			GameWorld.PressPopupButton((int)button);
+			RunUntil(() => !popup.visible, 30f, "the popup to close");
 		}
 
 		/// <summary>The actions the client sent, in order.</summary>

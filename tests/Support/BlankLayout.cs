@@ -22,8 +22,8 @@ namespace LandeLor.Tests
 	{
 		static readonly Dictionary<short, OpCode> s_opCodes = new Dictionary<short, OpCode>();
 		static readonly Dictionary<Type, Dictionary<string, string>> s_views = new Dictionary<Type, Dictionary<string, string>>();
-		static readonly Regex s_name = new Regex(@"^[A-Za-z_][A-Za-z0-9_]*(\{[0-9](:D[0-9]?)?\}[A-Za-z0-9_]*)*$");
-		static readonly Regex s_placeholder = new Regex(@"\{([0-9])(:D[0-9]?)?\}");
+		static readonly Regex s_name = new Regex(@"^[A-Za-z_][A-Za-z0-9_]*(\{[0-9](:[dD][0-9]?)?\}[A-Za-z0-9_]*)*$");
+		static readonly Regex s_placeholder = new Regex(@"\{([0-9])(:[dD][0-9]?)?\}");
 
 		static BlankLayout()
 		{

@@ -36,8 +36,11 @@ namespace LandeLor.Tests
 				LoadingPart(owner, CommonMenuLoading.Type.TsumTsum),
 				LoadingPart(owner, CommonMenuLoading.Type.Loading),
 			};
-			// Home opens the footer menu with it.
-			Prefab.overrides["TransitionRoot.m_additionalMenus"] = owner => owner.GetComponent<HomeScene>() != null ? new List<UIAssetManager.Type> { UIAssetManager.Type.CommonMenu2 } : null;
+			Prefab.overrides["CommonMenu.m_fader"] = owner => Part<UGUIFaderRawImageEx>(owner, "fader", typeof(LanbeTix.Gfx.RawImageEx));
+			Prefab.overrides["CommonMenuGroupButton.m_baseImage"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "base", 3).ToArray();
+			Prefab.overrides["CommonMenuGroupButton.m_charaImage"] = owner => Prefab.List<LoadImageIcon>(owner, "chara", DyGroupSetting.GroupState.MEMBER_MAX).ToArray();
+			// Home opens its footer menu with it: the CommonMenu prefab of type None (the menus' footer is CommonMenu2).
+			Prefab.overrides["TransitionRoot.m_additionalMenus"] = owner => owner.GetComponent<HomeScene>() != null ? new List<UIAssetManager.Type> { UIAssetManager.Type.None } : null;
 			RegisterAllUI();
 			GameManager prefab = Prefab.Build<GameManager>("GameManagerPrefab");
 			GameObject go = prefab.gameObject;
@@ -103,6 +106,7 @@ namespace LandeLor.Tests
 			Prefab.Create<DyTalkExile>("TalkExile");
 			Prefab.overrides["FlowerMenu.m_hanabiraObj"] = owner => Parts(owner, "hanabira", 8);
 			Prefab.overrides["FlowerMenu.m_circleObj"] = owner => Parts(owner, "circle", 8);
+			Prefab.overrides["FlowerMenu.m_panelParent"] = owner => Part<DyBillboard>(owner, "panel_parent").gameObject;
 			Prefab.Create<FlowerMenu>("FlowerMenu");
 			return scene;
 		}
@@ -114,11 +118,17 @@ namespace LandeLor.Tests
 		/// </summary>
 		public static void PutLoadedBundle(GameAssetManager.FileType type, int index, params UnityEngine.Object[] assets)
 		{
+			PutLoadedBundle(type, index, 0, assets);
+		}
+
+		/// <summary>As PutLoadedBundle, for a file type with a sub index (e.g. a place's texture variant).</summary>
+		public static void PutLoadedBundle(GameAssetManager.FileType type, int index, int subIndex, params UnityEngine.Object[] assets)
+		{
 			GameAssetManager manager = GameAssetManager.Instance;
 			const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
 			Type infoType = typeof(GameAssetManager).GetNestedType("AssetCacheInfo", BindingFlags.NonPublic);
 			object info = Activator.CreateInstance(infoType);
-			string path = manager.GetPath(type, index, null);
+			string path = manager.GetPath(type, index, subIndex, null);
 			infoType.GetField("assetObjects", flags).SetValue(info, assets);
 			infoType.GetField("assetBundle", flags).SetValue(info, AssetBundle.LoadFromMemory(EmptyZip()));
 			infoType.GetField("assetName", flags).SetValue(info, path);
@@ -133,11 +143,64 @@ namespace LandeLor.Tests
 			return ms.ToArray();
 		}
 
+		/// <summary>Text assets (name, bytes) as a bundle holds them.</summary>
+		static UnityEngine.Object[] TextAssets(params (string name, byte[] bytes)[] files)
+		{
+			System.IO.MemoryStream ms = new System.IO.MemoryStream();
+			using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Create, true))
+			{
+				foreach ((string name, byte[] bytes) in files)
+				{
+					using (System.IO.Stream entry = zip.CreateEntry(name + ".bytes").Open())
+					{
+						entry.Write(bytes, 0, bytes.Length);
+					}
+				}
+			}
+			return AssetBundle.LoadFromMemory(ms.ToArray()).LoadAllAssets();
+		}
+
 		/// <summary>The Day scene's menu settings (bundles that hold ScriptableObjects): the school's and the footer's fade.</summary>
 		public static void PutMenuSettings()
 		{
 			PutSchoolSetting();
 			PutFadeSetting();
+		}
+
+		/// <summary>The school's place in the 3D scene: an empty placeholder model and no textures (bundles bg_school_mesh / tex).</summary>
+		public static void PutPlace(DyConst.ePlace place, DyConst.ePlaceTexture texture = DyConst.ePlaceTexture.NORMAL)
+		{
+			PutLoadedBundle(GameAssetManager.FileType.BG_School_Mesh, (int)place, Engine.NewPrefab("place_" + place));
+			PutLoadedBundle(GameAssetManager.FileType.BG_School_Tex, (int)place, (int)texture);
+		}
+
+		/// <summary>
+		/// A normal talk's event bundle (event/normaltalk/ID_ch0000) as if downloaded: a script that waits an hour (as a
+		/// talk waits for the player; an empty one would end at once and move the school's time on), no messages, and
+		/// the event's positions at the place (a "pos" model with a Camera set and a Point root).
+		/// </summary>
+		public static void PutNormalTalk(int eventID, DyConst.ePlace place)
+		{
+			UnityEngine.Object[] texts = TextAssets(("script", Script("WaitSecond", "3600")), ("message", new byte[0]));
+			GameObject pos = Engine.NewPrefab("pos" + place);
+			Transform camera = Part<Transform>(pos.transform, "Camera");
+			Part<DyCameraSetting>(camera, "camera_00");
+			Part<Transform>(pos.transform, "Point");
+			PutLoadedBundle(GameAssetManager.FileType.EventNormalTalk, eventID, 0, texts[0], texts[1], pos);
+		}
+
+		/// <summary>An event script: each action name and parameter as an int16 byte length and UTF-16 text.</summary>
+		public static byte[] Script(params string[] actionParameter)
+		{
+			List<byte> bytes = new List<byte>();
+			foreach (string s in actionParameter)
+			{
+				byte[] b = Encoding.Unicode.GetBytes(s);
+				bytes.Add((byte)b.Length);
+				bytes.Add((byte)(b.Length >> 8));
+				bytes.AddRange(b);
+			}
+			return bytes.ToArray();
 		}
 
 		/// <summary>The school's menu setting (bundle menu_setting/bg_school): no camera filter for any place, blank filter art.</summary>
@@ -241,6 +304,12 @@ namespace LandeLor.Tests
 			return prefab;
 		}
 
+		/// <summary>Scripts that look up views in another prefab's layout (the list that arranges the prefab's items).</summary>
+		static readonly Dictionary<UIAssetManager.Type, Type> s_layoutUsers = new Dictionary<UIAssetManager.Type, Type>
+		{
+			{ UIAssetManager.Type.CommonMenuGroupButton, typeof(CommonMenuGroupButtonManager) },
+		};
+
 		/// <summary>
 		/// A layout prefab: the script on a root that holds the LayoutUGUIRuntime (a screen also names its transition and
 		/// holds its menu view, the view class the screen's code casts m_menuView to).
@@ -267,6 +336,11 @@ namespace LandeLor.Tests
 				}
 			}
 			Prefab.Wire(c, UI_DEPTH);
+			Type user;
+			if (s_layoutUsers.TryGetValue(type, out user))
+			{
+				BlankLayout.Fill(go.GetComponent<LanbeTix.Gfx.LayoutUGUIRuntime>(), BlankLayout.NamesOf(user));
+			}
 			Prefab.FillLayouts(go);
 			return go;
 		}
@@ -290,6 +364,10 @@ namespace LandeLor.Tests
 				return typeof(MenuBG);
 			case UIAssetManager.Type.LoginBonusCount:
 				return typeof(LoginBonus);
+			case UIAssetManager.Type.None:
+				return typeof(CommonMenu);
+			case UIAssetManager.Type.FlowerPanel:
+				return typeof(FlowerMenuPanel);
 			}
 			string name = type.ToString();
 			Type found = UIClass(name);
@@ -324,6 +402,16 @@ namespace LandeLor.Tests
 			}
 			Type found;
 			return s_components.TryGetValue(name, out found) ? found : null;
+		}
+
+		/// <summary>
+		/// Presses a button of the open system popup (index as PopupWindow.ButtonIndex: 0 the left of two, 1 the right or
+		/// only one), as its PopupWindowButton does; the blank layout carries no button art to touch.
+		/// </summary>
+		public static void PressPopupButton(int index)
+		{
+			PopupWindow popup = GameManager.Instance.systemPopup;
+			typeof(PopupWindow).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(popup, new object[] { index });
 		}
 
 		/// <summary>Writes a message sheet (label TAB text per line) where MessageLoader reads it from Resources.</summary>

@@ -92,8 +92,9 @@ namespace UnityEngine
 
 		public void SetParent(Transform newParent, bool worldPositionStays)
 		{
-			if (newParent == m_parent)
+			if (newParent == m_parent || (newParent != null && newParent.IsChildOf(this)))
 			{
+				// As Unity: a transform can't be put under itself or its own children.
 				return;
 			}
 			bool wasActive = gameObject.activeInHierarchy;

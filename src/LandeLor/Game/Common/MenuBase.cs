@@ -33,6 +33,91 @@ namespace LandeLor.Game.Common
 		}
 
 		/// <summary>
+		/// メニュー開始: ビューをリスタートする(一覧の初期化など).
+		/// </summary>
+		protected override IEnumerator ExecuteStart()
+		{
+			if (m_menuView != null)
+			{
+				m_menuView.Restart();
+				while (m_menuView.doRefreshing)
+				{
+					yield return null;
+				}
+			}
+		}
+
+		/// <summary>
+		/// メニュー終了: ビューをクリアする.
+		/// </summary>
+		protected override IEnumerator ExecuteEnd()
+		{
+			if (m_menuView != null)
+			{
+				m_menuView.Clear();
+				while (m_menuView.doRefreshing)
+				{
+					yield return null;
+				}
+			}
+		}
+
+		/// <summary>
+		/// 遷移準備: ビューのセットアップ完了を待つ.
+		/// </summary>
+		protected override IEnumerator ExecutePreTransition()
+		{
+			if (m_menuView != null)
+			{
+				m_menuView.Setup(null);
+				while (!m_menuView.isReady)
+				{
+					yield return null;
+				}
+			}
+		}
+
+		/// <summary>
+		/// 入場遷移: ビューを表示する.
+		/// </summary>
+		protected override IEnumerator ExecuteEntryTransition()
+		{
+			if (m_menuView != null)
+			{
+				m_menuView.AppearMain();
+				while (m_menuView.isPlayTransition)
+				{
+					yield return null;
+				}
+				m_menuView.AppearSub();
+				while (m_menuView.isPlayTransition)
+				{
+					yield return null;
+				}
+			}
+		}
+
+		/// <summary>
+		/// 退場遷移: ビューを消す.
+		/// </summary>
+		protected override IEnumerator ExecuteExitTransition()
+		{
+			if (m_menuView != null)
+			{
+				m_menuView.LeaveSub();
+				while (m_menuView.isPlayTransition)
+				{
+					yield return null;
+				}
+				m_menuView.LeaveMain();
+				while (m_menuView.isPlayTransition)
+				{
+					yield return null;
+				}
+			}
+		}
+
+		/// <summary>
 		/// 直前の通信(Co_RequestNet)が成功したかどうか.
 		/// 例外処理(Co_CatchNetExceptionError)でリトライが成功したら true にすること.
 		/// </summary>

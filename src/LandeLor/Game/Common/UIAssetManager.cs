@@ -527,7 +527,7 @@ namespace LandeLor.Game.Common
 		}
 
 		/// <summary>
-		/// プレハブを読み込み、インスタンスを生成してコールバックに渡す.
+		/// プレハブを読み込み、インスタンスを生成して(開始の後に)コールバックに渡す.
 		/// </summary>
 		public void LoadPrefab(Type type, Action<GameObject> onLoaded)
 		{
@@ -552,6 +552,8 @@ namespace LandeLor.Game.Common
 
 			GameObject go = Instantiate(prefab, transform, false);
 			go.name = type.ToString();
+			// 開始(レイアウトの構築)を待ってから渡す.
+			yield return null;
 			if (onLoaded != null)
 			{
 				onLoaded(go);

@@ -67,7 +67,7 @@ namespace LandeLor.Game.Dy
 		private bool m_isExecuting;
 		private IEnumerator m_coroutineExecute;
 		private IEnumerator m_coroutineSelection;
-		private ProgressInfo m_progressInfo = new ProgressInfo();
+		private ProgressInfo m_progressInfo = new ProgressInfo { section = string.Empty };	// 実行前はメインセクションの先頭
 		private ProgressInfo m_inputProgressInfo;
 		private string m_nextSection;
 		private bool m_isInRapidSkip;

@@ -1,0 +1,217 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using LandeLor.Game;
+using LandeLor.Game.Common;
+using LandeLor.Game.Dy;
+using LandeLor.Net;
+using LandeLor.Tests.Data;
+using LandeLor.Tests.Start;
+using UnityEngine;
+
+namespace LandeLor.Tests.Pvp
+{
+	/// <summary>
+	/// Base of the PvP tests: an account with one girl logs in to Home (as in HomeGateTests), then the test opens the
+	/// PvP screens as the quest list does (DyScene.MenuTransition(PvpRootMenu, eventID)). The PvP screens' prefabs hold
+	/// the scripts of LandeLor.Game.Dy.Pvp (their classes are named otherwise than their UI types).
+	/// </summary>
+	public abstract class PvpTest : StartTest
+	{
+		/// <summary>The PvP event.</summary>
+		protected const int EVENT = 9001;
+
+		/// <summary>The account's girl (Character.Enum LGD), the locker room's leader.</summary>
+		protected const int LEADER = 1;
+
+		const int EVENT_SETTING = 2;
+		const int COSTUME = 11;
+
+		/// <summary>The girl's weapon and costume.</summary>
+		protected const int WEAPON = 100001, DRESS = 200001;
+
+		/// <summary>The game server's time (GameServer.serverTime).</summary>
+		protected const long SERVER_TIME = 1700000000;
+
+		protected PvpTest()
+		{
+			// The master DB: a normal talk of the morning and the locker room's talk (PvP normal, any members).
+			DbFile db = new DbFile();
+			db.Pack(EVENT_SETTING).Int(10000100, 0, int.MaxValue, 0, (int)DyConst.eTime.MORNING, (int)DyConst.ePlace.CLASS_ROOM, 2, 0)
+				.String("").String("").String("学代").String("").String("").String("").Int(0, 0, 0)
+				.Int(10000200, 0, int.MaxValue, 0, (int)DyConst.eTime.MORNING, (int)DyConst.ePlace.CLASS_ROOM, 2, 0)
+				.String("").String("").String("学代").String("分類_PvP通常").String("").String("").Int(1, 0, 0);
+			// The girl (no skill), her weapon (DbWeapon, as in MasterDbTests) and her costume (DbCostume: id, name, 10 ints up
+			// to the owner and the asset ids, accessory node, passive skill, 21 status values, 20 tastes, 9 more).
+			db.Pack(DbFile.CHARACTER).Int(LEADER).String("真白 あかり").Int(1).Int(1, 100, 300).Ints(18, 0).Int(0).Ints(4, 0).Ints(5, 0);
+			db.Pack(DbFile.WEAPON).Int(WEAPON).String("Blaster").Short(2).Ints(4, 0).Byte(0xff, 1, 0, 0).Short(0, 0)
+				.Ints(21, 0).Short(0).Ints(3, 0).Int(0, 0, 4).Ints(18, 0).Int(50).Ints(12, 0);
+			db.Pack(COSTUME).Int(DRESS).String("Uniform").Int(0, 0, 0, 50, 0, 0, 3, LEADER, 1, 1).Short(0).Int(0).Ints(21, 0).Ints(20, 0).Ints(9, 0);
+			m_files.Put("database/database_00000000", FileServer.Bundle(("database_00000000", db.ToBytes())));
+			PutSheet("pvp", "boss_battle_confirm\t{0}", "pvp_not_exist_rival\tno rival", "pvp_not_exist_rival_recover_kakunin\trecover?", "pvp_matching_reload_confirm\treload?", "pvp_entry_not_enough_ap\tno AP");
+			ServeAccount("Akari");
+			m_server.On("closet/getCharacterList", r => new object[] { new object[] { Girl(LEADER) } });
+			// She is away from school (no 3D model of her is loaded on the school's scenes).
+			m_server.On("closet/getCharacterConditionList", r => new object[] { new object[] { new object[] { (long)LEADER, (long)DyConst.Condition.Normal, 0L, (long)DyConst.AttendanceType.Absence, new object[0], 0L, 0L, 0L } }, new object[0] });
+			m_server.On("event/getEvent", r => new object[] { new object[0], new object[0], new object[0] });
+			m_server.On("school/getEvent", r => new object[] { 0L, "", 0L, 0L, 0L, new object[0] });
+			m_server.On("school/getSchoolStatus", r => new object[] { 1L, 0L, new object[0], new object[0], new object[0] });
+			m_server.On("bonus/loginBonusExist", r => new object[] { 0L, 0L, 0L, 3L, new object[0], new object[0] });
+			m_server.On("bonus/campaignLoginBonusExist", r => new object[] { new object[0] });
+			m_server.On("event/getEventList", r => new object[] { new object[0] });
+			m_server.On("mission/updateMission", r => new object[0]);
+			// No entry prize waits in the PvP locker room.
+			m_server.On("pvp/pvpGetExtraPrize", r => new GameServer.Reply { returnCode = (long)NetConst.ReturnCode.PVP_REWARD_NOT_PRIZE });
+		}
+
+		/// <summary>An event script: DbEventScript records (action, parameter as int16 byte length + UTF-16LE).</summary>
+		protected static byte[] Script(params string[] actionParameter)
+		{
+			System.IO.MemoryStream ms = new System.IO.MemoryStream();
+			System.IO.BinaryWriter w = new System.IO.BinaryWriter(ms);
+			foreach (string s in actionParameter)
+			{
+				byte[] b = System.Text.Encoding.Unicode.GetBytes(s);
+				w.Write((short)b.Length);
+				w.Write(b);
+			}
+			return ms.ToArray();
+		}
+
+		/// <summary>
+		/// A talk's event bundle (its position prefab is not text, so the bundle is put as loaded): a script of one short
+		/// wait and the place's positions (one camera set).
+		/// </summary>
+		protected static void PutTalk(GameAssetManager.FileType type, int eventID, DyConst.ePlace place)
+		{
+			GameObject pos = Engine.NewPrefab("pos" + place);
+			GameObject camera = new GameObject("Camera");
+			camera.transform.SetParent(pos.transform, false);
+			new GameObject("camera_00").AddComponent<DyCameraSetting>().transform.SetParent(camera.transform, false);
+			new GameObject("Point").transform.SetParent(pos.transform, false);
+			List<UnityEngine.Object> assets = new List<UnityEngine.Object>(Bundle(("script", Script("WaitSecond", "0"))).LoadAllAssets());
+			assets.Add(pos);
+			GameWorld.PutLoadedBundle(type, eventID, assets.ToArray());
+		}
+
+		/// <summary>A loaded bundle of text assets (as the file server serves it, decrypted).</summary>
+		protected static AssetBundle Bundle(params (string name, byte[] bytes)[] assets)
+		{
+			byte[] bytes = FileServer.Bundle(assets);
+			LandeLor.Game.Common.DataObfuscation.EasyDecrypt(ref bytes);
+			return AssetBundle.LoadFromMemory(bytes);
+		}
+
+		/// <summary>A girl of the closet list (closet/getCharacterList element): level 10, the weapon and the costume, no skills.</summary>
+		protected static object[] Girl(int id)
+		{
+			return new object[] { (long)id, 10L, 0L, (long)WEAPON, 0L, (long)DRESS, (long)id, (long)DRESS, 0L, 0L, 0L, 0L, 0L, 1L, 1L, 0L, 0L, 0L, 0L, 0L, 0L, new object[0], 0L, 0L, 1L, 0L };
+		}
+
+		/// <summary>The reply of pvp/pvpAnteRoom: the entry state, the enemy, the event to play first, the status and the locker room.</summary>
+		protected static object[] AnteRoom(PvpEntryState state, int playEventID, int ap = 5)
+		{
+			return new object[]
+			{
+				(long)state, 77L, 0L, (long)playEventID,
+				// class, rate, latest battle date and result, AP now / max / max by recovery, next and full recovery times
+				3L, 1500L, 0L, 0L, (long)ap, 10L, 5L, SERVER_TIME + 600, SERVER_TIME + 3000,
+				// battles, wins, rest battles, rest wins, needed battles, needed wins, class type, next class, total wins, medals, rank
+				2L, 1L, 3L, 2L, 5L, 3L, 0L, 4L, 1L, 0L, 0L, 12L,
+				// locker room: object type, leader, members
+				0L, (long)LEADER, new object[] { (long)LEADER },
+			};
+		}
+
+		/// <summary>Logs in and waits for Home to settle; the PvP screens' prefabs are registered.</summary>
+		protected void OpenHome()
+		{
+			SaveAccount("login-9", 9);
+			Title title = OpenTitle();
+			RegisterPvpUI();
+			// The school's places (bundles of a 3D mesh and its texture): blank placeholders.
+			foreach (DyConst.ePlace place in System.Enum.GetValues(typeof(DyConst.ePlace)))
+			{
+				GameWorld.PutLoadedBundle(GameAssetManager.FileType.BG_School_Mesh, (int)place, Engine.NewPrefab("place_" + place));
+				GameWorld.PutLoadedBundle(GameAssetManager.FileType.BG_School_Tex, (int)place, new Texture2D(1, 1));
+			}
+			PutTalk(GameAssetManager.FileType.EventNormalTalk, 10000200, DyConst.ePlace.CLASS_ROOM);
+			title.GetComponent<TtlView>().OnClick_Start();
+			RunUntil(() => TransitionRoot.crnt != null && TransitionRoot.crnt.transitionName == UIAssetManager.Type.Home && TransitionRoot.IsFinishChangeTransition() && !DyScene.Instance.IsChangeGroup, 60f, "Home");
+		}
+
+		static void RegisterPvpUI()
+		{
+			// Home without the menus' footer (CommonMenu2 belongs to the menu screens: DyScene deletes it on the way to Home).
+			Prefab.overrides["TransitionRoot.m_additionalMenus"] = owner => null;
+			GameWorld.RegisterUI(UIAssetManager.Type.Home, typeof(HomeScene));
+			GameWorld.RegisterUI(UIAssetManager.Type.PvpRootMenu, typeof(LandeLor.Game.Dy.Pvp.RootMenu));
+			GameWorld.RegisterUI(UIAssetManager.Type.PvpLockerRoom, typeof(LandeLor.Game.Dy.Pvp.LockerRoom));
+			GameWorld.RegisterUI(UIAssetManager.Type.PvpPlayEvent, typeof(LandeLor.Game.Dy.Pvp.PlayEvent));
+			ScrollOf("MatchingView.m_uiScroll");
+			GameWorld.RegisterUI(UIAssetManager.Type.PvpMatching, typeof(LandeLor.Game.Dy.Pvp.Matching));
+			GameWorld.RegisterUI(UIAssetManager.Type.PvpBattle, typeof(LandeLor.Game.Dy.Pvp.Game));
+			GameWorld.RegisterUI(UIAssetManager.Type.PvpFormation, typeof(LandeLor.Game.Dy.Pvp.Formation));
+			GameWorld.RegisterUI(UIAssetManager.Type.PvpResult, typeof(LandeLor.Game.Dy.Pvp.Result));
+			GameWorld.RegisterUI(UIAssetManager.Type.PvpVs, typeof(LandeLor.Game.Dy.Pvp.VersusWindow));
+			// The formation screen: its switcher puts the PvP member select on it.
+			GameWorld.RegisterUI(UIAssetManager.Type.Formation, typeof(FormationSwitcher));
+		}
+
+		/// <summary>A view's list as its prefab holds it: an UnlimitedScroll on the content of a ScrollRect (no list items).</summary>
+		static void ScrollOf(string field)
+		{
+			Prefab.overrides[field] = owner =>
+			{
+				GameObject frame = new GameObject(field, typeof(RectTransform));
+				frame.transform.SetParent(owner, false);
+				UnityEngine.UI.ScrollRect rect = frame.AddComponent<UnityEngine.UI.ScrollRect>();
+				GameObject content = new GameObject("content", typeof(RectTransform));
+				content.transform.SetParent(frame.transform, false);
+				rect.content = (RectTransform)content.transform;
+				return content.AddComponent<UnlimitedScroll>();
+			};
+		}
+
+		/// <summary>Waits until the screen of the type is the current one and its entry is over.</summary>
+		protected T WaitScreen<T>(UIAssetManager.Type type, float seconds = 60f) where T : TransitionRoot
+		{
+			RunUntil(() => TransitionRoot.crnt != null && TransitionRoot.crnt.transitionName == type && TransitionRoot.IsFinishChangeTransition(), seconds, type.ToString());
+			return (T)TransitionRoot.crnt;
+		}
+
+		/// <summary>What the game logged, the actions it sent and the files it fetched.</summary>
+		protected override string LogText()
+		{
+			return "files: " + string.Join(",", m_files.requests) + "\n" + base.LogText();
+		}
+
+		/// <summary>Waits for the system popup to stand open, presses its button (0: left/only, 1: right) and waits until it closed.</summary>
+		protected PopupWindow Press(int button, string what = "a popup")
+		{
+			PopupWindow popup = GameManager.Instance.systemPopup;
+			FieldInfo update = typeof(PopupWindow).GetField("mUpdate", BindingFlags.Instance | BindingFlags.NonPublic);
+			RunUntil(() => popup.visible && update.GetValue(popup) != null && ((Delegate)update.GetValue(popup)).Method.Name == "Update_Stay", 30f, what);
+			typeof(PopupWindow).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(popup, new object[] { button });
+			RunUntil(() => !popup.visible, 30f, what + " to close");
+			return popup;
+		}
+
+		/// <summary>Waits until the client has sent the action and its reply is handled (a few frames on).</summary>
+		protected GameServer.Request WaitRequest(string action)
+		{
+			RunUntil(() => m_server.requests.Exists(r => r.action == action), 30f, action);
+			for (int i = 0; i < 10; i++)
+			{
+				Engine.Tick();
+			}
+			return m_server.requests.FindLast(r => r.action == action);
+		}
+
+		/// <summary>Opens the PvP lobby of the event, as the quest list's PvP entry does.</summary>
+		protected void OpenPvp()
+		{
+			DyScene.Instance.MenuTransition(UIAssetManager.Type.PvpRootMenu, true, EVENT);
+		}
+	}
+}

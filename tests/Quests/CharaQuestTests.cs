@@ -1,0 +1,66 @@
+using LandeLor.Game;
+using LandeLor.Game.Common;
+using LandeLor.Game.Dy;
+using LandeLor.Net;
+using Xunit;
+
+namespace LandeLor.Tests.Quests
+{
+	/// <summary>
+	/// Character quests: the girls with a quest chain (battle/getCharacterStage), a girl's areas (battle/getStage of her
+	/// chain) and the chosen area set for the sortie with her as the forced member.
+	/// </summary>
+	public class CharaQuestTests : QuestTest
+	{
+		public CharaQuestTests()
+		{
+			ServeQuests();
+			// Girl 3's chain (event 2003), open.
+			m_server.On("battle/getCharacterStage", r => new object[] { new object[] { new object[] { 3L, 2003L, "", 0L, 1L } } });
+			m_server.On("battle/getStage", r => new object[] { new object[] { Stage(1, Area(1, true), Area(2, false)) } });
+			ListOf<ChrQstSelectView, UnlimitedScroll>("m_scroll");
+			ListOf<ChrQstStageSelectView, UnlimitedScroll>("m_scroll");
+		}
+
+		ChrQstStageSelect OpenChain()
+		{
+			QuestSelect quests = OpenQuestSelect();
+			Call(quests.GetComponent<QstSelView>(), "OnClick_Quest", (int)DyConst.QuestType.Chara, 2);
+			ChrQstSelect girls = WaitScreen<ChrQstSelect>(UIAssetManager.Type.ChrQstSelect);
+			girls.OnClickButton(3);
+			return WaitScreen<ChrQstStageSelect>(UIAssetManager.Type.ChrQstStageSelect);
+		}
+
+		[Fact]
+		public void AGirlsQuestAreaGoesToTheFormationWithHer()
+		{
+			ChrQstStageSelect chain = OpenChain();
+			Assert.Equal(3, chain.CharaId);
+			Assert.Equal("C_01_001_N_2003", Sent("battle/getStage")[0].parameters[0]);
+
+			NetBattleGetStage.AreaData area = ((NetBattleGetStage)typeof(ChrQstStageSelect).GetField("m_net_battle_getStage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(chain)).retStageList[0].diffStageDic[DyConst.DifficultyType.Normal].areaList[1];
+			chain.OnClickStageSelectButton(area);
+			RunUntil(() => chain.nextTransition == UIAssetManager.Type.Formation || TransitionRoot.crnt.transitionName == UIAssetManager.Type.Formation, 30f, "the formation");
+
+			SortieData sortie = Database.Instance.school.sortieData;
+			Assert.Equal("C_01_001_N_2003_02", sortie.playAreaID.areaID);
+			Assert.Equal(-1, sortie.endEventID);
+		}
+
+		[Fact]
+		public void ALockedAreaStaysOnTheList()
+		{
+			ChrQstStageSelect chain = OpenChain();
+			NetBattleGetStage.AreaData locked = new NetBattleGetStage.AreaData { index = 3, isUnlocked = false };
+
+			chain.OnClickStageSelectButton(locked);
+			for (int i = 0; i < 30; i++)
+			{
+				UnityEngine.Engine.Tick();
+			}
+
+			Assert.Same(chain, TransitionRoot.crnt);
+			Assert.Equal(UIAssetManager.Type.UNDEFINED, chain.nextTransition);
+		}
+	}
+}
