@@ -1,52 +1,79 @@
 using System;
 using LandeLor.Game;
+using LandeLor.Game.Dy.EventPic;
+using LandeLor.Game.Dy.EventPic.Base;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
-using LandeLor.Tests.Social;
-using UnityEngine;
 using Xunit;
 
 namespace LandeLor.Tests.Events
 {
 	/// <summary>
-	/// Picture event 3001: the quest list's event entry (the event joined, then EvPic3001RootMenu) asks for the event's
-	/// stage (battle/getStage of the pick-up quest) and the items, loads the event's settings and message sheet, and
+	/// Picture events (EventPic30xx): the quest list's pick-up quest joins the event and opens its root menu, which asks
+	/// for the event's stage (battle/getStage of the pick-up quest), loads the event's settings and message sheet, and
 	/// lists the stage's normal areas.
 	/// </summary>
-	public class PicEventTests : ScreenTest
+	public class PicEventTests : EventTest
 	{
-		const int EVENT = 3001;
-
-		/// <summary>An area of battle/getStage: unlocked, no rewards.</summary>
-		static object[] Area(int index)
-		{
-			return new object[] { (long)index, 0L, 1L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, new object[0], new object[0], new object[0], new object[0], new object[0], 0L, 0L, 0L, 0L, 0L };
-		}
-
 		public PicEventTests()
 		{
-			PutSheet("pic_event_3001", "label\tpic");
-			ListOf<LandeLor.Game.Dy.EventPic3001.RootMenuView>("m_scroll");
-			m_server.On("battle/getStage", r => new object[] { new object[] { new object[] { 1L, new object[] { new object[] { "N", "", new object[] { Area(1), Area(2), Area(3) } } } } } });
+			m_server.On("battle/getStage", r => Stage(Area(1), Area(2), Area(3)));
 		}
 
 		[Fact]
-		public void RootMenuListsTheAreasOfTheEventStage()
+		public void Pic3001ListsTheAreasOfTheEventStage()
 		{
+			PutSheet("pic_event_3001", "label\tpic");
+			ListOf<LandeLor.Game.Dy.EventPic3001.RootMenuView>("m_scroll");
 			GameWorld.RegisterUI(UIAssetManager.Type.EvPic3001RootMenu, typeof(LandeLor.Game.Dy.EventPic3001.RootMenu));
-			OpenHome();
-			OpenEventSoundSetting sound = ScriptableObject.CreateInstance<OpenEventSoundSetting>();
-			sound.name = "OpenEventSoundSetting";
-			GameWorld.PutLoadedBundle(GameAssetManager.FileType.OpenEventSetting, EVENT, sound);
 
-			Database.Instance.school.joinOpenEventData.EventID = EVENT;
-			DyScene.Instance.MenuTransition(UIAssetManager.Type.EvPic3001RootMenu);
-			LandeLor.Game.Dy.EventPic3001.RootMenu menu = WaitScreen<LandeLor.Game.Dy.EventPic3001.RootMenu>(UIAssetManager.Type.EvPic3001RootMenu);
+			LandeLor.Game.Dy.EventPic3001.RootMenu menu = OpenEvent<LandeLor.Game.Dy.EventPic3001.RootMenu>(DyConst.QuestType.PickUp, 3001, UIAssetManager.Type.EvPic3001RootMenu);
 
-			GameServer.Request getStage = m_server.requests.Find(r => r.action == "battle/getStage");
-			Assert.Equal(Database.Instance.school.sortieData.playAreaID.stageID, getStage.parameters[0]);
-			Assert.Equal(EVENT, Database.Instance.school.sortieData.playAreaID.eventID);
+			Assert.Equal(Database.Instance.school.sortieData.playAreaID.stageID, Sent("battle/getStage")[0].parameters[0]);
+			Assert.Equal(3001, Database.Instance.school.sortieData.playAreaID.eventID);
 			Assert.Equal(3, Part<System.Collections.IList>(menu.GetComponent<LandeLor.Game.Dy.EventPic3001.RootMenuView>(), "m_areaDataList").Count);
+		}
+
+		/// <summary>
+		/// The later picture events share EventPic.Base: 3002 is opened by the quest list itself, 3003-3005 through the menu
+		/// their settings name (EventPicSetting.MainMenuAssetName). The root menu asks for the event's info (3005 only for the
+		/// events and the stage), lists the stage's areas and, where the active event opens once a count reaches zero, shows
+		/// the count in the message sheet's format.
+		/// </summary>
+		[Theory]
+		[InlineData(3002, typeof(LandeLor.Game.Dy.EventPic.P3002.RootMenu), typeof(LandeLor.Game.Dy.EventPic.P3002.RootMenuView), EventPicCommon.eActiveEventCond.UseEventItem)]
+		[InlineData(3003, typeof(LandeLor.Game.Dy.EventPic.P3003.RootMenu), typeof(LandeLor.Game.Dy.EventPic.P3003.RootMenuView), EventPicCommon.eActiveEventCond.AchieveZeroCond)]
+		[InlineData(3004, typeof(LandeLor.Game.Dy.EventPic.P3004.RootMenu), typeof(LandeLor.Game.Dy.EventPic.P3004.RootMenuView), EventPicCommon.eActiveEventCond.AchieveZeroCond)]
+		[InlineData(3005, typeof(LandeLor.Game.Dy.EventPic.P3005.RootMenu), typeof(LandeLor.Game.Dy.EventPic.P3005.RootMenuView), EventPicCommon.eActiveEventCond.None)]
+		public void PicRootMenuShowsTheEventInfo(int eventID, Type menuType, Type viewType, EventPicCommon.eActiveEventCond cond)
+		{
+			string sheet = "pic_event_" + eventID;
+			UIAssetManager.Type type = (UIAssetManager.Type)Enum.Parse(typeof(UIAssetManager.Type), "EvPic" + eventID + "RootMenu");
+			PutSheet(sheet, "info_active_event_value\tあと{0}回");
+			ListOf(viewType, "m_scroll");
+			m_server.On("event/getActiveEventInfo", r => new object[] { 7L, 2L });
+			EventPicSetting pic = Setting<EventPicSetting>(s =>
+			{
+				s.EventMainID = eventID;
+				s.ActiveEventCond = cond;
+				s.MessageSheetName = sheet;
+				s.MainMenuAssetName = type.ToString();
+				s.ActiveEventAssetName = "ActiveCleaning";
+			});
+			GameWorld.RegisterUI(type, menuType);
+
+			BaseRootMenu menu = OpenEvent<BaseRootMenu>(DyConst.QuestType.PickUp, eventID, type, pic);
+
+			string info = eventID == 3005 ? "" : "event/getActiveEventInfo,";
+			Assert.EndsWith("event/getEvent," + info + "battle/getStage" + (eventID == 3005 ? "" : ",user/getItemList,closet/getCharacterConditionList"), Actions());
+			Assert.Equal(Database.Instance.school.sortieData.playAreaID.stageID, Sent("battle/getStage")[0].parameters[0]);
+			Assert.Equal(3, menu.AreaDataList.Count);
+			Assert.Equal(cond, menu.ActiveEventCond);
+			if (cond == EventPicCommon.eActiveEventCond.AchieveZeroCond)
+			{
+				Assert.Equal(eventID, Convert.ToInt32(Sent("event/getActiveEventInfo")[0].parameters[0]));
+				Assert.Equal("あと2回", Part<UnityEngine.UI.Text>(menu.GetComponent(viewType), "m_txtCondition").text);
+			}
 		}
 	}
 }

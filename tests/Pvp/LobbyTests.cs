@@ -19,8 +19,6 @@ namespace LandeLor.Tests.Pvp
 		public void RootMenuLeadsByTheEntryState(PvpEntryState state, int playEventID, UIAssetManager.Type screen)
 		{
 			m_server.On("pvp/pvpAnteRoom", r => AnteRoom(state, playEventID));
-			OpenHome();
-
 			OpenPvp();
 			RunUntil(() => TransitionManager.Get(screen) != null, 60f, screen.ToString());
 

@@ -1,9 +1,7 @@
-using System.Collections.Generic;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Game.Dy.Pvp;
 using LandeLor.Net;
-using UnityEngine;
 using Xunit;
 
 namespace LandeLor.Tests.Pvp
@@ -17,11 +15,6 @@ namespace LandeLor.Tests.Pvp
 		LockerRoomView OpenLockerRoom(int ap)
 		{
 			m_server.On("pvp/pvpAnteRoom", r => AnteRoom(PvpEntryState.None, 0, ap));
-			OpenHome();
-			OpenEventSoundSetting sound = ScriptableObject.CreateInstance<OpenEventSoundSetting>();
-			sound.name = "OpenEventSoundSetting";
-			sound.SoundDefineList = new List<OpenEventSoundSetting.Data> { new OpenEventSoundSetting.Data { SettingName = "BGM_LockerRoom", SoundType = OpenEventSoundSetting.eSoundType.Bgm, BgmID = 1003 } };
-			GameWorld.PutLoadedBundle(GameAssetManager.FileType.OpenEventSetting, EVENT, sound);
 			OpenPvp();
 			return WaitScreen<LockerRoom>(UIAssetManager.Type.PvpLockerRoom).GetComponent<LockerRoomView>();
 		}

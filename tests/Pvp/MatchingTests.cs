@@ -23,14 +23,13 @@ namespace LandeLor.Tests.Pvp
 			// One player and one NPC: user id, NPC, name, title, formation, rate, strength, leader, members, class.
 			m_server.On("pvp/pvpMatching", r => new object[] { new object[]
 			{
-				new object[] { (long)RIVAL, 0L, "Rival", 0L, 3L, 1480L, 900L, 2L, new object[] { 2L }, 3L },
+				new object[] { (long)RIVAL, 0L, "Rival", 0L, 3L, 1480L, 900L, (long)RIVAL_LEADER, new object[] { (long)RIVAL_LEADER }, 3L },
 				new object[] { 7L, 1L, "Npc", 0L, 1L, 1000L, 500L, 3L, new object[] { 3L }, 1L },
 			} });
 		}
 
 		MatchingView OpenMatching()
 		{
-			OpenHome();
 			OpenPvp();
 			return WaitScreen<Matching>(UIAssetManager.Type.PvpMatching).GetComponent<MatchingView>();
 		}
@@ -38,7 +37,7 @@ namespace LandeLor.Tests.Pvp
 		[Fact]
 		public void PickingAnOpponentFetchesItsTeamAndLeadsToTheFormation()
 		{
-			m_server.On("pvp/pvpGetEntry", r => new object[] { new object[] { new object[] { (long)RIVAL, "Rival", 3L, 1480L, 3L, new object[] { Member(2, 1, true) } } } });
+			m_server.On("pvp/pvpGetEntry", r => new object[] { new object[] { new object[] { (long)RIVAL, "Rival", 3L, 1480L, 3L, new object[] { Member(RIVAL_LEADER, 1, true) } } } });
 			MatchingView view = OpenMatching();
 			GameServer.Request matching = m_server.requests.Find(r => r.action == "pvp/pvpMatching");
 
@@ -52,8 +51,8 @@ namespace LandeLor.Tests.Pvp
 			Assert.Equal(new long[] { RIVAL, 0 }, Array.ConvertAll((object[])((object[])entry[1])[0], Convert.ToInt64));
 			PvpPlayData playData = Database.Instance.pvp.playData;
 			Assert.Equal("Rival", playData.enemyStatus.nickName);
-			Assert.Equal(2, playData.enemyLeaderCharaID);
-			Assert.Equal(2, playData.enemyMemberList[0].characterId);
+			Assert.Equal(RIVAL_LEADER, playData.enemyLeaderCharaID);
+			Assert.Equal(RIVAL_LEADER, playData.enemyMemberList[0].characterId);
 		}
 
 		/// <summary>A member of a PvP team (pvp/pvpGetEntry): character, position, leader, level, HP, equipment and status.</summary>

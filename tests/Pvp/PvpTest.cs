@@ -4,6 +4,7 @@ using System.Reflection;
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
+using LandeLor.Game.Dy.Pvp;
 using LandeLor.Net;
 using LandeLor.Tests.Data;
 using LandeLor.Tests.Start;
@@ -12,17 +13,23 @@ using UnityEngine;
 namespace LandeLor.Tests.Pvp
 {
 	/// <summary>
-	/// Base of the PvP tests: an account with one girl logs in to Home (as in HomeGateTests), then the test opens the
-	/// PvP screens as the quest list does (DyScene.MenuTransition(PvpRootMenu, eventID)). The PvP screens' prefabs hold
-	/// the scripts of LandeLor.Game.Dy.Pvp (their classes are named otherwise than their UI types).
+	/// Base of the PvP tests: an account with one girl logs in to Home (HomeTest), then the test opens the PvP screens as
+	/// the quest list does (DyScene.MenuTransition(PvpRootMenu, eventID)). The PvP screens' prefabs hold the scripts of
+	/// LandeLor.Game.Dy.Pvp (their classes are named otherwise than their UI types).
 	/// </summary>
-	public abstract class PvpTest : StartTest
+	public abstract class PvpTest : HomeTest
 	{
 		/// <summary>The PvP event.</summary>
 		protected const int EVENT = 9001;
 
 		/// <summary>The account's girl (Character.Enum LGD), the locker room's leader.</summary>
 		protected const int LEADER = 1;
+
+		/// <summary>The rival's leader (Character.Enum YOI).</summary>
+		protected const int RIVAL_LEADER = 2;
+
+		/// <summary>The locker room's talk (a PvP normal talk in the classroom).</summary>
+		protected const int PVP_TALK = 10000200;
 
 		const int EVENT_SETTING = 2;
 		const int COSTUME = 11;
@@ -35,11 +42,11 @@ namespace LandeLor.Tests.Pvp
 
 		protected PvpTest()
 		{
-			// The master DB: a normal talk of the morning and the locker room's talk (PvP normal, any members).
+			// The master DB: Home's normal talk and the locker room's talk (PvP normal, any members).
 			DbFile db = new DbFile();
-			db.Pack(EVENT_SETTING).Int(10000100, 0, int.MaxValue, 0, (int)DyConst.eTime.MORNING, (int)DyConst.ePlace.CLASS_ROOM, 2, 0)
+			db.Pack(EVENT_SETTING).Int(NORMAL_TALK, 0, int.MaxValue, 0, (int)DyConst.eTime.MORNING, (int)DyConst.ePlace.CLASS_ROOM, 2, 0)
 				.String("").String("").String("学代").String("").String("").String("").Int(0, 0, 0)
-				.Int(10000200, 0, int.MaxValue, 0, (int)DyConst.eTime.MORNING, (int)DyConst.ePlace.CLASS_ROOM, 2, 0)
+				.Int(PVP_TALK, 0, int.MaxValue, 0, (int)DyConst.eTime.MORNING, (int)DyConst.ePlace.CLASS_ROOM, 2, 0)
 				.String("").String("").String("学代").String("分類_PvP通常").String("").String("").Int(1, 0, 0);
 			// The girl (no skill), her weapon (DbWeapon, as in MasterDbTests) and her costume (DbCostume: id, name, 10 ints up
 			// to the owner and the asset ids, accessory node, passive skill, 21 status values, 20 tastes, 9 more).
@@ -49,57 +56,18 @@ namespace LandeLor.Tests.Pvp
 			db.Pack(COSTUME).Int(DRESS).String("Uniform").Int(0, 0, 0, 50, 0, 0, 3, LEADER, 1, 1).Short(0).Int(0).Ints(21, 0).Ints(20, 0).Ints(9, 0);
 			m_files.Put("database/database_00000000", FileServer.Bundle(("database_00000000", db.ToBytes())));
 			PutSheet("pvp", "boss_battle_confirm\t{0}", "pvp_not_exist_rival\tno rival", "pvp_not_exist_rival_recover_kakunin\trecover?", "pvp_matching_reload_confirm\treload?", "pvp_entry_not_enough_ap\tno AP");
-			ServeAccount("Akari");
 			m_server.On("closet/getCharacterList", r => new object[] { new object[] { Girl(LEADER) } });
 			// She is away from school (no 3D model of her is loaded on the school's scenes).
 			m_server.On("closet/getCharacterConditionList", r => new object[] { new object[] { new object[] { (long)LEADER, (long)DyConst.Condition.Normal, 0L, (long)DyConst.AttendanceType.Absence, new object[0], 0L, 0L, 0L } }, new object[0] });
-			m_server.On("event/getEvent", r => new object[] { new object[0], new object[0], new object[0] });
-			m_server.On("school/getEvent", r => new object[] { 0L, "", 0L, 0L, 0L, new object[0] });
-			m_server.On("school/getSchoolStatus", r => new object[] { 1L, 0L, new object[0], new object[0], new object[0] });
-			m_server.On("bonus/loginBonusExist", r => new object[] { 0L, 0L, 0L, 3L, new object[0], new object[0] });
-			m_server.On("bonus/campaignLoginBonusExist", r => new object[] { new object[0] });
-			m_server.On("event/getEventList", r => new object[] { new object[0] });
-			m_server.On("mission/updateMission", r => new object[0]);
+			// The girls' 3D art is a placeholder (the player object of the Day scene's player manager).
+			Quests.GirlModels.UsePlayerObject();
+			// The PvP class icons (texture pack: a UV list only, the art is missing).
+			foreach (string size in new[] { "s", "m", "l" })
+			{
+				m_files.Put("texture/pvp_class_pack/0000_" + size, FileServer.Bundle(("pvp_class_uv", System.Text.Encoding.UTF8.GetBytes(BlankLayout.UVListText(new[] { "0000", "0001", "0002", "0003", "0004" })))));
+			}
 			// No entry prize waits in the PvP locker room.
 			m_server.On("pvp/pvpGetExtraPrize", r => new GameServer.Reply { returnCode = (long)NetConst.ReturnCode.PVP_REWARD_NOT_PRIZE });
-		}
-
-		/// <summary>An event script: DbEventScript records (action, parameter as int16 byte length + UTF-16LE).</summary>
-		protected static byte[] Script(params string[] actionParameter)
-		{
-			System.IO.MemoryStream ms = new System.IO.MemoryStream();
-			System.IO.BinaryWriter w = new System.IO.BinaryWriter(ms);
-			foreach (string s in actionParameter)
-			{
-				byte[] b = System.Text.Encoding.Unicode.GetBytes(s);
-				w.Write((short)b.Length);
-				w.Write(b);
-			}
-			return ms.ToArray();
-		}
-
-		/// <summary>
-		/// A talk's event bundle (its position prefab is not text, so the bundle is put as loaded): a script of one short
-		/// wait and the place's positions (one camera set).
-		/// </summary>
-		protected static void PutTalk(GameAssetManager.FileType type, int eventID, DyConst.ePlace place)
-		{
-			GameObject pos = Engine.NewPrefab("pos" + place);
-			GameObject camera = new GameObject("Camera");
-			camera.transform.SetParent(pos.transform, false);
-			new GameObject("camera_00").AddComponent<DyCameraSetting>().transform.SetParent(camera.transform, false);
-			new GameObject("Point").transform.SetParent(pos.transform, false);
-			List<UnityEngine.Object> assets = new List<UnityEngine.Object>(Bundle(("script", Script("WaitSecond", "0"))).LoadAllAssets());
-			assets.Add(pos);
-			GameWorld.PutLoadedBundle(type, eventID, assets.ToArray());
-		}
-
-		/// <summary>A loaded bundle of text assets (as the file server serves it, decrypted).</summary>
-		protected static AssetBundle Bundle(params (string name, byte[] bytes)[] assets)
-		{
-			byte[] bytes = FileServer.Bundle(assets);
-			LandeLor.Game.Common.DataObfuscation.EasyDecrypt(ref bytes);
-			return AssetBundle.LoadFromMemory(bytes);
 		}
 
 		/// <summary>A girl of the closet list (closet/getCharacterList element): level 10, the weapon and the costume, no skills.</summary>
@@ -123,28 +91,44 @@ namespace LandeLor.Tests.Pvp
 			};
 		}
 
-		/// <summary>Logs in and waits for Home to settle; the PvP screens' prefabs are registered.</summary>
-		protected void OpenHome()
+		/// <summary>Logs in to Home, then opens the PvP lobby of the event as the quest list's PvP entry does.</summary>
+		protected void OpenPvp()
 		{
-			SaveAccount("login-9", 9);
-			Title title = OpenTitle();
+			OpenHome();
 			RegisterPvpUI();
-			// The school's places (bundles of a 3D mesh and its texture): blank placeholders.
-			foreach (DyConst.ePlace place in System.Enum.GetValues(typeof(DyConst.ePlace)))
+			GameWorld.PutNormalTalk(PVP_TALK, DyConst.ePlace.CLASS_ROOM);
+			PutGirls(LEADER, RIVAL_LEADER);
+			// The event's settings bundle: its sounds (the locker room's BGM).
+			OpenEventSoundSetting sound = ScriptableObject.CreateInstance<OpenEventSoundSetting>();
+			sound.name = "OpenEventSoundSetting";
+			sound.SoundDefineList = new List<OpenEventSoundSetting.Data> { new OpenEventSoundSetting.Data { SettingName = "BGM_LockerRoom", SoundType = OpenEventSoundSetting.eSoundType.Bgm, BgmID = 1003 } };
+			GameWorld.PutLoadedBundle(GameAssetManager.FileType.OpenEventSetting, EVENT, sound);
+			// The versus window's setting (bundle menu_setting pvp_versus): where the two leaders stand, a short show.
+			VersusSetting versus = ScriptableObject.CreateInstance<VersusSetting>();
+			versus.name = "VersusSetting";
+			versus.waitTime = 0.5f;
+			versus.charaTransList.AddRange(new[] { new TransformInfo(), new TransformInfo() });
+			versus.cameraTransList.AddRange(new[] { new TransformInfo(), new TransformInfo() });
+			GameWorld.PutLoadedBundle(GameAssetManager.FileType.MenuSetting, MenuSettingAssetLabel.VersusMenu, versus);
+			DyScene.Instance.MenuTransition(UIAssetManager.Type.PvpRootMenu, true, EVENT);
+		}
+
+		/// <summary>
+		/// The girls' placeholder art with the body animations the PvP screens show them with (formation 10, versus and
+		/// result 11), and the weapon's (type 0, level 1).
+		/// </summary>
+		static void PutGirls(params int[] girls)
+		{
+			foreach (int girl in girls)
 			{
-				GameWorld.PutLoadedBundle(GameAssetManager.FileType.BG_School_Mesh, (int)place, Engine.NewPrefab("place_" + place));
-				GameWorld.PutLoadedBundle(GameAssetManager.FileType.BG_School_Tex, (int)place, new Texture2D(1, 1));
+				Quests.GirlModels.Put(girl, 10);
+				Quests.GirlModels.Put(girl, 11);
 			}
-			PutTalk(GameAssetManager.FileType.EventNormalTalk, 10000200, DyConst.ePlace.CLASS_ROOM);
-			title.GetComponent<TtlView>().OnClick_Start();
-			RunUntil(() => TransitionRoot.crnt != null && TransitionRoot.crnt.transitionName == UIAssetManager.Type.Home && TransitionRoot.IsFinishChangeTransition() && !DyScene.Instance.IsChangeGroup, 60f, "Home");
+			GameWorld.PutLoadedBundle(GameAssetManager.FileType.Weapon, 0, 0, Engine.NewPrefab("weapon"));
 		}
 
 		static void RegisterPvpUI()
 		{
-			// Home without the menus' footer (CommonMenu2 belongs to the menu screens: DyScene deletes it on the way to Home).
-			Prefab.overrides["TransitionRoot.m_additionalMenus"] = owner => null;
-			GameWorld.RegisterUI(UIAssetManager.Type.Home, typeof(HomeScene));
 			GameWorld.RegisterUI(UIAssetManager.Type.PvpRootMenu, typeof(LandeLor.Game.Dy.Pvp.RootMenu));
 			GameWorld.RegisterUI(UIAssetManager.Type.PvpLockerRoom, typeof(LandeLor.Game.Dy.Pvp.LockerRoom));
 			GameWorld.RegisterUI(UIAssetManager.Type.PvpPlayEvent, typeof(LandeLor.Game.Dy.Pvp.PlayEvent));
@@ -168,6 +152,7 @@ namespace LandeLor.Tests.Pvp
 				UnityEngine.UI.ScrollRect rect = frame.AddComponent<UnityEngine.UI.ScrollRect>();
 				GameObject content = new GameObject("content", typeof(RectTransform));
 				content.transform.SetParent(frame.transform, false);
+				content.AddComponent<UnityEngine.UI.LayoutElement>();
 				rect.content = (RectTransform)content.transform;
 				return content.AddComponent<UnlimitedScroll>();
 			};
@@ -206,12 +191,6 @@ namespace LandeLor.Tests.Pvp
 				Engine.Tick();
 			}
 			return m_server.requests.FindLast(r => r.action == action);
-		}
-
-		/// <summary>Opens the PvP lobby of the event, as the quest list's PvP entry does.</summary>
-		protected void OpenPvp()
-		{
-			DyScene.Instance.MenuTransition(UIAssetManager.Type.PvpRootMenu, true, EVENT);
 		}
 	}
 }

@@ -11,28 +11,14 @@ using UnityEngine.UI;
 namespace LandeLor.Tests.Quests
 {
 	/// <summary>
-	/// Base of the quest, battle and shop screen tests: an account that logs in to Home (a morning normal talk, no
-	/// salary, no login bonus), then the screen under test opened as the user opens it.
+	/// Base of the quest, battle and shop screen tests: an account that logs in to Home (HomeTest), then the screen
+	/// under test opened as the user opens it, with the parts its prefab holds.
 	/// </summary>
-	public abstract class QuestTest : StartTest
+	public abstract class QuestTest : HomeTest
 	{
-		/// <summary>The master DB pack of the school event settings (DbLoader's PACK_ID.EVENT_SETTING).</summary>
-		const int EVENT_SETTING = 2;
-
 		protected QuestTest()
 		{
-			DbFile db = new DbFile();
-			db.Pack(EVENT_SETTING).Int(10000100, 0, int.MaxValue, 0, (int)DyConst.eTime.MORNING, (int)DyConst.ePlace.CLASS_ROOM, 2, 0)
-				.String("").String("").String("学代").String("").String("").String("").Int(0, 0, 0);
-			m_files.Put("database/database_00000000", FileServer.Bundle(("database_00000000", db.ToBytes())));
-			ServeAccount("Akari");
-			m_server.On("event/getEvent", r => new object[] { new object[0], new object[0], new object[0] });
-			m_server.On("school/getEvent", r => new object[] { 0L, "", 0L, 0L, 0L, new object[0] });
-			m_server.On("school/getSchoolStatus", r => new object[] { 1L, 0L, new object[0], new object[0], new object[0] });
-			m_server.On("bonus/loginBonusExist", r => new object[] { 0L, 0L, 0L, 3L, new object[0], new object[0] });
-			m_server.On("bonus/campaignLoginBonusExist", r => new object[] { new object[0] });
-			m_server.On("event/getEventList", r => new object[] { new object[0] });
-			m_server.On("mission/updateMission", r => new object[0]);
+			GirlModels.UsePlayerObject();
 		}
 
 		/// <summary>The quest list: one normal story chapter and one character quest chapter; no event quests.</summary>
@@ -45,6 +31,78 @@ namespace LandeLor.Tests.Quests
 			} });
 			m_server.On("event/getEventQuest", r => new object[] { new object[0], new object[0] });
 			ListOf<QstSelView>("m_scroll");
+		}
+
+		/// <summary>
+		/// The account's girls (ids, level 10, no equipment, no skills), all present and well, in team 1 (the first girl
+		/// leads at the centre): closet/getCharacterList, closet/getCharacterConditionList, formation/getTeamList.
+		/// </summary>
+		protected void ServeGirls(params long[] ids)
+		{
+			m_server.On("closet/getCharacterList", r => Array.ConvertAll(new object[] { 0 }, x => (object)Array.ConvertAll(ids, id => (object)new object[]
+			{
+				id, 10L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, new object[0], 0L, 0L, 0L, 0L,
+			})));
+			m_server.On("closet/getCharacterConditionList", r => new object[] { Array.ConvertAll(ids, id => (object)new object[]
+			{
+				id, (long)DyConst.Condition.Normal, 0L, (long)DyConst.AttendanceType.Career, new object[0], 0L, 0L, 0L,
+			}), new object[0] });
+			long[] team = { -1, -1, -1, -1, -1 };
+			for (int i = 0; i < ids.Length && i < 5; i++)
+			{
+				team[(2 + i) % 5] = ids[i];
+			}
+			m_server.On("formation/getTeamList", r => new object[] { new object[]
+			{
+				new object[] { 1L, 2L, team[0], team[1], team[2], team[3], team[4], "team", 0L, 0L, 0L, 0L, 0L, 0L, 0L },
+			}, new object[0], new object[0] });
+		}
+
+		/// <summary>The story's first world, stage 1 with two areas (the first cleared), for the way to the formation.</summary>
+		protected void ServeStory()
+		{
+			ServeQuests();
+			ScrollSupportOf<StgSelView>("m_stageListSp");
+			m_server.On("battle/getWorld", r => new object[] { 0L, new object[] { new object[] { 1L, 1L } } });
+			m_server.On("battle/getStage", r => new object[] { new object[] { Stage(1, Area(1, true, 5001), Area(2, false)) } });
+		}
+
+		/// <summary>
+		/// Logs in and goes to the formation of the story's area 2 (quest select, world 1, stage 1, area 2) with the girls
+		/// (they join after the login, whose first load would fetch their art).
+		/// </summary>
+		protected Formation OpenFormation(params long[] girls)
+		{
+			QuestSelect quests = OpenQuestSelect();
+			ServeGirls(girls);
+			if (CharacterLoader.Instance == null)
+			{
+				// The loader of the girls' models, resident beside the game's managers.
+				GameManager.Instance.gameObject.AddComponent<CharacterLoader>();
+			}
+			foreach (long girl in girls)
+			{
+				// The formation shows the team's girls (menu body animation 12).
+				GirlModels.Put((int)girl, 12);
+			}
+			ListsOf<FrmView>();
+			ListsOf<FrmPrtnrSelView>();
+			Prefab.overrides["FrmView.m_attachTeam"] = owner => InScrollRect(owner, "attach_team");
+			Prefab.overrides["FrmTeamListItem.m_charaItemList"] = owner => Prefab.List<FrmTeamCharaListItem>(owner, "chara", 5);
+			RegisterUIPrefab(UIAssetManager.Type.DragDropBox, typeof(DragDropBox));
+			RegisterUIPrefab(UIAssetManager.Type.FrmTeamGroupItem, typeof(FrmTeamListItem));
+			RegisterUIPrefab(UIAssetManager.Type.MenuModelCamera, typeof(Camera), false);
+			// The formation's prefab holds the switcher, which adds the quest formation (or PvP's member select) at its start.
+			GameWorld.RegisterUI(UIAssetManager.Type.Formation, typeof(FormationSwitcher));
+			AddToPrefab(UIAssetManager.Type.Formation, typeof(FrmView), typeof(FrmPrtnrSelView));
+			Call(quests.GetComponent<QstSelView>(), "OnClick_Quest", (int)DyConst.QuestType.Normal, 1);
+			StgSelView view = WaitScreen<StageSelect>(UIAssetManager.Type.StageSelect).GetComponent<StgSelView>();
+			view.OnClick_World(1);
+			RunUntil(() => view.currentMode == StgSelConst.Mode.StageSelect && !view.isRebuilding && !view.isPlayTransition, 30f, "the stages");
+			view.OnClick_Stage(1);
+			RunUntil(() => !view.isOpenOrCloseArea, 30f, "the areas");
+			view.OnClick_Area(2);
+			return WaitScreen<FormationSwitcher>(UIAssetManager.Type.Formation).GetComponent<Formation>();
 		}
 
 		/// <summary>Logs in and opens the quest select as Home's START does.</summary>
@@ -84,7 +142,12 @@ namespace LandeLor.Tests.Quests
 		/// <summary>The view's list as its prefab holds it, with a scroll of the type (UnlimitedScroll or UnuniformUnlimitedScroll).</summary>
 		protected static void ListOf<TView, TScroll>(string field, params (int id, UIAssetManager.Type asset)[] items) where TView : Component where TScroll : Component
 		{
-			Prefab.overrides[typeof(TView).Name + "." + field] = owner =>
+			ListOf<TView, TScroll>(field, typeof(TView), items);
+		}
+
+		static void ListOf<TView, TScroll>(string field, Type declaring, params (int id, UIAssetManager.Type asset)[] items) where TView : Component where TScroll : Component
+		{
+			Prefab.overrides[declaring.Name + "." + field] = owner =>
 			{
 				GameObject frame = new GameObject(field, typeof(RectTransform));
 				frame.transform.SetParent(owner, false);
@@ -100,20 +163,55 @@ namespace LandeLor.Tests.Quests
 				{
 					bases.Add(new ScrollItemData { id = item.id, assetID = item.asset, itemNum = 4 });
 				}
-				if (typeof(TView).GetMethod("OnUpdateItem", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null)
+				if (declaring.GetMethod("OnUpdateItem", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null)
 				{
 					object onUpdate = typeof(TScroll).GetField("onUpdateItem").GetValue(scroll);
 					typeof(UnityEngine.Events.UnityEventBase).GetMethod("AddPersistentCall", BindingFlags.Instance | BindingFlags.NonPublic)
-						.Invoke(onUpdate, new object[] { owner.GetComponent<TView>(), "OnUpdateItem" });
+						.Invoke(onUpdate, new object[] { owner.GetComponent(declaring), "OnUpdateItem" });
 				}
 				return scroll;
 			};
 		}
 
-		/// <summary>A list area of the view as its prefab holds it: a LayoutUGUIScrollSupport on a ScrollRect with its content.</summary>
-		protected static void ScrollSupportOf<TView>(string field) where TView : Component
+		/// <summary>A RectTransform on the content of a ScrollRect (a frame the layout scrolls), under the owner.</summary>
+		protected static RectTransform InScrollRect(Transform owner, string name)
 		{
-			Prefab.overrides[typeof(TView).Name + "." + field] = owner =>
+			GameObject frame = new GameObject(name + "_scroll", typeof(RectTransform));
+			frame.transform.SetParent(owner, false);
+			ScrollRect rect = frame.AddComponent<ScrollRect>();
+			GameObject content = new GameObject(name, typeof(RectTransform));
+			content.transform.SetParent(frame.transform, false);
+			rect.content = (RectTransform)content.transform;
+			return rect.content;
+		}
+
+		/// <summary>Every list of the view (its serialized scroll fields) as its prefab holds it, with no item prefabs.</summary>
+		protected static void ListsOf<TView>() where TView : Component
+		{
+			for (Type t = typeof(TView); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (f.FieldType == typeof(UnlimitedScroll))
+					{
+						ListOf<TView, UnlimitedScroll>(f.Name, t);
+					}
+					else if (f.FieldType == typeof(UnuniformUnlimitedScroll))
+					{
+						ListOf<TView, UnuniformUnlimitedScroll>(f.Name, t);
+					}
+					else if (f.FieldType == typeof(LanbeTix.Gfx.LayoutUGUIScrollSupport))
+					{
+						ScrollSupportOf<TView>(f.Name, t);
+					}
+				}
+			}
+		}
+
+		/// <summary>A list area of the view as its prefab holds it: a LayoutUGUIScrollSupport on a ScrollRect with its content.</summary>
+		protected static void ScrollSupportOf<TView>(string field, Type declaring = null) where TView : Component
+		{
+			Prefab.overrides[(declaring ?? typeof(TView)).Name + "." + field] = owner =>
 			{
 				GameObject frame = new GameObject(field, typeof(RectTransform));
 				frame.transform.SetParent(owner, false);
@@ -123,6 +221,43 @@ namespace LandeLor.Tests.Quests
 				rect.content = (RectTransform)content.transform;
 				return frame.AddComponent<LanbeTix.Gfx.LayoutUGUIScrollSupport>();
 			};
+		}
+
+		/// <summary>
+		/// Adds the views a screen's prefab holds beside its script (those the script takes with GetComponent) to the
+		/// registered prefab, wired, and gives its layout the views they ask for. Call after the app has started.
+		/// </summary>
+		protected static void AddToPrefab(UIAssetManager.Type type, params Type[] views)
+		{
+			GameObject prefab = Resources.Load<GameObject>(UIAssetManager.GetPrefabPath(type));
+			foreach (Type view in views)
+			{
+				if (prefab.GetComponent(view) == null)
+				{
+					Prefab.Wire(prefab.AddComponent(view), 6);
+				}
+			}
+			BlankLayout.Fill(prefab.GetComponent<LanbeTix.Gfx.LayoutUGUIRuntime>());
+		}
+
+		/// <summary>
+		/// Makes a UI prefab of a plain uGUI script (a RectTransform with the script, wired) loadable by UIAssetManager,
+		/// or of a layout script under its type (GameWorld.RegisterUI). Call after the app has started.
+		/// </summary>
+		protected static void RegisterUIPrefab(UIAssetManager.Type type, Type script, bool ui = true)
+		{
+			if (typeof(LanbeTix.Gfx.ILayoutUGUIPaste).IsAssignableFrom(script))
+			{
+				GameWorld.RegisterUI(type, script);
+				return;
+			}
+			GameObject go = Engine.NewPrefab(type.ToString());
+			if (ui)
+			{
+				go.AddComponent<RectTransform>();
+			}
+			Prefab.Wire(go.AddComponent(script), 6);
+			Resources.Register(UIAssetManager.GetPrefabPath(type), go);
 		}
 
 		/// <summary>Calls a private method of the object (a view's callback that its pressed button or item calls).</summary>
@@ -142,16 +277,6 @@ namespace LandeLor.Tests.Quests
 			return popup;
 		}
 
-		/// <summary>Logs in and waits until Home has come in.</summary>
-		protected void OpenHome()
-		{
-			SaveAccount("login-9", 9);
-			Title title = OpenTitle();
-			title.GetComponent<TtlView>().OnClick_Start();
-			RunUntil(() => TransitionRoot.crnt != null && TransitionRoot.crnt.transitionName == UIAssetManager.Type.Home
-				&& TransitionRoot.IsFinishChangeTransition(), 30f, "Home");
-		}
-
 		/// <summary>Waits until the screen is the current one and its entry has finished.</summary>
 		protected T WaitScreen<T>(UIAssetManager.Type type) where T : TransitionRoot
 		{
@@ -163,7 +288,9 @@ namespace LandeLor.Tests.Quests
 		/// <summary>What the game logged, and where its coroutines wait (the innermost routine of each, with its state).</summary>
 		protected override string LogText()
 		{
-			return base.LogText() + "\ncoroutines:\n" + Coroutines();
+			GameAssetManager gam = GameAssetManager.Instance;
+			string assets = gam != null ? "\nasset loading: " + gam.isLoading + " " + GameAssetManager.assetPath : "";
+			return base.LogText() + assets + "\ncoroutines:\n" + Coroutines();
 		}
 
 		static string Coroutines()

@@ -1,6 +1,9 @@
+using LanbeTix;
+using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Net;
+using UnityEngine;
 using Xunit;
 
 namespace LandeLor.Tests.Start
@@ -25,6 +28,35 @@ namespace LandeLor.Tests.Start
 			Assert.Equal(NORMAL_TALK, DyScene.Instance.SelectGroupState.EventID);
 			// Home opens with its footer menu (the CommonMenu of type None).
 			Assert.Equal(UIAssetManager.Type.None, DyScene.Instance.CommonMenu.transitionName);
+			AssertNoErrors();
+		}
+
+		/// <summary>
+		/// Back from the battle (the shooter scene marks IsFromQuest): the Day scene loads its data, asks user/status and
+		/// goes through the gate to Home, without the title.
+		/// </summary>
+		[Fact]
+		public void ReturnFromTheBattleGoesThroughTheGateToHome()
+		{
+			Engine.RegisterScene("Shooter", () =>
+			{
+				GameWorld.Start();
+				GameWorld.PutMenuSettings();
+			});
+			Engine.RegisterScene("Day", () => GameWorld.BuildDay());
+			Engine.LoadScene("Shooter");
+			Singleton<DbLoader>.Instance.BeginDownload();
+			RunUntil(() => Singleton<DbLoader>.Instance.IsLoaded, 30f, "the master DB");
+			GameWorld.PutPlace(DyConst.ePlace.CLASS_ROOM);
+			GameWorld.PutNormalTalk(NORMAL_TALK, DyConst.ePlace.CLASS_ROOM);
+			Database.Instance.school.IsFromQuest = true;
+
+			Engine.LoadScene("Day");
+			RunUntil(() => TransitionRoot.crnt != null && TransitionRoot.crnt.transitionName == UIAssetManager.Type.Home && TransitionRoot.IsFinishChangeTransition(), 30f, "Home");
+
+			Assert.Equal("user/status," + GROUP_CALLS + "," + BONUS_CALLS + ",event/getEventList,mission/updateMission", Actions());
+			Assert.False(Database.Instance.school.IsFromQuest);
+			Assert.True(GameManager.Instance.resumeTimeoutWatcher.IsValid);
 			AssertNoErrors();
 		}
 

@@ -39,6 +39,7 @@ namespace LandeLor.Tests
 			Prefab.overrides["CommonMenu.m_fader"] = owner => Part<UGUIFaderRawImageEx>(owner, "fader", typeof(LanbeTix.Gfx.RawImageEx));
 			Prefab.overrides["CommonMenuGroupButton.m_baseImage"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "base", 3).ToArray();
 			Prefab.overrides["CommonMenuGroupButton.m_charaImage"] = owner => Prefab.List<LoadImageIcon>(owner, "chara", DyGroupSetting.GroupState.MEMBER_MAX).ToArray();
+			Prefab.overrides["TrmsLstView.m_btnList"] = owner => Numbered(Prefab.List<TrmsLstViewBtnParts>(owner, "btn", 7), "m_Index");
 			// Home opens its footer menu with it: the CommonMenu prefab of type None (the menus' footer is CommonMenu2).
 			Prefab.overrides["TransitionRoot.m_additionalMenus"] = owner => owner.GetComponent<HomeScene>() != null ? new List<UIAssetManager.Type> { UIAssetManager.Type.None } : null;
 			RegisterAllUI();
@@ -181,12 +182,18 @@ namespace LandeLor.Tests
 		/// </summary>
 		public static void PutNormalTalk(int eventID, DyConst.ePlace place)
 		{
-			UnityEngine.Object[] texts = TextAssets(("script", Script("WaitSecond", "3600")), ("message", new byte[0]));
+			PutEvent(GameAssetManager.FileType.EventNormalTalk, eventID, place, "WaitSecond", "3600");
+		}
+
+		/// <summary>An event bundle of the file type (event/folder/ID_ch0000) with the script's actions, as PutNormalTalk.</summary>
+		public static void PutEvent(GameAssetManager.FileType type, int eventID, DyConst.ePlace place, params string[] script)
+		{
+			UnityEngine.Object[] texts = TextAssets(("script", Script(script)), ("message", new byte[0]));
 			GameObject pos = Engine.NewPrefab("pos" + place);
 			Transform camera = Part<Transform>(pos.transform, "Camera");
 			Part<DyCameraSetting>(camera, "camera_00");
 			Part<Transform>(pos.transform, "Point");
-			PutLoadedBundle(GameAssetManager.FileType.EventNormalTalk, eventID, 0, texts[0], texts[1], pos);
+			PutLoadedBundle(type, eventID, 0, texts[0], texts[1], pos);
 		}
 
 		/// <summary>An event script: each action name and parameter as an int16 byte length and UTF-16 text.</summary>
@@ -216,6 +223,17 @@ namespace LandeLor.Tests
 			}
 			setting.placeName = new List<string>(places);
 			PutLoadedBundle(GameAssetManager.FileType.MenuSetting, (int)DyConst.eMenuAssetBundleIndex.bg_school, setting);
+		}
+
+		/// <summary>Numbers the parts 1, 2, ... in the serialized int field (a button's index in its list).</summary>
+		static List<T> Numbered<T>(List<T> parts, string field) where T : Component
+		{
+			FieldInfo f = typeof(T).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+			for (int i = 0; i < parts.Count; i++)
+			{
+				f.SetValue(parts[i], i + 1);
+			}
+			return parts;
 		}
 
 		/// <summary>Count placeholder children of the owner (the parts of a 3D model).</summary>
@@ -370,7 +388,7 @@ namespace LandeLor.Tests
 				return typeof(FlowerMenuPanel);
 			}
 			string name = type.ToString();
-			Type found = UIClass(name);
+			Type found = name.StartsWith("Background") ? typeof(MenuBGAnimIn) : UIClass(name);
 			if (found == null && (name.EndsWith("S") || name.EndsWith("L")))
 			{
 				// Small and large variants of one list item (CmnCharaListItemS / L).

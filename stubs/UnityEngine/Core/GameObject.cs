@@ -378,6 +378,7 @@ namespace UnityEngine
 				child.gameObject.DestroyNow();
 			}
 			bool wasActive = activeInHierarchy;
+			// OnDisable / OnDestroy run while the object and its components are still alive, as in Unity.
 			foreach (Component c in m_components.ToArray())
 			{
 				MonoBehaviour mb = c as MonoBehaviour;
@@ -385,6 +386,9 @@ namespace UnityEngine
 				{
 					mb.OnDestroying(wasActive);
 				}
+			}
+			foreach (Component c in m_components.ToArray())
+			{
 				c.m_destroyed = true;
 			}
 			if (m_transform.m_parent != null)

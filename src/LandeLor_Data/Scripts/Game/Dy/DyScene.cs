@@ -528,7 +528,7 @@ namespace LandeLor.Game.Dy
             StartCoroutine(CoroutineStartTransition(true, isUpdatePhase));
 		}
 
-		public void MenuTransition( UIAssetManager.Type dest, bool isDestroy = true, object[] args = null )
+		public void MenuTransition( UIAssetManager.Type dest, bool isDestroy = false, object[] args = null )
 		{
 			if( dest == UIAssetManager.Type.Home ) {
 				SingletonBehaviour< MenuTouchManager >.Instance.SetEnableApply( 1, false );

@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using LandeLor.Game;
+using LandeLor.Game.Common;
+using LandeLor.Game.Dy;
+using LandeLor.Tests.Social;
+using UnityEngine;
+
+namespace LandeLor.Tests.Events
+{
+	/// <summary>
+	/// Base of the event screen tests: the account logs in to Home, opens the quest list (Home's START) and touches an
+	/// event's quest, which joins the event (joinOpenEventData) and opens the event's root menu. Each event has a settings
+	/// bundle (open_event_setting/id_NNNN: its sound setting, and for picture events its EventPicSetting) that a test puts
+	/// in place as if downloaded, and a message sheet served by the file server.
+	/// </summary>
+	public abstract class EventTest : ScreenTest
+	{
+		protected EventTest()
+		{
+			m_server.On("battle/getQuest", r => new object[] { new object[0] });
+			m_server.On("event/getEventQuest", r => new object[] { new object[0], new object[0] });
+			ListOf<QstSelView>("m_scroll");
+		}
+
+		/// <summary>
+		/// The event's settings bundle as if downloaded: a sound setting with no sounds (OpenEventSoundSetting) and the
+		/// other setting objects given (each named as the code asks for it). Call after the app started.
+		/// </summary>
+		protected static void PutSettings(int eventID, params ScriptableObject[] others)
+		{
+			OpenEventSoundSetting sound = ScriptableObject.CreateInstance<OpenEventSoundSetting>();
+			sound.name = "OpenEventSoundSetting";
+			sound.SoundDefineList = new List<OpenEventSoundSetting.Data>();
+			List<UnityEngine.Object> assets = new List<UnityEngine.Object> { sound };
+			assets.AddRange(others);
+			GameWorld.PutLoadedBundle(GameAssetManager.FileType.OpenEventSetting, eventID, assets.ToArray());
+		}
+
+		/// <summary>A setting object of the bundle, named as its class.</summary>
+		protected static T Setting<T>(Action<T> set = null) where T : ScriptableObject
+		{
+			T setting = ScriptableObject.CreateInstance<T>();
+			setting.name = typeof(T).Name;
+			set?.Invoke(setting);
+			return setting;
+		}
+
+		/// <summary>
+		/// Logs in, opens the quest list and touches the event's quest (its list item calls the view's quest callback);
+		/// waits until the screen of the type is in. The settings bundle is put in place first (see PutSettings).
+		/// </summary>
+		protected T OpenEvent<T>(DyConst.QuestType questType, int eventID, UIAssetManager.Type type, params ScriptableObject[] settings) where T : TransitionRoot
+		{
+			OpenHome();
+			PutSettings(eventID, settings);
+			DyScene.Instance.MenuTransition(UIAssetManager.Type.QuestSelect);
+			QuestSelect quests = WaitScreen<QuestSelect>(UIAssetManager.Type.QuestSelect);
+			quests.GetComponent<QstSelView>().touchQuest(((int)questType), eventID);
+			return WaitScreen<T>(type);
+		}
+
+		/// <summary>The view's list as its prefab holds it (ScreenTest.ListOf), for a view class known at run time.</summary>
+		protected static void ListOf(Type view, string field)
+		{
+			typeof(ScreenTest).GetMethod("ListOf", BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(view).Invoke(null, new object[] { field });
+		}
+
+		/// <summary>An area of battle/getStage: index, not cleared, unlocked, no rank or score, no cut scenes, no rewards.</summary>
+		protected static object[] Area(int index)
+		{
+			return new object[] { (long)index, 0L, 1L, 0L, 0L, 0L, 0L, 0L, 0L, -1L, -1L, new object[0], new object[0], new object[0], new object[0], new object[0], 0L, 1L, 0L, 1L, 0L };
+		}
+
+		/// <summary>The reply of battle/getStage: stage 1 with the areas on the normal difficulty.</summary>
+		protected static object[] Stage(params object[] areas)
+		{
+			return new object[] { new object[] { new object[] { 1L, new object[] { new object[] { "N", "", areas } } } } };
+		}
+
+		/// <summary>The requests of the action, in order.</summary>
+		protected List<GameServer.Request> Sent(string action)
+		{
+			return m_server.requests.FindAll(r => r.action == action);
+		}
+
+		/// <summary>What the game logged, and where its coroutines wait (the routines of each, innermost last, with their states).</summary>
+		protected override string LogText()
+		{
+			const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+			System.Text.StringBuilder sb = new System.Text.StringBuilder(base.LogText());
+			sb.Append("\nasset: ").Append(GameAssetManager.assetPath).Append("\ncoroutines:\n");
+			foreach (MonoBehaviour mb in (System.Collections.IEnumerable)typeof(Engine).GetField("s_behaviours", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
+			{
+				foreach (object co in (System.Collections.IEnumerable)typeof(MonoBehaviour).GetField("m_coroutines", flags).GetValue(mb))
+				{
+					List<string> frames = new List<string>();
+					foreach (object e in (System.Collections.IEnumerable)co.GetType().GetField("m_stack", flags).GetValue(co))
+					{
+						FieldInfo state = e.GetType().GetField("<>1__state", flags);
+						frames.Insert(0, e.GetType().Name + (state != null ? "@" + state.GetValue(e) : ""));
+					}
+					sb.Append("  ").Append(mb.GetType().FullName).Append(": ").Append(string.Join(" > ", frames)).Append('\n');
+				}
+			}
+			return sb.ToString();
+		}
+	}
+}
