@@ -22,16 +22,19 @@ namespace LandeLor.Tests.Events
 			m_server.On("battle/getQuest", r => new object[] { new object[0] });
 			m_server.On("event/getEventQuest", r => new object[] { new object[0], new object[0] });
 			ListOf<QstSelView>("m_scroll");
+			// The account's team 1 (leader at the centre), with no girls in it yet.
+			m_server.On("formation/getTeamList", r => new object[] { new object[] { new object[] { 1L, 2L, -1L, -1L, -1L, -1L, -1L, "team", 0L, 0L, 0L, 0L, 0L, 0L, 0L } }, new object[0], new object[0] });
 		}
 
 		/// <summary>
-		/// The event's settings bundle as if downloaded: a sound setting with no sounds (OpenEventSoundSetting) and the
+		/// The event's settings bundle as if downloaded: a sound setting with no sounds (OpenEventSoundSetting, its extra SE bank named event_ID) and the
 		/// other setting objects given (each named as the code asks for it). Call after the app started.
 		/// </summary>
 		protected static void PutSettings(int eventID, params ScriptableObject[] others)
 		{
 			OpenEventSoundSetting sound = ScriptableObject.CreateInstance<OpenEventSoundSetting>();
 			sound.name = "OpenEventSoundSetting";
+			sound.ExtraSeBankName = "event_" + eventID;
 			sound.SoundDefineList = new List<OpenEventSoundSetting.Data>();
 			List<UnityEngine.Object> assets = new List<UnityEngine.Object> { sound };
 			assets.AddRange(others);
@@ -49,22 +52,52 @@ namespace LandeLor.Tests.Events
 
 		/// <summary>
 		/// Logs in, opens the quest list and touches the event's quest (its list item calls the view's quest callback);
-		/// waits until the screen of the type is in. The settings bundle is put in place first (see PutSettings).
+		/// waits until the screen of the type is in, and fails if the game logged an error on the way. The settings bundle is put in place first (see PutSettings).
 		/// </summary>
 		protected T OpenEvent<T>(DyConst.QuestType questType, int eventID, UIAssetManager.Type type, params ScriptableObject[] settings) where T : TransitionRoot
 		{
 			OpenHome();
 			PutSettings(eventID, settings);
+			// The quest list's background and the events' own backgrounds (art that fades in; 1011's and 1021's have a script).
+			foreach (UIAssetManager.Type bg in Enum.GetValues(typeof(UIAssetManager.Type)))
+			{
+				if (bg == UIAssetManager.Type.BattleBackground || bg.ToString().Contains("CommonBG"))
+				{
+					GameWorld.RegisterUI(bg, bg == UIAssetManager.Type.EvBig1021CommonBG ? typeof(LandeLor.Game.Dy.EventBig1021.CommonBG)
+						: bg == UIAssetManager.Type.EvBig1011CommonBG ? typeof(LandeLor.Game.Dy.EventBig1011.CommonBG) : typeof(MenuBGAnimIn));
+				}
+			}
+			if (Resources.Load<GameObject>(UIAssetManager.GetPrefabPath(type)) == null)
+			{
+				GameWorld.RegisterUI(type, typeof(T));
+			}
 			DyScene.Instance.MenuTransition(UIAssetManager.Type.QuestSelect);
 			QuestSelect quests = WaitScreen<QuestSelect>(UIAssetManager.Type.QuestSelect);
 			quests.GetComponent<QstSelView>().touchQuest(((int)questType), eventID);
-			return WaitScreen<T>(type);
+			T screen = WaitScreen<T>(type);
+			AssertNoErrors();
+			return screen;
 		}
 
-		/// <summary>The view's list as its prefab holds it (ScreenTest.ListOf), for a view class known at run time.</summary>
+		/// <summary>The view's list as its prefab holds it (ScreenTest.ListOf), under the class that declares the field.</summary>
 		protected static void ListOf(Type view, string field)
 		{
-			typeof(ScreenTest).GetMethod("ListOf", BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(view).Invoke(null, new object[] { field });
+			Type declaring = null;
+			for (Type t = view; declaring == null; t = t.BaseType)
+			{
+				declaring = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) != null ? t : null;
+			}
+			typeof(ScreenTest).GetMethod("ListOf", BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(declaring).Invoke(null, new object[] { field });
+		}
+
+		/// <summary>
+		/// Registers the screen's prefab (GameWorld.RegisterUI) with a blank layout that also holds the views named (names the
+		/// code builds with interpolated strings, which BlankLayout cannot read from the code).
+		/// </summary>
+		protected static void RegisterWithViews(UIAssetManager.Type type, Type script, params string[] names)
+		{
+			GameObject prefab = GameWorld.RegisterUI(type, script);
+			BlankLayout.Fill(prefab.GetComponent<LanbeTix.Gfx.LayoutUGUIRuntime>(), names);
 		}
 
 		/// <summary>An area of battle/getStage: index, not cleared, unlocked, no rank or score, no cut scenes, no rewards.</summary>
@@ -77,6 +110,26 @@ namespace LandeLor.Tests.Events
 		protected static object[] Stage(params object[] areas)
 		{
 			return new object[] { new object[] { new object[] { 1L, new object[] { new object[] { "N", "", areas } } } } };
+		}
+
+		/// <summary>A value the object keeps (a field or a property, its own or a base class's).</summary>
+		protected static T Value<T>(object o, string name)
+		{
+			const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly;
+			for (Type t = o.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(name, flags);
+				if (f != null)
+				{
+					return (T)f.GetValue(o);
+				}
+				PropertyInfo p = t.GetProperty(name, flags);
+				if (p != null)
+				{
+					return (T)p.GetValue(o);
+				}
+			}
+			throw new ArgumentException(name);
 		}
 
 		/// <summary>The requests of the action, in order.</summary>

@@ -14,30 +14,14 @@ namespace LandeLor.Tests.Pvp
 	/// </summary>
 	public class MatchingTests : PvpTest
 	{
-		const int RIVAL = 501;
-
 		public MatchingTests()
 		{
-			m_server.On("pvp/pvpAnteRoom", r => AnteRoom(PvpEntryState.AlreadyEntry, 0));
-			m_server.On("user/status", r => new object[] { 0L, 0L, 0L, 0L, 10L, 0L, 0L, 0L, 0L, (long)UserData.TutorialPhase.END, 3L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, "", 9L, -1L, -1L, "", "Akari", "", 0L, 0L, 0L });
-			// One player and one NPC: user id, NPC, name, title, formation, rate, strength, leader, members, class.
-			m_server.On("pvp/pvpMatching", r => new object[] { new object[]
-			{
-				new object[] { (long)RIVAL, 0L, "Rival", 0L, 3L, 1480L, 900L, (long)RIVAL_LEADER, new object[] { (long)RIVAL_LEADER }, 3L },
-				new object[] { 7L, 1L, "Npc", 0L, 1L, 1000L, 500L, 3L, new object[] { 3L }, 1L },
-			} });
-		}
-
-		MatchingView OpenMatching()
-		{
-			OpenPvp();
-			return WaitScreen<Matching>(UIAssetManager.Type.PvpMatching).GetComponent<MatchingView>();
+			ServeRival();
 		}
 
 		[Fact]
 		public void PickingAnOpponentFetchesItsTeamAndLeadsToTheFormation()
 		{
-			m_server.On("pvp/pvpGetEntry", r => new object[] { new object[] { new object[] { (long)RIVAL, "Rival", 3L, 1480L, 3L, new object[] { Member(RIVAL_LEADER, 1, true) } } } });
 			MatchingView view = OpenMatching();
 			GameServer.Request matching = m_server.requests.Find(r => r.action == "pvp/pvpMatching");
 
@@ -55,18 +39,29 @@ namespace LandeLor.Tests.Pvp
 			Assert.Equal(RIVAL_LEADER, playData.enemyMemberList[0].characterId);
 		}
 
-		/// <summary>A member of a PvP team (pvp/pvpGetEntry): character, position, leader, level, HP, equipment and status.</summary>
-		static object[] Member(int id, int position, bool leader)
+		[Fact]
+		public void ReloadAsksFirstThenAsksForNewOpponents()
 		{
-			object[] member = new object[35];
-			for (int i = 0; i < member.Length; i++)
-			{
-				member[i] = 10L;
-			}
-			member[0] = (long)id;
-			member[1] = (long)position;
-			member[2] = leader ? 1L : 0L;
-			return member;
+			MatchingView view = OpenMatching();
+
+			view.OnClick_Reload();
+			string question = Press(1, "the reload").bodyText;
+			RunUntil(() => m_server.requests.FindAll(r => r.action == "pvp/pvpMatching").Count == 2, 30f, "the second matching");
+
+			Assert.Equal("reload?", question);
+			Assert.Equal(1L, Convert.ToInt64(m_server.requests.FindLast(r => r.action == "pvp/pvpMatching").parameters[3]));
+		}
+
+		[Fact]
+		public void MatchingWithoutTheCostTellsSoAndGoesHome()
+		{
+			m_server.On("pvp/pvpMatching", r => new GameServer.Reply { returnCode = (long)NetConst.ReturnCode.USER_SHORT_MC });
+			OpenPvp();
+
+			string message = Press(0, "the cost shortage").bodyText;
+			RunUntil(() => TransitionRoot.crnt != null && TransitionRoot.crnt.transitionName == UIAssetManager.Type.Home, 60f, "Home");
+
+			Assert.Equal("no cost", message);
 		}
 	}
 }

@@ -53,14 +53,23 @@ namespace LandeLor.Tests.Pvp
 			db.Pack(DbFile.CHARACTER).Int(LEADER).String("真白 あかり").Int(1).Int(1, 100, 300).Ints(18, 0).Int(0).Ints(4, 0).Ints(5, 0);
 			db.Pack(DbFile.WEAPON).Int(WEAPON).String("Blaster").Short(2).Ints(4, 0).Byte(0xff, 1, 0, 0).Short(0, 0)
 				.Ints(21, 0).Short(0).Ints(3, 0).Int(0, 0, 4).Ints(18, 0).Int(50).Ints(12, 0);
-			db.Pack(COSTUME).Int(DRESS).String("Uniform").Int(0, 0, 0, 50, 0, 0, 3, LEADER, 1, 1).Short(0).Int(0).Ints(21, 0).Ints(20, 0).Ints(9, 0);
+			db.Pack(COSTUME).Int(DRESS).String("Uniform").Int(0, 0, 0, 50, 0, 0, 3, LEADER, 0, 0).Short(0).Int(0).Ints(21, 0).Ints(20, 0).Ints(9, 0);
 			m_files.Put("database/database_00000000", FileServer.Bundle(("database_00000000", db.ToBytes())));
-			PutSheet("pvp", "boss_battle_confirm\t{0}", "pvp_not_exist_rival\tno rival", "pvp_not_exist_rival_recover_kakunin\trecover?", "pvp_matching_reload_confirm\treload?", "pvp_entry_not_enough_ap\tno AP");
+			PutSheet("pvp", "boss_battle_confirm\t{0}", "pvp_not_exist_rival\tno rival", "pvp_not_exist_rival_recover_kakunin\trecover?", "pvp_matching_reload_confirm\treload?", "pvp_entry_not_enough_ap\tno AP", "matching_error_short_cost\tno cost");
 			m_server.On("closet/getCharacterList", r => new object[] { new object[] { Girl(LEADER) } });
 			// She is away from school (no 3D model of her is loaded on the school's scenes).
 			m_server.On("closet/getCharacterConditionList", r => new object[] { new object[] { new object[] { (long)LEADER, (long)DyConst.Condition.Normal, 0L, (long)DyConst.AttendanceType.Absence, new object[0], 0L, 0L, 0L } }, new object[0] });
-			// The girls' 3D art is a placeholder (the player object of the Day scene's player manager).
-			Quests.GirlModels.UsePlayerObject();
+			// The player object the Day scene's player manager copies for each girl (as Quests.GirlModels makes it): DyPlayer on
+			// a model controller.
+			Prefab.overrides["DyPlayerManager.m_modelRoot"] = owner =>
+			{
+				GameObject go = Engine.NewPrefab("PlayerObject");
+				go.AddComponent<PlayerModelController>();
+				Prefab.Wire(go.AddComponent<DyPlayerHit>(), 2);
+				Prefab.Wire(go.AddComponent<DyPlayer>(), 2);
+				go.transform.Find("m_shadowProjecter").gameObject.AddComponent<Projector>();
+				return go;
+			};
 			// The PvP class icons (texture pack: a UV list only, the art is missing).
 			foreach (string size in new[] { "s", "m", "l" })
 			{
@@ -114,17 +123,75 @@ namespace LandeLor.Tests.Pvp
 		}
 
 		/// <summary>
-		/// The girls' placeholder art with the body animations the PvP screens show them with (formation 10, versus and
-		/// result 11), and the weapon's (type 0, level 1).
+		/// The girls' placeholder art (as Quests.GirlModels makes it): costume 0's body (PlayerModel) for the owners 0 and 1 in
+		/// every size, its texture at level 1, each girl's head (facial animation with its nodes) and own texture, the body
+		/// animations the PvP screens show them with (formation 10, versus and result 11), and the weapon's (type 0, level 1).
 		/// </summary>
 		static void PutGirls(params int[] girls)
 		{
-			foreach (int girl in girls)
+			if (!LanbeTix.SingletonBehaviour<CharacterLoader>.HasInstance)
 			{
-				Quests.GirlModels.Put(girl, 10);
-				Quests.GirlModels.Put(girl, 11);
+				// The model loader beside the game's resident managers.
+				GameManager.Instance.gameObject.AddComponent<CharacterLoader>();
 			}
-			GameWorld.PutLoadedBundle(GameAssetManager.FileType.Weapon, 0, 0, Engine.NewPrefab("weapon"));
+			GameObject body = Engine.NewPrefab("body");
+			Prefab.Wire(body.AddComponent<PlayerModel>(), 2);
+			foreach (GameAssetManager.AssetQuality quality in new[] { GameAssetManager.AssetQuality.High, GameAssetManager.AssetQuality.Low })
+			{
+				for (int owner = 0; owner <= 1; owner++)
+				{
+					for (int size = 0; size < 9; size++)
+					{
+						PutBundle(GameAssetManager.FileType.CharaCostumeMesh, owner, 0, new[] { size / 3, size % 3 }, quality, body);
+					}
+					PutBundle(GameAssetManager.FileType.CharaCostumeTex, owner, 0, new[] { 1 }, quality, new Texture2D(1, 1));
+				}
+				foreach (int girl in girls)
+				{
+					GameObject head = Engine.NewPrefab("head");
+					PlayerFacialAnimation facial = head.AddComponent<PlayerFacialAnimation>();
+					facial.defaultTforms = FacialNodes(head.transform, "facial_default");
+					facial.facialTforms = FacialNodes(head.transform, "facial");
+					Prefab.Wire(facial, 2);
+					PutBundle(GameAssetManager.FileType.CharaHead, girl, 0, null, quality, head);
+					PutBundle(GameAssetManager.FileType.CharaPersonal, girl, 0, null, quality, new Texture2D(1, 1));
+				}
+			}
+			foreach (int anim in new[] { 10, 11 })
+			{
+				PutBundle(GameAssetManager.FileType.CharaAnim, 0, anim, null, GameAssetManager.AssetQuality.High, RuntimeAnimatorController.Create("pvp", new AnimationClip[0]));
+			}
+			PutBundle(GameAssetManager.FileType.Weapon, 0, 0, null, GameAssetManager.AssetQuality.High, Engine.NewPrefab("weapon"));
+		}
+
+		/// <summary>A head's facial nodes (the three facial nulls and the face joints) under a new child.</summary>
+		static PlayerFacialTransforms FacialNodes(Transform head, string name)
+		{
+			GameObject root = new GameObject(name);
+			root.transform.SetParent(head, false);
+			foreach (string node in new[] { "anNULL_facial_1", "anNULL_facial_2", "anNULL_facial_3", "JNT_f_eyebrow_end_L", "JNT_f_eyebrow_end_R",
+				"JNT_f_eyebrow_start_L", "JNT_f_eyebrow_start_R", "JNT_f_eyelid_L", "JNT_f_eyelid_R", "JNT_f_mouth" })
+			{
+				new GameObject(node).transform.SetParent(root.transform, false);
+			}
+			PlayerFacialTransforms nodes = root.AddComponent<PlayerFacialTransforms>();
+			nodes.SearchTransform(root.transform);
+			return nodes;
+		}
+
+		/// <summary>Puts assets where GameAssetManager finds the loaded bundle of the path its arguments make.</summary>
+		static void PutBundle(GameAssetManager.FileType type, int main, int sub, int[] args, GameAssetManager.AssetQuality quality, params UnityEngine.Object[] assets)
+		{
+			const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+			Type infoType = typeof(GameAssetManager).GetNestedType("AssetCacheInfo", BindingFlags.NonPublic);
+			object info = Activator.CreateInstance(infoType);
+			string path = GameAssetManager.Instance.GetPath(type, main, sub, args, quality);
+			infoType.GetField("assetObjects", flags).SetValue(info, assets);
+			System.IO.MemoryStream zip = new System.IO.MemoryStream();
+			new System.IO.Compression.ZipArchive(zip, System.IO.Compression.ZipArchiveMode.Create, true).Dispose();
+			infoType.GetField("assetBundle", flags).SetValue(info, AssetBundle.LoadFromMemory(zip.ToArray()));
+			infoType.GetField("assetName", flags).SetValue(info, path);
+			((System.Collections.IDictionary)typeof(GameAssetManager).GetField("mAssetCacheDic", flags).GetValue(GameAssetManager.Instance))[path.GetHashCode()] = info;
 		}
 
 		static void RegisterPvpUI()
@@ -136,8 +203,15 @@ namespace LandeLor.Tests.Pvp
 			GameWorld.RegisterUI(UIAssetManager.Type.PvpMatching, typeof(LandeLor.Game.Dy.Pvp.Matching));
 			GameWorld.RegisterUI(UIAssetManager.Type.PvpBattle, typeof(LandeLor.Game.Dy.Pvp.Game));
 			GameWorld.RegisterUI(UIAssetManager.Type.PvpFormation, typeof(LandeLor.Game.Dy.Pvp.Formation));
+			GameWorld.RegisterUI(UIAssetManager.Type.PvpFormationInfo, typeof(FormationInfo));
+			GameWorld.RegisterUI(UIAssetManager.Type.PvpFormRangePowerRank, typeof(FormRangePowerRankItem));
 			GameWorld.RegisterUI(UIAssetManager.Type.PvpResult, typeof(LandeLor.Game.Dy.Pvp.Result));
+			// The versus window shows the two leaders, each through a model camera.
+			Prefab.overrides["VersusWindowView.m_paramCompList"] = owner => Prefab.List<VsPlayerParamParts>(owner, "param", 2);
 			GameWorld.RegisterUI(UIAssetManager.Type.PvpVs, typeof(LandeLor.Game.Dy.Pvp.VersusWindow));
+			GameWorld.RegisterUI(UIAssetManager.Type.MenuModelCamera, typeof(Camera));
+			// The PvP screens' background (MenuBG's battle background).
+			GameWorld.RegisterUI(UIAssetManager.Type.BattleBackground, typeof(MenuBGAnimIn));
 			// The formation screen: its switcher puts the PvP member select on it.
 			GameWorld.RegisterUI(UIAssetManager.Type.Formation, typeof(FormationSwitcher));
 		}
@@ -169,6 +243,53 @@ namespace LandeLor.Tests.Pvp
 		protected override string LogText()
 		{
 			return "files: " + string.Join(",", m_files.requests) + "\n" + base.LogText();
+		}
+
+		/// <summary>The rival player's user id.</summary>
+		protected const int RIVAL = 501;
+
+		/// <summary>
+		/// The entry is under way (the lobby goes to the matching) and the matching finds the rival (her leader alone, formation
+		/// 3) and an NPC; the rival's team (pvp/pvpGetEntry) is her leader in position 1.
+		/// </summary>
+		protected void ServeRival()
+		{
+			m_server.On("pvp/pvpAnteRoom", r => AnteRoom(PvpEntryState.AlreadyEntry, 0));
+			m_server.On("user/status", r => new object[] { 0L, 0L, 0L, 0L, 10L, 0L, 0L, 0L, 0L, (long)UserData.TutorialPhase.END, 3L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, "", 9L, -1L, -1L, "", "Akari", "", 0L, 0L, 0L });
+			// User id, NPC, name, title, formation, rate, strength, leader, members, class.
+			m_server.On("pvp/pvpMatching", r => new object[] { new object[]
+			{
+				new object[] { (long)RIVAL, 0L, "Rival", 0L, 3L, 1480L, 900L, (long)RIVAL_LEADER, new object[] { (long)RIVAL_LEADER }, 3L },
+				new object[] { 7L, 1L, "Npc", 0L, 1L, 1000L, 500L, 3L, new object[] { 3L }, 1L },
+			} });
+			m_server.On("pvp/pvpGetEntry", r => new object[] { new object[] { new object[] { (long)RIVAL, "Rival", 3L, 1480L, 3L, new object[] { Member(RIVAL_LEADER, 1, true) } } } });
+		}
+
+		/// <summary>Opens the PvP lobby, which goes on to the matching (ServeRival).</summary>
+		protected MatchingView OpenMatching()
+		{
+			OpenPvp();
+			return WaitScreen<Matching>(UIAssetManager.Type.PvpMatching).GetComponent<MatchingView>();
+		}
+
+		/// <summary>A member of a PvP team (pvp/pvpGetEntry): character, position, leader, level, HP, equipment and status.</summary>
+		static object[] Member(int id, int position, bool leader)
+		{
+			object[] member = new object[35];
+			for (int i = 0; i < member.Length; i++)
+			{
+				member[i] = 10L;
+			}
+			member[0] = (long)id;
+			member[1] = (long)position;
+			member[2] = leader ? 1L : 0L;
+			// Type 0 weapon and the girl's costume, level 1.
+			member[5] = 0L;
+			member[6] = (long)WEAPON;
+			member[8] = 1L;
+			member[12] = (long)DRESS;
+			member[13] = 1L;
+			return member;
 		}
 
 		/// <summary>Waits for the system popup to stand open, presses its button (0: left/only, 1: right) and waits until it closed.</summary>

@@ -37,13 +37,31 @@ namespace LandeLor.Tests.Quests
 			RunUntil(() => m_loaded != null, 30f, "the shooter scene");
 
 			Assert.Equal("friend/getBattlePartnerList,closet/getCharacterConditionList,battle/start", ActionsSince(n));
+			// The area, no guest, the team with its leader first.
 			object[] start = Sent("battle/start")[0].parameters;
 			Assert.Equal("N_01_001_N_0001_02", start[0]);
+			Assert.Equal(0L, Convert.ToInt64(start[1]));
+			Assert.Equal(new long[] { 11, 12 }, Array.ConvertAll((object[])start[2], Convert.ToInt64));
 			SortieData sortie = Database.Instance.school.sortieData;
-			Assert.Equal(new[] { 12, -1, 11, -1, -1 }.Length, sortie.sortieCharaList.Count);
+			Assert.Equal(new[] { -1, -1, 11, 12, -1 }, sortie.sortieCharaList);
 			Assert.Equal(2, sortie.leaderPositionIndex);
 			Assert.Equal(3, sortie.scheduledDropItemGroup[0].quantity);
 			Assert.True(Database.Instance.school.IsFromQuest);
+		}
+
+		[Fact]
+		public void AGirlTooTiredAtTheStartSendsTheUserBackHome()
+		{
+			// The server finds a girl's condition down when the battle starts (-11408).
+			m_server.On("battle/start", r => new GameServer.Reply { returnCode = -11408 });
+			Formation formation = OpenFormation(11, 12);
+
+			formation.frmView.onClickDecide();
+			Press(0, "the condition notice");
+			RunUntil(() => TransitionRoot.crnt != null && TransitionRoot.crnt.transitionName == UIAssetManager.Type.Home, 30f, "Home");
+
+			Assert.Null(m_loaded);
+			Assert.False(Database.Instance.school.IsExistReturnMenu);
 		}
 	}
 }

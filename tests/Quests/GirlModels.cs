@@ -1,6 +1,4 @@
 using System;
-using System.Collections;
-using System.Reflection;
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
@@ -29,47 +27,46 @@ namespace LandeLor.Tests.Quests
 			};
 		}
 
-		/// <summary>The girl's art for the costume body and head 0 and the body animation of the index (call after the app started).</summary>
+		/// <summary>The girl's art for costume 0 (body and head) and the body animation of the index (call after the app started).</summary>
 		public static void Put(int girl, int bodyAnim)
 		{
 			GameObject body = Engine.NewPrefab("body");
 			Prefab.Wire(body.AddComponent<PlayerModel>(), 2);
 			GameObject head = Engine.NewPrefab("head");
-			Prefab.Wire(head.AddComponent<PlayerFacialAnimation>(), 2);
+			PlayerFacialAnimation facial = head.AddComponent<PlayerFacialAnimation>();
+			facial.defaultTforms = FacialNodes(head.transform, "facial_default");
+			facial.facialTforms = FacialNodes(head.transform, "facial");
+			Prefab.Wire(facial, 2);
 			foreach (GameAssetManager.AssetQuality quality in new[] { GameAssetManager.AssetQuality.High, GameAssetManager.AssetQuality.Low })
 			{
 				for (int size = 0; size < 3; size++)
 				{
 					for (int bust = 0; bust < 3; bust++)
 					{
-						PutBundle(GameAssetManager.FileType.CharaCostumeMesh, girl, 0, new[] { size, bust }, quality, body);
+						// (A costume the master DB doesn't know has no owner: -1.)
+						QuestTest.PutArt(GameAssetManager.FileType.CharaCostumeMesh, -1, 0, new[] { size, bust }, quality, body);
 					}
 				}
-				PutBundle(GameAssetManager.FileType.CharaHead, girl, 0, null, quality, head);
+				QuestTest.PutArt(GameAssetManager.FileType.CharaCostumeTex, -1, 0, new[] { 0 }, quality, new Texture2D(1, 1));
+				QuestTest.PutArt(GameAssetManager.FileType.CharaHead, girl, 0, null, quality, head);
+				QuestTest.PutArt(GameAssetManager.FileType.CharaPersonal, girl, 0, null, quality, new Texture2D(1, 1));
 			}
-			PutBundle(GameAssetManager.FileType.CharaAnim, 0, bodyAnim, null, GameAssetManager.AssetQuality.High, RuntimeAnimatorController.Create("menu", new AnimationClip[0]));
+			QuestTest.PutArt(GameAssetManager.FileType.CharaAnim, 0, bodyAnim, null, GameAssetManager.AssetQuality.High, RuntimeAnimatorController.Create("menu", new AnimationClip[0]));
 		}
 
-		/// <summary>Puts assets where GameAssetManager finds the loaded bundle of the path its arguments make.</summary>
-		static void PutBundle(GameAssetManager.FileType type, int main, int sub, int[] args, GameAssetManager.AssetQuality quality, params UnityEngine.Object[] assets)
+		/// <summary>The facial animation's nodes (the three facial nulls and the face joints) under a new child.</summary>
+		static PlayerFacialTransforms FacialNodes(Transform head, string name)
 		{
-			GameAssetManager manager = GameAssetManager.Instance;
-			const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-			Type infoType = typeof(GameAssetManager).GetNestedType("AssetCacheInfo", BindingFlags.NonPublic);
-			object info = Activator.CreateInstance(infoType);
-			string path = manager.GetPath(type, main, sub, args, quality);
-			infoType.GetField("assetObjects", flags).SetValue(info, assets);
-			infoType.GetField("assetBundle", flags).SetValue(info, AssetBundle.LoadFromMemory(EmptyZip()));
-			infoType.GetField("assetName", flags).SetValue(info, path);
-			IDictionary cache = (IDictionary)typeof(GameAssetManager).GetField("mAssetCacheDic", flags).GetValue(manager);
-			cache[path.GetHashCode()] = info;
-		}
-
-		static byte[] EmptyZip()
-		{
-			System.IO.MemoryStream ms = new System.IO.MemoryStream();
-			new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Create, true).Dispose();
-			return ms.ToArray();
+			GameObject root = new GameObject(name);
+			root.transform.SetParent(head, false);
+			foreach (string node in new[] { "anNULL_facial_1", "anNULL_facial_2", "anNULL_facial_3", "JNT_f_eyebrow_end_L", "JNT_f_eyebrow_end_R",
+				"JNT_f_eyebrow_start_L", "JNT_f_eyebrow_start_R", "JNT_f_eyelid_L", "JNT_f_eyelid_R", "JNT_f_mouth" })
+			{
+				new GameObject(node).transform.SetParent(root.transform, false);
+			}
+			PlayerFacialTransforms nodes = root.AddComponent<PlayerFacialTransforms>();
+			nodes.SearchTransform(root.transform);
+			return nodes;
 		}
 	}
 }

@@ -21,6 +21,26 @@ namespace LandeLor.Tests.Quests
 			GirlModels.UsePlayerObject();
 		}
 
+		/// <summary>
+		/// Puts art (placeholder assets) where GameAssetManager finds the loaded bundle of the path its arguments make, as
+		/// if downloaded (the engine stand-in's AssetBundle carries only text assets). Call after the app has started.
+		/// </summary>
+		public static void PutArt(GameAssetManager.FileType type, int main, int sub, int[] args, GameAssetManager.AssetQuality quality, params UnityEngine.Object[] assets)
+		{
+			GameAssetManager manager = GameAssetManager.Instance;
+			const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+			Type infoType = typeof(GameAssetManager).GetNestedType("AssetCacheInfo", BindingFlags.NonPublic);
+			object info = Activator.CreateInstance(infoType);
+			string path = manager.GetPath(type, main, sub, args, quality);
+			infoType.GetField("assetObjects", flags).SetValue(info, assets);
+			System.IO.MemoryStream zip = new System.IO.MemoryStream();
+			new System.IO.Compression.ZipArchive(zip, System.IO.Compression.ZipArchiveMode.Create, true).Dispose();
+			infoType.GetField("assetBundle", flags).SetValue(info, AssetBundle.LoadFromMemory(zip.ToArray()));
+			infoType.GetField("assetName", flags).SetValue(info, path);
+			System.Collections.IDictionary cache = (System.Collections.IDictionary)typeof(GameAssetManager).GetField("mAssetCacheDic", flags).GetValue(manager);
+			cache[path.GetHashCode()] = info;
+		}
+
 		/// <summary>The quest list: one normal story chapter and one character quest chapter; no event quests.</summary>
 		protected void ServeQuests()
 		{
@@ -82,8 +102,9 @@ namespace LandeLor.Tests.Quests
 			}
 			foreach (long girl in girls)
 			{
-				// The formation shows the team's girls (menu body animation 12).
+				// The formation shows the team's girls (menu body animation 12) and their icons.
 				GirlModels.Put((int)girl, 12);
+				PutArt(GameAssetManager.FileType.Tex_Menu_CharaPack, (int)girl, 0, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
 			}
 			ListsOf<FrmView>();
 			ListsOf<FrmPrtnrSelView>();
@@ -105,10 +126,17 @@ namespace LandeLor.Tests.Quests
 			return WaitScreen<FormationSwitcher>(UIAssetManager.Type.Formation).GetComponent<Formation>();
 		}
 
-		/// <summary>Logs in and opens the quest select as Home's START does.</summary>
+		/// <summary>Logs in and opens the quest select as Home's START does (with blank art for its quest buttons and the story's world).</summary>
 		protected QuestSelect OpenQuestSelect()
 		{
 			OpenHome();
+			foreach ((DyConst.QuestType type, int id) quest in new[] { (DyConst.QuestType.Normal, 1), (DyConst.QuestType.Chara, 2) })
+			{
+				int resNo = DyUtility.GetQuestButtonResNo(quest.type, quest.id, true);
+				PutArt(GameAssetManager.FileType.Tex_Menu_QuestButton, (int)quest.type, resNo, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
+			}
+			// The story's world title.
+			PutArt(GameAssetManager.FileType.Tex_Menu_QuestTitle, 1, 1, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
 			DyScene.Instance.MenuTransition(UIAssetManager.Type.QuestSelect);
 			return WaitScreen<QuestSelect>(UIAssetManager.Type.QuestSelect);
 		}
@@ -290,7 +318,9 @@ namespace LandeLor.Tests.Quests
 		{
 			GameAssetManager gam = GameAssetManager.Instance;
 			string assets = gam != null ? "\nasset loading: " + gam.isLoading + " " + GameAssetManager.assetPath : "";
-			return base.LogText() + assets + "\ncoroutines:\n" + Coroutines();
+			TransitionRoot crnt = TransitionRoot.crnt;
+			string screen = "\nscreen: " + (crnt == null ? "none" : crnt.transitionName + " (next " + crnt.nextTransition + ", in transition " + crnt.IsTransition + ")");
+			return base.LogText() + assets + screen + "\ncoroutines:\n" + Coroutines();
 		}
 
 		static string Coroutines()

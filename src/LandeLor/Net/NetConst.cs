@@ -2,8 +2,8 @@ namespace LandeLor.Net
 {
 	/// <summary>
 	/// The server's codes. A return code is 0 on success, else negative: -1AAEE, AA the area of the action
-	/// (00 common, 01 player/auth, 02 user, 03 closet, 04 battle, 05 store, 06 salary, 07 mission, 08 gacha, 09 campus,
-	/// 10 explore, 11 friend, 12 exchange, 13 login bonus, 14 pvp, 15 present, 28 event), EE the error.
+	/// (00 common, 01 player/auth, 02 user, 03 closet, 04 pvp, 05 store, 06 salary, 07 mission, 08 gacha, 09 campus,
+	/// 10 explore, 11 friend, 12 exchange, 13 login bonus, 14 battle, 15 present, 28 event), EE the error.
 	/// </summary>
 	public class NetConst
 	{
@@ -48,11 +48,11 @@ namespace LandeLor.Net
 			CLOSET_EQUIP_NOT_FOUND = -10306,			/*!< 装備品なし */
 			CLOSET_CHARACTER_NOT_FOUND = -10307,		/*!< キャラクターなし */
 
-			// バトル
-			BATTLE_OUT_PERIOD = -10401,					/*!< 期間外 */
-			BATTLE_CONDITION_DOWN = -10402,				/*!< コンディション低下 */
-			BATTLE_START_NG = -10403,					/*!< 開始不可 */
-			BATTLE_BATTLE_NOT_START = -10404,			/*!< バトル未開始 */
+			// バトル (Formation.Co_RequestBattleStart がこの値で受ける)
+			BATTLE_START_NG = -11404,					/*!< 開始不可 (体力・スタートパック解放レベル) */
+			BATTLE_OUT_PERIOD = -11405,					/*!< 期間外 */
+			BATTLE_CONDITION_DOWN = -11408,				/*!< コンディション低下 */
+			BATTLE_BATTLE_NOT_START = -11409,			/*!< バトル未開始 */
 
 			// ストア
 			STORE_PURCHASE_DEADLINE_OVER = -10501,		/*!< 購入期限切れ */
@@ -99,10 +99,10 @@ namespace LandeLor.Net
 			LOGIN_BONUS_NOT_FOUND = -11301,				/*!< ログインボーナスなし */
 
 			// PvP
-			PVP_BATTLE_DATA_NOT_FOUND = -11401,			/*!< 戦闘データなし */
-			PVP_MATCH_NOT_FOUND = -11402,				/*!< 対戦相手なし */
-			PVP_REWARD_NOT_PRIZE = -11403,				/*!< 報酬なし */
-			PVP_BATTLE_END_WAIT_RESULT = -11404,		/*!< 結果待ち */
+			PVP_BATTLE_DATA_NOT_FOUND = -10401,			/*!< 戦闘データなし */
+			PVP_MATCH_NOT_FOUND = -10402,				/*!< 対戦相手なし */
+			PVP_REWARD_NOT_PRIZE = -10403,				/*!< 報酬なし */
+			PVP_BATTLE_END_WAIT_RESULT = -10404,		/*!< 結果待ち */
 
 			// プレゼント
 			PRESENT_NOT_FOUND = -11501,					/*!< プレゼントなし */

@@ -295,6 +295,15 @@ namespace LandeLor.Game.Common
 			EventBigComResultPoint,
 			EventBigDetail,
 			EventBigDetailBG,
+			EventBigDetailPointItem,
+			EventBigDetailRankItem,
+			EventBigDetailShopPtItem,
+			EventBigDetailTitleItem,
+			EventBigDetailTop,
+			EventBigDetailTopPerItem,
+			EventBigFriendRanking,
+			EventBigHistory,
+			EventBigRanking,
 			EventBigRankingListItem,
 			FlowerPanel,
 			Formation,
@@ -484,6 +493,15 @@ namespace LandeLor.Game.Common
 			case Type.EventBigComResultPoint:
 			case Type.EventBigDetail:
 			case Type.EventBigDetailBG:
+			case Type.EventBigDetailPointItem:
+			case Type.EventBigDetailRankItem:
+			case Type.EventBigDetailShopPtItem:
+			case Type.EventBigDetailTitleItem:
+			case Type.EventBigDetailTop:
+			case Type.EventBigDetailTopPerItem:
+			case Type.EventBigFriendRanking:
+			case Type.EventBigHistory:
+			case Type.EventBigRanking:
 			case Type.EventBigRankingListItem:
 			case Type.EVENT_BIG03_ROOT_MENU_TOP:
 			case Type.EVENT_BIG_FRIEND:

@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using LandeLor.Game;
+using LandeLor.Game.Common;
+using LandeLor.Game.Dy;
+using LandeLor.Net;
+using UnityEngine;
+using Xunit;
+using AreaSelect1001 = LandeLor.Game.Dy.EventBig1001.AreaSelect;
+using AreaSelectView1001 = LandeLor.Game.Dy.EventBig1001.AreaSelectView;
+
+namespace LandeLor.Tests.Events
+{
+	/// <summary>
+	/// The event hub (EventBigDetail): opened from an event's info button, it loads the event's detail settings (its menus
+	/// and the parts of its top page), asks for the ranking of each related event and shows the top page; its buttons lead
+	/// to the rankings (overall, friends, past rounds) and back to the event.
+	/// </summary>
+	public class EventDetailTests : EventTest
+	{
+		const int EVENT = 1001;
+
+		public EventDetailTests()
+		{
+			// The summer adventure's area select (the way in): one area.
+			m_server.On("event/getEventArea", r => new object[] { new object[] { new object[] { 1L, "", 1690000000L, 1710000000L, 0L, 0L } } });
+			m_server.On("event/getRanking", r => new object[] { 12L, 3400L, new object[0], new object[0] });
+			PutSheet("big_event_1001", "label\tx");
+			Prefab.overrides["AreaSelectView.m_Btns"] = owner => Prefab.List<LandeLor.Game.Dy.EventBig1001.AreaSelectViewBtn>(owner, "area_btn", 1);
+			RegisterWithViews(UIAssetManager.Type.EvBig1001AreaSelect, typeof(AreaSelect1001), "root_1_area_select_btn_01");
+		}
+
+		/// <summary>The event's detail settings: its menus, the top page showing the rank, its own ranking only, back to the area select.</summary>
+		static EventDetailSetting Detail()
+		{
+			return Setting<EventDetailSetting>(s =>
+			{
+				s.TopMenuPartSettings = new List<UIAssetManager.Type> { UIAssetManager.Type.EventBigDetailRankItem };
+				s.MenuSettings = new List<EventDetailSetting.MenuInfo>
+				{
+					new EventDetailSetting.MenuInfo { MenuType = EvntBgConst.DetailMenu.Top, MenuAsset = UIAssetManager.Type.EventBigDetailTop },
+					new EventDetailSetting.MenuInfo { MenuType = EvntBgConst.DetailMenu.Ranking, MenuAsset = UIAssetManager.Type.EventBigRanking },
+					new EventDetailSetting.MenuInfo { MenuType = EvntBgConst.DetailMenu.FriendRanking, MenuAsset = UIAssetManager.Type.EventBigFriendRanking },
+					new EventDetailSetting.MenuInfo { MenuType = EvntBgConst.DetailMenu.History, MenuAsset = UIAssetManager.Type.EventBigHistory },
+				};
+				s.Transition = new EventDetailSetting.TransitionInfo { NextTransition = UIAssetManager.Type.EvBig1001AreaSelect };
+				s.TopRankingItemInfo = new EventDetailSetting.ListPageItemInfo();
+				s.FriendRankingItemInfo = new EventDetailSetting.ListPageItemInfo();
+				s.HistoryItemInfo = new EventDetailSetting.ListPageItemInfo();
+				s.RelationalEventIDs = new List<int> { EVENT };
+			});
+		}
+
+		/// <summary>Opens the event's area select and touches its info button; waits until the detail's top page is in.</summary>
+		EventBigDetail OpenDetail()
+		{
+			AreaSelect1001 areas = OpenEvent<AreaSelect1001>(DyConst.QuestType.BigEvent, EVENT, UIAssetManager.Type.EvBig1001AreaSelect, Detail());
+			areas.GetComponent<AreaSelectView1001>().NotifySelected(0);
+			EventBigDetail detail = WaitScreen<EventBigDetail>(UIAssetManager.Type.EventBigDetail);
+			RunUntil(() => Menu<EventBigDetailTop>(detail) != null && !Menu<EventBigDetailTop>(detail).isPlayTransition, 30f, "the detail's top page");
+			AssertNoErrors();
+			return detail;
+		}
+
+		/// <summary>The detail's current page, if it is of the type.</summary>
+		static T Menu<T>(EventBigDetail detail) where T : EventBigDetailMenuBase
+		{
+			return Value<EventBigDetailMenuBase>(detail, "m_currentMenu") as T;
+		}
+
+		[Fact]
+		public void DetailShowsTheRankAndListsTheFriendsRanking()
+		{
+			m_server.On("event/getFriendRanking", r => new object[] { 2L, 3400L, new object[] { new object[] { 5000L, 501L, "Mio", 1L, 5000L }, new object[] { 3400L, 9L, "Akari", 1L, 3400L } } });
+			EventBigDetail detail = OpenDetail();
+
+			// The top page's rank part shows the rank of the ranking it asked for.
+			Assert.Equal(2, Sent("event/getRanking").Count);
+			Assert.Equal(EVENT, Convert.ToInt32(Sent("event/getRanking")[1].parameters[0]));
+			EventBigDetailRankItem rank = detail.GetComponentInChildren<EventBigDetailRankItem>();
+			Assert.Contains("12", Part<UnityEngine.UI.Text>(rank, "m_uiRank").text);
+
+			// Its friends' ranking button: the friends' ranking of the event, listed on the friends' page.
+			rank.OnClick_FriendRanking();
+			WaitRequest("event/getFriendRanking");
+			RunUntil(() => Menu<EventBigFriendRanking>(detail) != null && !Menu<EventBigFriendRanking>(detail).isPlayTransition, 30f, "the friends' ranking");
+			Assert.Equal(EVENT, Convert.ToInt32(Sent("event/getFriendRanking")[0].parameters[0]));
+			Assert.Equal(2, Value<System.Collections.IList>(Menu<EventBigFriendRanking>(detail), "m_userList").Count);
+			AssertNoErrors();
+		}
+	}
+}

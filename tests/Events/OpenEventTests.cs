@@ -1,0 +1,161 @@
+using System;
+using LandeLor.Game;
+using LandeLor.Game.Common;
+using LandeLor.Game.Dy;
+using LandeLor.Net;
+using UnityEngine;
+using Xunit;
+using AreaSelect1001 = LandeLor.Game.Dy.EventBig1001.AreaSelect;
+using AreaSelectView1001Btn = LandeLor.Game.Dy.EventBig1001.AreaSelectViewBtn;
+using Select1011 = LandeLor.Game.Dy.EventBig1011.Select;
+using RootMenu1021 = LandeLor.Game.Dy.EventBig1021.RootMenu;
+using RootMenu1041 = LandeLor.Game.Dy.EventBig1041.RootMenu;
+using RootMenu1051 = LandeLor.Game.Dy.EventBig1051.RootMenu;
+using RootMenu1071 = LandeLor.Game.Dy.EventBig1071.RootMenu;
+
+namespace LandeLor.Tests.Events
+{
+	/// <summary>
+	/// The open events' own root menus (EventBig10xx/11xx): the quest list's big-event quest joins the event and opens
+	/// the root menu, which asks for the event's info and shows it.
+	/// </summary>
+	public class OpenEventTests : EventTest
+	{
+		public OpenEventTests()
+		{
+			// No treasure waits (the root menus look for one once they are in).
+			m_server.On("event/getTreasure", r => new GameServer.Reply { returnCode = (long)NetConst.ReturnCode.EVENT_NOT_TREASURE });
+			// Ranking: rank 12, 3400 points, no ranking list, no next reward.
+			m_server.On("event/getRanking", r => new object[] { 12L, 3400L, new object[0], new object[0] });
+		}
+
+		/// <summary>Halloween (1021): its info, ranking and sub-ranking; the root menu shows the rank, points and the sub-event's round.</summary>
+		[Fact]
+		public void Halloween1021ShowsTheRankingOfTheEvent()
+		{
+			m_server.On("event/getHalloweenInfo", r => new object[] { 1L });
+			// Sub-ranking: sub-event 10213 (round 3), rank, top 5 %, score 800, 40 points to come, open, ends.
+			m_server.On("event/getSubRanking", r => new object[] { 10213L, 7L, 5L, 800L, 40L, 1L, 1700100000L });
+			PutSheet("big_event_1021", "label\tx");
+
+			RootMenu1021 menu = OpenEvent<RootMenu1021>(DyConst.QuestType.BigEvent, 1021, UIAssetManager.Type.EvBig1021RootMenu);
+			WaitRequest("event/getTreasure");
+
+			Assert.Contains("event/getHalloweenInfo,event/getRanking,event/getSubRanking", Actions());
+			Assert.Equal(1021, Convert.ToInt32(Sent("event/getRanking")[0].parameters[0]));
+			LandeLor.Game.Dy.EventBig1021.RootMenuView view = menu.GetComponent<LandeLor.Game.Dy.EventBig1021.RootMenuView>();
+			Assert.Equal((12, 3400, 2), (view.rank, view.eventPoint, view.openNo));
+		}
+		/// <summary>Hot spring (1041): the events, its spa info, the ranking and the girls' conditions; the root menu shows the rank, the points and the tickets.</summary>
+		[Fact]
+		public void Spa1041ShowsTheRankingAndTickets()
+		{
+			// Spa info: no rare boss, active event open (no girls chosen yet), 2 tickets.
+			m_server.On("event/getSpaInfo", r => new object[] { 0L, 0L, 1L, new object[0], 2L });
+			PutSheet("big_event_1041", "label\tx");
+
+			RootMenu1041 menu = OpenEvent<RootMenu1041>(DyConst.QuestType.BigEvent, 1041, UIAssetManager.Type.EvBig1041RootMenu);
+
+			Assert.Contains("event/getEvent,event/getSpaInfo,event/getRanking,closet/getCharacterConditionList", Actions());
+			Assert.Equal(1041, Convert.ToInt32(Sent("event/getSpaInfo")[0].parameters[0]));
+			LandeLor.Game.Dy.EventBig1041.RootMenuView view = menu.GetComponent<LandeLor.Game.Dy.EventBig1041.RootMenuView>();
+			Assert.Equal((12, 3400, 2), (Value<int>(view, "rankNo"), Value<int>(view, "eventPoint"), Value<int>(view, "m_activeEventTicketNum")));
+		}
+
+		/// <summary>Christmas (1051): the events, its Christmas info, the ranking and the girls' conditions; the root menu shows the rank and points.</summary>
+		[Fact]
+		public void Xmas1051ShowsTheRanking()
+		{
+			// Xmas info: no rare boss, 30 AP, no boss area, 120 EP, tree at 3, no girls' socks or presents.
+			m_server.On("event/getXmasInfo", r => new object[] { 0L, 0L, 30L, "", 120L, 3L, new object[0], 0L, 1L, 5L });
+			PutSheet("big_event_1051", "label\tx");
+
+			RootMenu1051 menu = OpenEvent<RootMenu1051>(DyConst.QuestType.BigEvent, 1051, UIAssetManager.Type.EvBig1051RootMenu);
+
+			Assert.Contains("event/getEvent,event/getXmasInfo,event/getRanking,closet/getCharacterConditionList", Actions());
+			LandeLor.Game.Dy.EventBig1051.RootMenuView view = menu.GetComponent<LandeLor.Game.Dy.EventBig1051.RootMenuView>();
+			Assert.Equal((12, 3400), (Value<int>(view, "rankNo"), Value<int>(view, "eventPoint")));
+		}
+		/// <summary>Sengoku nabe (1071): the events and its Sengoku info (with the boss first-seen flag kept), the girls' conditions; the root menu shows the points had and won.</summary>
+		[Fact]
+		public void Sengoku1071ShowsTheEventPoints()
+		{
+			// Sengoku info: no boss, 30 AP, 900 EP won, patrols 1/5, active event closed, no nabe items, 250 EP had, no girls.
+			m_server.On("event/getSengokuInfo", r => new object[] { 0L, 0L, 30L, "", 900L, 1L, 5L, 0L, new object[0], 250L, new object[0], -1L });
+			PutSheet("big_event_1071", "label\tx");
+
+			RootMenu1071 menu = OpenEvent<RootMenu1071>(DyConst.QuestType.BigEvent, 1071, UIAssetManager.Type.EvBig1071RootMenu);
+
+			Assert.Contains("event/getEvent,event/getSengokuInfo,closet/getCharacterConditionList", Actions());
+			Assert.Equal(new long[] { 1071L, 1L }, Array.ConvertAll(Sent("event/getSengokuInfo")[0].parameters, Convert.ToInt64));
+			LandeLor.Game.Dy.EventBig1071.RootMenuView view = menu.GetComponent<LandeLor.Game.Dy.EventBig1071.RootMenuView>();
+			Assert.StartsWith("250", Part<ReplaceTextFont>(view, "m_rptxtEvPointHave").uiText.text);
+			Assert.StartsWith("900", Part<ReplaceTextFont>(view, "m_rptxtEvPointTotal").uiText.text);
+		}
+
+		/// <summary>
+		/// The events whose root menu shares one plan (Valentine 1081, Alice 1101, spring 1121, RPG 1141, wedding 1161): the
+		/// events, the event's info (its boss, AP, patrols...), the ranking and the girls' conditions, then a treasure check
+		/// once in; the root menu shows the rank and the AP.
+		/// </summary>
+		[Theory]
+		[InlineData(1081, "event/getValentineInfo", typeof(LandeLor.Game.Dy.EventBig1081.RootMenu), typeof(LandeLor.Game.Dy.EventBig1081.RootMenuView))]
+		[InlineData(1101, "event/getAliceInfo", typeof(LandeLor.Game.Dy.EventBig1101.RootMenu), typeof(LandeLor.Game.Dy.EventBig1101.RootMenuView))]
+		[InlineData(1121, "event/getSpringInfo", typeof(LandeLor.Game.Dy.EventBig1121.RootMenu), typeof(LandeLor.Game.Dy.EventBig1121.RootMenuView))]
+		[InlineData(1141, "event/getRpgInfo", typeof(LandeLor.Game.Dy.EventBig1141.RootMenu), typeof(LandeLor.Game.Dy.EventBig1141.RootMenuView))]
+		[InlineData(1161, "event/getWeddingInfo", typeof(LandeLor.Game.Dy.EventBig1161.RootMenu), typeof(LandeLor.Game.Dy.EventBig1161.RootMenuView))]
+		public void BossEventRootMenuShowsTheRankAndAp(int eventID, string info, Type menuType, Type viewType)
+		{
+			// Info: no boss, 30 AP, no boss area, then zeros and empty lists (Valentine's fields differ after the patrols).
+			object[] reply = eventID == 1081
+				? new object[] { 0L, 0L, 30L, "", 0L, 1L, 5L, 0L, new object[0], 0L, 0L, 0L, 0L, 0L }
+				: new object[] { 0L, 0L, 30L, "", 0L, 0L, 1L, 5L, 0L, -1L, 0L, 0L, 0L, new object[0], 0L, 0L, 1L };
+			m_server.On(info, r => reply);
+			m_server.On("friend/getEffectFriendHist", r => new object[] { new object[0] });
+			PutSheet("big_event_" + eventID, "label\tx");
+			UIAssetManager.Type type = (UIAssetManager.Type)Enum.Parse(typeof(UIAssetManager.Type), "EvBig" + eventID + "RootMenu");
+			GameWorld.RegisterUI(type, menuType);
+
+			TransitionRoot menu = OpenEvent<TransitionRoot>(DyConst.QuestType.BigEvent, eventID, type);
+			WaitRequest("event/getTreasure");
+
+			Assert.Contains("event/getEvent," + info + ",event/getRanking,closet/getCharacterConditionList", Actions());
+			Assert.Equal(eventID, Convert.ToInt32(Sent(info)[0].parameters[0]));
+			Component view = menu.GetComponent(viewType);
+			Assert.Equal((12, 30), (Value<int>(view, "rankNo"), Value<int>(view, "m_nowAP")));
+		}
+		/// <summary>Summer adventure (1001): the event's areas and the ranking; the area select shows each open area's clear count.</summary>
+		[Fact]
+		public void Adventure1001ShowsTheOpenAreas()
+		{
+			// Areas: no. 1 (cleared 4 times) and no. 2 (not yet), open over the period, no bonus time.
+			m_server.On("event/getEventArea", r => new object[] { new object[] { new object[] { 1L, "", 1690000000L, 1710000000L, 0L, 4L }, new object[] { 2L, "", 1690000000L, 1710000000L, 0L, 0L } } });
+			PutSheet("big_event_1001", "label\tx");
+			Prefab.overrides["AreaSelectView.m_Btns"] = owner => Prefab.List<AreaSelectView1001Btn>(owner, "area_btn", 3);
+			RegisterWithViews(UIAssetManager.Type.EvBig1001AreaSelect, typeof(AreaSelect1001), "root_1_area_select_btn_01", "root_1_area_select_btn_02", "root_1_area_select_btn_03");
+
+			AreaSelect1001 menu = OpenEvent<AreaSelect1001>(DyConst.QuestType.BigEvent, 1001, UIAssetManager.Type.EvBig1001AreaSelect);
+
+			Assert.EndsWith("event/getEventArea,event/getRanking", Actions());
+			Assert.Equal(1001, Convert.ToInt32(Sent("event/getEventArea")[0].parameters[0]));
+			LandeLor.Game.Dy.EventBig1001.AreaSelectView view = menu.GetComponent<LandeLor.Game.Dy.EventBig1001.AreaSelectView>();
+			Assert.Equal(new[] { "4回クリア", "0回クリア" }, new[] { view.m_Btns[0].TextClearNum.text, view.m_Btns[1].TextClearNum.text });
+			Assert.True(view.m_Btns[2].TextClearNum.text == null || view.m_Btns[2].TextClearNum.text == "");
+		}
+
+		/// <summary>School festival (1011): its settings, the campus info (guardian cards, bonus time) and the ranking; the select screen keeps the cards and shows the rank.</summary>
+		[Fact]
+		public void Festival1011ShowsTheCardsAndRank()
+		{
+			m_server.On("campus/getInfo", r => new object[] { 6L, 0L });
+			PutSheet("big_event_1011", "label\tx");
+
+			Select1011 menu = OpenEvent<Select1011>(DyConst.QuestType.BigEvent, 1011, UIAssetManager.Type.EvBig1011Select, Setting<LandeLor.Game.Dy.EventBig1011.SelectSetting>());
+
+			Assert.EndsWith("campus/getInfo,event/getRanking", Actions());
+			Assert.Equal(6, Database.Instance.school.haveSchoolFesCard);
+			LandeLor.Game.Dy.EventBig1011.SelectView view = menu.GetComponent<LandeLor.Game.Dy.EventBig1011.SelectView>();
+			Assert.Equal((6, 12, 3400), (Value<int>(view, "haveCard"), Value<int>(view, "rank"), Value<int>(view, "eventPoint")));
+		}
+	}
+}
