@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
+using LandeLor.Game.Menu;
 using LandeLor.Net;
 using UnityEngine;
 using Xunit;
@@ -28,6 +29,18 @@ namespace LandeLor.Tests.Events
 			PutSheet("big_event_1001", "label\tx");
 			Prefab.overrides["AreaSelectView.m_Btns"] = owner => Prefab.List<LandeLor.Game.Dy.EventBig1001.AreaSelectViewBtn>(owner, "area_btn", 1);
 			RegisterWithViews(UIAssetManager.Type.EvBig1001AreaSelect, typeof(AreaSelect1001), "root_1_area_select_btn_01");
+			// The lists of the ranking pages and of the top page.
+			ListOf(typeof(EventBigRanking), "m_scroll");
+			Prefab.overrides["EventBigDetailTop.m_scrollSp"] = owner =>
+			{
+				GameObject frame = new GameObject("m_scrollSp", typeof(RectTransform));
+				frame.transform.SetParent(owner, false);
+				UnityEngine.UI.ScrollRect rect = frame.AddComponent<UnityEngine.UI.ScrollRect>();
+				GameObject content = new GameObject("content", typeof(RectTransform));
+				content.transform.SetParent(frame.transform, false);
+				rect.content = (RectTransform)content.transform;
+				return frame.AddComponent<LanbeTix.Gfx.LayoutUGUIScrollSupport>();
+			};
 		}
 
 		/// <summary>The event's detail settings: its menus, the top page showing the rank, its own ranking only, back to the area select.</summary>
@@ -55,9 +68,18 @@ namespace LandeLor.Tests.Events
 		EventBigDetail OpenDetail()
 		{
 			AreaSelect1001 areas = OpenEvent<AreaSelect1001>(DyConst.QuestType.BigEvent, EVENT, UIAssetManager.Type.EvBig1001AreaSelect, Detail());
+			// The detail's prefab holds no view of its own (its pages are prefabs it loads by the settings).
+			GameObject prefab = Resources.Load<GameObject>(UIAssetManager.GetPrefabPath(UIAssetManager.Type.EventBigDetail));
+			UnityEngine.Object.DestroyImmediate(prefab.GetComponent<UIObject>(), true);
+			// The ranking list items' medal and class marks (under the player's and the others' rows).
+			NestViews(UIAssetManager.Type.EventBigRankingListItem, "player", "medal_tc", "class_tc");
+			NestViews(UIAssetManager.Type.EventBigRankingListItem, "other", "medal_tc", "class_tc");
+			// The event's detail background (blank art, as if downloaded).
+			GameWorld.PutLoadedBundle(GameAssetManager.FileType.Tex_Menu_EventDetailBG, EVENT, new Texture2D(1, 1));
 			areas.GetComponent<AreaSelectView1001>().NotifySelected(0);
 			EventBigDetail detail = WaitScreen<EventBigDetail>(UIAssetManager.Type.EventBigDetail);
-			RunUntil(() => Menu<EventBigDetailTop>(detail) != null && !Menu<EventBigDetailTop>(detail).isPlayTransition, 30f, "the detail's top page");
+			WaitRequest("event/getRanking", 2);
+			RunUntil(() => detail.GetComponentInChildren<EventBigDetailRankItem>() != null && !Menu<EventBigDetailTop>(detail).isPlayTransition, 30f, "the detail's top page");
 			AssertNoErrors();
 			return detail;
 		}
@@ -87,6 +109,35 @@ namespace LandeLor.Tests.Events
 			Assert.Equal(EVENT, Convert.ToInt32(Sent("event/getFriendRanking")[0].parameters[0]));
 			Assert.Equal(2, Value<System.Collections.IList>(Menu<EventBigFriendRanking>(detail), "m_userList").Count);
 			AssertNoErrors();
+		}
+		/// <summary>
+		/// "Go to the event": while the event runs it joins the event and goes where the settings say (back to its area
+		/// select); once it ended, or before it opens, a notice says so and the detail stays.
+		/// </summary>
+		[Theory]
+		[InlineData(Kernel.eOpenEndFlag.OPENING, null)]
+		[InlineData(Kernel.eOpenEndFlag.ENDED, "このイベントは終了しました。")]
+		[InlineData(Kernel.eOpenEndFlag.NOT_OPENED, "このイベントは開催されていません")]
+		public void GoingToTheEventNeedsItOpen(Kernel.eOpenEndFlag flag, string notice)
+		{
+			m_server.On("event/getRanking", r => new object[] { 12L, 3400L, new object[0], new object[0], (long)flag, "2024/08/31" });
+			EventBigDetail detail = OpenDetail();
+			Database.Instance.school.joinOpenEventData.Clear();
+
+			Menu<EventBigDetailTop>(detail).OnClick_GoEvent();
+
+			if (notice == null)
+			{
+				WaitScreen<AreaSelect1001>(UIAssetManager.Type.EvBig1001AreaSelect);
+				Assert.Equal(EVENT, Database.Instance.school.joinOpenEventData.EventID);
+				Assert.Equal((int)DyConst.QuestType.JoinOpenEvent, Database.Instance.school.sortieData.playAreaID.questType);
+			}
+			else
+			{
+				PopupWindow popup = Press(0, "the notice");
+				Assert.Equal(notice, popup.bodyText);
+				Assert.Equal(UIAssetManager.Type.EventBigDetail, TransitionRoot.crnt.transitionName);
+			}
 		}
 	}
 }

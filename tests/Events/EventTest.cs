@@ -100,6 +100,19 @@ namespace LandeLor.Tests.Events
 			BlankLayout.Fill(prefab.GetComponent<LanbeTix.Gfx.LayoutUGUIRuntime>(), names);
 		}
 
+		/// <summary>
+		/// Puts views under a view of a registered prefab's blank layout (a blank layout is flat; some code looks views up
+		/// under their parent, e.g. "player" → "medal_tc"). Call after the app started.
+		/// </summary>
+		protected static void NestViews(UIAssetManager.Type type, string parent, params string[] children)
+		{
+			LanbeTix.Gfx.LayoutUGUIRuntime runtime = Resources.Load<GameObject>(UIAssetManager.GetPrefabPath(type)).GetComponent<LanbeTix.Gfx.LayoutUGUIRuntime>();
+			FieldInfo data = typeof(LanbeTix.Gfx.LayoutUGUIRuntime).GetField("m_layoutData", BindingFlags.Instance | BindingFlags.NonPublic);
+			string line = "\tabs " + parent + "\n";
+			string text = ((TextAsset)data.GetValue(runtime)).text;
+			data.SetValue(runtime, new TextAsset(text.Replace(line, line + "\t\tabs " + string.Join("\n\t\tabs ", children) + "\n")));
+		}
+
 		/// <summary>An area of battle/getStage: index, not cleared, unlocked, no rank or score, no cut scenes, no rewards.</summary>
 		protected static object[] Area(int index)
 		{

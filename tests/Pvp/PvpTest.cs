@@ -104,6 +104,7 @@ namespace LandeLor.Tests.Pvp
 		protected void OpenPvp()
 		{
 			OpenHome();
+			RunUntil(() => !DyScene.Instance.IsChangeGroup, 30f, "Home's talk");
 			RegisterPvpUI();
 			GameWorld.PutNormalTalk(PVP_TALK, DyConst.ePlace.CLASS_ROOM);
 			PutGirls(LEADER, RIVAL_LEADER);
@@ -119,6 +120,34 @@ namespace LandeLor.Tests.Pvp
 			versus.charaTransList.AddRange(new[] { new TransformInfo(), new TransformInfo() });
 			versus.cameraTransList.AddRange(new[] { new TransformInfo(), new TransformInfo() });
 			GameWorld.PutLoadedBundle(GameAssetManager.FileType.MenuSetting, MenuSettingAssetLabel.VersusMenu, versus);
+			// The formation's settings (bundle menu_setting pvp_formation): a grid of 3 lines of 5 places, no sounds.
+			FormationSetting formation = ScriptableObject.CreateInstance<FormationSetting>();
+			formation.name = "FormationSetting";
+			for (int y = 0; y < 3; y++)
+			{
+				FormationSetting.Line line = new FormationSetting.Line();
+				for (int x = 0; x < 5; x++)
+				{
+					line.positions.Add(new Vector3(x, 0f, y));
+				}
+				formation.lines.Add(line);
+			}
+			OpenEventSoundSetting formationSound = ScriptableObject.CreateInstance<OpenEventSoundSetting>();
+			formationSound.name = "SoundSetting";
+			formationSound.ExtraSeBankName = "pvp_formation";
+			formationSound.SoundDefineList = new List<OpenEventSoundSetting.Data>();
+			GameWorld.PutLoadedBundle(GameAssetManager.FileType.MenuSetting, (int)DyConst.eMenuAssetBundleIndex.pvp_formation, formation, formationSound);
+			// The battle's settings (bundle menu_setting pvp_battle).
+			GameSetting battle = ScriptableObject.CreateInstance<GameSetting>();
+			battle.name = "GameSetting";
+			GameWorld.PutLoadedBundle(GameAssetManager.FileType.MenuSetting, (int)DyConst.eMenuAssetBundleIndex.pvp_battle, battle);
+			// The formation's 3D grids (the grid, the selected place) and each weapon type's range: blank models.
+			GameWorld.PutLoadedBundle(GameAssetManager.FileType.PvpFormationGrid, 0, 0, Engine.NewPrefab("grid"));
+			GameWorld.PutLoadedBundle(GameAssetManager.FileType.PvpFormationGrid, 1, 0, Engine.NewPrefab("select_grid"));
+			foreach (WeaponType type in Enum.GetValues(typeof(WeaponType)))
+			{
+				GameWorld.PutLoadedBundle(GameAssetManager.FileType.PvpFormationRange, (int)type, Engine.NewPrefab("range_" + type));
+			}
 			DyScene.Instance.MenuTransition(UIAssetManager.Type.PvpRootMenu, true, EVENT);
 		}
 
@@ -202,6 +231,16 @@ namespace LandeLor.Tests.Pvp
 			ScrollOf("MatchingView.m_uiScroll");
 			GameWorld.RegisterUI(UIAssetManager.Type.PvpMatching, typeof(LandeLor.Game.Dy.Pvp.Matching));
 			GameWorld.RegisterUI(UIAssetManager.Type.PvpBattle, typeof(LandeLor.Game.Dy.Pvp.Game));
+			// The battle's parts: the command select, the movies, the encounter, the move arrows, the combat, the team list,
+			// hit effects and damage numbers.
+			GameWorld.RegisterUI(UIAssetManager.Type.PvpBattleSelect, typeof(GameCommandView));
+			GameWorld.RegisterUI(UIAssetManager.Type.PvpBattleMovie, typeof(GameMovieView));
+			GameWorld.RegisterUI(UIAssetManager.Type.PvpBattleEncounter, typeof(GameEncounterView));
+			GameWorld.RegisterUI(UIAssetManager.Type.PvpBattleMoveArrow, typeof(GameMoveArrowView));
+			GameWorld.RegisterUI(UIAssetManager.Type.PvpBattleCombat, typeof(GameCombatView));
+			GameWorld.RegisterUI(UIAssetManager.Type.PvpBattleFormationListItem, typeof(GameFormationItem));
+			GameWorld.RegisterUI(UIAssetManager.Type.PvpBattleDamage2, typeof(GameDamageView));
+			GameWorld.RegisterUI(UIAssetManager.Type.PvpBattleHitEffect, typeof(GameHitEffectView));
 			GameWorld.RegisterUI(UIAssetManager.Type.PvpFormation, typeof(LandeLor.Game.Dy.Pvp.Formation));
 			GameWorld.RegisterUI(UIAssetManager.Type.PvpFormationInfo, typeof(FormationInfo));
 			GameWorld.RegisterUI(UIAssetManager.Type.PvpFormRangePowerRank, typeof(FormRangePowerRankItem));
@@ -273,7 +312,7 @@ namespace LandeLor.Tests.Pvp
 		}
 
 		/// <summary>A member of a PvP team (pvp/pvpGetEntry): character, position, leader, level, HP, equipment and status.</summary>
-		static object[] Member(int id, int position, bool leader)
+		protected static object[] Member(int id, int position, bool leader)
 		{
 			object[] member = new object[35];
 			for (int i = 0; i < member.Length; i++)

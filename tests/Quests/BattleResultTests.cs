@@ -85,6 +85,7 @@ namespace LandeLor.Tests.Quests
 			screen.GetComponent<ResChrView>().OnClick_Home();
 			RunUntil(() => !controller.isRunning, 30f, "the result to end");
 			Assert.False(controller.doContinue);
+			AssertNoErrors();
 		}
 
 		[Fact]
@@ -100,6 +101,7 @@ namespace LandeLor.Tests.Quests
 			Assert.False(controller.doContinue);
 			Assert.Equal(2, Sent("closet/getCharacterConditionList").Count);
 			Assert.Equal(0L, UserData.Instance.freeMC);
+			AssertNoErrors();
 		}
 	}
 }

@@ -45,6 +45,7 @@ namespace LandeLor.Tests.Quests
 			SortieData sortie = Database.Instance.school.sortieData;
 			Assert.Equal("C_01_001_N_2003_02", sortie.playAreaID.areaID);
 			Assert.Equal(-1, sortie.endEventID);
+			AssertNoErrors();
 		}
 
 		[Fact]
@@ -61,6 +62,7 @@ namespace LandeLor.Tests.Quests
 
 			Assert.Same(chain, TransitionRoot.crnt);
 			Assert.Equal(UIAssetManager.Type.UNDEFINED, chain.nextTransition);
+			AssertNoErrors();
 		}
 	}
 }

@@ -47,6 +47,7 @@ namespace LandeLor.Tests.Quests
 			Assert.Equal(2, sortie.leaderPositionIndex);
 			Assert.Equal(3, sortie.scheduledDropItemGroup[0].quantity);
 			Assert.True(Database.Instance.school.IsFromQuest);
+			AssertNoErrors();
 		}
 
 		[Fact]
@@ -62,6 +63,7 @@ namespace LandeLor.Tests.Quests
 
 			Assert.Null(m_loaded);
 			Assert.False(Database.Instance.school.IsExistReturnMenu);
+			AssertNoErrors();
 		}
 	}
 }

@@ -10,6 +10,8 @@ namespace LandeLor.Tests.Quests
 	/// Placeholder 3D art of the girls, as blank as the art allows: the player object the Day scene's player manager
 	/// copies for each girl (DyPlayer on a model controller), and a girl's costume body (PlayerModel with its joints),
 	/// head (facial animation) and the menu's body animation, put where GameAssetManager finds loaded bundles.
+	/// Without a costume master every girl wears the same ownerless costume (owner -1), whose art is shared: a load
+	/// cancelled while it is the only user unloads it (a test waits for the models before it changes a team).
 	/// </summary>
 	public static class GirlModels
 	{

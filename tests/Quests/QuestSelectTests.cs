@@ -32,6 +32,7 @@ namespace LandeLor.Tests.Quests
 			SortieData sortie = Database.Instance.school.sortieData;
 			Assert.Equal((int)DyConst.QuestType.Normal, sortie.playAreaID.questType);
 			Assert.Equal(1, sortie.playAreaID.eventID);
+			AssertNoErrors();
 		}
 
 		[Theory]
@@ -47,21 +48,23 @@ namespace LandeLor.Tests.Quests
 
 			// The event a quest belongs to is kept for the sortie (PvP keeps none).
 			Assert.Equal(type == DyConst.QuestType.VS ? 0 : eventID, Database.Instance.school.joinOpenEventData.EventID);
+			AssertNoErrors();
 		}
 
 		[Fact]
 		public void AnExpiredQuestListReturnsToHome()
 		{
 			m_server.On("battle/getQuest", r => new GameServer.Reply { returnCode = (long)NetConst.ReturnCode.EVENT_OUT_PERIOD });
-			OpenHome();
+			OpenHomeMenus();
 			int n = m_server.requests.Count;
-			DyScene.Instance.MenuTransition(UIAssetManager.Type.QuestSelect);
+			DyScene.Instance.CommonMenu.OnClick_HomeOnlyButton(0);
 
 			// The quest-expired notice; closing it goes back to Home without asking for the rest.
 			Press(0, "the expired notice");
 			RunUntil(() => TransitionRoot.crnt != null && TransitionRoot.crnt.transitionName == UIAssetManager.Type.Home, 30f, "Home");
 			Assert.StartsWith("battle/getQuest,", ActionsSince(n) + ",");
 			Assert.DoesNotContain("event/getEventQuest", ActionsSince(n));
+			AssertNoErrors();
 		}
 	}
 }

@@ -88,12 +88,36 @@ namespace LandeLor.Tests.Quests
 		}
 
 		/// <summary>
-		/// Logs in and goes to the formation of the story's area 2 (quest select, world 1, stage 1, area 2) with the girls
-		/// (they join after the login, whose first load would fetch their art).
+		/// Logs in to Home (HomeTest.OpenHome) and puts in place what the menus show around the screens: the menu
+		/// backgrounds' prefabs (MenuBGAnimIn, named by their background) and the loading tips' pictures.
 		/// </summary>
-		protected Formation OpenFormation(params long[] girls)
+		protected void OpenHomeMenus()
 		{
-			QuestSelect quests = OpenQuestSelect();
+			OpenHome();
+			foreach (UIAssetManager.Type bg in new[] { UIAssetManager.Type.Background00, UIAssetManager.Type.Background01, UIAssetManager.Type.Background02,
+				UIAssetManager.Type.Background03, UIAssetManager.Type.Background04, UIAssetManager.Type.BackgroundShop, UIAssetManager.Type.BackgroundShopPt,
+				UIAssetManager.Type.BattleBackground, UIAssetManager.Type.CharaQuestBackGround })
+			{
+				GameWorld.RegisterUI(bg, typeof(MenuBGAnimIn));
+			}
+			PutTipsArt();
+		}
+
+		/// <summary>The loading tips' pictures (1 to the account's tips count), which screens show while they load.</summary>
+		protected static void PutTipsArt()
+		{
+			for (int i = 1; i <= Database.Instance.user.tipsNum; i++)
+			{
+				PutArt(GameAssetManager.FileType.Tex_Manu_Tips, i, 0, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
+			}
+		}
+
+		/// <summary>
+		/// What the formation screens need after the login: the girls (served), their models and icons, and the formation's
+		/// prefab as it is (the switcher with the formation view and the partner view).
+		/// </summary>
+		protected void PrepareFormation(params long[] girls)
+		{
 			ServeGirls(girls);
 			if (CharacterLoader.Instance == null)
 			{
@@ -113,9 +137,22 @@ namespace LandeLor.Tests.Quests
 			RegisterUIPrefab(UIAssetManager.Type.DragDropBox, typeof(DragDropBox));
 			RegisterUIPrefab(UIAssetManager.Type.FrmTeamGroupItem, typeof(FrmTeamListItem));
 			RegisterUIPrefab(UIAssetManager.Type.MenuModelCamera, typeof(Camera), false);
-			// The formation's prefab holds the switcher, which adds the quest formation (or PvP's member select) at its start.
-			GameWorld.RegisterUI(UIAssetManager.Type.Formation, typeof(FormationSwitcher));
-			AddToPrefab(UIAssetManager.Type.Formation, typeof(FrmView), typeof(FrmPrtnrSelView));
+			// The formations' prefab holds the switcher, which adds the quest formation (or PvP's member select) at its start.
+			foreach (UIAssetManager.Type type in new[] { UIAssetManager.Type.Formation, UIAssetManager.Type.Formation2 })
+			{
+				GameWorld.RegisterUI(type, typeof(FormationSwitcher));
+				AddToPrefab(type, typeof(FrmView), typeof(FrmPrtnrSelView));
+			}
+		}
+
+		/// <summary>
+		/// Logs in and goes to the formation of the story's area 2 (quest select, world 1, stage 1, area 2) with the girls
+		/// (they join after the login, whose first load would fetch their art).
+		/// </summary>
+		protected Formation OpenFormation(params long[] girls)
+		{
+			QuestSelect quests = OpenQuestSelect();
+			PrepareFormation(girls);
 			Call(quests.GetComponent<QstSelView>(), "OnClick_Quest", (int)DyConst.QuestType.Normal, 1);
 			StgSelView view = WaitScreen<StageSelect>(UIAssetManager.Type.StageSelect).GetComponent<StgSelView>();
 			view.OnClick_World(1);
@@ -129,7 +166,7 @@ namespace LandeLor.Tests.Quests
 		/// <summary>Logs in and opens the quest select as Home's START does (with blank art for its quest buttons and the story's world).</summary>
 		protected QuestSelect OpenQuestSelect()
 		{
-			OpenHome();
+			OpenHomeMenus();
 			foreach ((DyConst.QuestType type, int id) quest in new[] { (DyConst.QuestType.Normal, 1), (DyConst.QuestType.Chara, 2) })
 			{
 				int resNo = DyUtility.GetQuestButtonResNo(quest.type, quest.id, true);
@@ -137,7 +174,8 @@ namespace LandeLor.Tests.Quests
 			}
 			// The story's world title.
 			PutArt(GameAssetManager.FileType.Tex_Menu_QuestTitle, 1, 1, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
-			DyScene.Instance.MenuTransition(UIAssetManager.Type.QuestSelect);
+			// The footer's START.
+			DyScene.Instance.CommonMenu.OnClick_HomeOnlyButton(0);
 			return WaitScreen<QuestSelect>(UIAssetManager.Type.QuestSelect);
 		}
 

@@ -71,6 +71,7 @@ namespace LandeLor.Tests.Quests
 			// Now the team can go.
 			formation.frmView.onClickDecide();
 			RunUntil(() => m_shooter, 30f, "the shooter scene");
+			AssertNoErrors();
 		}
 
 		[Fact]
@@ -85,6 +86,7 @@ namespace LandeLor.Tests.Quests
 			Assert.Empty(Sent("closet/useConditionRecoveryItem"));
 			Assert.Empty(Sent("battle/start"));
 			Assert.Same(formation, TransitionRoot.crnt.GetComponent<Formation>());
+			AssertNoErrors();
 		}
 	}
 }

@@ -46,6 +46,7 @@ namespace LandeLor.Tests.Quests
 			SortieData sortie = Database.Instance.school.sortieData;
 			Assert.Equal("N_01_001_N_0001_02", sortie.playAreaID.areaID);
 			Assert.Equal(-1, sortie.beginEventID);
+			AssertNoErrors();
 		}
 
 		[Fact]
@@ -57,6 +58,7 @@ namespace LandeLor.Tests.Quests
 			Assert.Equal(StgSelConst.Mode.StageSelect, view.currentMode);
 			Assert.Equal(2, Database.Instance.school.sortieData.playAreaID.worldIndex);
 			Assert.Equal("battle/getWorld,battle/getStage", string.Join(",", m_server.requests.FindAll(r => r.action.StartsWith("battle/get") && r.action != "battle/getQuest").ConvertAll(r => r.action)));
+			AssertNoErrors();
 		}
 	}
 }

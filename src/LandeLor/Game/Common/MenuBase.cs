@@ -33,6 +33,21 @@ namespace LandeLor.Game.Common
 		}
 
 		/// <summary>
+		/// 生成時のセットアップ: ビューのセットアップ完了を待つ(派生メニューはこの後ビューのコールバックを設定する).
+		/// </summary>
+		protected override IEnumerator ExecuteSetup()
+		{
+			if (m_menuView != null)
+			{
+				m_menuView.Setup(null);
+				while (!m_menuView.isReady)
+				{
+					yield return null;
+				}
+			}
+		}
+
+		/// <summary>
 		/// メニュー開始: ビューをリスタートする(一覧の初期化など).
 		/// </summary>
 		protected override IEnumerator ExecuteStart()
@@ -243,7 +258,7 @@ namespace LandeLor.Game.Common
 		private IEnumerator Co_Cure(int[] _characterIDs, bool _isMulti)
 		{
 			RecoverPopupWindow recoverPopup = gameObject.AddComponent<RecoverPopupWindow>();
-			recoverPopup.mRecoverType = RecoverPopupWindow.RecoverType.RecoverOnly;
+			recoverPopup.mRecoverType = _isMulti ? RecoverPopupWindow.RecoverType.RecoverTeam : RecoverPopupWindow.RecoverType.RecoverOnly;
 			recoverPopup.mCharactorIDList = new List<int>(_characterIDs);
 			recoverPopup.Open();
 
@@ -252,7 +267,8 @@ namespace LandeLor.Game.Common
 				yield return null;
 			}
 
-			bool isSuccess = recoverPopup.isSuccess;
+			// 体調回復の成功はウィンドウの doRefresh で知らされる(isSuccess は AP 回復・戦闘再開用).
+			bool isSuccess = recoverPopup.doRefresh;
 			Destroy(recoverPopup);
 
 			if (!isSuccess)
