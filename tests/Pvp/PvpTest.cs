@@ -111,6 +111,7 @@ namespace LandeLor.Tests.Pvp
 			// The event's settings bundle: its sounds (the locker room's BGM).
 			OpenEventSoundSetting sound = ScriptableObject.CreateInstance<OpenEventSoundSetting>();
 			sound.name = "OpenEventSoundSetting";
+			sound.ExtraSeBankName = "pvp_" + EVENT;
 			sound.SoundDefineList = new List<OpenEventSoundSetting.Data> { new OpenEventSoundSetting.Data { SettingName = "BGM_LockerRoom", SoundType = OpenEventSoundSetting.eSoundType.Bgm, BgmID = 1003 } };
 			GameWorld.PutLoadedBundle(GameAssetManager.FileType.OpenEventSetting, EVENT, sound);
 			// The versus window's setting (bundle menu_setting pvp_versus): where the two leaders stand, a short show.
@@ -186,7 +187,7 @@ namespace LandeLor.Tests.Pvp
 					PutBundle(GameAssetManager.FileType.CharaPersonal, girl, 0, null, quality, new Texture2D(1, 1));
 				}
 			}
-			foreach (int anim in new[] { 10, 11 })
+			foreach (int anim in new[] { 2, 10, 11 })
 			{
 				PutBundle(GameAssetManager.FileType.CharaAnim, 0, anim, null, GameAssetManager.AssetQuality.High, RuntimeAnimatorController.Create("pvp", new AnimationClip[0]));
 			}

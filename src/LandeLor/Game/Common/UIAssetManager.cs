@@ -568,7 +568,7 @@ namespace LandeLor.Game.Common
 				m_prefabs[type] = prefab;
 			}
 
-			GameObject go = Instantiate(prefab, transform, false);
+			GameObject go = Instantiate(prefab);
 			go.name = type.ToString();
 			// 開始(レイアウトの構築)を待ってから渡す.
 			yield return null;

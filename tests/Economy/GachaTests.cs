@@ -1,0 +1,148 @@
+using System;
+using LandeLor.Game;
+using LandeLor.Game.Common;
+using LandeLor.Game.Dy;
+using LandeLor.Net;
+using UnityEngine;
+using Xunit;
+
+namespace LandeLor.Tests.Economy
+{
+	/// <summary>
+	/// Gacha: the draws on offer (gacha/getGachaList); drawing once for MC, after the confirmation, goes to the result,
+	/// which sends the draw (gacha/execute); without enough MC the confirmation leads to the MC shop instead.
+	/// </summary>
+	public class GachaTests : EconomyTest
+	{
+		const int GACHA = 301;
+
+		/// <summary>The user's free MC (the gacha list tells it).</summary>
+		long m_freeMC = 100;
+
+		public GachaTests()
+		{
+			ListsOf<GchTpView>();
+			// The result's picture of the drawn model.
+			Prefab.overrides["GchRsltSnglResultItem.m_uiModelImages"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "model", 1);
+			// The description's frames for one to three lines, each with its text.
+			Prefab.overrides["GchTpDescriptionListItem.m_windowRoots"] = owner => Frames(owner, "window");
+			Prefab.overrides["GchTpDescriptionListItem.m_uiDescriptions"] = owner => Frames(owner, "text").ConvertAll(f => f.gameObject.AddComponent<UnityEngine.UI.Text>());
+			// Premium draw 301 for free MC: once for 50, ten times for 500; nothing to download.
+			m_server.On("gacha/getGachaList", r => new object[] { 0L, m_freeMC, new object[0], new object[] { new object[]
+			{
+				(long)GACHA, 0L, 1000001L, 0L, 0L, 1800000000L, new object[] { new object[] { 1L, 50L, 0L }, new object[] { 10L, 500L, 0L } },
+				new object[0], "", 0L,
+			} } });
+		}
+
+		/// <summary>Three frames (RectTransforms) under the owner, which the blank layout mirrors as views.</summary>
+		static System.Collections.Generic.List<RectTransform> Frames(Transform owner, string name)
+		{
+			System.Collections.Generic.List<RectTransform> frames = new System.Collections.Generic.List<RectTransform>();
+			for (int i = 0; i < 3; i++)
+			{
+				GameObject go = new GameObject(name + "_" + i, typeof(RectTransform));
+				go.transform.SetParent(owner, false);
+				frames.Add((RectTransform)go.transform);
+			}
+			return frames;
+		}
+
+		/// <summary>The gacha's settings (a menu setting asset).</summary>
+		static void PutGachaSetting()
+		{
+			GachaSetting setting = ScriptableObject.CreateInstance<GachaSetting>();
+			setting.name = "GachaSetting";
+			PutArt(GameAssetManager.FileType.MenuSetting, 3, 0, null, GameAssetManager.AssetQuality.High, setting);
+		}
+
+		/// <summary>Whether the asset of the path is loaded (in GameAssetManager's cache).</summary>
+		static bool HasArt(GameAssetManager.FileType type, int main)
+		{
+			string path = GameAssetManager.Instance.GetPath(type, main, 0, null, GameAssetManager.AssetQuality.High);
+			System.Collections.IDictionary cache = (System.Collections.IDictionary)typeof(GameAssetManager)
+				.GetField("mAssetCacheDic", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(GameAssetManager.Instance);
+			return cache.Contains(path.GetHashCode());
+		}
+
+		/// <summary>Presses the draw-once button of gacha 301 (the view reports it to the screen), then YES in the confirmation.</summary>
+		void DrawOnce(GachaTop top)
+		{
+			top.OnClick_Gacha(GACHA, 1);
+			GachaConfirmWindow window = null;
+			RunUntil(() => (window = WindowManager.Instance.currentWindow as GachaConfirmWindow) != null && window.isVisible && !window.isTransition
+				&& window.onClickYes != null, 30f, "the confirmation");
+			window.OnClick_Yes();
+		}
+
+		GachaTop OpenGacha()
+		{
+			OpenHomeMenus();
+			// The camera of the models the gacha shows.
+			RegisterUIPrefab(UIAssetManager.Type.MenuModelCamera, typeof(Camera), false);
+			PutGachaSetting();
+			// The gacha's particle effects (the glitter and the appearance).
+			DyFxCustomList fx = ScriptableObject.CreateInstance<DyFxCustomList>();
+			typeof(DyFxCustomList).GetField("m_effectList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+				.SetValue(fx, new[] { Prefab.Build<DyFxParticleObject>("glitter"), Prefab.Build<DyFxParticleObject>("appear") });
+			PutArt(GameAssetManager.FileType.SchoolFx, (int)DyFxManager.eAssetBundle.gacha, 0, null, GameAssetManager.AssetQuality.High, fx);
+			// The gacha's camera scene (a short event that loops while the gacha is open).
+			GameWorld.PutPlace(DyConst.ePlace.GACHA);
+			GameWorld.PutEvent(GameAssetManager.FileType.EventShortEvent, 62001000, DyConst.ePlace.GACHA, "WaitSecond", "3600");
+			// The draw's title picture.
+			PutArt(GameAssetManager.FileType.Tex_Menu_GachaTitle, GACHA, 0, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
+			// Its pictures of what it gives.
+			for (int i = 0; i < 4; i++)
+			{
+				PutArt(GameAssetManager.FileType.Tex_Menu_Gacha, GACHA, i, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
+			}
+			// The footer's GACHA.
+			DyScene.Instance.CommonMenu.OnClick_PlayableButton((int)CommonMenu.ePlayableButton.GACHA);
+			return WaitScreen<GachaTop>(UIAssetManager.Type.GachaTop);
+		}
+
+		[Fact]
+		public void DrawingOnceForMCSendsTheDraw()
+		{
+			m_server.On("gacha/execute", r => new object[] { 0L, 50L, new object[0], new object[] { new object[] { 5000003L, 1L, 1L } }, new object[0] });
+			m_server.On("closet/getEquipEffectList", r => new object[] { new object[0] });
+			GachaTop top = OpenGacha();
+			Assert.Single(Sent("gacha/getGachaList"));
+			// The single draw's result view.
+			GameWorld.RegisterUI(UIAssetManager.Type.GachaResultSingle, typeof(GchRsltSingleView));
+			int n = m_server.requests.Count;
+
+			DrawOnce(top);
+			// Leaving the gacha top frees its settings; the result loads them again (from storage, as if downloaded).
+			RunUntil(() => !HasArt(GameAssetManager.FileType.MenuSetting, 3), 30f, "the gacha top to free its settings");
+			PutGachaSetting();
+			RunUntil(() => Sent("closet/getEquipEffectList").Count == 1, 30f, "the draw");
+
+			GameServer.Request sent = Sent("gacha/execute")[0];
+			Assert.Equal((long)GACHA, Convert.ToInt64(sent.parameters[0]));
+			Assert.Equal(1L, Convert.ToInt64(sent.parameters[1]));
+			Assert.Equal("gacha/execute,closet/getEquipEffectList", ActionsSince(n));
+			// The draw's reply: the MC left (50 of 100).
+			Assert.Equal(50L, Database.Instance.user.totalMC);
+			AssertNoErrors();
+		}
+
+		[Fact]
+		public void WithoutEnoughMCTheConfirmationLeadsToTheMCShopAndNothingIsDrawn()
+		{
+			m_freeMC = 30;
+			ListsOf<ShpMCInternalView>();
+			m_server.On("store/getProductList", r => new object[] { 0L, 0L, 0L, new object[0] });
+			GachaTop top = OpenGacha();
+			int n = m_server.requests.Count;
+
+			DrawOnce(top);
+			ShopMCWindow shop = null;
+			RunUntil(() => (shop = WindowManager.Instance.currentWindow as ShopMCWindow) != null && shop.isVisible && Sent("store/getProductList").Count == 1, 30f, "the MC shop");
+
+			Assert.Equal("store/getProductList", ActionsSince(n));
+			Assert.Same(top, TransitionRoot.crnt);
+			AssertNoErrors();
+		}
+	}
+}

@@ -1,0 +1,92 @@
+using System;
+using LandeLor.Game;
+using LandeLor.Game.Common;
+using LandeLor.Game.Dy;
+using Xunit;
+
+namespace LandeLor.Tests.Menus
+{
+	/// <summary>
+	/// Training: the footer's TRAINING button opens the training root (the user, her items, the girls, their trainings),
+	/// which hands over to the girls' select; the chosen girl's training, confirmed in its popup, with the best supporter
+	/// from the supporter select, is executed by the result screen (training/execute).
+	/// </summary>
+	public class TrainingTests : MenuTest
+	{
+		/// <summary>The girl who holds all the crystals she can (3 of 3), or 0.</summary>
+		long m_fullGirl;
+
+		const int TRAINING = 19;
+
+		public TrainingTests()
+		{
+			// The master DB's training 1: no cost, no skill, gains and exp per level, no skill chance, the show of event 0.
+			m_db.Pack(TRAINING).Int(1, 0, 0).Ints(18, 1).Int(0);
+			ServeCharacters(1, 2);
+			GameWorld.RegisterUI(UIAssetManager.Type.TrainingSupportSelect, typeof(TrainingSupporterSelect));
+			// Each girl: no crystals of 3 (but the full girl), training 1 (level 1, costume 0 version 1), no history.
+			m_server.On("training/getTraining", r => new object[] { Array.ConvertAll(new[] { 1L, 2L }, id => (object)new object[]
+			{
+				id, id == m_fullGirl ? 3L : 0L, 3L, new object[] { new object[] { 1L, 1L, 0L, 0L, 1L } }, new object[0],
+			}) });
+			// Normal success, 90 TP left, gains 1 to 4, no skill, 10 exp to 110 at level 20, no crystal.
+			m_server.On("training/execute", r => new object[] { 1L, 90L, 1L, 2L, 3L, 4L, 0L, 0L, 10L, 110L, 20L, new object[0] });
+		}
+
+		/// <summary>Logs in and opens the girls' select as the footer's TRAINING button does.</summary>
+		TrainigCharacterSelect OpenTraining()
+		{
+			Login();
+			PutGirlModels(1, 2);
+			DyScene.Instance.CommonMenu.OnClick_PlayableButton((int)CommonMenu.ePlayableButton.TRAINING);
+			return WaitScreen<TrainigCharacterSelect>(UIAssetManager.Type.TrainingCharacterSelect);
+		}
+
+		[Fact]
+		public void TrainingTheSelectedGirlSendsHerTrainingWithTheBestSupporter()
+		{
+			TrainigCharacterSelect girls = OpenTraining();
+			Assert.Equal("user/status,user/getItemList,closet/getCharacterList,training/getTraining,closet/getCharacterConditionList,event/getEvent", Since());
+
+			girls.OnClick_Select(2);
+			girls.OnClick_Decide();
+			TrainingSelect trainings = WaitScreen<TrainingSelect>(UIAssetManager.Type.TrainingSelect);
+			trainings.OnClick_Training(1);
+			RunUntil(() => TransitionManager.Get(UIAssetManager.Type.TrainingPopup) is TrainingPopup p && !p.IsExecTransition, 30f, "the training popup");
+			((TrainingPopup)TransitionManager.Get(UIAssetManager.Type.TrainingPopup)).OnClick_OK();
+			TrainingSupporterSelect supporters = WaitScreen<TrainingSupporterSelect>(UIAssetManager.Type.TrainingSupportSelect);
+			Mark();
+			Call(supporters, "OnClick_StartTraining");
+			TrainingRoot root = (TrainingRoot)TransitionManager.Get(UIAssetManager.Type.TrainingRoot);
+			RunUntil(() => root.tempDatabase.trainingResult != null, 30f, "the training");
+			Assert.Equal("training/execute,closet/getCharacterConditionList", Since());
+
+			// Girl 2, training 1, supporter girl 1 (the only other girl), no items, not voluntary.
+			object[] sent = m_server.requests.FindLast(r => r.action == "training/execute").parameters;
+			Assert.Equal(new long[] { 2, 1, 1 }, Array.ConvertAll(sent[..3], Convert.ToInt64));
+			Assert.Empty((object[])sent[3]);
+			Assert.Equal(0L, Convert.ToInt64(sent[4]));
+			Assert.Equal(90, Database.Instance.user.trainingPoint);
+			Assert.Equal(4, root.tempDatabase.trainingResult.retGainedGirlPower);
+			AssertNoErrors();
+		}
+
+		[Fact]
+		public void AGirlFullOfCrystalsCannotBeTrained()
+		{
+			m_fullGirl = 1;
+			TrainigCharacterSelect girls = OpenTraining();
+			Mark();
+
+			girls.OnClick_Select(1);
+			Press(0, "the full-crystals notice");
+			girls.OnClick_Decide();
+			Press(0, "the full-crystals warning");
+
+			Assert.Same(girls, TransitionRoot.crnt);
+			Assert.Equal(-1, ((TrainingRoot)TransitionManager.Get(UIAssetManager.Type.TrainingRoot)).tempDatabase.trainingCharacterID);
+			Assert.Equal("", Since());
+			AssertNoErrors();
+		}
+	}
+}
