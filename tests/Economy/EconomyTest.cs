@@ -11,20 +11,6 @@ namespace LandeLor.Tests.Economy
 	/// </summary>
 	public abstract class EconomyTest : QuestTest
 	{
-		/// <summary>A field of the object (a part its prefab or its code gives it).</summary>
-		protected static object Part(object target, string field)
-		{
-			for (System.Type t = target.GetType(); t != null; t = t.BaseType)
-			{
-				System.Reflection.FieldInfo f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
-				if (f != null)
-				{
-					return f.GetValue(target);
-				}
-			}
-			throw new System.ArgumentException(field);
-		}
-
 		/// <summary>Serves user/status with the account's paid and free MC (the rest as StartTest serves it).</summary>
 		protected void ServeStatus(long payMC, long freeMC)
 		{

@@ -45,8 +45,8 @@ namespace LandeLor.Tests.Economy
 		/// <summary>Presses the first product of the list (the MC shop's inner view).</summary>
 		static void PressProduct(ShopMCMenu shop)
 		{
-			ShpMCView view = ((ShopMC)Part(shop, "m_ctrlObj")).myView;
-			((ShpMCInternalView)Part(view, "m_internalView")).OnClick_Item(0);
+			ShpMCView view = ((ShopMC)Value<object>(shop, "m_ctrlObj")).myView;
+			((ShpMCInternalView)Value<object>(view, "m_internalView")).OnClick_Item(0);
 		}
 
 		[Fact]

@@ -36,8 +36,8 @@ namespace LandeLor.Tests.Economy
 		/// <summary>Presses the first goods of the list (the shop's inner view), buys one and confirms.</summary>
 		void Exchange(ShopMenu shop)
 		{
-			ShpView view = ((Shop)Part(shop, "m_ctrlObj")).myView;
-			((ShpInternalView)Part(view, "m_internalView")).OnClick_Item(0);
+			ShpView view = ((Shop)Value<object>(shop, "m_ctrlObj")).myView;
+			((ShpInternalView)Value<object>(view, "m_internalView")).OnClick_Item(0);
 			Press(1, "the count to exchange");
 			Press(1, "the confirmation");
 		}

@@ -100,7 +100,7 @@ namespace LandeLor.Tests.Events
 			Assert.Equal(2, Sent("event/getRanking").Count);
 			Assert.Equal(EVENT, Convert.ToInt32(Sent("event/getRanking")[1].parameters[0]));
 			EventBigDetailRankItem rank = detail.GetComponentInChildren<EventBigDetailRankItem>();
-			Assert.Contains("12", Part<UnityEngine.UI.Text>(rank, "m_uiRank").text);
+			Assert.Contains("12", Value<UnityEngine.UI.Text>(rank, "m_uiRank").text);
 
 			// Its friends' ranking button: the friends' ranking of the event, listed on the friends' page.
 			rank.OnClick_FriendRanking();

@@ -51,10 +51,10 @@ namespace LandeLor.Tests.Events
 			Assert.Equal(eventID, Convert.ToInt32(Sent("event/getActiveEventInfo")[0].parameters[0]));
 			Assert.Equal(Database.Instance.school.sortieData.playAreaID.stageID, Sent("battle/getStage")[0].parameters[0]);
 			Assert.Equal(2, menu.AreaDataList.Count);
-			Assert.Equal("あと2回", Part<UnityEngine.UI.Text>(menu.GetComponent(viewType), "m_txtCondition").text);
+			Assert.Equal("あと2回", Value<UnityEngine.UI.Text>(menu.GetComponent(viewType), "m_txtCondition").text);
 			if (points)
 			{
-				Assert.StartsWith("35", Part<ReplaceTextFont>(menu.GetComponent(viewType), "m_rptxtEvPointHave").uiText.text);
+				Assert.StartsWith("35", Value<ReplaceTextFont>(menu.GetComponent(viewType), "m_rptxtEvPointHave").uiText.text);
 			}
 		}
 	}

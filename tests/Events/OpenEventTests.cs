@@ -89,8 +89,8 @@ namespace LandeLor.Tests.Events
 			Assert.Contains("event/getEvent,event/getSengokuInfo,closet/getCharacterConditionList", Actions());
 			Assert.Equal(new long[] { 1071L, 1L }, Array.ConvertAll(Sent("event/getSengokuInfo")[0].parameters, Convert.ToInt64));
 			LandeLor.Game.Dy.EventBig1071.RootMenuView view = menu.GetComponent<LandeLor.Game.Dy.EventBig1071.RootMenuView>();
-			Assert.StartsWith("250", Part<ReplaceTextFont>(view, "m_rptxtEvPointHave").uiText.text);
-			Assert.StartsWith("900", Part<ReplaceTextFont>(view, "m_rptxtEvPointTotal").uiText.text);
+			Assert.StartsWith("250", Value<ReplaceTextFont>(view, "m_rptxtEvPointHave").uiText.text);
+			Assert.StartsWith("900", Value<ReplaceTextFont>(view, "m_rptxtEvPointTotal").uiText.text);
 		}
 
 		/// <summary>

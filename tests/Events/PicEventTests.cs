@@ -31,7 +31,7 @@ namespace LandeLor.Tests.Events
 
 			Assert.Equal(Database.Instance.school.sortieData.playAreaID.stageID, Sent("battle/getStage")[0].parameters[0]);
 			Assert.Equal(3001, Database.Instance.school.sortieData.playAreaID.eventID);
-			Assert.Equal(3, Part<System.Collections.IList>(menu.GetComponent<LandeLor.Game.Dy.EventPic3001.RootMenuView>(), "m_areaDataList").Count);
+			Assert.Equal(3, Value<System.Collections.IList>(menu.GetComponent<LandeLor.Game.Dy.EventPic3001.RootMenuView>(), "m_areaDataList").Count);
 		}
 
 		/// <summary>
@@ -72,7 +72,7 @@ namespace LandeLor.Tests.Events
 			if (cond == EventPicCommon.eActiveEventCond.AchieveZeroCond)
 			{
 				Assert.Equal(eventID, Convert.ToInt32(Sent("event/getActiveEventInfo")[0].parameters[0]));
-				Assert.Equal("あと2回", Part<UnityEngine.UI.Text>(menu.GetComponent(viewType), "m_txtCondition").text);
+				Assert.Equal("あと2回", Value<UnityEngine.UI.Text>(menu.GetComponent(viewType), "m_txtCondition").text);
 			}
 		}
 	}

@@ -38,7 +38,7 @@ namespace LandeLor.Tests.Menus
 			AlbumList album = WaitScreen<AlbumList>(UIAssetManager.Type.AlbumList);
 
 			Assert.Equal("closet/getCharacterList,school/getAlbum", Since());
-			List<AlbumData> albums = Part<List<AlbumData>>(album, "albumList");
+			List<AlbumData> albums = Value<List<AlbumData>>(album, "albumList");
 			AlbumData own = Assert.Single(albums);
 			Assert.Equal(Net.NetAlbumData.Mode.InCharacter, own.albumMode);
 			Assert.Equal(2, Assert.Single(own.episodeList).eventID);
@@ -58,7 +58,7 @@ namespace LandeLor.Tests.Menus
 			list.OnClick_Album();
 			AlbumList album = WaitScreen<AlbumList>(UIAssetManager.Type.AlbumList);
 
-			AlbumData friend = Assert.Single(Part<List<AlbumData>>(album, "albumList"));
+			AlbumData friend = Assert.Single(Value<List<AlbumData>>(album, "albumList"));
 			Assert.Equal(Net.NetAlbumData.Mode.Friend, friend.albumMode);
 			Assert.Equal(1, friend.albumID);
 			Assert.Equal(new[] { (20000102, false), (20000101, true) }, friend.episodeList.ConvertAll(e => (e.eventID, e.isUnlocked)));

@@ -37,7 +37,7 @@ namespace LandeLor.Tests.Menus
 			Assert.Equal(2, view.totalItemCount);
 			Assert.Equal(new[] { 3000001, 7000001 }, Ids(view, "m_itemDataList", "m_matDataList"));
 			Assert.Equal(50, Database.Instance.user.jewel);
-			Assert.False(Part<Text>(view, "m_uiEmptyMessage").enabled);
+			Assert.False(Value<Text>(view, "m_uiEmptyMessage").enabled);
 			AssertNoErrors();
 		}
 
@@ -49,7 +49,7 @@ namespace LandeLor.Tests.Menus
 			ItmLstView view = OpenItems();
 
 			Assert.Equal(0, view.totalItemCount);
-			Assert.True(Part<Text>(view, "m_uiEmptyMessage").enabled);
+			Assert.True(Value<Text>(view, "m_uiEmptyMessage").enabled);
 			AssertNoErrors();
 		}
 
@@ -59,7 +59,7 @@ namespace LandeLor.Tests.Menus
 			List<int> ids = new List<int>();
 			foreach (string list in lists)
 			{
-				Part<List<ItemOwnData>>(view, list).ForEach(d => ids.Add(d.id));
+				Value<List<ItemOwnData>>(view, list).ForEach(d => ids.Add(d.id));
 			}
 			return ids.ToArray();
 		}

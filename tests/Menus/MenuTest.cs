@@ -247,19 +247,5 @@ namespace LandeLor.Tests.Menus
 		{
 			return Array.ConvertAll(m_server.requests.FindLast(r => r.action == action).parameters, Convert.ToInt64);
 		}
-
-		/// <summary>A value the script holds in a field (a part its prefab gives it, or its own list).</summary>
-		protected static T Part<T>(object script, string field)
-		{
-			for (Type t = script.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-				if (f != null)
-				{
-					return (T)f.GetValue(script);
-				}
-			}
-			throw new ArgumentException(field);
-		}
 	}
 }

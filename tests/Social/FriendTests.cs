@@ -33,7 +33,7 @@ namespace LandeLor.Tests.Social
 			Friend friend = Open<Friend>(UIAssetManager.Type.Friend);
 			FrndView view = friend.GetComponent<FrndView>();
 			Assert.Equal(FrndView.Mode.FriendList, view.mode);
-			Assert.StartsWith("2/", Part<UnityEngine.UI.Text>(view, "m_uiFriendCountMessage").text);
+			Assert.StartsWith("2/", Value<UnityEngine.UI.Text>(view, "m_uiFriendCountMessage").text);
 			int sent = m_server.requests.Count;
 
 			view.OnClick_Delete(501, "Mio");

@@ -124,20 +124,6 @@ namespace LandeLor.Tests.Social
 			return m_server.requests.FindAll(r => r.action == action)[count - 1];
 		}
 
-		/// <summary>A part the prefab gives the script in a serialized field (e.g. a view's Text).</summary>
-		protected static T Part<T>(Component script, string field)
-		{
-			for (Type t = script.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-				if (f != null)
-				{
-					return (T)f.GetValue(script);
-				}
-			}
-			throw new ArgumentException(field);
-		}
-
 		/// <summary>The actions the client sent after the given number of requests.</summary>
 		protected string ActionsSince(int first)
 		{

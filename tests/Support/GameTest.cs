@@ -87,6 +87,26 @@ namespace LandeLor.Tests
 			File.WriteAllBytes(file, bytes);
 		}
 
+		/// <summary>A value the object keeps (a field or a property, its own or a base class's).</summary>
+		protected static T Value<T>(object o, string name)
+		{
+			const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly;
+			for (Type t = o.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(name, flags);
+				if (f != null)
+				{
+					return (T)f.GetValue(o);
+				}
+				PropertyInfo p = t.GetProperty(name, flags);
+				if (p != null)
+				{
+					return (T)p.GetValue(o);
+				}
+			}
+			throw new ArgumentException(name);
+		}
+
 		/// <summary>What the game logged so far (for failure messages).</summary>
 		protected virtual string LogText()
 		{
