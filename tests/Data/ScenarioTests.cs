@@ -18,19 +18,6 @@ namespace LandeLor.Tests.Data
 	{
 		const int EVENT_ID = 62000100;
 
-		static byte[] Script(params string[] actionParameter)
-		{
-			List<byte> bytes = new List<byte>();
-			foreach (string s in actionParameter)
-			{
-				byte[] b = Encoding.Unicode.GetBytes(s);
-				bytes.Add((byte)b.Length);
-				bytes.Add((byte)(b.Length >> 8));
-				bytes.AddRange(b);
-			}
-			return bytes.ToArray();
-		}
-
 		/// <summary>
 		/// Loads the event bundle as DyEventScheduler's load does for one event (a script slot, then the bundle with
 		/// LoadedData as the loaded callback); the rest of the load wants the Day scene.
@@ -54,7 +41,7 @@ namespace LandeLor.Tests.Data
 		{
 			using (FileServer files = new FileServer())
 			{
-				byte[] script = Script(
+				byte[] script = GameWorld.Script(
 					"MoveGauge", "2",
 					"Section", "A", "MoveGauge", "1.5", "MoveGauge", "-0.5",
 					"Section", "B", "WaitSecond", "1");

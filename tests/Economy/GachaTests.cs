@@ -53,7 +53,7 @@ namespace LandeLor.Tests.Economy
 		{
 			GachaSetting setting = ScriptableObject.CreateInstance<GachaSetting>();
 			setting.name = "GachaSetting";
-			PutArt(GameAssetManager.FileType.MenuSetting, 3, 0, null, GameAssetManager.AssetQuality.High, setting);
+			GameWorld.PutArt(GameAssetManager.FileType.MenuSetting, 3, 0, null, GameAssetManager.AssetQuality.High, setting);
 		}
 
 		/// <summary>Whether the asset of the path is loaded (in GameAssetManager's cache).</summary>
@@ -85,16 +85,16 @@ namespace LandeLor.Tests.Economy
 			DyFxCustomList fx = ScriptableObject.CreateInstance<DyFxCustomList>();
 			typeof(DyFxCustomList).GetField("m_effectList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
 				.SetValue(fx, new[] { Prefab.Build<DyFxParticleObject>("glitter"), Prefab.Build<DyFxParticleObject>("appear") });
-			PutArt(GameAssetManager.FileType.SchoolFx, (int)DyFxManager.eAssetBundle.gacha, 0, null, GameAssetManager.AssetQuality.High, fx);
+			GameWorld.PutArt(GameAssetManager.FileType.SchoolFx, (int)DyFxManager.eAssetBundle.gacha, 0, null, GameAssetManager.AssetQuality.High, fx);
 			// The gacha's camera scene (a short event that loops while the gacha is open).
 			GameWorld.PutPlace(DyConst.ePlace.GACHA);
 			GameWorld.PutEvent(GameAssetManager.FileType.EventShortEvent, 62001000, DyConst.ePlace.GACHA, "WaitSecond", "3600");
 			// The draw's title picture.
-			PutArt(GameAssetManager.FileType.Tex_Menu_GachaTitle, GACHA, 0, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
+			GameWorld.PutArt(GameAssetManager.FileType.Tex_Menu_GachaTitle, GACHA, 0, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
 			// Its pictures of what it gives.
 			for (int i = 0; i < 4; i++)
 			{
-				PutArt(GameAssetManager.FileType.Tex_Menu_Gacha, GACHA, i, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
+				GameWorld.PutArt(GameAssetManager.FileType.Tex_Menu_Gacha, GACHA, i, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
 			}
 			// The footer's GACHA.
 			DyScene.Instance.CommonMenu.OnClick_PlayableButton((int)CommonMenu.ePlayableButton.GACHA);

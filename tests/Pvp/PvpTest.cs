@@ -7,6 +7,7 @@ using LandeLor.Game.Dy;
 using LandeLor.Game.Dy.Pvp;
 using LandeLor.Net;
 using LandeLor.Tests.Data;
+using LandeLor.Tests.Quests;
 using LandeLor.Tests.Start;
 using UnityEngine;
 
@@ -172,56 +173,21 @@ namespace LandeLor.Tests.Pvp
 				{
 					for (int size = 0; size < 9; size++)
 					{
-						PutBundle(GameAssetManager.FileType.CharaCostumeMesh, owner, 0, new[] { size / 3, size % 3 }, quality, body);
+						GameWorld.PutArt(GameAssetManager.FileType.CharaCostumeMesh, owner, 0, new[] { size / 3, size % 3 }, quality, body);
 					}
-					PutBundle(GameAssetManager.FileType.CharaCostumeTex, owner, 0, new[] { 1 }, quality, new Texture2D(1, 1));
+					GameWorld.PutArt(GameAssetManager.FileType.CharaCostumeTex, owner, 0, new[] { 1 }, quality, new Texture2D(1, 1));
 				}
 				foreach (int girl in girls)
 				{
-					GameObject head = Engine.NewPrefab("head");
-					PlayerFacialAnimation facial = head.AddComponent<PlayerFacialAnimation>();
-					facial.defaultTforms = FacialNodes(head.transform, "facial_default");
-					facial.facialTforms = FacialNodes(head.transform, "facial");
-					Prefab.Wire(facial, 2);
-					PutBundle(GameAssetManager.FileType.CharaHead, girl, 0, null, quality, head);
-					PutBundle(GameAssetManager.FileType.CharaPersonal, girl, 0, null, quality, new Texture2D(1, 1));
+					GameWorld.PutArt(GameAssetManager.FileType.CharaHead, girl, 0, null, quality, GirlModels.Head());
+					GameWorld.PutArt(GameAssetManager.FileType.CharaPersonal, girl, 0, null, quality, new Texture2D(1, 1));
 				}
 			}
 			foreach (int anim in new[] { 2, 10, 11 })
 			{
-				PutBundle(GameAssetManager.FileType.CharaAnim, 0, anim, null, GameAssetManager.AssetQuality.High, RuntimeAnimatorController.Create("pvp", new AnimationClip[0]));
+				GameWorld.PutArt(GameAssetManager.FileType.CharaAnim, 0, anim, null, GameAssetManager.AssetQuality.High, RuntimeAnimatorController.Create("pvp", new AnimationClip[0]));
 			}
-			PutBundle(GameAssetManager.FileType.Weapon, 0, 0, null, GameAssetManager.AssetQuality.High, Engine.NewPrefab("weapon"));
-		}
-
-		/// <summary>A head's facial nodes (the three facial nulls and the face joints) under a new child.</summary>
-		static PlayerFacialTransforms FacialNodes(Transform head, string name)
-		{
-			GameObject root = new GameObject(name);
-			root.transform.SetParent(head, false);
-			foreach (string node in new[] { "anNULL_facial_1", "anNULL_facial_2", "anNULL_facial_3", "JNT_f_eyebrow_end_L", "JNT_f_eyebrow_end_R",
-				"JNT_f_eyebrow_start_L", "JNT_f_eyebrow_start_R", "JNT_f_eyelid_L", "JNT_f_eyelid_R", "JNT_f_mouth" })
-			{
-				new GameObject(node).transform.SetParent(root.transform, false);
-			}
-			PlayerFacialTransforms nodes = root.AddComponent<PlayerFacialTransforms>();
-			nodes.SearchTransform(root.transform);
-			return nodes;
-		}
-
-		/// <summary>Puts assets where GameAssetManager finds the loaded bundle of the path its arguments make.</summary>
-		static void PutBundle(GameAssetManager.FileType type, int main, int sub, int[] args, GameAssetManager.AssetQuality quality, params UnityEngine.Object[] assets)
-		{
-			const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-			Type infoType = typeof(GameAssetManager).GetNestedType("AssetCacheInfo", BindingFlags.NonPublic);
-			object info = Activator.CreateInstance(infoType);
-			string path = GameAssetManager.Instance.GetPath(type, main, sub, args, quality);
-			infoType.GetField("assetObjects", flags).SetValue(info, assets);
-			System.IO.MemoryStream zip = new System.IO.MemoryStream();
-			new System.IO.Compression.ZipArchive(zip, System.IO.Compression.ZipArchiveMode.Create, true).Dispose();
-			infoType.GetField("assetBundle", flags).SetValue(info, AssetBundle.LoadFromMemory(zip.ToArray()));
-			infoType.GetField("assetName", flags).SetValue(info, path);
-			((System.Collections.IDictionary)typeof(GameAssetManager).GetField("mAssetCacheDic", flags).GetValue(GameAssetManager.Instance))[path.GetHashCode()] = info;
+			GameWorld.PutArt(GameAssetManager.FileType.Weapon, 0, 0, null, GameAssetManager.AssetQuality.High, Engine.NewPrefab("weapon"));
 		}
 
 		static void RegisterPvpUI()

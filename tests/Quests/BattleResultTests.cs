@@ -19,11 +19,7 @@ namespace LandeLor.Tests.Quests
 
 		public BattleResultTests()
 		{
-			ServeStory();
-			m_server.On("battle/briefing", r => new object[] { new object[0], new object[0], 0L, 10000L, 10000L, 10000L, 0L });
-			m_server.On("closet/getEquipEffectList", r => new object[] { new object[0] });
-			m_server.On("friend/getBattlePartnerList", r => new object[] { new object[0] });
-			m_server.On("battle/start", r => new object[] { new object[0] });
+			ServeSortie();
 			// Player exp 120 of level 3, the next area, training points, rank S (1), no new student; girl 11 gains 40 exp;
 			// the clear reward item 5001 x1; 10 paid and 20 free MC.
 			m_server.On("battle/result", r => new object[]

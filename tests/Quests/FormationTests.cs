@@ -18,10 +18,8 @@ namespace LandeLor.Tests.Quests
 
 		public FormationTests()
 		{
-			ServeStory();
+			ServeSortie();
 			m_server.On("battle/briefing", r => new object[] { new object[0], new object[0], 0L, 12000L, 10000L, 10000L, 0L });
-			m_server.On("closet/getEquipEffectList", r => new object[] { new object[0] });
-			m_server.On("friend/getBattlePartnerList", r => new object[] { new object[0] });
 			m_server.On("battle/start", r => new object[] { new object[] { new object[] { 2L, 3L } } });
 			Engine.RegisterScene("shooter", () => m_loaded = "shooter");
 		}

@@ -34,11 +34,7 @@ namespace LandeLor.Tests.Quests
 		{
 			GameObject body = Engine.NewPrefab("body");
 			Prefab.Wire(body.AddComponent<PlayerModel>(), 2);
-			GameObject head = Engine.NewPrefab("head");
-			PlayerFacialAnimation facial = head.AddComponent<PlayerFacialAnimation>();
-			facial.defaultTforms = FacialNodes(head.transform, "facial_default");
-			facial.facialTforms = FacialNodes(head.transform, "facial");
-			Prefab.Wire(facial, 2);
+			GameObject head = Head();
 			foreach (GameAssetManager.AssetQuality quality in new[] { GameAssetManager.AssetQuality.High, GameAssetManager.AssetQuality.Low })
 			{
 				for (int size = 0; size < 3; size++)
@@ -46,14 +42,25 @@ namespace LandeLor.Tests.Quests
 					for (int bust = 0; bust < 3; bust++)
 					{
 						// (A costume the master DB doesn't know has no owner: -1.)
-						QuestTest.PutArt(GameAssetManager.FileType.CharaCostumeMesh, -1, 0, new[] { size, bust }, quality, body);
+						GameWorld.PutArt(GameAssetManager.FileType.CharaCostumeMesh, -1, 0, new[] { size, bust }, quality, body);
 					}
 				}
-				QuestTest.PutArt(GameAssetManager.FileType.CharaCostumeTex, -1, 0, new[] { 0 }, quality, new Texture2D(1, 1));
-				QuestTest.PutArt(GameAssetManager.FileType.CharaHead, girl, 0, null, quality, head);
-				QuestTest.PutArt(GameAssetManager.FileType.CharaPersonal, girl, 0, null, quality, new Texture2D(1, 1));
+				GameWorld.PutArt(GameAssetManager.FileType.CharaCostumeTex, -1, 0, new[] { 0 }, quality, new Texture2D(1, 1));
+				GameWorld.PutArt(GameAssetManager.FileType.CharaHead, girl, 0, null, quality, head);
+				GameWorld.PutArt(GameAssetManager.FileType.CharaPersonal, girl, 0, null, quality, new Texture2D(1, 1));
 			}
-			QuestTest.PutArt(GameAssetManager.FileType.CharaAnim, 0, bodyAnim, null, GameAssetManager.AssetQuality.High, RuntimeAnimatorController.Create("menu", new AnimationClip[0]));
+			GameWorld.PutArt(GameAssetManager.FileType.CharaAnim, 0, bodyAnim, null, GameAssetManager.AssetQuality.High, RuntimeAnimatorController.Create("menu", new AnimationClip[0]));
+		}
+
+		/// <summary>A girl's head: the facial animation on its nodes.</summary>
+		public static GameObject Head()
+		{
+			GameObject head = Engine.NewPrefab("head");
+			PlayerFacialAnimation facial = head.AddComponent<PlayerFacialAnimation>();
+			facial.defaultTforms = FacialNodes(head.transform, "facial_default");
+			facial.facialTforms = FacialNodes(head.transform, "facial");
+			Prefab.Wire(facial, 2);
+			return head;
 		}
 
 		/// <summary>The facial animation's nodes (the three facial nulls and the face joints) under a new child.</summary>

@@ -21,26 +21,6 @@ namespace LandeLor.Tests.Quests
 			GirlModels.UsePlayerObject();
 		}
 
-		/// <summary>
-		/// Puts art (placeholder assets) where GameAssetManager finds the loaded bundle of the path its arguments make, as
-		/// if downloaded (the engine stand-in's AssetBundle carries only text assets). Call after the app has started.
-		/// </summary>
-		public static void PutArt(GameAssetManager.FileType type, int main, int sub, int[] args, GameAssetManager.AssetQuality quality, params UnityEngine.Object[] assets)
-		{
-			GameAssetManager manager = GameAssetManager.Instance;
-			const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-			Type infoType = typeof(GameAssetManager).GetNestedType("AssetCacheInfo", BindingFlags.NonPublic);
-			object info = Activator.CreateInstance(infoType);
-			string path = manager.GetPath(type, main, sub, args, quality);
-			infoType.GetField("assetObjects", flags).SetValue(info, assets);
-			System.IO.MemoryStream zip = new System.IO.MemoryStream();
-			new System.IO.Compression.ZipArchive(zip, System.IO.Compression.ZipArchiveMode.Create, true).Dispose();
-			infoType.GetField("assetBundle", flags).SetValue(info, AssetBundle.LoadFromMemory(zip.ToArray()));
-			infoType.GetField("assetName", flags).SetValue(info, path);
-			System.Collections.IDictionary cache = (System.Collections.IDictionary)typeof(GameAssetManager).GetField("mAssetCacheDic", flags).GetValue(manager);
-			cache[path.GetHashCode()] = info;
-		}
-
 		/// <summary>The quest list: one normal story chapter and one character quest chapter; no event quests.</summary>
 		protected void ServeQuests()
 		{
@@ -78,6 +58,19 @@ namespace LandeLor.Tests.Quests
 			}, new object[0], new object[0] });
 		}
 
+		/// <summary>
+		/// The way to a sortie of the story's area: the story, a briefing (AP 10000 of 10000), no equipment effects, no
+		/// battle partners, and battle/start.
+		/// </summary>
+		protected void ServeSortie()
+		{
+			ServeStory();
+			m_server.On("battle/briefing", r => new object[] { new object[0], new object[0], 0L, 10000L, 10000L, 10000L, 0L });
+			m_server.On("closet/getEquipEffectList", r => new object[] { new object[0] });
+			m_server.On("friend/getBattlePartnerList", r => new object[] { new object[0] });
+			m_server.On("battle/start", r => new object[] { new object[0] });
+		}
+
 		/// <summary>The story's first world, stage 1 with two areas (the first cleared), for the way to the formation.</summary>
 		protected void ServeStory()
 		{
@@ -108,7 +101,7 @@ namespace LandeLor.Tests.Quests
 		{
 			for (int i = 1; i <= Database.Instance.user.tipsNum; i++)
 			{
-				PutArt(GameAssetManager.FileType.Tex_Manu_Tips, i, 0, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
+				GameWorld.PutArt(GameAssetManager.FileType.Tex_Manu_Tips, i, 0, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
 			}
 		}
 
@@ -128,7 +121,7 @@ namespace LandeLor.Tests.Quests
 			{
 				// The formation shows the team's girls (menu body animation 12) and their icons.
 				GirlModels.Put((int)girl, 12);
-				PutArt(GameAssetManager.FileType.Tex_Menu_CharaPack, (int)girl, 0, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
+				GameWorld.PutArt(GameAssetManager.FileType.Tex_Menu_CharaPack, (int)girl, 0, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
 			}
 			ListsOf<FrmView>();
 			ListsOf<FrmPrtnrSelView>();
@@ -170,10 +163,10 @@ namespace LandeLor.Tests.Quests
 			foreach ((DyConst.QuestType type, int id) quest in new[] { (DyConst.QuestType.Normal, 1), (DyConst.QuestType.Chara, 2) })
 			{
 				int resNo = DyUtility.GetQuestButtonResNo(quest.type, quest.id, true);
-				PutArt(GameAssetManager.FileType.Tex_Menu_QuestButton, (int)quest.type, resNo, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
+				GameWorld.PutArt(GameAssetManager.FileType.Tex_Menu_QuestButton, (int)quest.type, resNo, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
 			}
 			// The story's world title.
-			PutArt(GameAssetManager.FileType.Tex_Menu_QuestTitle, 1, 1, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
+			GameWorld.PutArt(GameAssetManager.FileType.Tex_Menu_QuestTitle, 1, 1, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
 			// The footer's START.
 			DyScene.Instance.CommonMenu.OnClick_HomeOnlyButton(0);
 			return WaitScreen<QuestSelect>(UIAssetManager.Type.QuestSelect);

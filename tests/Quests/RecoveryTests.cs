@@ -23,11 +23,7 @@ namespace LandeLor.Tests.Quests
 
 		public RecoveryTests()
 		{
-			ServeStory();
-			m_server.On("battle/briefing", r => new object[] { new object[0], new object[0], 0L, 10000L, 10000L, 10000L, 0L });
-			m_server.On("closet/getEquipEffectList", r => new object[] { new object[0] });
-			m_server.On("friend/getBattlePartnerList", r => new object[] { new object[0] });
-			m_server.On("battle/start", r => new object[] { new object[0] });
+			ServeSortie();
 			m_server.On("closet/useConditionRecoveryItem", r =>
 			{
 				m_recovered = true;

@@ -125,23 +125,24 @@ namespace LandeLor.Tests
 		/// <summary>As PutLoadedBundle, for a file type with a sub index (e.g. a place's texture variant).</summary>
 		public static void PutLoadedBundle(GameAssetManager.FileType type, int index, int subIndex, params UnityEngine.Object[] assets)
 		{
+			PutArt(type, index, subIndex, null, GameAssetManager.AssetQuality.High, assets);
+		}
+
+		/// <summary>As PutLoadedBundle, at the path that all of GameAssetManager's path arguments make (art of a quality).</summary>
+		public static void PutArt(GameAssetManager.FileType type, int main, int sub, int[] args, GameAssetManager.AssetQuality quality, params UnityEngine.Object[] assets)
+		{
 			GameAssetManager manager = GameAssetManager.Instance;
 			const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
 			Type infoType = typeof(GameAssetManager).GetNestedType("AssetCacheInfo", BindingFlags.NonPublic);
 			object info = Activator.CreateInstance(infoType);
-			string path = manager.GetPath(type, index, subIndex, null);
+			string path = manager.GetPath(type, main, sub, args, quality);
 			infoType.GetField("assetObjects", flags).SetValue(info, assets);
-			infoType.GetField("assetBundle", flags).SetValue(info, AssetBundle.LoadFromMemory(EmptyZip()));
+			System.IO.MemoryStream zip = new System.IO.MemoryStream();
+			new System.IO.Compression.ZipArchive(zip, System.IO.Compression.ZipArchiveMode.Create, true).Dispose();
+			infoType.GetField("assetBundle", flags).SetValue(info, AssetBundle.LoadFromMemory(zip.ToArray()));
 			infoType.GetField("assetName", flags).SetValue(info, path);
 			System.Collections.IDictionary cache = (System.Collections.IDictionary)typeof(GameAssetManager).GetField("mAssetCacheDic", flags).GetValue(manager);
 			cache[path.GetHashCode()] = info;
-		}
-
-		static byte[] EmptyZip()
-		{
-			System.IO.MemoryStream ms = new System.IO.MemoryStream();
-			new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Create, true).Dispose();
-			return ms.ToArray();
 		}
 
 		/// <summary>Text assets (name, bytes) as a bundle holds them.</summary>
