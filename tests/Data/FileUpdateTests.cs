@@ -1,6 +1,7 @@
 using System.IO;
 using System.Text;
 using LandeLor.Game.Common;
+using LandeLor.Servers;
 using UnityEngine;
 using Xunit;
 

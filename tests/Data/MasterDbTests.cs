@@ -1,5 +1,6 @@
 using LanbeTix;
 using LandeLor.Game.Common;
+using LandeLor.Servers;
 using Xunit;
 
 namespace LandeLor.Tests.Data
@@ -36,7 +37,7 @@ namespace LandeLor.Tests.Data
 		{
 			using (FileServer files = new FileServer())
 			{
-				files.Put("database/database_00000000", FileServer.Bundle(("database_00000000", MakeDb())));
+				files.Put("database/database_00000000", FileServer.Bundle(("database_00000000.bytes", MakeDb())));
 				GameWorld.Start();
 				Singleton<DbLoader>.Instance.BeginDownload();
 				RunUntil(() => Singleton<DbLoader>.Instance.IsLoaded, 30f, "the master DB");

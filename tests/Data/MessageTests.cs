@@ -2,6 +2,7 @@ using System.Text;
 using LanbeTix;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
+using LandeLor.Servers;
 using UnityEngine;
 using Xunit;
 
@@ -16,7 +17,7 @@ namespace LandeLor.Tests.Data
 			using (FileServer files = new FileServer())
 			{
 				byte[] sheet = Encoding.UTF8.GetBytes("level_number\tLv.{0}\nok\tOK\n");
-				files.Put("message/message_common_jp_00000000", FileServer.Bundle(("message_common_jp_00000000", sheet)));
+				files.Put("message/message_common_jp_00000000", FileServer.Bundle(("message_common_jp_00000000.bytes", sheet)));
 				GameWorld.Start();
 				Singleton<MessageManager>.Instance.ReleaseBank("common");
 				MessageLoader.Instance.Request(MessageLoader.eSheet.common);

@@ -5,6 +5,7 @@ using LanbeTix.Net;
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Net;
+using LandeLor.Servers;
 using UnityEngine;
 using Xunit;
 

@@ -4,6 +4,7 @@ using LandeLor.Core;
 using LandeLor.Game.Common;
 using LandeLor.Net;
 using LandeLor.Sample;
+using LandeLor.Servers;
 using UnityEngine;
 using Xunit;
 
@@ -25,7 +26,7 @@ namespace LandeLor.Tests.Data
 		[InlineData("not json", 4)]
 		public void UrlRequestSamplePostsJsonTestAndRetriesAnUnreadableReply(string reply, int posts)
 		{
-			using (FileServer server = new FileServer())
+			using (GameServer server = new GameServer())
 			{
 				server.OnPage("json_test.php", body => reply);
 				new GameObject("SampleUrlReqeust").AddComponent<SampleUrlReqeust>();
@@ -36,7 +37,7 @@ namespace LandeLor.Tests.Data
 				Frames(1);
 				RunUntil(() => GUI.shownTexts.Contains("Request : 0"), 30f, "the request");
 
-				Assert.Equal(posts, server.requests.FindAll(p => p == "json_test.php").Count);
+				Assert.Equal(posts, server.requests.FindAll(p => p.action == "json_test.php").Count);
 			}
 		}
 

@@ -5,6 +5,7 @@ using System.Text;
 using LanbeTix;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
+using LandeLor.Servers;
 using UnityEngine;
 using Xunit;
 
@@ -46,7 +47,7 @@ namespace LandeLor.Tests.Data
 					"Section", "A", "MoveGauge", "1.5", "MoveGauge", "-0.5",
 					"Section", "B", "WaitSecond", "1");
 				byte[] message = Encoding.UTF8.GetBytes("msg_000\tおはよう\n");
-				files.Put("event/shortevent/62000100_ch0000", FileServer.Bundle(("script", script), ("message", message)));
+				files.Put("event/shortevent/62000100_ch0000", FileServer.Bundle(("script.bytes", script), ("message.bytes", message)));
 				GameWorld.Start();
 				DyEventScheduler es = LoadEvent();
 

@@ -3,6 +3,7 @@ using System.Text;
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Sh;
+using LandeLor.Servers;
 using Xunit;
 
 namespace LandeLor.Tests.Data

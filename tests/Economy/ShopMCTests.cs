@@ -5,6 +5,7 @@ using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Net;
 using LanbeTix;
+using LandeLor.Servers;
 using LandeLor.Tests.Data;
 using Xunit;
 
@@ -26,7 +27,7 @@ namespace LandeLor.Tests.Economy
 			ListsOf<ShpMCInternalView>();
 			Prefab.overrides["ShopMCMenu.m_ctrlObj"] = owner => owner.GetComponent<ShopMC>();
 			// The texts of the purchase's errors (the common sheet, downloaded at login).
-			m_files.Put("message/message_common_jp_00000000", FileServer.Bundle(("message_common_jp_00000000",
+			m_files.Put("message/message_common_jp_00000000", FileServer.Bundle(("message_common_jp_00000000.bytes",
 				System.Text.Encoding.UTF8.GetBytes("shop_mc_error_cancel\tpurchase canceled\nshop_mc_error_appstore\tstore error\n"))));
 			// One product on sale: no bonus, no purchase limit, no pack, no end.
 			m_server.On("store/getProductList", r => new object[] { 0L, 0L, 0L, new object[] { new object[] { PRODUCT, 0L, 0L, -1L, new object[0], 0L, 0L } } });

@@ -4,6 +4,7 @@ using System.Reflection;
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
+using LandeLor.Servers;
 using LandeLor.Tests.Social;
 using UnityEngine;
 

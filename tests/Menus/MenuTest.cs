@@ -4,6 +4,7 @@ using System.Reflection;
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
+using LandeLor.Servers;
 using LandeLor.Tests.Data;
 using LandeLor.Tests.Quests;
 using UnityEngine;
@@ -60,8 +61,8 @@ namespace LandeLor.Tests.Menus
 			// The loading tips' and the girls' icon textures: blank (an empty UV list).
 			for (int i = 0; i <= 5; i++)
 			{
-				m_files.Put(string.Format("texture/tips/{0:D4}", i), FileServer.Bundle(("uv", new byte[0])));
-				m_files.Put(string.Format("texture/character_pack/{0:D4}", i), FileServer.Bundle(("uv", new byte[0])));
+				m_files.Put(string.Format("texture/tips/{0:D4}", i), FileServer.Bundle(("uv.bytes", new byte[0])));
+				m_files.Put(string.Format("texture/character_pack/{0:D4}", i), FileServer.Bundle(("uv.bytes", new byte[0])));
 				// (The girls' own file lists: nothing to install.)
 				m_files.Put(string.Format("system/update_list_ch{0:D4}.bytes", i), FileList());
 			}
@@ -101,7 +102,7 @@ namespace LandeLor.Tests.Menus
 		/// <summary>Logs in and waits for Home to settle; the menus' prefabs are then made ready (see PrepareMenus).</summary>
 		protected void Login()
 		{
-			m_files.Put("database/database_00000000", FileServer.Bundle(("database_00000000", m_db.ToBytes())));
+			m_files.Put("database/database_00000000", FileServer.Bundle(("database_00000000.bytes", m_db.ToBytes())));
 			OpenHomeMenus();
 			RunUntil(() => !DyScene.Instance.IsChangeGroup, 30f, "the school's group");
 			m_attending = true;

@@ -1,6 +1,7 @@
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Net;
+using LandeLor.Servers;
 using Xunit;
 
 namespace LandeLor.Tests.Pvp

@@ -2,6 +2,7 @@ using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Game.Dy.Pvp;
 using LandeLor.Net;
+using LandeLor.Servers;
 using Xunit;
 
 namespace LandeLor.Tests.Pvp

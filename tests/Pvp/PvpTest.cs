@@ -6,6 +6,7 @@ using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Game.Dy.Pvp;
 using LandeLor.Net;
+using LandeLor.Servers;
 using LandeLor.Tests.Data;
 using LandeLor.Tests.Quests;
 using LandeLor.Tests.Start;
@@ -55,7 +56,7 @@ namespace LandeLor.Tests.Pvp
 			db.Pack(DbFile.WEAPON).Int(WEAPON).String("Blaster").Short(2).Ints(4, 0).Byte(0xff, 1, 0, 0).Short(0, 0)
 				.Ints(21, 0).Short(0).Ints(3, 0).Int(0, 0, 4).Ints(18, 0).Int(50).Ints(12, 0);
 			db.Pack(COSTUME).Int(DRESS).String("Uniform").Int(0, 0, 0, 50, 0, 0, 3, LEADER, 0, 0).Short(0).Int(0).Ints(21, 0).Ints(20, 0).Ints(9, 0);
-			m_files.Put("database/database_00000000", FileServer.Bundle(("database_00000000", db.ToBytes())));
+			m_files.Put("database/database_00000000", FileServer.Bundle(("database_00000000.bytes", db.ToBytes())));
 			PutSheet("pvp", "boss_battle_confirm\t{0}", "pvp_not_exist_rival\tno rival", "pvp_not_exist_rival_recover_kakunin\trecover?", "pvp_matching_reload_confirm\treload?", "pvp_entry_not_enough_ap\tno AP", "matching_error_short_cost\tno cost");
 			m_server.On("closet/getCharacterList", r => new object[] { new object[] { Girl(LEADER) } });
 			// She is away from school (no 3D model of her is loaded on the school's scenes).
@@ -74,7 +75,7 @@ namespace LandeLor.Tests.Pvp
 			// The PvP class icons (texture pack: a UV list only, the art is missing).
 			foreach (string size in new[] { "s", "m", "l" })
 			{
-				m_files.Put("texture/pvp_class_pack/0000_" + size, FileServer.Bundle(("pvp_class_uv", System.Text.Encoding.UTF8.GetBytes(BlankLayout.UVListText(new[] { "0000", "0001", "0002", "0003", "0004" })))));
+				m_files.Put("texture/pvp_class_pack/0000_" + size, FileServer.Bundle(("pvp_class_uv.bytes", System.Text.Encoding.UTF8.GetBytes(BlankLayout.UVListText(new[] { "0000", "0001", "0002", "0003", "0004" })))));
 			}
 			// No entry prize waits in the PvP locker room.
 			m_server.On("pvp/pvpGetExtraPrize", r => new GameServer.Reply { returnCode = (long)NetConst.ReturnCode.PVP_REWARD_NOT_PRIZE });

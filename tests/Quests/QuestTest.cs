@@ -3,6 +3,7 @@ using System.Reflection;
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
+using LandeLor.Servers;
 using LandeLor.Tests.Data;
 using LandeLor.Tests.Start;
 using UnityEngine;

@@ -1,6 +1,7 @@
 using System;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
+using LandeLor.Servers;
 using UnityEngine;
 using Xunit;
 

@@ -3,6 +3,7 @@ using System.Reflection;
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
+using LandeLor.Servers;
 using LandeLor.Tests.Data;
 using LandeLor.Tests.Start;
 using UnityEngine;
@@ -69,7 +70,7 @@ namespace LandeLor.Tests.Social
 		protected void OpenHome()
 		{
 			SaveAccount("login-9", 9);
-			m_files.Put("database/database_00000000", FileServer.Bundle(("database_00000000", m_db.ToBytes())));
+			m_files.Put("database/database_00000000", FileServer.Bundle(("database_00000000.bytes", m_db.ToBytes())));
 			Title title = OpenTitle();
 			// The menus' backgrounds (art prefabs that fade in).
 			foreach (UIAssetManager.Type bg in new[] { UIAssetManager.Type.Background00, UIAssetManager.Type.Background01, UIAssetManager.Type.Background02, UIAssetManager.Type.Background03, UIAssetManager.Type.Background04 })

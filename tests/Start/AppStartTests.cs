@@ -1,6 +1,7 @@
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
+using LandeLor.Servers;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;

@@ -2,6 +2,7 @@ using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Net;
+using LandeLor.Servers;
 using Xunit;
 
 namespace LandeLor.Tests.Start

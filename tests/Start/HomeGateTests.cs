@@ -41,14 +41,11 @@ namespace LandeLor.Tests.Start
 			Engine.RegisterScene("Shooter", () =>
 			{
 				GameWorld.Start();
-				GameWorld.PutMenuSettings();
 			});
 			Engine.RegisterScene("Day", () => GameWorld.BuildDay());
 			Engine.LoadScene("Shooter");
 			Singleton<DbLoader>.Instance.BeginDownload();
 			RunUntil(() => Singleton<DbLoader>.Instance.IsLoaded, 30f, "the master DB");
-			GameWorld.PutPlace(DyConst.ePlace.CLASS_ROOM);
-			GameWorld.PutNormalTalk(NORMAL_TALK, DyConst.ePlace.CLASS_ROOM);
 			Database.Instance.school.IsFromQuest = true;
 
 			Engine.LoadScene("Day");

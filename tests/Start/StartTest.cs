@@ -3,15 +3,15 @@ using System.Text;
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
-using LandeLor.Tests.Data;
+using LandeLor.Servers;
 using UnityEngine;
 
 namespace LandeLor.Tests.Start
 {
 	/// <summary>
-	/// Base of the app-start tests: the game server and the file server holding what the first load fetches (the file
-	/// list of client data version 1, an empty master DB, the message sheets, an NG word list), and the app started as
-	/// it starts: the boot scene, then the Day scene that opens the title screen.
+	/// Base of the app-start tests: the game server with its shipped replies and the file server with the shipped files
+	/// (the file lists of client data version 1, the master DB), message sheets with a label each and an NG word list,
+	/// and the app started as it starts: the boot scene, then the Day scene that opens the title screen.
 	/// </summary>
 	public abstract class StartTest : GameTest
 	{
@@ -23,11 +23,6 @@ namespace LandeLor.Tests.Start
 
 		protected StartTest()
 		{
-			m_server.clientDataVersion = 1;
-			m_server.On("auth/getClientData", r => new object[0]);
-			m_files.Put("system/update_list_base_00000001.bytes", FileList());
-			m_files.Put("system/update_list_start.bytes", FileList());
-			m_files.Put("database/database_00000000", FileServer.Bundle(("database_00000000", new DbFile().ToBytes())));
 			foreach (string sheet in s_sheets)
 			{
 				PutSheet(sheet, "label\t" + sheet);
@@ -46,7 +41,7 @@ namespace LandeLor.Tests.Start
 		protected void PutSheet(string sheet, params string[] lines)
 		{
 			string name = MessageLoader.GetFileName((MessageLoader.eSheet)Enum.Parse(typeof(MessageLoader.eSheet), sheet));
-			m_files.Put("message/" + name, FileServer.Bundle((name, Encoding.UTF8.GetBytes(string.Join("\n", lines)))));
+			m_files.Put("message/" + name, FileServer.Bundle((name + ".bytes", Encoding.UTF8.GetBytes(string.Join("\n", lines)))));
 		}
 
 		/// <summary>An account kept on the device (UserData's saved login id).</summary>
@@ -55,18 +50,12 @@ namespace LandeLor.Tests.Start
 			PlayerPrefs.SetString("UserInfo_Pro", loginId + " - " + GameServer.EncryptLoginId(loginId) + " - " + customerId);
 		}
 
-		/// <summary>The replies of the login phase for an account with the nickname (status: tutorial over).</summary>
+		/// <summary>The login of an account with the nickname (status: tutorial over) that the server does not keep.</summary>
 		protected void ServeAccount(string nickname)
 		{
 			m_server.On("auth/login", r => new object[] { "session-1", nickname, 1L, 100L, 80L });
 			m_server.On("auth/getAccountShiftCode", r => new object[] { "SHIFT-1", "" });
 			m_server.On("user/status", r => new object[] { 0L, 0L, 0L, 0L, 10L, 0L, 0L, 0L, 0L, (long)UserData.TutorialPhase.END, 3L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, "", 9L, -1L, -1L, "", nickname, "", 0L, 0L, 0L });
-			m_server.On("user/getItemList", r => new object[] { new object[0] });
-			m_server.On("closet/getCharacterList", r => new object[] { new object[0] });
-			m_server.On("closet/getCharacterConditionList", r => new object[] { new object[0], new object[0] });
-			m_server.On("formation/getTeamList", r => new object[] { new object[0], new object[0], new object[0] });
-			m_server.On("closet/getCharacterRelation", r => new object[] { new object[0] });
-			m_server.On("user/registNickname", r => new object[0]);
 		}
 
 		/// <summary>The actions of the login phase after auth/login.</summary>
@@ -78,7 +67,6 @@ namespace LandeLor.Tests.Start
 			Engine.RegisterScene("Boot", () =>
 			{
 				GameWorld.Start();
-				GameWorld.PutMenuSettings();
 				new GameObject("BootScene").AddComponent<BootScene>();
 			});
 			Engine.RegisterScene("Day", () => GameWorld.BuildDay());

@@ -2,6 +2,7 @@ using LanbeTix;
 using LandeLor.Core;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
+using LandeLor.Servers;
 using Xunit;
 
 namespace LandeLor.Tests.Start

@@ -16,11 +16,6 @@ namespace LandeLor.Tests
 		protected readonly System.Collections.Generic.List<string> m_log = new System.Collections.Generic.List<string>();
 		readonly Action<string, string> m_logListener;
 
-		static GameTest()
-		{
-			GameServer.UseTestKeys();
-		}
-
 		protected GameTest()
 		{
 			Engine.Reset();

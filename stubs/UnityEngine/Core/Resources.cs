@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Resources and UnityEngine.AssetBundle (Unity engine): assets read from folders and
-// zip archives. A file becomes a TextAsset named after it (without extension); a host may also register objects
-// (e.g. prefabs it builds in code) under a path.
+// zip archives. A file of a bundle becomes the asset its extension says (AssetFile), a file under Resources a
+// TextAsset named after it (without extension); a host may also register objects (e.g. prefabs it builds in code)
+// under a path.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -78,7 +79,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// A bundle of assets: the files of a zip archive (or of a folder), each a TextAsset named after the file.
+	/// A bundle of assets: the files of a zip archive (or of a folder), each read as its extension says (AssetFile).
 	/// </summary>
 	public class AssetBundle : Object
 	{
@@ -103,7 +104,7 @@ namespace UnityEngine
 					{
 						MemoryStream ms = new MemoryStream();
 						s.CopyTo(ms);
-						bundle.m_assets.Add(new TextAsset(Path.GetFileNameWithoutExtension(entry.Name), ms.ToArray()));
+						bundle.m_assets.AddRange(AssetFile.Read(entry.Name, ms.ToArray()));
 					}
 				}
 			}
@@ -126,7 +127,7 @@ namespace UnityEngine
 				bundle.name = Path.GetFileName(path);
 				foreach (string file in Directory.GetFiles(path))
 				{
-					bundle.m_assets.Add(new TextAsset(Path.GetFileNameWithoutExtension(file), File.ReadAllBytes(file)));
+					bundle.m_assets.AddRange(AssetFile.Read(file, File.ReadAllBytes(file)));
 				}
 				return bundle;
 			}
