@@ -1,4 +1,5 @@
 using LanbeTix.Gfx;
+using LandeLor.Start;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;

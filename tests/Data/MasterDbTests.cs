@@ -1,6 +1,7 @@
 using LanbeTix;
 using LandeLor.Game.Common;
 using LandeLor.Servers;
+using LandeLor.Start;
 using Xunit;
 
 namespace LandeLor.Tests.Data

@@ -3,6 +3,7 @@ using LanbeTix;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Servers;
+using LandeLor.Start;
 using UnityEngine;
 using Xunit;
 

@@ -6,6 +6,7 @@ using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Net;
 using LandeLor.Servers;
+using LandeLor.Start;
 using UnityEngine;
 using Xunit;
 

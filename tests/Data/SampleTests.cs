@@ -5,6 +5,7 @@ using LandeLor.Game.Common;
 using LandeLor.Net;
 using LandeLor.Sample;
 using LandeLor.Servers;
+using LandeLor.Start;
 using UnityEngine;
 using Xunit;
 

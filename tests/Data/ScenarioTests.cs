@@ -6,6 +6,7 @@ using LanbeTix;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Servers;
+using LandeLor.Start;
 using UnityEngine;
 using Xunit;
 
@@ -42,7 +43,7 @@ namespace LandeLor.Tests.Data
 		{
 			using (FileServer files = new FileServer())
 			{
-				byte[] script = GameWorld.Script(
+				byte[] script = TestArt.Script(
 					"MoveGauge", "2",
 					"Section", "A", "MoveGauge", "1.5", "MoveGauge", "-0.5",
 					"Section", "B", "WaitSecond", "1");

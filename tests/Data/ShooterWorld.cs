@@ -1,4 +1,5 @@
 using LandeLor.Game.Sh;
+using LandeLor.Start;
 
 namespace LandeLor.Tests.Data
 {

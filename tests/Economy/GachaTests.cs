@@ -4,6 +4,7 @@ using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Net;
 using LandeLor.Servers;
+using LandeLor.Start;
 using UnityEngine;
 using Xunit;
 
@@ -54,7 +55,7 @@ namespace LandeLor.Tests.Economy
 		{
 			GachaSetting setting = ScriptableObject.CreateInstance<GachaSetting>();
 			setting.name = "GachaSetting";
-			GameWorld.PutArt(GameAssetManager.FileType.MenuSetting, 3, 0, null, GameAssetManager.AssetQuality.High, setting);
+			TestArt.PutArt(GameAssetManager.FileType.MenuSetting, 3, 0, null, GameAssetManager.AssetQuality.High, setting);
 		}
 
 		/// <summary>Whether the asset of the path is loaded (in GameAssetManager's cache).</summary>
@@ -86,16 +87,16 @@ namespace LandeLor.Tests.Economy
 			DyFxCustomList fx = ScriptableObject.CreateInstance<DyFxCustomList>();
 			typeof(DyFxCustomList).GetField("m_effectList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
 				.SetValue(fx, new[] { Prefab.Build<DyFxParticleObject>("glitter"), Prefab.Build<DyFxParticleObject>("appear") });
-			GameWorld.PutArt(GameAssetManager.FileType.SchoolFx, (int)DyFxManager.eAssetBundle.gacha, 0, null, GameAssetManager.AssetQuality.High, fx);
+			TestArt.PutArt(GameAssetManager.FileType.SchoolFx, (int)DyFxManager.eAssetBundle.gacha, 0, null, GameAssetManager.AssetQuality.High, fx);
 			// The gacha's camera scene (a short event that loops while the gacha is open).
-			GameWorld.PutPlace(DyConst.ePlace.GACHA);
-			GameWorld.PutEvent(GameAssetManager.FileType.EventShortEvent, 62001000, DyConst.ePlace.GACHA, "WaitSecond", "3600");
+			TestArt.PutPlace(DyConst.ePlace.GACHA);
+			TestArt.PutEvent(GameAssetManager.FileType.EventShortEvent, 62001000, DyConst.ePlace.GACHA, "WaitSecond", "3600");
 			// The draw's title picture.
-			GameWorld.PutArt(GameAssetManager.FileType.Tex_Menu_GachaTitle, GACHA, 0, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
+			TestArt.PutArt(GameAssetManager.FileType.Tex_Menu_GachaTitle, GACHA, 0, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
 			// Its pictures of what it gives.
 			for (int i = 0; i < 4; i++)
 			{
-				GameWorld.PutArt(GameAssetManager.FileType.Tex_Menu_Gacha, GACHA, i, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
+				TestArt.PutArt(GameAssetManager.FileType.Tex_Menu_Gacha, GACHA, i, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
 			}
 			// The footer's GACHA.
 			DyScene.Instance.CommonMenu.OnClick_PlayableButton((int)CommonMenu.ePlayableButton.GACHA);

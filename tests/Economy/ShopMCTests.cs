@@ -6,6 +6,7 @@ using LandeLor.Game.Dy;
 using LandeLor.Net;
 using LanbeTix;
 using LandeLor.Servers;
+using LandeLor.Start;
 using LandeLor.Tests.Data;
 using Xunit;
 

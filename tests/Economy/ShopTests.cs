@@ -4,6 +4,7 @@ using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Net;
 using LandeLor.Servers;
+using LandeLor.Start;
 using Xunit;
 
 namespace LandeLor.Tests.Economy

@@ -5,6 +5,7 @@ using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Game.Menu;
 using LandeLor.Net;
+using LandeLor.Start;
 using UnityEngine;
 using Xunit;
 using AreaSelect1001 = LandeLor.Game.Dy.EventBig1001.AreaSelect;
@@ -75,7 +76,7 @@ namespace LandeLor.Tests.Events
 			NestViews(UIAssetManager.Type.EventBigRankingListItem, "player", "medal_tc", "class_tc");
 			NestViews(UIAssetManager.Type.EventBigRankingListItem, "other", "medal_tc", "class_tc");
 			// The event's detail background (blank art, as if downloaded).
-			GameWorld.PutLoadedBundle(GameAssetManager.FileType.Tex_Menu_EventDetailBG, EVENT, new Texture2D(1, 1));
+			TestArt.PutLoadedBundle(GameAssetManager.FileType.Tex_Menu_EventDetailBG, EVENT, new Texture2D(1, 1));
 			areas.GetComponent<AreaSelectView1001>().NotifySelected(0);
 			EventBigDetail detail = WaitScreen<EventBigDetail>(UIAssetManager.Type.EventBigDetail);
 			WaitRequest("event/getRanking", 2);

@@ -5,6 +5,7 @@ using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Servers;
+using LandeLor.Start;
 using LandeLor.Tests.Social;
 using UnityEngine;
 
@@ -39,7 +40,7 @@ namespace LandeLor.Tests.Events
 			sound.SoundDefineList = new List<OpenEventSoundSetting.Data>();
 			List<UnityEngine.Object> assets = new List<UnityEngine.Object> { sound };
 			assets.AddRange(others);
-			GameWorld.PutLoadedBundle(GameAssetManager.FileType.OpenEventSetting, eventID, assets.ToArray());
+			TestArt.PutLoadedBundle(GameAssetManager.FileType.OpenEventSetting, eventID, assets.ToArray());
 		}
 
 		/// <summary>A setting object of the bundle, named as its class.</summary>

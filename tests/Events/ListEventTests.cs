@@ -4,6 +4,7 @@ using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Game.Dy.EventPic;
 using LandeLor.Game.Dy.EventPic.Base;
+using LandeLor.Start;
 using Xunit;
 
 namespace LandeLor.Tests.Events

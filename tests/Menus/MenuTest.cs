@@ -5,6 +5,7 @@ using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Servers;
+using LandeLor.Start;
 using LandeLor.Tests.Data;
 using LandeLor.Tests.Quests;
 using UnityEngine;
@@ -58,12 +59,12 @@ namespace LandeLor.Tests.Menus
 			{
 				m_db.Int(id).String(name).Int(1).Int(1, 100, 300).Ints(18, 0).Int(7).Ints(4, 0).Ints(5, 0);
 			}
-			// The loading tips' and the girls' icon textures: blank (an empty UV list).
+			// The girls' weapon (as PvpTest has it).
+			m_db.Pack(DbFile.WEAPON).Int(100001).String("Blaster").Short(2).Ints(4, 0).Byte(0xff, 1, 0, 0).Short(0, 0)
+				.Ints(21, 0).Short(0).Ints(3, 0).Int(0, 0, 4).Ints(18, 0).Int(50).Ints(12, 0);
 			for (int i = 0; i <= 5; i++)
 			{
-				m_files.Put(string.Format("texture/tips/{0:D4}", i), FileServer.Bundle(("uv.bytes", new byte[0])));
-				m_files.Put(string.Format("texture/character_pack/{0:D4}", i), FileServer.Bundle(("uv.bytes", new byte[0])));
-				// (The girls' own file lists: nothing to install.)
+				// The girls' own file lists: nothing to install.
 				m_files.Put(string.Format("system/update_list_ch{0:D4}.bytes", i), FileList());
 			}
 			GameWorld.RegisterUI(UIAssetManager.Type.TrainingCharacterSelect, typeof(TrainigCharacterSelect));
@@ -128,7 +129,7 @@ namespace LandeLor.Tests.Menus
 			ClosetSerifDatabase serif = ScriptableObject.CreateInstance<ClosetSerifDatabase>();
 			serif.name = "ClosetSerifDatabase";
 			serif.entrySefifIDs.Add(1);
-			GameWorld.PutLoadedBundle(GameAssetManager.FileType.MenuSetting, 0, serif);
+			TestArt.PutLoadedBundle(GameAssetManager.FileType.MenuSetting, 0, serif);
 		}
 
 		/// <summary>Adds views to a screen's prefab (scripts its code takes by GetComponent), with their layout views.</summary>
@@ -218,13 +219,9 @@ namespace LandeLor.Tests.Menus
 			return WaitScreen<StudentCharacterSelect>(UIAssetManager.Type.StudentCharacterSelect);
 		}
 
-		/// <summary>The girls' placeholder models (with the menus' body animations) and the loader of models beside the managers.</summary>
+		/// <summary>The girls' placeholder models (with the menus' body animations).</summary>
 		protected static void PutGirlModels(params int[] girls)
 		{
-			if (CharacterLoader.Instance == null)
-			{
-				GameManager.Instance.gameObject.AddComponent<CharacterLoader>();
-			}
 			foreach (int girl in girls)
 			{
 				GirlModels.Put(girl, 12);

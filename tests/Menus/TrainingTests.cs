@@ -2,6 +2,7 @@ using System;
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
+using LandeLor.Start;
 using Xunit;
 
 namespace LandeLor.Tests.Menus

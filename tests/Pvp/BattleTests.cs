@@ -6,6 +6,7 @@ using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Game.Dy.Pvp;
 using LandeLor.Net;
+using LandeLor.Start;
 using UnityEngine;
 using Xunit;
 using PvpGame = LandeLor.Game.Dy.Pvp.Game;
@@ -59,8 +60,8 @@ namespace LandeLor.Tests.Pvp
 			}
 			data.SetValue(runtime, new TextAsset(text));
 			// The battle's short event (event/shortevent/67000000): a script that ends at once, at the PvP stage.
-			GameWorld.PutPlace((DyConst.ePlace)29);
-			GameWorld.PutEvent(GameAssetManager.FileType.EventShortEvent, 67000000, DyConst.ePlace.CLASS_ROOM, "WaitSecond", "0");
+			TestArt.PutPlace((DyConst.ePlace)29);
+			TestArt.PutEvent(GameAssetManager.FileType.EventShortEvent, 67000000, DyConst.ePlace.CLASS_ROOM, "WaitSecond", "0");
 		}
 
 		[Fact]

@@ -7,6 +7,7 @@ using LandeLor.Game.Dy;
 using LandeLor.Game.Dy.Pvp;
 using LandeLor.Net;
 using LandeLor.Servers;
+using LandeLor.Start;
 using LandeLor.Tests.Data;
 using LandeLor.Tests.Quests;
 using LandeLor.Tests.Start;
@@ -61,17 +62,6 @@ namespace LandeLor.Tests.Pvp
 			m_server.On("closet/getCharacterList", r => new object[] { new object[] { Girl(LEADER) } });
 			// She is away from school (no 3D model of her is loaded on the school's scenes).
 			m_server.On("closet/getCharacterConditionList", r => new object[] { new object[] { new object[] { (long)LEADER, (long)DyConst.Condition.Normal, 0L, (long)DyConst.AttendanceType.Absence, new object[0], 0L, 0L, 0L } }, new object[0] });
-			// The player object the Day scene's player manager copies for each girl (as Quests.GirlModels makes it): DyPlayer on
-			// a model controller.
-			Prefab.overrides["DyPlayerManager.m_modelRoot"] = owner =>
-			{
-				GameObject go = Engine.NewPrefab("PlayerObject");
-				go.AddComponent<PlayerModelController>();
-				Prefab.Wire(go.AddComponent<DyPlayerHit>(), 2);
-				Prefab.Wire(go.AddComponent<DyPlayer>(), 2);
-				go.transform.Find("m_shadowProjecter").gameObject.AddComponent<Projector>();
-				return go;
-			};
 			// The PvP class icons (texture pack: a UV list only, the art is missing).
 			foreach (string size in new[] { "s", "m", "l" })
 			{
@@ -108,21 +98,21 @@ namespace LandeLor.Tests.Pvp
 			OpenHome();
 			RunUntil(() => !DyScene.Instance.IsChangeGroup, 30f, "Home's talk");
 			RegisterPvpUI();
-			GameWorld.PutNormalTalk(PVP_TALK, DyConst.ePlace.CLASS_ROOM);
+			TestArt.PutNormalTalk(PVP_TALK, DyConst.ePlace.CLASS_ROOM);
 			PutGirls(LEADER, RIVAL_LEADER);
 			// The event's settings bundle: its sounds (the locker room's BGM).
 			OpenEventSoundSetting sound = ScriptableObject.CreateInstance<OpenEventSoundSetting>();
 			sound.name = "OpenEventSoundSetting";
 			sound.ExtraSeBankName = "pvp_" + EVENT;
 			sound.SoundDefineList = new List<OpenEventSoundSetting.Data> { new OpenEventSoundSetting.Data { SettingName = "BGM_LockerRoom", SoundType = OpenEventSoundSetting.eSoundType.Bgm, BgmID = 1003 } };
-			GameWorld.PutLoadedBundle(GameAssetManager.FileType.OpenEventSetting, EVENT, sound);
+			TestArt.PutLoadedBundle(GameAssetManager.FileType.OpenEventSetting, EVENT, sound);
 			// The versus window's setting (bundle menu_setting pvp_versus): where the two leaders stand, a short show.
 			VersusSetting versus = ScriptableObject.CreateInstance<VersusSetting>();
 			versus.name = "VersusSetting";
 			versus.waitTime = 0.5f;
 			versus.charaTransList.AddRange(new[] { new TransformInfo(), new TransformInfo() });
 			versus.cameraTransList.AddRange(new[] { new TransformInfo(), new TransformInfo() });
-			GameWorld.PutLoadedBundle(GameAssetManager.FileType.MenuSetting, MenuSettingAssetLabel.VersusMenu, versus);
+			TestArt.PutLoadedBundle(GameAssetManager.FileType.MenuSetting, MenuSettingAssetLabel.VersusMenu, versus);
 			// The formation's settings (bundle menu_setting pvp_formation): a grid of 3 lines of 5 places, no sounds.
 			FormationSetting formation = ScriptableObject.CreateInstance<FormationSetting>();
 			formation.name = "FormationSetting";
@@ -139,17 +129,17 @@ namespace LandeLor.Tests.Pvp
 			formationSound.name = "SoundSetting";
 			formationSound.ExtraSeBankName = "pvp_formation";
 			formationSound.SoundDefineList = new List<OpenEventSoundSetting.Data>();
-			GameWorld.PutLoadedBundle(GameAssetManager.FileType.MenuSetting, (int)DyConst.eMenuAssetBundleIndex.pvp_formation, formation, formationSound);
+			TestArt.PutLoadedBundle(GameAssetManager.FileType.MenuSetting, (int)DyConst.eMenuAssetBundleIndex.pvp_formation, formation, formationSound);
 			// The battle's settings (bundle menu_setting pvp_battle).
 			GameSetting battle = ScriptableObject.CreateInstance<GameSetting>();
 			battle.name = "GameSetting";
-			GameWorld.PutLoadedBundle(GameAssetManager.FileType.MenuSetting, (int)DyConst.eMenuAssetBundleIndex.pvp_battle, battle);
+			TestArt.PutLoadedBundle(GameAssetManager.FileType.MenuSetting, (int)DyConst.eMenuAssetBundleIndex.pvp_battle, battle);
 			// The formation's 3D grids (the grid, the selected place) and each weapon type's range: blank models.
-			GameWorld.PutLoadedBundle(GameAssetManager.FileType.PvpFormationGrid, 0, 0, Engine.NewPrefab("grid"));
-			GameWorld.PutLoadedBundle(GameAssetManager.FileType.PvpFormationGrid, 1, 0, Engine.NewPrefab("select_grid"));
+			TestArt.PutLoadedBundle(GameAssetManager.FileType.PvpFormationGrid, 0, 0, Engine.NewPrefab("grid"));
+			TestArt.PutLoadedBundle(GameAssetManager.FileType.PvpFormationGrid, 1, 0, Engine.NewPrefab("select_grid"));
 			foreach (WeaponType type in Enum.GetValues(typeof(WeaponType)))
 			{
-				GameWorld.PutLoadedBundle(GameAssetManager.FileType.PvpFormationRange, (int)type, Engine.NewPrefab("range_" + type));
+				TestArt.PutLoadedBundle(GameAssetManager.FileType.PvpFormationRange, (int)type, Engine.NewPrefab("range_" + type));
 			}
 			DyScene.Instance.MenuTransition(UIAssetManager.Type.PvpRootMenu, true, EVENT);
 		}
@@ -161,11 +151,6 @@ namespace LandeLor.Tests.Pvp
 		/// </summary>
 		static void PutGirls(params int[] girls)
 		{
-			if (!LanbeTix.SingletonBehaviour<CharacterLoader>.HasInstance)
-			{
-				// The model loader beside the game's resident managers.
-				GameManager.Instance.gameObject.AddComponent<CharacterLoader>();
-			}
 			GameObject body = Engine.NewPrefab("body");
 			Prefab.Wire(body.AddComponent<PlayerModel>(), 2);
 			foreach (GameAssetManager.AssetQuality quality in new[] { GameAssetManager.AssetQuality.High, GameAssetManager.AssetQuality.Low })
@@ -174,21 +159,21 @@ namespace LandeLor.Tests.Pvp
 				{
 					for (int size = 0; size < 9; size++)
 					{
-						GameWorld.PutArt(GameAssetManager.FileType.CharaCostumeMesh, owner, 0, new[] { size / 3, size % 3 }, quality, body);
+						TestArt.PutArt(GameAssetManager.FileType.CharaCostumeMesh, owner, 0, new[] { size / 3, size % 3 }, quality, body);
 					}
-					GameWorld.PutArt(GameAssetManager.FileType.CharaCostumeTex, owner, 0, new[] { 1 }, quality, new Texture2D(1, 1));
+					TestArt.PutArt(GameAssetManager.FileType.CharaCostumeTex, owner, 0, new[] { 1 }, quality, new Texture2D(1, 1));
 				}
 				foreach (int girl in girls)
 				{
-					GameWorld.PutArt(GameAssetManager.FileType.CharaHead, girl, 0, null, quality, GirlModels.Head());
-					GameWorld.PutArt(GameAssetManager.FileType.CharaPersonal, girl, 0, null, quality, new Texture2D(1, 1));
+					TestArt.PutArt(GameAssetManager.FileType.CharaHead, girl, 0, null, quality, GirlModels.Head());
+					TestArt.PutArt(GameAssetManager.FileType.CharaPersonal, girl, 0, null, quality, new Texture2D(1, 1));
 				}
 			}
 			foreach (int anim in new[] { 2, 10, 11 })
 			{
-				GameWorld.PutArt(GameAssetManager.FileType.CharaAnim, 0, anim, null, GameAssetManager.AssetQuality.High, RuntimeAnimatorController.Create("pvp", new AnimationClip[0]));
+				TestArt.PutArt(GameAssetManager.FileType.CharaAnim, 0, anim, null, GameAssetManager.AssetQuality.High, RuntimeAnimatorController.Create("pvp", new AnimationClip[0]));
 			}
-			GameWorld.PutArt(GameAssetManager.FileType.Weapon, 0, 0, null, GameAssetManager.AssetQuality.High, Engine.NewPrefab("weapon"));
+			TestArt.PutArt(GameAssetManager.FileType.Weapon, 0, 0, null, GameAssetManager.AssetQuality.High, Engine.NewPrefab("weapon"));
 		}
 
 		static void RegisterPvpUI()

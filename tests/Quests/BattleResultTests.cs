@@ -4,6 +4,7 @@ using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Game.Sh;
 using LandeLor.Servers;
+using LandeLor.Start;
 using UnityEngine;
 using Xunit;
 

@@ -2,33 +2,19 @@ using System;
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
+using LandeLor.Start;
 using UnityEngine;
 
 namespace LandeLor.Tests.Quests
 {
 	/// <summary>
-	/// Placeholder 3D art of the girls, as blank as the art allows: the player object the Day scene's player manager
-	/// copies for each girl (DyPlayer on a model controller), and a girl's costume body (PlayerModel with its joints),
+	/// Placeholder 3D art of the girls, as blank as the art allows: a girl's costume body (PlayerModel with its joints),
 	/// head (facial animation) and the menu's body animation, put where GameAssetManager finds loaded bundles.
 	/// Without a costume master every girl wears the same ownerless costume (owner -1), whose art is shared: a load
 	/// cancelled while it is the only user unloads it (a test waits for the models before it changes a team).
 	/// </summary>
 	public static class GirlModels
 	{
-		/// <summary>The player object of DyPlayerManager (call before the app starts: the Day scene is built with it).</summary>
-		public static void UsePlayerObject()
-		{
-			Prefab.overrides["DyPlayerManager.m_modelRoot"] = owner =>
-			{
-				GameObject go = Engine.NewPrefab("PlayerObject");
-				go.AddComponent<PlayerModelController>();
-				Prefab.Wire(go.AddComponent<DyPlayerHit>(), 2);
-				Prefab.Wire(go.AddComponent<DyPlayer>(), 2);
-				go.transform.Find("m_shadowProjecter").gameObject.AddComponent<Projector>();
-				return go;
-			};
-		}
-
 		/// <summary>The girl's art for costume 0 (body and head) and the body animation of the index (call after the app started).</summary>
 		public static void Put(int girl, int bodyAnim)
 		{
@@ -42,14 +28,14 @@ namespace LandeLor.Tests.Quests
 					for (int bust = 0; bust < 3; bust++)
 					{
 						// (A costume the master DB doesn't know has no owner: -1.)
-						GameWorld.PutArt(GameAssetManager.FileType.CharaCostumeMesh, -1, 0, new[] { size, bust }, quality, body);
+						TestArt.PutArt(GameAssetManager.FileType.CharaCostumeMesh, -1, 0, new[] { size, bust }, quality, body);
 					}
 				}
-				GameWorld.PutArt(GameAssetManager.FileType.CharaCostumeTex, -1, 0, new[] { 0 }, quality, new Texture2D(1, 1));
-				GameWorld.PutArt(GameAssetManager.FileType.CharaHead, girl, 0, null, quality, head);
-				GameWorld.PutArt(GameAssetManager.FileType.CharaPersonal, girl, 0, null, quality, new Texture2D(1, 1));
+				TestArt.PutArt(GameAssetManager.FileType.CharaCostumeTex, -1, 0, new[] { 0 }, quality, new Texture2D(1, 1));
+				TestArt.PutArt(GameAssetManager.FileType.CharaHead, girl, 0, null, quality, head);
+				TestArt.PutArt(GameAssetManager.FileType.CharaPersonal, girl, 0, null, quality, new Texture2D(1, 1));
 			}
-			GameWorld.PutArt(GameAssetManager.FileType.CharaAnim, 0, bodyAnim, null, GameAssetManager.AssetQuality.High, RuntimeAnimatorController.Create("menu", new AnimationClip[0]));
+			TestArt.PutArt(GameAssetManager.FileType.CharaAnim, 0, bodyAnim, null, GameAssetManager.AssetQuality.High, RuntimeAnimatorController.Create("menu", new AnimationClip[0]));
 		}
 
 		/// <summary>A girl's head: the facial animation on its nodes.</summary>

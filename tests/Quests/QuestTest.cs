@@ -4,6 +4,7 @@ using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Servers;
+using LandeLor.Start;
 using LandeLor.Tests.Data;
 using LandeLor.Tests.Start;
 using UnityEngine;
@@ -17,11 +18,6 @@ namespace LandeLor.Tests.Quests
 	/// </summary>
 	public abstract class QuestTest : HomeTest
 	{
-		protected QuestTest()
-		{
-			GirlModels.UsePlayerObject();
-		}
-
 		/// <summary>The quest list: one normal story chapter and one character quest chapter; no event quests.</summary>
 		protected void ServeQuests()
 		{
@@ -102,7 +98,7 @@ namespace LandeLor.Tests.Quests
 		{
 			for (int i = 1; i <= Database.Instance.user.tipsNum; i++)
 			{
-				GameWorld.PutArt(GameAssetManager.FileType.Tex_Manu_Tips, i, 0, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
+				TestArt.PutArt(GameAssetManager.FileType.Tex_Manu_Tips, i, 0, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
 			}
 		}
 
@@ -113,16 +109,11 @@ namespace LandeLor.Tests.Quests
 		protected void PrepareFormation(params long[] girls)
 		{
 			ServeGirls(girls);
-			if (CharacterLoader.Instance == null)
-			{
-				// The loader of the girls' models, resident beside the game's managers.
-				GameManager.Instance.gameObject.AddComponent<CharacterLoader>();
-			}
 			foreach (long girl in girls)
 			{
 				// The formation shows the team's girls (menu body animation 12) and their icons.
 				GirlModels.Put((int)girl, 12);
-				GameWorld.PutArt(GameAssetManager.FileType.Tex_Menu_CharaPack, (int)girl, 0, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
+				TestArt.PutArt(GameAssetManager.FileType.Tex_Menu_CharaPack, (int)girl, 0, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
 			}
 			ListsOf<FrmView>();
 			ListsOf<FrmPrtnrSelView>();
@@ -164,10 +155,10 @@ namespace LandeLor.Tests.Quests
 			foreach ((DyConst.QuestType type, int id) quest in new[] { (DyConst.QuestType.Normal, 1), (DyConst.QuestType.Chara, 2) })
 			{
 				int resNo = DyUtility.GetQuestButtonResNo(quest.type, quest.id, true);
-				GameWorld.PutArt(GameAssetManager.FileType.Tex_Menu_QuestButton, (int)quest.type, resNo, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
+				TestArt.PutArt(GameAssetManager.FileType.Tex_Menu_QuestButton, (int)quest.type, resNo, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
 			}
 			// The story's world title.
-			GameWorld.PutArt(GameAssetManager.FileType.Tex_Menu_QuestTitle, 1, 1, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
+			TestArt.PutArt(GameAssetManager.FileType.Tex_Menu_QuestTitle, 1, 1, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
 			// The footer's START.
 			DyScene.Instance.CommonMenu.OnClick_HomeOnlyButton(0);
 			return WaitScreen<QuestSelect>(UIAssetManager.Type.QuestSelect);

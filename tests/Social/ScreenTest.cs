@@ -4,6 +4,7 @@ using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Servers;
+using LandeLor.Start;
 using LandeLor.Tests.Data;
 using LandeLor.Tests.Start;
 using UnityEngine;

@@ -100,7 +100,7 @@ namespace LandeLor.Tests.Start
 		public void TransferTakesOverTheAccountOfTheCode(int returnCode, string actions)
 		{
 			PutSheet("common", "label\tcommon");
-			GameWorld.WriteMessageSheet(this, "system", "app_version\t{0}", "non_user_id\t-", "transfer_message_error\tnot found", "transfer_message_error_title\terror");
+			TestArt.WriteMessageSheet(this, "system", "app_version\t{0}", "non_user_id\t-", "transfer_message_error\tnot found", "transfer_message_error_title\terror");
 			string encrypted = GameServer.EncryptLoginId("login-old");
 			m_server.On("auth/accountShift", r => new GameServer.Reply { returnCode = returnCode, fields = returnCode == 0 ? new object[] { encrypted } : new object[0] });
 			ServeAccount("Akari");

@@ -1,5 +1,6 @@
 using LanbeTix;
 using LandeLor.Game;
+using LandeLor.Start;
 using UnityEngine;
 using Xunit;
 
@@ -11,7 +12,7 @@ namespace LandeLor.Tests.Start
 		[Fact]
 		public void BootSceneOpensTheDayScene()
 		{
-			GameWorld.WriteMessageSheet(this, "system", "title\tLandeLor");
+			TestArt.WriteMessageSheet(this, "system", "title\tLandeLor");
 			bool dayLoaded = false;
 			Engine.RegisterScene("Boot", () =>
 			{

@@ -3,6 +3,7 @@ using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Net;
+using LandeLor.Start;
 using UnityEngine;
 using Xunit;
 

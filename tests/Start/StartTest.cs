@@ -4,6 +4,7 @@ using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Servers;
+using LandeLor.Start;
 using UnityEngine;
 
 namespace LandeLor.Tests.Start
@@ -28,7 +29,7 @@ namespace LandeLor.Tests.Start
 				PutSheet(sheet, "label\t" + sheet);
 			}
 			PutSheet("ng", "ng_0001\tbadword");
-			GameWorld.WriteMessageSheet(this, "system", "app_version\t{0}", "user_id\t{0}", "non_user_id\t-");
+			TestArt.WriteMessageSheet(this, "system", "app_version\t{0}", "user_id\t{0}", "non_user_id\t-");
 		}
 
 		/// <summary>A file list (update_list_*.bytes): a header, then base name, -, real name, version, install (1/0).</summary>

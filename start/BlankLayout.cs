@@ -8,7 +8,7 @@ using System.Text.RegularExpressions;
 using LanbeTix.Gfx;
 using UnityEngine;
 
-namespace LandeLor.Tests
+namespace LandeLor.Start
 {
 	/// <summary>
 	/// Blank placeholder art for a screen's layout: a layout (LanbeTix.Gfx.Layout text) that holds, as flat views under

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
-namespace LandeLor.Tests
+namespace LandeLor.Start
 {
 	/// <summary>
 	/// Builds what a prefab would hold, in code: a game object with a component whose empty serialized references

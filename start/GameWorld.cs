@@ -6,12 +6,13 @@ using LandeLor.Core;
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
+using LandeLor.Game.Sh;
 using LandeLor.Net;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
 
-namespace LandeLor.Tests
+namespace LandeLor.Start
 {
 	/// <summary>
 	/// The game's resident objects as the GameManager prefab holds them, built in code: GameManager with its prefabs,
@@ -23,9 +24,29 @@ namespace LandeLor.Tests
 		/// <summary>How deep a UI prefab's parts are built (parts of parts ... down to their texts and images).</summary>
 		const int UI_DEPTH = 6;
 
+		/// <summary>
+		/// The menus that a screen's prefab opens with it (by the screen's class): Home its footer menu (the CommonMenu
+		/// prefab of type None; the menus' footer is CommonMenu2), the screens that play a movie the movie pane, ...
+		/// </summary>
+		static readonly Dictionary<string, UIAssetManager.Type> s_additionalMenus = new Dictionary<string, UIAssetManager.Type>
+		{
+			{ "HomeScene", UIAssetManager.Type.None },
+			{ "Opening", UIAssetManager.Type.CmnMovie },
+			{ "Entrance", UIAssetManager.Type.CmnMovie },
+			{ "Walking", UIAssetManager.Type.CmnMovie },
+			{ "WalkingMenu", UIAssetManager.Type.CmnMovie },
+			{ "MenuMenu", UIAssetManager.Type.MemberComment },
+			{ "SalaryConfirm", UIAssetManager.Type.SalaryDetail },
+		};
+
 		/// <summary>Builds the GameManager prefab and starts it through GameManager.Create, as a scene does.</summary>
 		public static GameManager Start()
 		{
+			if (GameManager.Instance != null)
+			{
+				// (Kept from the scene before, as DontDestroyOnLoad keeps it.)
+				return GameManager.Instance;
+			}
 			Prefab.overrides["GameManager.popupPrefab"] = owner => Prefab.Build<PopupWindow>("PopupWindow").gameObject;
 			Prefab.overrides["SoundController.mixer"] = owner => AudioMixer.Create("GameMixer", "Master", "Master/BGM", "Master/SE", "Master/SE/SEInner", "Master/Voice");
 			Prefab.overrides["CmnTips.m_uiTipsImageList"] = owner => Prefab.List<LoadImageIcon>(owner, "tips_image", 4);
@@ -40,8 +61,11 @@ namespace LandeLor.Tests
 			Prefab.overrides["CommonMenuGroupButton.m_baseImage"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "base", 3).ToArray();
 			Prefab.overrides["CommonMenuGroupButton.m_charaImage"] = owner => Prefab.List<LoadImageIcon>(owner, "chara", DyGroupSetting.GroupState.MEMBER_MAX).ToArray();
 			Prefab.overrides["TrmsLstView.m_btnList"] = owner => Numbered(Prefab.List<TrmsLstViewBtnParts>(owner, "btn", 7), "m_Index");
-			// Home opens its footer menu with it: the CommonMenu prefab of type None (the menus' footer is CommonMenu2).
-			Prefab.overrides["TransitionRoot.m_additionalMenus"] = owner => owner.GetComponent<HomeScene>() != null ? new List<UIAssetManager.Type> { UIAssetManager.Type.None } : null;
+			Prefab.overrides["TransitionRoot.m_additionalMenus"] = owner =>
+			{
+				UIAssetManager.Type additional;
+				return s_additionalMenus.TryGetValue(owner.GetComponent<TransitionRoot>().GetType().Name, out additional) ? new List<UIAssetManager.Type> { additional } : null;
+			};
 			RegisterAllUI();
 			GameManager prefab = Prefab.Build<GameManager>("GameManagerPrefab");
 			GameObject go = prefab.gameObject;
@@ -52,6 +76,7 @@ namespace LandeLor.Tests
 			go.AddComponent<MenuTouchManager>();
 			go.AddComponent<TextureLoader>();
 			go.AddComponent<UITouchManager>();
+			go.AddComponent<CharacterLoader>();
 			Prefab.Wire(go.AddComponent<Database>(), 2);
 			Prefab.Wire(go.AddComponent<SoundController>(), 1);
 			Prefab.Wire(go.AddComponent<GameSound>(), 1);
@@ -61,7 +86,8 @@ namespace LandeLor.Tests
 
 		/// <summary>
 		/// Builds the Day scene as its scene file holds it: DyScene (3D canvas, 3D UI camera), the transition canvas
-		/// (TransitionManager with its back and front nodes), the home's managers (players, talk with its scheduler and
+		/// (TransitionManager with its back and front nodes), the home's managers (players with the object they copy for
+		/// each girl, talk with its scheduler and
 		/// speech bubbles, camera, effects, event items, school, sound, exile) and the footer menus (CommonMenu,
 		/// FlowerMenu). The 3D parts are empty placeholders.
 		/// </summary>
@@ -95,6 +121,16 @@ namespace LandeLor.Tests
 				}
 				return list;
 			};
+			Prefab.overrides["DyPlayerManager.m_modelRoot"] = owner =>
+			{
+				// The player object the manager copies for each girl: DyPlayer on a model controller.
+				GameObject go = Engine.NewPrefab("PlayerObject");
+				go.AddComponent<PlayerModelController>();
+				Prefab.Wire(go.AddComponent<DyPlayerHit>(), 2);
+				Prefab.Wire(go.AddComponent<DyPlayer>(), 2);
+				go.transform.Find("m_shadowProjecter").gameObject.AddComponent<Projector>();
+				return go;
+			};
 			DyScene scene = Prefab.Create<DyScene>("DyScene");
 			Prefab.Create<TransitionManager>("TransitionManager");
 			Prefab.Create<DyPlayerManager>("PlayerManager");
@@ -113,117 +149,17 @@ namespace LandeLor.Tests
 		}
 
 		/// <summary>
-		/// Puts assets that are not text (a ScriptableObject, a prefab...) where GameAssetManager finds a loaded bundle,
-		/// as if the bundle of the file type and index had been downloaded: the engine stand-in's AssetBundle carries only
-		/// text assets, so such a bundle cannot come from the file server.
+		/// Builds the shooter scene as its scene file holds it: ShScene and the Sh controllers beside it (cut scenes, UI,
+		/// enemies, the mission's events).
 		/// </summary>
-		public static void PutLoadedBundle(GameAssetManager.FileType type, int index, params UnityEngine.Object[] assets)
+		public static ShScene BuildShooter()
 		{
-			PutLoadedBundle(type, index, 0, assets);
-		}
-
-		/// <summary>As PutLoadedBundle, for a file type with a sub index (e.g. a place's texture variant).</summary>
-		public static void PutLoadedBundle(GameAssetManager.FileType type, int index, int subIndex, params UnityEngine.Object[] assets)
-		{
-			PutArt(type, index, subIndex, null, GameAssetManager.AssetQuality.High, assets);
-		}
-
-		/// <summary>As PutLoadedBundle, at the path that all of GameAssetManager's path arguments make (art of a quality).</summary>
-		public static void PutArt(GameAssetManager.FileType type, int main, int sub, int[] args, GameAssetManager.AssetQuality quality, params UnityEngine.Object[] assets)
-		{
-			GameAssetManager manager = GameAssetManager.Instance;
-			const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-			Type infoType = typeof(GameAssetManager).GetNestedType("AssetCacheInfo", BindingFlags.NonPublic);
-			object info = Activator.CreateInstance(infoType);
-			string path = manager.GetPath(type, main, sub, args, quality);
-			infoType.GetField("assetObjects", flags).SetValue(info, assets);
-			System.IO.MemoryStream zip = new System.IO.MemoryStream();
-			new System.IO.Compression.ZipArchive(zip, System.IO.Compression.ZipArchiveMode.Create, true).Dispose();
-			infoType.GetField("assetBundle", flags).SetValue(info, AssetBundle.LoadFromMemory(zip.ToArray()));
-			infoType.GetField("assetName", flags).SetValue(info, path);
-			System.Collections.IDictionary cache = (System.Collections.IDictionary)typeof(GameAssetManager).GetField("mAssetCacheDic", flags).GetValue(manager);
-			cache[path.GetHashCode()] = info;
-		}
-
-		/// <summary>Text assets (name, bytes) as a bundle holds them.</summary>
-		static UnityEngine.Object[] TextAssets(params (string name, byte[] bytes)[] files)
-		{
-			System.IO.MemoryStream ms = new System.IO.MemoryStream();
-			using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Create, true))
-			{
-				foreach ((string name, byte[] bytes) in files)
-				{
-					using (System.IO.Stream entry = zip.CreateEntry(name + ".bytes").Open())
-					{
-						entry.Write(bytes, 0, bytes.Length);
-					}
-				}
-			}
-			return AssetBundle.LoadFromMemory(ms.ToArray()).LoadAllAssets();
-		}
-
-		/// <summary>The Day scene's menu settings (bundles that hold ScriptableObjects): the school's and the footer's fade.</summary>
-		public static void PutMenuSettings()
-		{
-			PutSchoolSetting();
-			PutFadeSetting();
-		}
-
-		/// <summary>The school's place in the 3D scene: an empty placeholder model and no textures (bundles bg_school_mesh / tex).</summary>
-		public static void PutPlace(DyConst.ePlace place, DyConst.ePlaceTexture texture = DyConst.ePlaceTexture.NORMAL)
-		{
-			PutLoadedBundle(GameAssetManager.FileType.BG_School_Mesh, (int)place, Engine.NewPrefab("place_" + place));
-			PutLoadedBundle(GameAssetManager.FileType.BG_School_Tex, (int)place, (int)texture);
-		}
-
-		/// <summary>
-		/// A normal talk's event bundle (event/normaltalk/ID_ch0000) as if downloaded: a script that waits an hour (as a
-		/// talk waits for the player; an empty one would end at once and move the school's time on), no messages, and
-		/// the event's positions at the place (a "pos" model with a Camera set and a Point root).
-		/// </summary>
-		public static void PutNormalTalk(int eventID, DyConst.ePlace place)
-		{
-			PutEvent(GameAssetManager.FileType.EventNormalTalk, eventID, place, "WaitSecond", "3600");
-		}
-
-		/// <summary>An event bundle of the file type (event/folder/ID_ch0000) with the script's actions, as PutNormalTalk.</summary>
-		public static void PutEvent(GameAssetManager.FileType type, int eventID, DyConst.ePlace place, params string[] script)
-		{
-			UnityEngine.Object[] texts = TextAssets(("script", Script(script)), ("message", new byte[0]));
-			GameObject pos = Engine.NewPrefab("pos" + place);
-			Transform camera = Part<Transform>(pos.transform, "Camera");
-			Part<DyCameraSetting>(camera, "camera_00");
-			Part<Transform>(pos.transform, "Point");
-			PutLoadedBundle(type, eventID, 0, texts[0], texts[1], pos);
-		}
-
-		/// <summary>An event script: each action name and parameter as an int16 byte length and UTF-16 text.</summary>
-		public static byte[] Script(params string[] actionParameter)
-		{
-			List<byte> bytes = new List<byte>();
-			foreach (string s in actionParameter)
-			{
-				byte[] b = Encoding.Unicode.GetBytes(s);
-				bytes.Add((byte)b.Length);
-				bytes.Add((byte)(b.Length >> 8));
-				bytes.AddRange(b);
-			}
-			return bytes.ToArray();
-		}
-
-		/// <summary>The school's menu setting (bundle menu_setting/bg_school): no camera filter for any place, blank filter art.</summary>
-		public static void PutSchoolSetting()
-		{
-			DySchoolSetting setting = ScriptableObject.CreateInstance<DySchoolSetting>();
-			string[] places = Enum.GetNames(typeof(DyConst.ePlace));
-			setting.cameraFilterTable = new DyCameraFilter.Type[places.Length];
-			setting.cameraFilterTexture = new Texture[DyCameraFilter.TYPE_COUNT];
-			for (int i = 0; i < setting.cameraFilterTexture.Length; i++)
-			{
-				setting.cameraFilterTexture[i] = new Texture2D(1, 1);
-			}
-			setting.placeName = new List<string>(places);
-			PutLoadedBundle(GameAssetManager.FileType.MenuSetting, (int)DyConst.eMenuAssetBundleIndex.bg_school, setting);
+			Prefab.Create<ShCutSceneController>();
+			Prefab.Create<ShUIController>();
+			Prefab.Create<ShEnemyController>();
+			ShScene scene = Prefab.Create<ShScene>();
+			Prefab.Create<ShMissionEventController>();
+			return scene;
 		}
 
 		/// <summary>Numbers the parts 1, 2, ... in the serialized int field (a button's index in its list).</summary>
@@ -257,16 +193,8 @@ namespace LandeLor.Tests
 			return loading;
 		}
 
-		/// <summary>The home footer's fade setting (bundle menu_setting 7): no event art, so the plain curtain.</summary>
-		public static void PutFadeSetting()
-		{
-			CommonMenuFadeTextureSetting setting = ScriptableObject.CreateInstance<CommonMenuFadeTextureSetting>();
-			setting.table = new CommonMenuFadeTextureSetting.Data[0];
-			PutLoadedBundle(GameAssetManager.FileType.MenuSetting, 7, setting);
-		}
-
 		/// <summary>A child of the owner with the component (and the other components given).</summary>
-		static T Part<T>(Transform owner, string name, params Type[] others) where T : Component
+		public static T Part<T>(Transform owner, string name, params Type[] others) where T : Component
 		{
 			GameObject go = new GameObject(name);
 			go.transform.SetParent(owner, false);
@@ -431,12 +359,6 @@ namespace LandeLor.Tests
 		{
 			PopupWindow popup = GameManager.Instance.systemPopup;
 			typeof(PopupWindow).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(popup, new object[] { index });
-		}
-
-		/// <summary>Writes a message sheet (label TAB text per line) where MessageLoader reads it from Resources.</summary>
-		public static void WriteMessageSheet(GameTest test, string sheet, params string[] lines)
-		{
-			test.WriteResourceText("Message/message_" + sheet + "_jp_00000000", ".txt", string.Join("\n", lines));
 		}
 	}
 }

@@ -1,0 +1,367 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using LandeLor.Game;
+using LandeLor.Game.Common;
+using LandeLor.Game.Dy;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace LandeLor.Start
+{
+	/// <summary>
+	/// The device's screen and fingers as typed commands, one a line (the engine stand-in draws nothing and has no touch
+	/// screen): screen, press NAME [ARG...], type TEXT, touch X Y, drag X1 Y1 X2 Y2 SECONDS, wait SECONDS, quit.
+	/// A press calls the handler that a button part of the open window, the open menu or the footer menu would call
+	/// (their methods named OnClick...); on a scene that draws with OnGUI (Debug, the samples) it presses the button of
+	/// that label.
+	/// </summary>
+	public sealed class Device
+	{
+		readonly TextWriter m_out;
+		readonly Action<float> m_run;
+
+		/// <summary>The device writes to the output and runs the game's frames for a time with run (seconds).</summary>
+		public Device(TextWriter output, Action<float> run)
+		{
+			m_out = output;
+			m_run = run;
+		}
+
+		/// <summary>Whether quit was typed.</summary>
+		public bool quit { get; private set; }
+
+		/// <summary>Runs one typed command.</summary>
+		public void Command(string line)
+		{
+			string[] words = Words(line);
+			if (words.Length == 0)
+			{
+				return;
+			}
+			string[] args = words.Skip(1).ToArray();
+			try
+			{
+				switch (words[0])
+				{
+				case "screen":
+					Screen();
+					break;
+				case "press":
+					Press(args[0], args.Skip(1).ToArray());
+					break;
+				case "type":
+					Type(string.Join(" ", args));
+					break;
+				case "touch":
+					Touch(Number(args[0]), Number(args[1]));
+					break;
+				case "drag":
+					Drag(Number(args[0]), Number(args[1]), Number(args[2]), Number(args[3]), Number(args[4]));
+					break;
+				case "wait":
+					m_run(Number(args[0]));
+					break;
+				case "quit":
+					quit = true;
+					break;
+				default:
+					m_out.WriteLine("unknown command: " + words[0] + " (screen, press, type, touch, drag, wait, quit)");
+					break;
+				}
+			}
+			catch (IndexOutOfRangeException)
+			{
+				m_out.WriteLine("missing arguments: " + line);
+			}
+			catch (FormatException)
+			{
+				m_out.WriteLine("not a number: " + line);
+			}
+		}
+
+		/// <summary>The words of a line; "double quotes" hold a word with spaces.</summary>
+		static string[] Words(string line)
+		{
+			List<string> words = new List<string>();
+			string[] parts = line.Trim().Split('"');
+			for (int i = 0; i < parts.Length; i++)
+			{
+				if (i % 2 == 1)
+				{
+					words.Add(parts[i]);
+				}
+				else
+				{
+					words.AddRange(parts[i].Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries));
+				}
+			}
+			return words.ToArray();
+		}
+
+		static float Number(string s)
+		{
+			return float.Parse(s, CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>What the screen shows now, each part with its texts and handlers.</summary>
+		public void Screen()
+		{
+			m_out.WriteLine("scene: " + Engine.activeScene);
+			if (GUI.shownTexts.Count > 0)
+			{
+				m_out.WriteLine("gui: " + string.Join(" | ", GUI.shownTexts));
+			}
+			foreach (KeyValuePair<string, GameObject> part in Parts())
+			{
+				Component main = MainComponent(part.Value);
+				TransitionRoot root = main as TransitionRoot;
+				m_out.WriteLine(part.Key + ": " + (root != null ? root.transitionName + " " : "") + "(" + main.GetType().FullName + ")");
+				List<string> texts = Texts(part.Value);
+				if (texts.Count > 0)
+				{
+					m_out.WriteLine("  texts: " + string.Join(" | ", texts));
+				}
+				List<string> handlers = Handlers(part.Value).Select(Signature).Distinct().ToList();
+				if (handlers.Count > 0)
+				{
+					m_out.WriteLine("  buttons: " + string.Join(", ", handlers));
+				}
+			}
+		}
+
+		/// <summary>The parts of the screen that take presses, the first first: the open windows, the open menu, the footer.</summary>
+		static List<KeyValuePair<string, GameObject>> Parts()
+		{
+			List<KeyValuePair<string, GameObject>> parts = new List<KeyValuePair<string, GameObject>>();
+			GameManager game = GameManager.Instance;
+			if (game != null && game.systemPopup != null && game.systemPopup.visible)
+			{
+				parts.Add(new KeyValuePair<string, GameObject>("popup", game.systemPopup.gameObject));
+			}
+			WindowManager windows = WindowManager.Instance;
+			if (windows != null && windows.currentWindow != null)
+			{
+				parts.Add(new KeyValuePair<string, GameObject>("window", windows.currentWindow.gameObject));
+			}
+			TransitionRoot menu = TransitionRoot.crnt;
+			if (menu == null)
+			{
+				return parts;
+			}
+			TransitionRoot footer = DyScene.Instance != null ? DyScene.Instance.CommonMenu : null;
+			for (int i = menu.childMenus.Count - 1; i >= 0; i--)
+			{
+				TransitionRoot child = menu.childMenus[i];
+				if (child != null && child != footer && child.gameObject.activeInHierarchy)
+				{
+					parts.Add(new KeyValuePair<string, GameObject>("window", child.gameObject));
+				}
+			}
+			parts.Add(new KeyValuePair<string, GameObject>("menu", menu.gameObject));
+			if (footer != null && footer.gameObject.activeInHierarchy)
+			{
+				parts.Add(new KeyValuePair<string, GameObject>("footer", footer.gameObject));
+			}
+			return parts;
+		}
+
+		/// <summary>The part's script: its TransitionRoot (a screen) or its first script of the game.</summary>
+		static Component MainComponent(GameObject go)
+		{
+			TransitionRoot root = go.GetComponent<TransitionRoot>();
+			if (root != null)
+			{
+				return root;
+			}
+			foreach (Component c in go.GetComponents<Component>())
+			{
+				if (c is MonoBehaviour && c.GetType().Assembly == typeof(GameManager).Assembly)
+				{
+					return c;
+				}
+			}
+			return go.transform;
+		}
+
+		/// <summary>The texts the part shows (its active Text and InputField components).</summary>
+		static List<string> Texts(GameObject go)
+		{
+			List<string> texts = new List<string>();
+			foreach (Text text in go.GetComponentsInChildren<Text>())
+			{
+				if (!string.IsNullOrEmpty(text.text) && text.GetComponentInParent<InputField>() == null)
+				{
+					texts.Add(text.text.Replace("\n", " "));
+				}
+			}
+			foreach (InputField field in go.GetComponentsInChildren<InputField>())
+			{
+				texts.Add("[" + field.text + "]");
+			}
+			return texts;
+		}
+
+		/// <summary>The handlers of the part's buttons: the methods named OnClick... of its scripts.</summary>
+		static IEnumerable<KeyValuePair<Component, MethodInfo>> Handlers(GameObject go)
+		{
+			foreach (Component c in go.GetComponents<Component>())
+			{
+				if (!(c is MonoBehaviour) || c.GetType().Assembly != typeof(GameManager).Assembly)
+				{
+					continue;
+				}
+				for (System.Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+				{
+					foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					{
+						if (m.Name.StartsWith("OnClick") && m.ReturnType == typeof(void) && m.GetParameters().All(p => Convertible(p.ParameterType)))
+						{
+							yield return new KeyValuePair<Component, MethodInfo>(c, m);
+						}
+					}
+				}
+			}
+		}
+
+		static string Signature(KeyValuePair<Component, MethodInfo> handler)
+		{
+			ParameterInfo[] ps = handler.Value.GetParameters();
+			return ps.Length == 0 ? handler.Value.Name : handler.Value.Name + "(" + string.Join(", ", ps.Select(p => p.ParameterType.Name + " " + p.Name)) + ")";
+		}
+
+		static bool Convertible(System.Type type)
+		{
+			return type == typeof(string) || type == typeof(bool) || type.IsEnum || type == typeof(int) || type == typeof(long) || type == typeof(float);
+		}
+
+		/// <summary>The typed argument as the parameter's type; a number may also be named by a member of an enum of the script.</summary>
+		static object Convert(string s, System.Type type, System.Type script)
+		{
+			long number;
+			if ((type == typeof(int) || type == typeof(long)) && !long.TryParse(s, out number))
+			{
+				for (System.Type t = script; t != null; t = t.BaseType)
+				{
+					foreach (System.Type nested in t.GetNestedTypes(BindingFlags.Public | BindingFlags.NonPublic))
+					{
+						if (nested.IsEnum && Enum.GetNames(nested).Contains(s))
+						{
+							return System.Convert.ChangeType(Enum.Parse(nested, s), type);
+						}
+					}
+				}
+			}
+			if (type == typeof(string))
+			{
+				return s;
+			}
+			if (type == typeof(bool))
+			{
+				return s == "1" || s.Equals("true", StringComparison.OrdinalIgnoreCase);
+			}
+			if (type.IsEnum)
+			{
+				return Enum.Parse(type, s, true);
+			}
+			return System.Convert.ChangeType(s, type, CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>Presses the button whose handler has the name (and takes the arguments), or the OnGUI button of the label.</summary>
+		public void Press(string name, string[] args)
+		{
+			foreach (KeyValuePair<string, GameObject> part in Parts())
+			{
+				foreach (KeyValuePair<Component, MethodInfo> handler in Handlers(part.Value))
+				{
+					ParameterInfo[] ps = handler.Value.GetParameters();
+					if (handler.Value.Name != name || ps.Length != args.Length)
+					{
+						continue;
+					}
+					object[] values = new object[ps.Length];
+					for (int i = 0; i < ps.Length; i++)
+					{
+						values[i] = Convert(args[i], ps[i].ParameterType, handler.Key.GetType());
+					}
+					m_out.WriteLine("pressed " + name + " on " + part.Key + " (" + handler.Key.GetType().Name + ")");
+					try
+					{
+						handler.Value.Invoke(handler.Key, values);
+					}
+					catch (TargetInvocationException e)
+					{
+						Debug.LogException(e.InnerException);
+					}
+					return;
+				}
+			}
+			string label = string.Join(" ", new[] { name }.Concat(args));
+			if (GUI.shownTexts.Contains(label))
+			{
+				GUI.QueueClick(label);
+				m_out.WriteLine("pressed " + label);
+				m_run(0f);
+				return;
+			}
+			m_out.WriteLine("no button " + name + " with " + args.Length + " argument(s) on the screen");
+		}
+
+		/// <summary>Types the text into the open window's first empty text field (or its first), or an OnGUI text field.</summary>
+		public void Type(string text)
+		{
+			foreach (KeyValuePair<string, GameObject> part in Parts())
+			{
+				InputField[] fields = part.Value.GetComponentsInChildren<InputField>();
+				if (fields.Length == 0)
+				{
+					continue;
+				}
+				InputField field = fields.FirstOrDefault(f => string.IsNullOrEmpty(f.text)) ?? fields[0];
+				field.text = text;
+				m_out.WriteLine("typed into " + part.Key + " (" + field.name + ")");
+				return;
+			}
+			GUI.QueueText(null, text);
+			m_out.WriteLine("typed into the GUI");
+		}
+
+		/// <summary>A finger down and up at a point (screen pixels from the bottom left).</summary>
+		public void Touch(float x, float y)
+		{
+			Finger(new Vector2(x, y), new Vector2(x, y), 0f);
+		}
+
+		/// <summary>A finger that moves from one point to another over the seconds.</summary>
+		public void Drag(float x1, float y1, float x2, float y2, float seconds)
+		{
+			Finger(new Vector2(x1, y1), new Vector2(x2, y2), seconds);
+		}
+
+		/// <summary>Puts a finger down at from, moves it to to over the seconds a frame at a time, and lifts it.</summary>
+		void Finger(Vector2 from, Vector2 to, float seconds)
+		{
+			Vector2 at = from;
+			Input.SetTouches(new UnityEngine.Touch { fingerId = 0, position = from, phase = TouchPhase.Began, tapCount = 1 });
+			Input.SetMousePosition(from);
+			Input.SetMouseButton(0, true);
+			m_run(0f);
+			int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / Engine.frameTime));
+			for (int i = 1; i <= frames && seconds > 0f; i++)
+			{
+				Vector2 next = Vector2.Lerp(from, to, (float)i / frames);
+				Input.SetTouches(new UnityEngine.Touch { fingerId = 0, position = next, deltaPosition = next - at, deltaTime = Engine.frameTime, tapCount = 1, phase = TouchPhase.Moved });
+				Input.SetMousePosition(next);
+				at = next;
+				m_run(0f);
+			}
+			Input.SetTouches(new UnityEngine.Touch { fingerId = 0, position = to, tapCount = 1, phase = TouchPhase.Ended });
+			Input.SetMouseButton(0, false);
+			m_run(0f);
+			Input.SetTouches();
+		}
+	}
+}
