@@ -6,7 +6,6 @@ using LandeLor.Core;
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
-using LandeLor.Game.Sh;
 using LandeLor.Net;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -145,20 +144,6 @@ namespace LandeLor.Start
 			Prefab.overrides["FlowerMenu.m_circleObj"] = owner => Parts(owner, "circle", 8);
 			Prefab.overrides["FlowerMenu.m_panelParent"] = owner => Part<DyBillboard>(owner, "panel_parent").gameObject;
 			Prefab.Create<FlowerMenu>("FlowerMenu");
-			return scene;
-		}
-
-		/// <summary>
-		/// Builds the shooter scene as its scene file holds it: ShScene and the Sh controllers beside it (cut scenes, UI,
-		/// enemies, the mission's events).
-		/// </summary>
-		public static ShScene BuildShooter()
-		{
-			Prefab.Create<ShCutSceneController>();
-			Prefab.Create<ShUIController>();
-			Prefab.Create<ShEnemyController>();
-			ShScene scene = Prefab.Create<ShScene>();
-			Prefab.Create<ShMissionEventController>();
 			return scene;
 		}
 

@@ -34,7 +34,7 @@ namespace LandeLor.Start
 				new GameObject("BootScene").AddComponent<BootScene>();
 			});
 			Engine.RegisterScene("Day", () => GameWorld.BuildDay());
-			Engine.RegisterScene("shooter", () => GameWorld.BuildShooter());
+			Engine.RegisterScene("shooter", () => ShooterScene.Build());
 			Engine.RegisterScene("Debug", () =>
 			{
 				GameWorld.Start();
