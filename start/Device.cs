@@ -133,7 +133,10 @@ namespace LandeLor.Start
 			}
 		}
 
-		/// <summary>The parts of the screen that take presses, the first first: the open windows, the open menu, the footer.</summary>
+		/// <summary>
+		/// The parts of the screen that take presses, the first first: the open windows (once they stand open), the open
+		/// menu and the footer (once the menu has changed).
+		/// </summary>
 		static List<KeyValuePair<string, GameObject>> Parts()
 		{
 			List<KeyValuePair<string, GameObject>> parts = new List<KeyValuePair<string, GameObject>>();
@@ -156,10 +159,15 @@ namespace LandeLor.Start
 			for (int i = menu.childMenus.Count - 1; i >= 0; i--)
 			{
 				TransitionRoot child = menu.childMenus[i];
-				if (child != null && child != footer && child.gameObject.activeInHierarchy)
+				if (child != null && child != footer && child.gameObject.activeInHierarchy && !child.IsExecTransition)
 				{
 					parts.Add(new KeyValuePair<string, GameObject>("window", child.gameObject));
 				}
+			}
+			if (!TransitionRoot.IsFinishChangeTransition())
+			{
+				// (The menu takes no touch while it changes.)
+				return parts;
 			}
 			parts.Add(new KeyValuePair<string, GameObject>("menu", menu.gameObject));
 			if (footer != null && footer.gameObject.activeInHierarchy)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using LandeLor.Core;
 using LandeLor.Game;
 using LandeLor.Game.Common;
@@ -59,6 +60,10 @@ namespace LandeLor.Start
 			Prefab.overrides["CommonMenu.m_fader"] = owner => Part<UGUIFaderRawImageEx>(owner, "fader", typeof(LanbeTix.Gfx.RawImageEx));
 			Prefab.overrides["CommonMenuGroupButton.m_baseImage"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "base", 3).ToArray();
 			Prefab.overrides["CommonMenuGroupButton.m_charaImage"] = owner => Prefab.List<LoadImageIcon>(owner, "chara", DyGroupSetting.GroupState.MEMBER_MAX).ToArray();
+			Prefab.overrides["GchRsltSnglResultItem.m_uiModelImages"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "model", 1);
+			// The gacha description's frames for one to three lines, each with its text.
+			Prefab.overrides["GchTpDescriptionListItem.m_windowRoots"] = owner => Frames(owner, "window");
+			Prefab.overrides["GchTpDescriptionListItem.m_uiDescriptions"] = owner => Frames(owner, "text").ConvertAll(f => f.gameObject.AddComponent<Text>());
 			Prefab.overrides["TrmsLstView.m_btnList"] = owner => Numbered(Prefab.List<TrmsLstViewBtnParts>(owner, "btn", 7), "m_Index");
 			Prefab.overrides["TransitionRoot.m_additionalMenus"] = owner =>
 			{
@@ -156,6 +161,17 @@ namespace LandeLor.Start
 				f.SetValue(parts[i], i + 1);
 			}
 			return parts;
+		}
+
+		/// <summary>Three frames (RectTransforms) under the owner, which the blank layout mirrors as views.</summary>
+		static List<RectTransform> Frames(Transform owner, string name)
+		{
+			List<RectTransform> frames = new List<RectTransform>();
+			for (int i = 0; i < 3; i++)
+			{
+				frames.Add(Part<RectTransform>(owner, name + "_" + i));
+			}
+			return frames;
 		}
 
 		/// <summary>Count placeholder children of the owner (the parts of a 3D model).</summary>
@@ -277,36 +293,130 @@ namespace LandeLor.Start
 			return go;
 		}
 
-		/// <summary>The script of a UI type's prefab: the game's class of the same name (a few are named otherwise).</summary>
+		/// <summary>The scripts of the UI types whose prefab's script is named otherwise.</summary>
+		static readonly Dictionary<UIAssetManager.Type, Type> s_uiClasses = new Dictionary<UIAssetManager.Type, Type>
+		{
+			{ UIAssetManager.Type.Tips, typeof(CmnTips) },
+			{ UIAssetManager.Type.CmnFriendItem, typeof(ComFriendItem) },
+			{ UIAssetManager.Type.CmnFriendshipItem, typeof(CmnCharaFriendshipItem) },
+			{ UIAssetManager.Type.Fukidashi, typeof(DyFukidashi) },
+			{ UIAssetManager.Type.Home, typeof(HomeScene) },
+			{ UIAssetManager.Type.Back, typeof(MenuBG) },
+			{ UIAssetManager.Type.LoginBonusCount, typeof(LoginBonus) },
+			{ UIAssetManager.Type.None, typeof(CommonMenu) },
+			{ UIAssetManager.Type.FlowerPanel, typeof(FlowerMenuPanel) },
+			{ UIAssetManager.Type.BattleBackground, typeof(MenuBGAnimIn) },
+			{ UIAssetManager.Type.CmnClotheListRemoveItem, typeof(CmnListRemoveItem) },
+			{ UIAssetManager.Type.Formation, typeof(FormationSwitcher) },
+			{ UIAssetManager.Type.GachaResultSingle, typeof(GchRsltSingleView) },
+			{ UIAssetManager.Type.MenuModelCamera, typeof(Camera) },
+			{ UIAssetManager.Type.Shop, typeof(ShopMenu) },
+			{ UIAssetManager.Type.ShopMC, typeof(ShopMCMenu) },
+			{ UIAssetManager.Type.TrainingCharacterSelect, typeof(TrainigCharacterSelect) },
+			{ UIAssetManager.Type.TrainingSupportSelect, typeof(TrainingSupporterSelect) },
+			{ UIAssetManager.Type.DragDropBox, typeof(DragDropBox) },
+			{ UIAssetManager.Type.FrmTeamGroupItem, typeof(FrmTeamListItem) },
+			{ UIAssetManager.Type.PvpBattle, typeof(LandeLor.Game.Dy.Pvp.Game) },
+			{ UIAssetManager.Type.PvpBattleCombat, typeof(LandeLor.Game.Dy.Pvp.GameCombatView) },
+			{ UIAssetManager.Type.PvpBattleDamage2, typeof(LandeLor.Game.Dy.Pvp.GameDamageView) },
+			{ UIAssetManager.Type.PvpBattleEncounter, typeof(LandeLor.Game.Dy.Pvp.GameEncounterView) },
+			{ UIAssetManager.Type.PvpBattleFormationListItem, typeof(LandeLor.Game.Dy.Pvp.GameFormationItem) },
+			{ UIAssetManager.Type.PvpBattleHitEffect, typeof(LandeLor.Game.Dy.Pvp.GameHitEffectView) },
+			{ UIAssetManager.Type.PvpBattleMoveArrow, typeof(LandeLor.Game.Dy.Pvp.GameMoveArrowView) },
+			{ UIAssetManager.Type.PvpBattleMovie, typeof(LandeLor.Game.Dy.Pvp.GameMovieView) },
+			{ UIAssetManager.Type.PvpBattleSelect, typeof(LandeLor.Game.Dy.Pvp.GameCommandView) },
+			{ UIAssetManager.Type.PvpFormRangePowerRank, typeof(LandeLor.Game.Dy.Pvp.FormRangePowerRankItem) },
+			{ UIAssetManager.Type.PvpVs, typeof(LandeLor.Game.Dy.Pvp.VersusWindow) },
+			{ UIAssetManager.Type.DyHome, typeof(HomeScene) },
+			{ UIAssetManager.Type.Formation2, typeof(FormationSwitcher) },
+			{ UIAssetManager.Type.FormationEditTop, typeof(FormationEdit) },
+			{ UIAssetManager.Type.FormationEditWindow, typeof(FormationEditPopupView) },
+			{ UIAssetManager.Type.FormationEditTeamShow, typeof(TeamShowWindow) },
+			{ UIAssetManager.Type.GachaResultMulti, typeof(GchRsltMultiView) },
+			{ UIAssetManager.Type.TrainingSupportPopup, typeof(TrainingSupporterPopup) },
+			{ UIAssetManager.Type.ClthChngCharaSelPopWindow, typeof(CmnCharaSelectWindow2) },
+			{ UIAssetManager.Type.EqpChngCharaSelPopWindow, typeof(CmnCharaSelectWindow2) },
+			{ UIAssetManager.Type.CryChngCharaSelWindow, typeof(CmnCharaSelectWindow) },
+			{ UIAssetManager.Type.Crystal, typeof(CrystalItem) },
+			{ UIAssetManager.Type.ResCharaItem, typeof(ResChrListItem) },
+			{ UIAssetManager.Type.SlryCnfrmPlusParam, typeof(VariationParam) },
+			{ UIAssetManager.Type.SlryCnfrmMinusParam, typeof(VariationParam) },
+			{ UIAssetManager.Type.PastRecordWindow, typeof(RecordWindow) },
+			{ UIAssetManager.Type.PastMedalWindow, typeof(MedalWindow) },
+			{ UIAssetManager.Type.PastClassWindow, typeof(ClassWindow) },
+			{ UIAssetManager.Type.BattleDemo, typeof(LandeLor.Game.Sh.ShUIDemo) },
+			{ UIAssetManager.Type.ActiveMaidCafe, typeof(ActiveMaidCafeScene) },
+			{ UIAssetManager.Type.ActiveMaidCafeMain, typeof(DyActiveMaidCafe) },
+			{ UIAssetManager.Type.EventBigComResult, typeof(EventBigResultWindow) },
+			{ UIAssetManager.Type.EventBigComResultItem, typeof(EvntBgRsltItemWndw) },
+			{ UIAssetManager.Type.EventBigComResultPoint, typeof(EvntBgRsltPtWndw) },
+			{ UIAssetManager.Type.EvBig1001SearchResult, typeof(LandeLor.Game.Dy.EventBig1001.SearchResultView) },
+			{ UIAssetManager.Type.EvBig1011MemberList, typeof(LandeLor.Game.Dy.EventBig1011.MemberSelect) },
+			{ UIAssetManager.Type.EvBig1041Stage1, typeof(LandeLor.Game.Dy.EventBig1041.MainStg) },
+			{ UIAssetManager.Type.EvBig1041Stage3, typeof(LandeLor.Game.Dy.EventBig1041.SubStg) },
+			{ UIAssetManager.Type.CmnCrabFood, typeof(LandeLor.Game.Dy.EventBig1071.CrabItem) },
+			{ UIAssetManager.Type.CmnCrabTreasure, typeof(LandeLor.Game.Dy.EventBig1071.CrabItem) },
+			{ UIAssetManager.Type.CandyFlower, typeof(LandeLor.Game.Dy.EventBig1121.CandyItem) },
+			{ UIAssetManager.Type.CandyFlowerGoldenWeek, typeof(LandeLor.Game.Dy.EventBig1121.CandyItem) },
+			{ UIAssetManager.Type.EvBig1121InfoWonderChance, typeof(LandeLor.Game.Dy.EventBig1121.InfoWonderChanceNumItem) },
+			{ UIAssetManager.Type.EvBig1141InfoWonderChance, typeof(LandeLor.Game.Dy.EventBig1141.InfoWonderChanceNumItem) },
+			{ UIAssetManager.Type.EvBig1161InfoWonderChance, typeof(LandeLor.Game.Dy.EventBig1161.InfoWonderChanceNumItem) },
+			{ UIAssetManager.Type.EventBig1141SkeletonItem, typeof(LandeLor.Game.Dy.EventBig1141.SkeletonItem) },
+			{ UIAssetManager.Type.EventBig1141RareSkeletonItem, typeof(LandeLor.Game.Dy.EventBig1141.SkeletonItem) },
+		};
+
+		/// <summary>
+		/// The script of a UI type's prefab: the game's class of the same name (a few are named otherwise); an event's
+		/// screen (EvBig1021RootMenu, EvPic3002RootMenu) is its class in the event's namespace, a PvP screen (PvpMatching)
+		/// its class in the PvP namespace, an event's window (EvBig1081Choco) its ...Window there and a variant of an
+		/// event's list item (EvBig1051CakeAtariItem, EvBig1081ChocoItemBigHit) its ...Item. A menu background
+		/// (Background01, CharaQuestBackGround, EvBig1051CommonBG2) is MenuBGAnimIn; a day scene's screen is else its
+		/// Dy class (ActiveSuika: DyActiveSuika) or its ...Scene (CommuSingle: CommuSingleScene), and an active event's
+		/// goal guide (ActiveWakeupGuide, ActiveCleaningCountDown) ActiveGuideBase, its result (ActiveWakeupSuccess,
+		/// CommuSingleFailed, ActiveOldMaidWin, ActiveTrickOrTreatHH) CommuSingleResult, as DyActiveEventBase loads them.
+		/// </summary>
 		static Type UIClass(UIAssetManager.Type type, bool required)
 		{
-			switch (type)
+			Type found;
+			if (s_uiClasses.TryGetValue(type, out found))
 			{
-			case UIAssetManager.Type.Tips:
-				return typeof(CmnTips);
-			case UIAssetManager.Type.CmnFriendItem:
-				return typeof(ComFriendItem);
-			case UIAssetManager.Type.CmnFriendshipItem:
-				return typeof(CmnCharaFriendshipItem);
-			case UIAssetManager.Type.Fukidashi:
-				return typeof(DyFukidashi);
-			case UIAssetManager.Type.Home:
-				return typeof(HomeScene);
-			case UIAssetManager.Type.Back:
-				return typeof(MenuBG);
-			case UIAssetManager.Type.LoginBonusCount:
-				return typeof(LoginBonus);
-			case UIAssetManager.Type.None:
-				return typeof(CommonMenu);
-			case UIAssetManager.Type.FlowerPanel:
-				return typeof(FlowerMenuPanel);
+				return found;
 			}
 			string name = type.ToString();
-			Type found = name.StartsWith("Background") ? typeof(MenuBGAnimIn) : UIClass(name);
+			Match match = Regex.Match(name, @"^(EvBig|EvPic|Pvp)([0-9]*)([A-Z].*)$");
+			if (match.Success)
+			{
+				string space = match.Groups[1].Value == "Pvp" ? ".Pvp" : match.Groups[1].Value == "EvBig" ? "EventBig" + match.Groups[2].Value : "P" + match.Groups[2].Value;
+				Func<Type, bool> inEvent = t => t.Namespace != null && (t.Namespace.EndsWith(space) || t.Namespace.EndsWith("EventPic" + match.Groups[2].Value));
+				string part = match.Groups[3].Value;
+				found = UIClass(part, inEvent) ?? UIClass(part + "Window", inEvent);
+				if (found == null && part.Contains("Item"))
+				{
+					// The hit and miss (Atari / Hazure, Nor / Rare, ...) prefabs of one item class.
+					foreach (Match word in Regex.Matches(part, "[A-Z][a-z]*"))
+					{
+						found = found ?? UIClass(word.Value + "Item", inEvent);
+					}
+				}
+			}
+			bool background = name.StartsWith("Background") || name.EndsWith("BackGround") || Regex.IsMatch(name, "CommonBG[0-9]*$");
+			found = found ?? (background ? typeof(MenuBGAnimIn) : UIClass(name, null));
 			if (found == null && (name.EndsWith("S") || name.EndsWith("L")))
 			{
 				// Small and large variants of one list item (CmnCharaListItemS / L).
-				found = UIClass(name.Substring(0, name.Length - 1));
+				found = UIClass(name.Substring(0, name.Length - 1), null);
+			}
+			found = found ?? UIClass("Dy" + name, null) ?? UIClass(name + "Scene", null);
+			if (found == null && Regex.IsMatch(name, "^(Active|CommuSingle)"))
+			{
+				if (Regex.IsMatch(name, "(Guide|CountDown)$"))
+				{
+					found = typeof(ActiveGuideBase);
+				}
+				else if (Regex.IsMatch(name, "(Success|Failed|Win|Lose|Result|Present|HH|TT)$"))
+				{
+					found = typeof(CommuSingleResult);
+				}
 			}
 			if (found == null && required)
 			{
@@ -315,25 +425,36 @@ namespace LandeLor.Start
 			return found;
 		}
 
-		static Dictionary<string, Type> s_components;
+		static Dictionary<string, List<Type>> s_components;
 
-		/// <summary>The game's component class of the name (the one in LandeLor.Game.Dy where several have it).</summary>
-		static Type UIClass(string name)
+		/// <summary>
+		/// The game's component class of the name in a namespace that the test takes (with none, the one in
+		/// LandeLor.Game.Dy where several have the name).
+		/// </summary>
+		static Type UIClass(string name, Func<Type, bool> inNamespace)
 		{
 			if (s_components == null)
 			{
-				Dictionary<string, Type> components = new Dictionary<string, Type>();
+				Dictionary<string, List<Type>> components = new Dictionary<string, List<Type>>();
 				foreach (Type t in typeof(GameManager).Assembly.GetTypes())
 				{
-					if (typeof(Component).IsAssignableFrom(t) && (!components.ContainsKey(t.Name) || t.Namespace == "LandeLor.Game.Dy"))
+					if (typeof(Component).IsAssignableFrom(t))
 					{
-						components[t.Name] = t;
+						if (!components.ContainsKey(t.Name))
+						{
+							components[t.Name] = new List<Type>();
+						}
+						components[t.Name].Add(t);
 					}
 				}
 				s_components = components;
 			}
-			Type found;
-			return s_components.TryGetValue(name, out found) ? found : null;
+			List<Type> named;
+			if (!s_components.TryGetValue(name, out named))
+			{
+				return null;
+			}
+			return inNamespace != null ? named.Find(t => inNamespace(t)) : named.Find(t => t.Namespace == "LandeLor.Game.Dy") ?? named[named.Count - 1];
 		}
 
 		/// <summary>

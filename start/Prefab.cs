@@ -2,7 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using LandeLor.Game.Dy;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace LandeLor.Start
 {
@@ -98,7 +100,7 @@ namespace LandeLor.Start
 						f.SetValue(target, make(owner));
 						continue;
 					}
-					object value = Make(f.FieldType, f.Name, owner, depth);
+					object value = Make(f.FieldType, f.Name, owner, depth, target);
 					if (value != null)
 					{
 						f.SetValue(target, value);
@@ -107,7 +109,7 @@ namespace LandeLor.Start
 			}
 		}
 
-		static object Make(Type type, string name, Transform owner, int depth)
+		static object Make(Type type, string name, Transform owner, int depth, object target)
 		{
 			if (type == typeof(string))
 			{
@@ -147,6 +149,10 @@ namespace LandeLor.Start
 			if (type.IsAbstract || type.IsInterface || type.IsGenericTypeDefinition)
 			{
 				return null;
+			}
+			if (owner != null && (type == typeof(UnlimitedScroll) || type == typeof(UnuniformUnlimitedScroll) || type == typeof(LanbeTix.Gfx.LayoutUGUIScrollSupport)))
+			{
+				return List(owner, name, type, target);
 			}
 			if (typeof(Component).IsAssignableFrom(type))
 			{
@@ -204,6 +210,33 @@ namespace LandeLor.Start
 				return plain;
 			}
 			return null;
+		}
+
+		/// <summary>
+		/// A list of a view: a ScrollRect with its content, the scroll (UnlimitedScroll, UnuniformUnlimitedScroll) on the
+		/// content, reporting its items to the view's OnUpdateItem (the persistent call the prefab sets), or a
+		/// LayoutUGUIScrollSupport on the ScrollRect. The items' prefabs are not written: the list holds no item objects.
+		/// </summary>
+		static Component List(Transform owner, string name, Type type, object view)
+		{
+			GameObject frame = new GameObject(name, typeof(RectTransform));
+			frame.transform.SetParent(owner, false);
+			ScrollRect rect = frame.AddComponent<ScrollRect>();
+			GameObject content = new GameObject("content", typeof(RectTransform));
+			content.transform.SetParent(frame.transform, false);
+			rect.content = (RectTransform)content.transform;
+			if (type == typeof(LanbeTix.Gfx.LayoutUGUIScrollSupport))
+			{
+				return frame.AddComponent(type);
+			}
+			content.AddComponent<LayoutElement>();
+			Component scroll = content.AddComponent(type);
+			if (view is UnityEngine.Object && view.GetType().GetMethod("OnUpdateItem", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null)
+			{
+				typeof(UnityEngine.Events.UnityEventBase).GetMethod("AddPersistentCall", BindingFlags.Instance | BindingFlags.NonPublic)
+					.Invoke(type.GetField("onUpdateItem").GetValue(scroll), new object[] { view, "OnUpdateItem" });
+			}
+			return scroll;
 		}
 
 		/// <summary>Where a part of the type sits: a child of the owner (a uGUI part inside its own holder view, as a layout's art places it).</summary>

@@ -18,9 +18,7 @@ namespace LandeLor.Tests
 
 		protected GameTest()
 		{
-			Engine.Reset();
-			ReleaseSingletons();
-			LandeLor.Net.NetState.Reset();
+			Shutdown();
 			m_logListener = (message, level) => { lock (m_log) { m_log.Add(level + ": " + message); } };
 			Debug.logMessageReceived += m_logListener;
 			m_dir = Path.Combine(Path.GetTempPath(), "landelor-test-" + Guid.NewGuid().ToString("N"));
@@ -31,6 +29,14 @@ namespace LandeLor.Tests
 			PlayerPrefs.Reload();
 			Resources.root = Path.Combine(m_dir, "Resources");
 			Directory.CreateDirectory(Resources.root);
+		}
+
+		/// <summary>Ends the app: its objects, scenes and singletons are gone, as before a fresh start.</summary>
+		protected static void Shutdown()
+		{
+			Engine.Reset();
+			ReleaseSingletons();
+			LandeLor.Net.NetState.Reset();
 		}
 
 		static List<FieldInfo> s_singletonFields;
