@@ -121,6 +121,11 @@ namespace LandeLor.Start
 				TransitionRoot root = main as TransitionRoot;
 				m_out.WriteLine(part.Key + ": " + (root != null ? root.transitionName + " " : "") + "(" + main.GetType().FullName + ")");
 				List<string> texts = Texts(part.Value);
+				PopupWindow popup = main as PopupWindow;
+				if (popup != null)
+				{
+					texts.InsertRange(0, new[] { popup.titleText, popup.bodyText, popup.bodySubText }.Where(t => !string.IsNullOrEmpty(t)));
+				}
 				if (texts.Count > 0)
 				{
 					m_out.WriteLine("  texts: " + string.Join(" | ", texts));

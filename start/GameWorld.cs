@@ -219,13 +219,13 @@ namespace LandeLor.Start
 			return UnityEngine.Object.Instantiate(c);
 		}
 
-		/// <summary>Registers the prefab of every UI type whose script class is known (see RegisterUI).</summary>
+		/// <summary>Registers the prefab of every UI type whose script class is known (see RegisterUI) and that has none yet.</summary>
 		public static void RegisterAllUI()
 		{
 			foreach (UIAssetManager.Type type in Enum.GetValues(typeof(UIAssetManager.Type)))
 			{
 				Type component = UIClass(type, false);
-				if (component != null)
+				if (component != null && Resources.Load<GameObject>(UIAssetManager.GetPrefabPath(type)) == null)
 				{
 					RegisterUI(type, component);
 				}

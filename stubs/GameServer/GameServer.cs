@@ -79,6 +79,10 @@ namespace LandeLor.Servers
 		public GameServer(string dataFolder = null, string repliesFile = null)
 		{
 			m_dataFolder = dataFolder;
+			if (dataFolder != null)
+			{
+				Directory.CreateDirectory(dataFolder);
+			}
 			UseKeys(dataFolder ?? Path.Combine(Path.GetTempPath(), "landelor-server-keys-" + Environment.ProcessId));
 			LoadAccounts();
 			LoadReplies(repliesFile ?? Environment.GetEnvironmentVariable("LANDELOR_REPLIES") ?? Path.Combine(shippedFolder, "replies.json"));

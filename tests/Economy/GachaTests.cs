@@ -50,23 +50,6 @@ namespace LandeLor.Tests.Economy
 			return frames;
 		}
 
-		/// <summary>The gacha's settings (a menu setting asset).</summary>
-		static void PutGachaSetting()
-		{
-			GachaSetting setting = ScriptableObject.CreateInstance<GachaSetting>();
-			setting.name = "GachaSetting";
-			TestArt.PutArt(GameAssetManager.FileType.MenuSetting, 3, 0, null, GameAssetManager.AssetQuality.High, setting);
-		}
-
-		/// <summary>Whether the asset of the path is loaded (in GameAssetManager's cache).</summary>
-		static bool HasArt(GameAssetManager.FileType type, int main)
-		{
-			string path = GameAssetManager.Instance.GetPath(type, main, 0, null, GameAssetManager.AssetQuality.High);
-			System.Collections.IDictionary cache = (System.Collections.IDictionary)typeof(GameAssetManager)
-				.GetField("mAssetCacheDic", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(GameAssetManager.Instance);
-			return cache.Contains(path.GetHashCode());
-		}
-
 		/// <summary>Presses the draw-once button of gacha 301 (the view reports it to the screen), then YES in the confirmation.</summary>
 		void DrawOnce(GachaTop top)
 		{
@@ -82,22 +65,6 @@ namespace LandeLor.Tests.Economy
 			OpenHomeMenus();
 			// The camera of the models the gacha shows.
 			RegisterUIPrefab(UIAssetManager.Type.MenuModelCamera, typeof(Camera), false);
-			PutGachaSetting();
-			// The gacha's particle effects (the glitter and the appearance).
-			DyFxCustomList fx = ScriptableObject.CreateInstance<DyFxCustomList>();
-			typeof(DyFxCustomList).GetField("m_effectList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-				.SetValue(fx, new[] { Prefab.Build<DyFxParticleObject>("glitter"), Prefab.Build<DyFxParticleObject>("appear") });
-			TestArt.PutArt(GameAssetManager.FileType.SchoolFx, (int)DyFxManager.eAssetBundle.gacha, 0, null, GameAssetManager.AssetQuality.High, fx);
-			// The gacha's camera scene (a short event that loops while the gacha is open).
-			TestArt.PutPlace(DyConst.ePlace.GACHA);
-			TestArt.PutEvent(GameAssetManager.FileType.EventShortEvent, 62001000, DyConst.ePlace.GACHA, "WaitSecond", "3600");
-			// The draw's title picture.
-			TestArt.PutArt(GameAssetManager.FileType.Tex_Menu_GachaTitle, GACHA, 0, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
-			// Its pictures of what it gives.
-			for (int i = 0; i < 4; i++)
-			{
-				TestArt.PutArt(GameAssetManager.FileType.Tex_Menu_Gacha, GACHA, i, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
-			}
 			// The footer's GACHA.
 			DyScene.Instance.CommonMenu.OnClick_PlayableButton((int)CommonMenu.ePlayableButton.GACHA);
 			return WaitScreen<GachaTop>(UIAssetManager.Type.GachaTop);
@@ -115,9 +82,6 @@ namespace LandeLor.Tests.Economy
 			int n = m_server.requests.Count;
 
 			DrawOnce(top);
-			// Leaving the gacha top frees its settings; the result loads them again (from storage, as if downloaded).
-			RunUntil(() => !HasArt(GameAssetManager.FileType.MenuSetting, 3), 30f, "the gacha top to free its settings");
-			PutGachaSetting();
 			RunUntil(() => Sent("closet/getEquipEffectList").Count == 1, 30f, "the draw");
 
 			GameServer.Request sent = Sent("gacha/execute")[0];

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
@@ -45,24 +44,22 @@ namespace LandeLor.Tests.Events
 		}
 
 		/// <summary>The event's detail settings: its menus, the top page showing the rank, its own ranking only, back to the area select.</summary>
-		static EventDetailSetting Detail()
+		static (string name, string json) Detail()
 		{
-			return Setting<EventDetailSetting>(s =>
-			{
-				s.TopMenuPartSettings = new List<UIAssetManager.Type> { UIAssetManager.Type.EventBigDetailRankItem };
-				s.MenuSettings = new List<EventDetailSetting.MenuInfo>
+			return ("EventDetailSetting", $$"""
 				{
-					new EventDetailSetting.MenuInfo { MenuType = EvntBgConst.DetailMenu.Top, MenuAsset = UIAssetManager.Type.EventBigDetailTop },
-					new EventDetailSetting.MenuInfo { MenuType = EvntBgConst.DetailMenu.Ranking, MenuAsset = UIAssetManager.Type.EventBigRanking },
-					new EventDetailSetting.MenuInfo { MenuType = EvntBgConst.DetailMenu.FriendRanking, MenuAsset = UIAssetManager.Type.EventBigFriendRanking },
-					new EventDetailSetting.MenuInfo { MenuType = EvntBgConst.DetailMenu.History, MenuAsset = UIAssetManager.Type.EventBigHistory },
-				};
-				s.Transition = new EventDetailSetting.TransitionInfo { NextTransition = UIAssetManager.Type.EvBig1001AreaSelect };
-				s.TopRankingItemInfo = new EventDetailSetting.ListPageItemInfo();
-				s.FriendRankingItemInfo = new EventDetailSetting.ListPageItemInfo();
-				s.HistoryItemInfo = new EventDetailSetting.ListPageItemInfo();
-				s.RelationalEventIDs = new List<int> { EVENT };
-			});
+					"type": "LandeLor.Game.Dy.EventDetailSetting",
+					"TopMenuPartSettings": ["EventBigDetailRankItem"],
+					"MenuSettings": [
+						{"MenuType": "Top", "MenuAsset": "EventBigDetailTop"},
+						{"MenuType": "Ranking", "MenuAsset": "EventBigRanking"},
+						{"MenuType": "FriendRanking", "MenuAsset": "EventBigFriendRanking"},
+						{"MenuType": "History", "MenuAsset": "EventBigHistory"}
+					],
+					"Transition": {"NextTransition": "EvBig1001AreaSelect"},
+					"RelationalEventIDs": [{{EVENT}}]
+				}
+				""");
 		}
 
 		/// <summary>Opens the event's area select and touches its info button; waits until the detail's top page is in.</summary>
@@ -75,8 +72,6 @@ namespace LandeLor.Tests.Events
 			// The ranking list items' medal and class marks (under the player's and the others' rows).
 			NestViews(UIAssetManager.Type.EventBigRankingListItem, "player", "medal_tc", "class_tc");
 			NestViews(UIAssetManager.Type.EventBigRankingListItem, "other", "medal_tc", "class_tc");
-			// The event's detail background (blank art, as if downloaded).
-			TestArt.PutLoadedBundle(GameAssetManager.FileType.Tex_Menu_EventDetailBG, EVENT, new Texture2D(1, 1));
 			areas.GetComponent<AreaSelectView1001>().NotifySelected(0);
 			EventBigDetail detail = WaitScreen<EventBigDetail>(UIAssetManager.Type.EventBigDetail);
 			WaitRequest("event/getRanking", 2);

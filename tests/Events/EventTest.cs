@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Text;
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
@@ -14,8 +15,8 @@ namespace LandeLor.Tests.Events
 	/// <summary>
 	/// Base of the event screen tests: the account logs in to Home, opens the quest list (Home's START) and touches an
 	/// event's quest, which joins the event (joinOpenEventData) and opens the event's root menu. Each event has a settings
-	/// bundle (open_event_setting/id_NNNN: its sound setting, and for picture events its EventPicSetting) that a test puts
-	/// in place as if downloaded, and a message sheet served by the file server.
+	/// bundle (open_event_setting/id_NNNN: its sound setting, and for picture events its EventPicSetting) and a message
+	/// sheet, both served by the file server.
 	/// </summary>
 	public abstract class EventTest : ScreenTest
 	{
@@ -29,34 +30,27 @@ namespace LandeLor.Tests.Events
 		}
 
 		/// <summary>
-		/// The event's settings bundle as if downloaded: a sound setting with no sounds (OpenEventSoundSetting, its extra SE bank named event_ID) and the
-		/// other setting objects given (each named as the code asks for it). Call after the app started.
+		/// Serves the event's settings bundle: a sound setting with no sounds (OpenEventSoundSetting, its extra SE bank named
+		/// event_ID) and the other setting assets given (each JSON named as the code asks for it).
 		/// </summary>
-		protected static void PutSettings(int eventID, params ScriptableObject[] others)
+		protected void PutSettings(int eventID, params (string name, string json)[] others)
 		{
-			OpenEventSoundSetting sound = ScriptableObject.CreateInstance<OpenEventSoundSetting>();
-			sound.name = "OpenEventSoundSetting";
-			sound.ExtraSeBankName = "event_" + eventID;
-			sound.SoundDefineList = new List<OpenEventSoundSetting.Data>();
-			List<UnityEngine.Object> assets = new List<UnityEngine.Object> { sound };
-			assets.AddRange(others);
-			TestArt.PutLoadedBundle(GameAssetManager.FileType.OpenEventSetting, eventID, assets.ToArray());
-		}
-
-		/// <summary>A setting object of the bundle, named as its class.</summary>
-		protected static T Setting<T>(Action<T> set = null) where T : ScriptableObject
-		{
-			T setting = ScriptableObject.CreateInstance<T>();
-			setting.name = typeof(T).Name;
-			set?.Invoke(setting);
-			return setting;
+			List<(string name, byte[] bytes)> assets = new List<(string name, byte[] bytes)>
+			{
+				("OpenEventSoundSetting.asset", Encoding.UTF8.GetBytes($$"""{"type": "LandeLor.Game.Dy.OpenEventSoundSetting", "ExtraSeBankName": "event_{{eventID}}"}""")),
+			};
+			foreach ((string name, string json) in others)
+			{
+				assets.Add((name + ".asset", Encoding.UTF8.GetBytes(json)));
+			}
+			m_files.Put(string.Format("open_event_setting/id_{0:D4}", eventID), FileServer.Bundle(assets.ToArray()));
 		}
 
 		/// <summary>
 		/// Logs in, opens the quest list and touches the event's quest (its list item calls the view's quest callback);
-		/// waits until the screen of the type is in, and fails if the game logged an error on the way. The settings bundle is put in place first (see PutSettings).
+		/// waits until the screen of the type is in, and fails if the game logged an error on the way. The settings bundle is served first (see PutSettings).
 		/// </summary>
-		protected T OpenEvent<T>(DyConst.QuestType questType, int eventID, UIAssetManager.Type type, params ScriptableObject[] settings) where T : TransitionRoot
+		protected T OpenEvent<T>(DyConst.QuestType questType, int eventID, UIAssetManager.Type type, params (string name, string json)[] settings) where T : TransitionRoot
 		{
 			OpenHome();
 			PutSettings(eventID, settings);

@@ -2,7 +2,6 @@ using System;
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
-using LandeLor.Game.Dy.EventPic;
 using LandeLor.Game.Dy.EventPic.Base;
 using LandeLor.Start;
 using Xunit;
@@ -36,17 +35,18 @@ namespace LandeLor.Tests.Events
 			bool points = viewType.GetProperty("eventPointHave") != null;
 			PutSheet(sheet, "info_active_event_value\tあと{0}回");
 			ListOf(viewType, "m_scroll");
-			EventPicSetting pic = Setting<EventPicSetting>(s =>
-			{
-				s.EventMainID = eventID;
-				s.ActiveEventCond = EventPicCommon.eActiveEventCond.AchieveZeroCond;
-				s.MessageSheetName = sheet;
-				s.MainMenuAssetName = type.ToString();
-				s.ActiveEventAssetName = "";
-			});
+			string pic = $$"""
+				{
+					"type": "LandeLor.Game.Dy.EventPic.EventPicSetting",
+					"EventMainID": {{eventID}},
+					"ActiveEventCond": "AchieveZeroCond",
+					"MessageSheetName": "{{sheet}}",
+					"MainMenuAssetName": "{{type}}"
+				}
+				""";
 			GameWorld.RegisterUI(type, menuType);
 
-			BaseRootMenu menu = OpenEvent<BaseRootMenu>(DyConst.QuestType.BigEvent, eventID, type, pic);
+			BaseRootMenu menu = OpenEvent<BaseRootMenu>(DyConst.QuestType.BigEvent, eventID, type, ("EventPicSetting", pic));
 
 			Assert.EndsWith("event/getEvent,event/getActiveEventInfo," + (points ? "event/getEventData," : "") + "battle/getStage,user/getItemList,closet/getCharacterConditionList", Actions());
 			Assert.Equal(eventID, Convert.ToInt32(Sent("event/getActiveEventInfo")[0].parameters[0]));

@@ -152,7 +152,7 @@ namespace LandeLor.Tests.Events
 			m_server.On("campus/getInfo", r => new object[] { 6L, 0L });
 			PutSheet("big_event_1011", "label\tx");
 
-			Select1011 menu = OpenEvent<Select1011>(DyConst.QuestType.BigEvent, 1011, UIAssetManager.Type.EvBig1011Select, Setting<LandeLor.Game.Dy.EventBig1011.SelectSetting>());
+			Select1011 menu = OpenEvent<Select1011>(DyConst.QuestType.BigEvent, 1011, UIAssetManager.Type.EvBig1011Select, ("SelectSetting", """{"type": "LandeLor.Game.Dy.EventBig1011.SelectSetting"}"""));
 
 			Assert.EndsWith("campus/getInfo,event/getRanking", Actions());
 			Assert.Equal(6, Database.Instance.school.haveSchoolFesCard);

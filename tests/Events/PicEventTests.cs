@@ -53,17 +53,19 @@ namespace LandeLor.Tests.Events
 			PutSheet(sheet, "info_active_event_value\tあと{0}回");
 			ListOf(viewType, "m_scroll");
 			m_server.On("event/getActiveEventInfo", r => new object[] { 7L, 2L });
-			EventPicSetting pic = Setting<EventPicSetting>(s =>
-			{
-				s.EventMainID = eventID;
-				s.ActiveEventCond = cond;
-				s.MessageSheetName = sheet;
-				s.MainMenuAssetName = type.ToString();
-				s.ActiveEventAssetName = "ActiveCleaning";
-			});
+			string pic = $$"""
+				{
+					"type": "LandeLor.Game.Dy.EventPic.EventPicSetting",
+					"EventMainID": {{eventID}},
+					"ActiveEventCond": "{{cond}}",
+					"MessageSheetName": "{{sheet}}",
+					"MainMenuAssetName": "{{type}}",
+					"ActiveEventAssetName": "ActiveCleaning"
+				}
+				""";
 			GameWorld.RegisterUI(type, menuType);
 
-			BaseRootMenu menu = OpenEvent<BaseRootMenu>(DyConst.QuestType.PickUp, eventID, type, pic);
+			BaseRootMenu menu = OpenEvent<BaseRootMenu>(DyConst.QuestType.PickUp, eventID, type, ("EventPicSetting", pic));
 
 			string info = eventID == 3005 ? "" : "event/getActiveEventInfo,";
 			Assert.EndsWith("event/getEvent," + info + "battle/getStage" + (eventID == 3005 ? "" : ",user/getItemList,closet/getCharacterConditionList"), Actions());

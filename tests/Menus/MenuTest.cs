@@ -112,8 +112,8 @@ namespace LandeLor.Tests.Menus
 		}
 
 		/// <summary>
-		/// What the menus' prefabs and bundles hold beyond their scripts' fields: the views a screen takes from its own
-		/// object, the ScrollRect around each list (whose item updates go to the view's OnUpdateItem), the closet's lines.
+		/// What the menus' prefabs hold beyond their scripts' fields: the views a screen takes from its own object, the
+		/// ScrollRect around each list (whose item updates go to the view's OnUpdateItem).
 		/// </summary>
 		static void PrepareMenus()
 		{
@@ -126,10 +126,6 @@ namespace LandeLor.Tests.Menus
 					PutScrollsInScrollRects(prefab);
 				}
 			}
-			ClosetSerifDatabase serif = ScriptableObject.CreateInstance<ClosetSerifDatabase>();
-			serif.name = "ClosetSerifDatabase";
-			serif.entrySefifIDs.Add(1);
-			TestArt.PutLoadedBundle(GameAssetManager.FileType.MenuSetting, 0, serif);
 		}
 
 		/// <summary>Adds views to a screen's prefab (scripts its code takes by GetComponent), with their layout views.</summary>
@@ -217,15 +213,6 @@ namespace LandeLor.Tests.Menus
 			Login();
 			DyScene.Instance.CommonMenu.OnClick_PlayableButton((int)CommonMenu.ePlayableButton.STUDENT);
 			return WaitScreen<StudentCharacterSelect>(UIAssetManager.Type.StudentCharacterSelect);
-		}
-
-		/// <summary>The girls' placeholder models (with the menus' body animations).</summary>
-		protected static void PutGirlModels(params int[] girls)
-		{
-			foreach (int girl in girls)
-			{
-				GirlModels.Put(girl, 12);
-			}
 		}
 
 		/// <summary>Starts counting the actions sent from here.</summary>

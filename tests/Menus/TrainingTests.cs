@@ -38,7 +38,6 @@ namespace LandeLor.Tests.Menus
 		TrainigCharacterSelect OpenTraining()
 		{
 			Login();
-			PutGirlModels(1, 2);
 			DyScene.Instance.CommonMenu.OnClick_PlayableButton((int)CommonMenu.ePlayableButton.TRAINING);
 			return WaitScreen<TrainigCharacterSelect>(UIAssetManager.Type.TrainingCharacterSelect);
 		}

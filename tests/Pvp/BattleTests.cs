@@ -6,6 +6,7 @@ using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Game.Dy.Pvp;
 using LandeLor.Net;
+using LandeLor.Servers;
 using LandeLor.Start;
 using UnityEngine;
 using Xunit;
@@ -37,8 +38,8 @@ namespace LandeLor.Tests.Pvp
 			}, new object[0], new object[0] });
 		}
 
-		/// <summary>What the battle's prefabs and bundles hold (call after the app started): blank parts and art.</summary>
-		static void PutBattleParts()
+		/// <summary>What the battle's prefabs and bundles hold (call after the app started): blank parts, and its short event.</summary>
+		void PutBattleParts()
 		{
 			// The battle view's root is the battle screen it belongs to (a reference within the prefab).
 			GameObject prefab = Resources.Load<GameObject>(UIAssetManager.GetPrefabPath(UIAssetManager.Type.PvpBattle));
@@ -59,9 +60,8 @@ namespace LandeLor.Tests.Pvp
 				text = text.Replace("\tabs " + name + "\n", "\tabs " + name + "\n\t\tabs " + name + "_anim\n");
 			}
 			data.SetValue(runtime, new TextAsset(text));
-			// The battle's short event (event/shortevent/67000000): a script that ends at once, at the PvP stage.
-			TestArt.PutPlace((DyConst.ePlace)29);
-			TestArt.PutEvent(GameAssetManager.FileType.EventShortEvent, 67000000, DyConst.ePlace.CLASS_ROOM, "WaitSecond", "0");
+			// The battle's short event (event/shortevent/67000000): a script that ends at once.
+			m_files.Put("event/shortevent/67000000_ch0000", FileServer.Bundle(("script.bytes", TestArt.Script("WaitSecond", "0"))));
 		}
 
 		[Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 using LandeLor.Game;
 using LandeLor.Game.Common;
@@ -9,7 +8,6 @@ using LandeLor.Net;
 using LandeLor.Servers;
 using LandeLor.Start;
 using LandeLor.Tests.Data;
-using LandeLor.Tests.Quests;
 using LandeLor.Tests.Start;
 using UnityEngine;
 
@@ -98,82 +96,15 @@ namespace LandeLor.Tests.Pvp
 			OpenHome();
 			RunUntil(() => !DyScene.Instance.IsChangeGroup, 30f, "Home's talk");
 			RegisterPvpUI();
-			TestArt.PutNormalTalk(PVP_TALK, DyConst.ePlace.CLASS_ROOM);
-			PutGirls(LEADER, RIVAL_LEADER);
 			// The event's settings bundle: its sounds (the locker room's BGM).
-			OpenEventSoundSetting sound = ScriptableObject.CreateInstance<OpenEventSoundSetting>();
-			sound.name = "OpenEventSoundSetting";
-			sound.ExtraSeBankName = "pvp_" + EVENT;
-			sound.SoundDefineList = new List<OpenEventSoundSetting.Data> { new OpenEventSoundSetting.Data { SettingName = "BGM_LockerRoom", SoundType = OpenEventSoundSetting.eSoundType.Bgm, BgmID = 1003 } };
-			TestArt.PutLoadedBundle(GameAssetManager.FileType.OpenEventSetting, EVENT, sound);
-			// The versus window's setting (bundle menu_setting pvp_versus): where the two leaders stand, a short show.
-			VersusSetting versus = ScriptableObject.CreateInstance<VersusSetting>();
-			versus.name = "VersusSetting";
-			versus.waitTime = 0.5f;
-			versus.charaTransList.AddRange(new[] { new TransformInfo(), new TransformInfo() });
-			versus.cameraTransList.AddRange(new[] { new TransformInfo(), new TransformInfo() });
-			TestArt.PutLoadedBundle(GameAssetManager.FileType.MenuSetting, MenuSettingAssetLabel.VersusMenu, versus);
-			// The formation's settings (bundle menu_setting pvp_formation): a grid of 3 lines of 5 places, no sounds.
-			FormationSetting formation = ScriptableObject.CreateInstance<FormationSetting>();
-			formation.name = "FormationSetting";
-			for (int y = 0; y < 3; y++)
-			{
-				FormationSetting.Line line = new FormationSetting.Line();
-				for (int x = 0; x < 5; x++)
+			m_files.Put(string.Format("open_event_setting/id_{0:D4}", EVENT), FileServer.Bundle(("OpenEventSoundSetting.asset", System.Text.Encoding.UTF8.GetBytes($$"""
 				{
-					line.positions.Add(new Vector3(x, 0f, y));
+					"type": "LandeLor.Game.Dy.OpenEventSoundSetting",
+					"ExtraSeBankName": "pvp_{{EVENT}}",
+					"SoundDefineList": [{"SettingName": "BGM_LockerRoom", "SoundType": "Bgm", "BgmID": 1003}]
 				}
-				formation.lines.Add(line);
-			}
-			OpenEventSoundSetting formationSound = ScriptableObject.CreateInstance<OpenEventSoundSetting>();
-			formationSound.name = "SoundSetting";
-			formationSound.ExtraSeBankName = "pvp_formation";
-			formationSound.SoundDefineList = new List<OpenEventSoundSetting.Data>();
-			TestArt.PutLoadedBundle(GameAssetManager.FileType.MenuSetting, (int)DyConst.eMenuAssetBundleIndex.pvp_formation, formation, formationSound);
-			// The battle's settings (bundle menu_setting pvp_battle).
-			GameSetting battle = ScriptableObject.CreateInstance<GameSetting>();
-			battle.name = "GameSetting";
-			TestArt.PutLoadedBundle(GameAssetManager.FileType.MenuSetting, (int)DyConst.eMenuAssetBundleIndex.pvp_battle, battle);
-			// The formation's 3D grids (the grid, the selected place) and each weapon type's range: blank models.
-			TestArt.PutLoadedBundle(GameAssetManager.FileType.PvpFormationGrid, 0, 0, Engine.NewPrefab("grid"));
-			TestArt.PutLoadedBundle(GameAssetManager.FileType.PvpFormationGrid, 1, 0, Engine.NewPrefab("select_grid"));
-			foreach (WeaponType type in Enum.GetValues(typeof(WeaponType)))
-			{
-				TestArt.PutLoadedBundle(GameAssetManager.FileType.PvpFormationRange, (int)type, Engine.NewPrefab("range_" + type));
-			}
+				"""))));
 			DyScene.Instance.MenuTransition(UIAssetManager.Type.PvpRootMenu, true, EVENT);
-		}
-
-		/// <summary>
-		/// The girls' placeholder art (as Quests.GirlModels makes it): costume 0's body (PlayerModel) for the owners 0 and 1 in
-		/// every size, its texture at level 1, each girl's head (facial animation with its nodes) and own texture, the body
-		/// animations the PvP screens show them with (formation 10, versus and result 11), and the weapon's (type 0, level 1).
-		/// </summary>
-		static void PutGirls(params int[] girls)
-		{
-			GameObject body = Engine.NewPrefab("body");
-			Prefab.Wire(body.AddComponent<PlayerModel>(), 2);
-			foreach (GameAssetManager.AssetQuality quality in new[] { GameAssetManager.AssetQuality.High, GameAssetManager.AssetQuality.Low })
-			{
-				for (int owner = 0; owner <= 1; owner++)
-				{
-					for (int size = 0; size < 9; size++)
-					{
-						TestArt.PutArt(GameAssetManager.FileType.CharaCostumeMesh, owner, 0, new[] { size / 3, size % 3 }, quality, body);
-					}
-					TestArt.PutArt(GameAssetManager.FileType.CharaCostumeTex, owner, 0, new[] { 1 }, quality, new Texture2D(1, 1));
-				}
-				foreach (int girl in girls)
-				{
-					TestArt.PutArt(GameAssetManager.FileType.CharaHead, girl, 0, null, quality, GirlModels.Head());
-					TestArt.PutArt(GameAssetManager.FileType.CharaPersonal, girl, 0, null, quality, new Texture2D(1, 1));
-				}
-			}
-			foreach (int anim in new[] { 2, 10, 11 })
-			{
-				TestArt.PutArt(GameAssetManager.FileType.CharaAnim, 0, anim, null, GameAssetManager.AssetQuality.High, RuntimeAnimatorController.Create("pvp", new AnimationClip[0]));
-			}
-			TestArt.PutArt(GameAssetManager.FileType.Weapon, 0, 0, null, GameAssetManager.AssetQuality.High, Engine.NewPrefab("weapon"));
 		}
 
 		static void RegisterPvpUI()

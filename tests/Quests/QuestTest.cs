@@ -79,7 +79,7 @@ namespace LandeLor.Tests.Quests
 
 		/// <summary>
 		/// Logs in to Home (HomeTest.OpenHome) and puts in place what the menus show around the screens: the menu
-		/// backgrounds' prefabs (MenuBGAnimIn, named by their background) and the loading tips' pictures.
+		/// backgrounds' prefabs (MenuBGAnimIn, named by their background).
 		/// </summary>
 		protected void OpenHomeMenus()
 		{
@@ -90,31 +90,15 @@ namespace LandeLor.Tests.Quests
 			{
 				GameWorld.RegisterUI(bg, typeof(MenuBGAnimIn));
 			}
-			PutTipsArt();
-		}
-
-		/// <summary>The loading tips' pictures (1 to the account's tips count), which screens show while they load.</summary>
-		protected static void PutTipsArt()
-		{
-			for (int i = 1; i <= Database.Instance.user.tipsNum; i++)
-			{
-				TestArt.PutArt(GameAssetManager.FileType.Tex_Manu_Tips, i, 0, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
-			}
 		}
 
 		/// <summary>
-		/// What the formation screens need after the login: the girls (served), their models and icons, and the formation's
-		/// prefab as it is (the switcher with the formation view and the partner view).
+		/// What the formation screens need after the login: the girls (served) and the formation's prefab as it is (the
+		/// switcher with the formation view and the partner view).
 		/// </summary>
 		protected void PrepareFormation(params long[] girls)
 		{
 			ServeGirls(girls);
-			foreach (long girl in girls)
-			{
-				// The formation shows the team's girls (menu body animation 12) and their icons.
-				GirlModels.Put((int)girl, 12);
-				TestArt.PutArt(GameAssetManager.FileType.Tex_Menu_CharaPack, (int)girl, 0, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
-			}
 			ListsOf<FrmView>();
 			ListsOf<FrmPrtnrSelView>();
 			Prefab.overrides["FrmView.m_attachTeam"] = owner => InScrollRect(owner, "attach_team");
@@ -148,17 +132,10 @@ namespace LandeLor.Tests.Quests
 			return WaitScreen<FormationSwitcher>(UIAssetManager.Type.Formation).GetComponent<Formation>();
 		}
 
-		/// <summary>Logs in and opens the quest select as Home's START does (with blank art for its quest buttons and the story's world).</summary>
+		/// <summary>Logs in and opens the quest select as Home's START does.</summary>
 		protected QuestSelect OpenQuestSelect()
 		{
 			OpenHomeMenus();
-			foreach ((DyConst.QuestType type, int id) quest in new[] { (DyConst.QuestType.Normal, 1), (DyConst.QuestType.Chara, 2) })
-			{
-				int resNo = DyUtility.GetQuestButtonResNo(quest.type, quest.id, true);
-				TestArt.PutArt(GameAssetManager.FileType.Tex_Menu_QuestButton, (int)quest.type, resNo, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
-			}
-			// The story's world title.
-			TestArt.PutArt(GameAssetManager.FileType.Tex_Menu_QuestTitle, 1, 1, null, GameAssetManager.AssetQuality.High, new Texture2D(1, 1));
 			// The footer's START.
 			DyScene.Instance.CommonMenu.OnClick_HomeOnlyButton(0);
 			return WaitScreen<QuestSelect>(UIAssetManager.Type.QuestSelect);

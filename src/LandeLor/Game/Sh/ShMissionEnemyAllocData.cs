@@ -19,6 +19,7 @@ namespace LandeLor.Game.Sh
 			ShMissionEnemyAllocData ret = new ShMissionEnemyAllocData();
 			ret.id = LanbeTix.XmlUtil.GetIntAttribute(reader, "id", 0);
 			ret.count = LanbeTix.XmlUtil.GetIntAttribute(reader, "count", 1);
+			LanbeTix.SingletonBehaviour<ShMissionEventController>.Instance.SetupEnemyGroupInfo(ret.id, LanbeTix.XmlUtil.GetIntAttribute(reader, "variation", 0), LanbeTix.XmlUtil.GetFloatAttribute(reader, "life", 1.0f), LanbeTix.XmlUtil.GetFloatAttribute(reader, "attack", 1.0f));
 			return ret;
 		}
 	}

@@ -261,6 +261,7 @@ namespace LandeLor.Game.Sh
 				{
 					yield return null;
 				}
+				player.modelController.SwitchHigh();
 
 				loader.onLoadedAnim = (rac) =>
 				{
