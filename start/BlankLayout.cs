@@ -47,7 +47,8 @@ namespace LandeLor.Start
 
 		/// <summary>
 		/// Layout text: a root abs holding a view for each object under the root (nested as the objects are, so the parts a
-		/// prefab holds sit on views) and then one view of the kind given (abs, img, btn, text, scroll) for each name.
+		/// prefab holds sit on views) and then one view of the kind given (abs, img, btn, text, scroll) for each name; a
+		/// name "parent/child" is a view under its parent view (code that looks a view up under another).
 		/// </summary>
 		public static string LayoutText(Transform root, IDictionary<string, string> views)
 		{
@@ -61,11 +62,33 @@ namespace LandeLor.Start
 					Mirror(root.GetChild(i), 1, sb);
 				}
 			}
+			Dictionary<string, List<KeyValuePair<string, string>>> nested = new Dictionary<string, List<KeyValuePair<string, string>>>();
 			foreach (KeyValuePair<string, string> view in views)
 			{
-				if (top.Add(view.Key))
+				int slash = view.Key.IndexOf('/');
+				if (slash > 0)
+				{
+					string parent = view.Key.Substring(0, slash);
+					if (!nested.ContainsKey(parent))
+					{
+						nested[parent] = new List<KeyValuePair<string, string>>();
+					}
+					nested[parent].Add(new KeyValuePair<string, string>(view.Key.Substring(slash + 1), view.Value));
+				}
+			}
+			foreach (KeyValuePair<string, string> view in views)
+			{
+				if (view.Key.IndexOf('/') < 0 && top.Add(view.Key))
 				{
 					sb.Append('\t').Append(view.Value).Append(' ').Append(view.Key).Append('\n');
+					List<KeyValuePair<string, string>> children;
+					if (nested.TryGetValue(view.Key, out children))
+					{
+						foreach (KeyValuePair<string, string> child in children)
+						{
+							sb.Append("\t\t").Append(child.Value).Append(' ').Append(child.Key).Append('\n');
+						}
+					}
 				}
 			}
 			return sb.ToString();
@@ -95,7 +118,10 @@ namespace LandeLor.Start
 			return sb.ToString();
 		}
 
-		/// <summary>Gives the runtime a blank layout and UV list holding the names the scripts under it ask for.</summary>
+		/// <summary>
+		/// Gives the runtime a blank layout and UV list holding the names the scripts under it ask for, and the extra names
+		/// given (a "parent/child" name nests its view under the parent's).
+		/// </summary>
 		public static void Fill(LayoutUGUIRuntime runtime, IEnumerable<string> extraNames = null)
 		{
 			SortedDictionary<string, string> views = new SortedDictionary<string, string>(StringComparer.Ordinal);
@@ -116,6 +142,11 @@ namespace LandeLor.Start
 			{
 				foreach (string name in extraNames)
 				{
+					int slash = name.IndexOf('/');
+					if (slash > 0 && !views.ContainsKey(name.Substring(0, slash)))
+					{
+						views[name.Substring(0, slash)] = "abs";
+					}
 					if (!views.ContainsKey(name))
 					{
 						views[name] = "abs";
@@ -123,7 +154,27 @@ namespace LandeLor.Start
 				}
 			}
 			SetField(runtime, "m_layoutData", new TextAsset(LayoutText(runtime.transform, views)));
-			SetField(runtime, "m_uvListData", new TextAsset[] { new TextAsset(UVListText(views.Keys)) });
+			SetField(runtime, "m_uvListData", new TextAsset[] { new TextAsset(UVListText(views.Keys.Where(name => name.IndexOf('/') < 0))) });
+			SetField(runtime, "m_animData", new TextAsset[] { new TextAsset(AnimText(views.Keys.Select(name => name.Substring(name.IndexOf('/') + 1)))) });
+		}
+
+		/// <summary>
+		/// Animation text giving each view the standard labels (ViewBase.ANIMLABEL_*), each a frame long: an animation
+		/// that the code starts plays for a frame, as the art's animations take their frames.
+		/// </summary>
+		public static string AnimText(IEnumerable<string> names)
+		{
+			StringBuilder sb = new StringBuilder();
+			foreach (string name in names.Distinct())
+			{
+				sb.Append("view ").Append(name).Append(" 5\n");
+				string[] labels = { ViewBase.ANIMLABEL_DEFAULT, ViewBase.ANIMLABEL_IN_START, ViewBase.ANIMLABEL_IN_END, ViewBase.ANIMLABEL_OUT_START, ViewBase.ANIMLABEL_OUT_END };
+				for (int frame = 0; frame < labels.Length; frame++)
+				{
+					sb.Append("label ").Append(labels[frame]).Append(' ').Append(frame).Append('\n');
+				}
+			}
+			return sb.ToString();
 		}
 
 		static void SetField(LayoutUGUIRuntime runtime, string field, object value)

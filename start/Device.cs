@@ -16,8 +16,8 @@ namespace LandeLor.Start
 	/// The device's screen and fingers as typed commands, one a line (the engine stand-in draws nothing and has no touch
 	/// screen): screen, press NAME [ARG...], type TEXT, touch X Y, drag X1 Y1 X2 Y2 SECONDS, wait SECONDS, quit.
 	/// A press calls the handler that a button part of the open window, the open menu or the footer menu would call
-	/// (their methods named OnClick...); on a scene that draws with OnGUI (Debug, the samples) it presses the button of
-	/// that label.
+	/// (their methods named OnClick... or OnCallback...); on a scene that draws with OnGUI (Debug, the samples) it presses
+	/// the button of that label.
 	/// </summary>
 	public sealed class Device
 	{
@@ -218,10 +218,13 @@ namespace LandeLor.Start
 			return texts;
 		}
 
-		/// <summary>The handlers of the part's buttons: the methods named OnClick... of its scripts.</summary>
+		/// <summary>
+		/// The handlers of the part's buttons, sliders and toggles: the methods named OnClick... or OnCallback... of its
+		/// scripts, the views' first (their parts call them; a screen's own are what its view calls on).
+		/// </summary>
 		static IEnumerable<KeyValuePair<Component, MethodInfo>> Handlers(GameObject go)
 		{
-			foreach (Component c in go.GetComponents<Component>())
+			foreach (Component c in go.GetComponents<Component>().OrderBy(c => c is TransitionRoot))
 			{
 				if (!(c is MonoBehaviour) || c.GetType().Assembly != typeof(GameManager).Assembly)
 				{
@@ -231,7 +234,7 @@ namespace LandeLor.Start
 				{
 					foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					{
-						if (m.Name.StartsWith("OnClick") && m.ReturnType == typeof(void) && m.GetParameters().All(p => Convertible(p.ParameterType)))
+						if ((m.Name.StartsWith("OnClick") || m.Name.StartsWith("OnCallback")) && m.ReturnType == typeof(void) && m.GetParameters().All(p => Convertible(p.ParameterType)))
 						{
 							yield return new KeyValuePair<Component, MethodInfo>(c, m);
 						}

@@ -49,28 +49,10 @@ namespace LandeLor.Start
 			}
 			Prefab.overrides["GameManager.popupPrefab"] = owner => Prefab.Build<PopupWindow>("PopupWindow").gameObject;
 			Prefab.overrides["SoundController.mixer"] = owner => AudioMixer.Create("GameMixer", "Master", "Master/BGM", "Master/SE", "Master/SE/SEInner", "Master/Voice");
-			Prefab.overrides["CmnTips.m_uiTipsImageList"] = owner => Prefab.List<LoadImageIcon>(owner, "tips_image", 4);
-			Prefab.overrides["CmnTips.m_btnList"] = owner => Prefab.List<CmnTipsBtnParts>(owner, "tips_btn", 2);
-			Prefab.overrides["CommonMenu.m_newList"] = owner => Prefab.List<CommonMenuNew>(owner, "new", 10);
-			Prefab.overrides["CommonMenu.m_loading"] = owner => new CommonMenuLoading[]
-			{
-				LoadingPart(owner, CommonMenuLoading.Type.TsumTsum),
-				LoadingPart(owner, CommonMenuLoading.Type.Loading),
-			};
-			Prefab.overrides["CommonMenu.m_fader"] = owner => Part<UGUIFaderRawImageEx>(owner, "fader", typeof(LanbeTix.Gfx.RawImageEx));
-			Prefab.overrides["CommonMenuGroupButton.m_baseImage"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "base", 3).ToArray();
-			Prefab.overrides["CommonMenuGroupButton.m_charaImage"] = owner => Prefab.List<LoadImageIcon>(owner, "chara", DyGroupSetting.GroupState.MEMBER_MAX).ToArray();
-			Prefab.overrides["GchRsltSnglResultItem.m_uiModelImages"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "model", 1);
-			// The gacha description's frames for one to three lines, each with its text.
-			Prefab.overrides["GchTpDescriptionListItem.m_windowRoots"] = owner => Frames(owner, "window");
-			Prefab.overrides["GchTpDescriptionListItem.m_uiDescriptions"] = owner => Frames(owner, "text").ConvertAll(f => f.gameObject.AddComponent<Text>());
-			Prefab.overrides["TrmsLstView.m_btnList"] = owner => Numbered(Prefab.List<TrmsLstViewBtnParts>(owner, "btn", 7), "m_Index");
-			Prefab.overrides["TransitionRoot.m_additionalMenus"] = owner =>
-			{
-				UIAssetManager.Type additional;
-				return s_additionalMenus.TryGetValue(owner.GetComponent<TransitionRoot>().GetType().Name, out additional) ? new List<UIAssetManager.Type> { additional } : null;
-			};
+			PutUIParts();
 			RegisterAllUI();
+			// The finisher cut scene's emulator, which the PvP battle loads from Resources.
+			Resources.Register("Day/ShCutSceneEmu/ShCutSceneEmu", Prefab.Build<ShCutSceneEmu>().gameObject);
 			GameManager prefab = Prefab.Build<GameManager>("GameManagerPrefab");
 			GameObject go = prefab.gameObject;
 			go.AddComponent<ResumeTimeoutWatcher>();
@@ -86,6 +68,67 @@ namespace LandeLor.Start
 			Prefab.Wire(go.AddComponent<GameSound>(), 1);
 			GameManager.Create(go);
 			return GameManager.Instance;
+		}
+
+		/// <summary>
+		/// The parts the UI prefabs hold beyond what Prefab wires by default (a child for each field, a list for each
+		/// scroll): counted parts, places and references within the prefab, by screen.
+		/// </summary>
+		static void PutUIParts()
+		{
+			// Tips: its four pictures and two buttons.
+			Prefab.overrides["CmnTips.m_uiTipsImageList"] = owner => Prefab.List<LoadImageIcon>(owner, "tips_image", 4);
+			Prefab.overrides["CmnTips.m_btnList"] = owner => Prefab.List<CmnTipsBtnParts>(owner, "tips_btn", 2);
+			// Home's footer menu: its new marks, its loading curtains and its fader; a group button's base images and girls.
+			Prefab.overrides["CommonMenu.m_newList"] = owner => Prefab.List<CommonMenuNew>(owner, "new", 10);
+			Prefab.overrides["CommonMenu.m_loading"] = owner => new CommonMenuLoading[]
+			{
+				LoadingPart(owner, CommonMenuLoading.Type.TsumTsum),
+				LoadingPart(owner, CommonMenuLoading.Type.Loading),
+			};
+			Prefab.overrides["CommonMenu.m_fader"] = owner => Part<UGUIFaderRawImageEx>(owner, "fader", typeof(LanbeTix.Gfx.RawImageEx));
+			Prefab.overrides["CommonMenuGroupButton.m_baseImage"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "base", 3).ToArray();
+			Prefab.overrides["CommonMenuGroupButton.m_charaImage"] = owner => Prefab.List<LoadImageIcon>(owner, "chara", DyGroupSetting.GroupState.MEMBER_MAX).ToArray();
+			// Gacha: the result's picture of the drawn model; the description's frames for one to three lines, each with its text.
+			Prefab.overrides["GchRsltSnglResultItem.m_uiModelImages"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "model", 1);
+			Prefab.overrides["GchTpDescriptionListItem.m_windowRoots"] = owner => UIParts(owner, "window", 3);
+			Prefab.overrides["GchTpDescriptionListItem.m_uiDescriptions"] = owner => UIParts(owner, "text", 3).ConvertAll(f => f.gameObject.AddComponent<Text>());
+			// Terms list: its seven buttons, numbered.
+			Prefab.overrides["TrmsLstView.m_btnList"] = owner => Numbered(Prefab.List<TrmsLstViewBtnParts>(owner, "btn", 7), "m_Index");
+			// Every screen: the menus its prefab opens with it.
+			Prefab.overrides["TransitionRoot.m_additionalMenus"] = owner =>
+			{
+				UIAssetManager.Type additional;
+				return s_additionalMenus.TryGetValue(owner.GetComponent<TransitionRoot>().GetType().Name, out additional) ? new List<UIAssetManager.Type> { additional } : null;
+			};
+			// Shops (exchange, MC): the menu's view controller is its menu view, beside it.
+			Prefab.overrides["ShopMenu.m_ctrlObj"] = owner => owner.GetComponent<Shop>();
+			Prefab.overrides["ShopMCMenu.m_ctrlObj"] = owner => owner.GetComponent<ShopMC>();
+			// Formation: the team's place, the content of a ScrollRect (which the view stops); a team's five girls.
+			Prefab.overrides["FrmView.m_attachTeam"] = owner => InScrollRect(owner, "attach_team");
+			Prefab.overrides["FrmTeamListItem.m_charaItemList"] = owner => Prefab.List<FrmTeamCharaListItem>(owner, "chara", 5);
+			// Battle result: the clear time's digits (centiseconds, seconds, minutes; two each).
+			Prefab.overrides["ResUsrView.m_uiTimeImageList"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "time", 6);
+			// Equipment and clothes change: the list's item places (a page of 8).
+			Prefab.overrides["EqpChngView.m_attachEquipList"] = owner => UIParts(owner, "equip", 8);
+			Prefab.overrides["ClthChngView.m_attachEquipList"] = owner => UIParts(owner, "equip", 8);
+			// Girls' list: a new mark under each of its buttons (equipment, clothes, crystals).
+			Prefab.overrides["StdChrSelView.m_attachNewMark"] = owner => new List<Transform>
+			{
+				Part<RectTransform>(Part<RectTransform>(owner, "closet1"), "new"),
+				Part<RectTransform>(Part<RectTransform>(owner, "closet2"), "new"),
+				Part<RectTransform>(Part<RectTransform>(owner, "jewel"), "new"),
+			};
+			// Summer adventure (1001) area select: its area buttons, one for each root_1_area_select_btn_NN view (see
+			// s_layoutViews). The key names any AreaSelectView's field; the buttons are the 1001 view's.
+			Prefab.overrides["AreaSelectView.m_Btns"] = owner => owner.GetComponent<LandeLor.Game.Dy.EventBig1001.AreaSelectView>() != null
+				? Prefab.List<LandeLor.Game.Dy.EventBig1001.AreaSelectViewBtn>(owner, "area_btn", 3)
+				: null;
+			// PvP versus window: the two leaders' parameters.
+			Prefab.overrides["VersusWindowView.m_paramCompList"] = owner => Prefab.List<LandeLor.Game.Dy.Pvp.VsPlayerParamParts>(owner, "param", 2);
+			// PvP battle: its view's root is the battle screen beside it; the movie pane names its movies' views.
+			Prefab.overrides["GameView.m_root"] = owner => owner.GetComponent<LandeLor.Game.Dy.Pvp.Game>();
+			Prefab.overrides["GameMovieView.mViewIdList"] = owner => new List<string>(s_pvpMovies);
 		}
 
 		/// <summary>
@@ -163,15 +206,23 @@ namespace LandeLor.Start
 			return parts;
 		}
 
-		/// <summary>Three frames (RectTransforms) under the owner, which the blank layout mirrors as views.</summary>
-		static List<RectTransform> Frames(Transform owner, string name)
+		/// <summary>Count places (RectTransforms) under the owner, which the blank layout mirrors as views.</summary>
+		static List<RectTransform> UIParts(Transform owner, string name, int count)
 		{
-			List<RectTransform> frames = new List<RectTransform>();
-			for (int i = 0; i < 3; i++)
+			List<RectTransform> parts = new List<RectTransform>();
+			for (int i = 0; i < count; i++)
 			{
-				frames.Add(Part<RectTransform>(owner, name + "_" + i));
+				parts.Add(Part<RectTransform>(owner, name + "_" + i));
 			}
-			return frames;
+			return parts;
+		}
+
+		/// <summary>A place (RectTransform) under the owner that is the content of a ScrollRect (the frame "name_scroll").</summary>
+		static RectTransform InScrollRect(Transform owner, string name)
+		{
+			ScrollRect frame = Part<ScrollRect>(owner, name + "_scroll", typeof(RectTransform));
+			frame.content = Part<RectTransform>(frame.transform, name);
+			return frame.content;
 		}
 
 		/// <summary>Count placeholder children of the owner (the parts of a 3D model).</summary>
@@ -258,9 +309,42 @@ namespace LandeLor.Start
 			{ UIAssetManager.Type.CommonMenuGroupButton, typeof(CommonMenuGroupButtonManager) },
 		};
 
+		/// <summary>The PvP battle's movies (start, win, lose, draw, turn): the views the movie pane's prefab names.</summary>
+		static readonly string[] s_pvpMovies = { "mov_01", "mov_02", "mov_03", "mov_04", "mov_05" };
+
+		/// <summary>
+		/// Views a prefab's layout holds that its code doesn't name in literals (BlankLayout): names it builds with
+		/// interpolated strings, and views it looks up under another view ("parent/child").
+		/// </summary>
+		static readonly Dictionary<UIAssetManager.Type, string[]> s_layoutViews = new Dictionary<UIAssetManager.Type, string[]>
+		{
+			// Summer adventure (1001) area select: its three area buttons ($"root_1_area_select_btn_{num:D2}").
+			{ UIAssetManager.Type.EvBig1001AreaSelect, new[] { "root_1_area_select_btn_01", "root_1_area_select_btn_02", "root_1_area_select_btn_03" } },
+			// Event ranking row: the medal and class marks under the player's row and under the others' row.
+			{ UIAssetManager.Type.EventBigRankingListItem, new[] { "player/medal_tc", "player/class_tc", "other/medal_tc", "other/class_tc" } },
+			// PvP battle movie pane: each movie's view with its animated part (the first view under it).
+			{ UIAssetManager.Type.PvpBattleMovie, Array.ConvertAll(s_pvpMovies, movie => movie + "/" + movie + "_anim") },
+		};
+
+		/// <summary>Views a screen's prefab holds beside its script (views its code takes with GetComponent).</summary>
+		static readonly Dictionary<UIAssetManager.Type, Type[]> s_addedViews = new Dictionary<UIAssetManager.Type, Type[]>
+		{
+			// The formations: the switcher adds the quest formation at its start, which works the formation and partner views.
+			{ UIAssetManager.Type.Formation, new[] { typeof(FrmView), typeof(FrmPrtnrSelView) } },
+			{ UIAssetManager.Type.Formation2, new[] { typeof(FrmView), typeof(FrmPrtnrSelView) } },
+			// Battle result: the player's and the girls' pages.
+			{ UIAssetManager.Type.Result, new[] { typeof(ResUsrView), typeof(ResChrView) } },
+			// Crystal change: the crystals' view and the skill popup.
+			{ UIAssetManager.Type.CrystalChange, new[] { typeof(CryChngView), typeof(CryChngSkillPopup) } },
+		};
+
+		/// <summary>Screens whose prefab holds no menu view: the event hub, whose pages are prefabs it loads.</summary>
+		static readonly HashSet<UIAssetManager.Type> s_noMenuView = new HashSet<UIAssetManager.Type> { UIAssetManager.Type.EventBigDetail };
+
 		/// <summary>
 		/// A layout prefab: the script on a root that holds the LayoutUGUIRuntime (a screen also names its transition and
-		/// holds its menu view, the view class the screen's code casts m_menuView to).
+		/// holds its menu view, the view class the screen's code casts m_menuView to), the views added beside it
+		/// (s_addedViews) and a blank layout with the views they ask for (and those of s_layoutUsers, s_layoutViews).
 		/// </summary>
 		static GameObject BuildLayoutPrefab(string name, Type component, UIAssetManager.Type type)
 		{
@@ -273,7 +357,7 @@ namespace LandeLor.Start
 			{
 				root.transitionName = type;
 			}
-			if (c is MenuBase)
+			if (c is MenuBase && !s_noMenuView.Contains(type))
 			{
 				Type view = BlankLayout.CastTargetOf(component, typeof(UIObject));
 				if (view != null)
@@ -284,10 +368,31 @@ namespace LandeLor.Start
 				}
 			}
 			Prefab.Wire(c, UI_DEPTH);
+			Type[] added;
+			if (s_addedViews.TryGetValue(type, out added))
+			{
+				foreach (Type view in added)
+				{
+					if (go.GetComponent(view) == null)
+					{
+						Prefab.Wire(go.AddComponent(view), UI_DEPTH);
+					}
+				}
+			}
+			List<string> names = new List<string>();
 			Type user;
 			if (s_layoutUsers.TryGetValue(type, out user))
 			{
-				BlankLayout.Fill(go.GetComponent<LanbeTix.Gfx.LayoutUGUIRuntime>(), BlankLayout.NamesOf(user));
+				names.AddRange(BlankLayout.NamesOf(user));
+			}
+			string[] views;
+			if (s_layoutViews.TryGetValue(type, out views))
+			{
+				names.AddRange(views);
+			}
+			if (names.Count > 0)
+			{
+				BlankLayout.Fill(go.GetComponent<LanbeTix.Gfx.LayoutUGUIRuntime>(), names);
 			}
 			Prefab.FillLayouts(go);
 			return go;

@@ -18,7 +18,10 @@ namespace LandeLor.Start
 	/// </summary>
 	public static class Prefab
 	{
-		/// <summary>Per field: a test may give the object for a field (by "Type.field") instead of the default.</summary>
+		/// <summary>
+		/// Per field (by "Type.field", the type that declares it): the object a prefab holds there instead of the default
+		/// (GameWorld gives the parts of the game's prefabs; a test may give its own).
+		/// </summary>
 		public static readonly Dictionary<string, Func<Transform, object>> overrides = new Dictionary<string, Func<Transform, object>>();
 
 		/// <summary>A prefab asset holding a wired T (Instantiate it to run it).</summary>
@@ -31,7 +34,7 @@ namespace LandeLor.Start
 		public static Component Build(Type type, string name = null, int depth = 3)
 		{
 			GameObject go = Engine.NewPrefab(name ?? type.Name);
-			if (IsUI(type))
+			if (IsUI(type) || OnCanvas(type))
 			{
 				go.AddComponent<RectTransform>();
 			}
@@ -150,7 +153,7 @@ namespace LandeLor.Start
 			{
 				return null;
 			}
-			if (owner != null && (type == typeof(UnlimitedScroll) || type == typeof(UnuniformUnlimitedScroll) || type == typeof(LanbeTix.Gfx.LayoutUGUIScrollSupport)))
+			if (owner != null && (type == typeof(UnlimitedScroll) || type == typeof(UnuniformUnlimitedScroll) || type == typeof(LanbeTix.Gfx.LayoutUGUIScrollSupport) || type == typeof(ScrollFocus)))
 			{
 				return List(owner, name, type, target);
 			}
@@ -215,7 +218,8 @@ namespace LandeLor.Start
 		/// <summary>
 		/// A list of a view: a ScrollRect with its content, the scroll (UnlimitedScroll, UnuniformUnlimitedScroll) on the
 		/// content, reporting its items to the view's OnUpdateItem (the persistent call the prefab sets), or a
-		/// LayoutUGUIScrollSupport on the ScrollRect. The items' prefabs are not written: the list holds no item objects.
+		/// LayoutUGUIScrollSupport on the ScrollRect; a ScrollFocus (which scrolls the ScrollRect above it) sits on the
+		/// content too. The items' prefabs are not written: the list holds no item objects.
 		/// </summary>
 		static Component List(Transform owner, string name, Type type, object view)
 		{
@@ -231,10 +235,11 @@ namespace LandeLor.Start
 			}
 			content.AddComponent<LayoutElement>();
 			Component scroll = content.AddComponent(type);
-			if (view is UnityEngine.Object && view.GetType().GetMethod("OnUpdateItem", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null)
+			FieldInfo onUpdate = type.GetField("onUpdateItem");
+			if (onUpdate != null && view is UnityEngine.Object && view.GetType().GetMethod("OnUpdateItem", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null)
 			{
 				typeof(UnityEngine.Events.UnityEventBase).GetMethod("AddPersistentCall", BindingFlags.Instance | BindingFlags.NonPublic)
-					.Invoke(type.GetField("onUpdateItem").GetValue(scroll), new object[] { view, "OnUpdateItem" });
+					.Invoke(onUpdate.GetValue(scroll), new object[] { view, "OnUpdateItem" });
 			}
 			return scroll;
 		}
@@ -255,6 +260,19 @@ namespace LandeLor.Start
 		{
 			return typeof(LanbeTix.Gfx.ILayoutUGUIPaste).IsAssignableFrom(type) || typeof(LanbeTix.Gfx.LayoutUGUIRuntime).IsAssignableFrom(type)
 				|| typeof(UnityEngine.EventSystems.UIBehaviour).IsAssignableFrom(type);
+		}
+
+		/// <summary>A script that requires a CanvasRenderer: a uGUI canvas draws its object, so the object has a RectTransform.</summary>
+		static bool OnCanvas(Type type)
+		{
+			foreach (RequireComponent required in type.GetCustomAttributes<RequireComponent>(true))
+			{
+				if (required.m_Type0 == typeof(CanvasRenderer) || required.m_Type1 == typeof(CanvasRenderer) || required.m_Type2 == typeof(CanvasRenderer))
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		/// <summary>A child object (with a RectTransform under a uGUI object).</summary>

@@ -4,8 +4,6 @@ using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Net;
 using LandeLor.Servers;
-using LandeLor.Start;
-using UnityEngine;
 using Xunit;
 
 namespace LandeLor.Tests.Economy
@@ -23,31 +21,12 @@ namespace LandeLor.Tests.Economy
 
 		public GachaTests()
 		{
-			ListsOf<GchTpView>();
-			// The result's picture of the drawn model.
-			Prefab.overrides["GchRsltSnglResultItem.m_uiModelImages"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "model", 1);
-			// The description's frames for one to three lines, each with its text.
-			Prefab.overrides["GchTpDescriptionListItem.m_windowRoots"] = owner => Frames(owner, "window");
-			Prefab.overrides["GchTpDescriptionListItem.m_uiDescriptions"] = owner => Frames(owner, "text").ConvertAll(f => f.gameObject.AddComponent<UnityEngine.UI.Text>());
 			// Premium draw 301 for free MC: once for 50, ten times for 500; nothing to download.
 			m_server.On("gacha/getGachaList", r => new object[] { 0L, m_freeMC, new object[0], new object[] { new object[]
 			{
 				(long)GACHA, 0L, 1000001L, 0L, 0L, 1800000000L, new object[] { new object[] { 1L, 50L, 0L }, new object[] { 10L, 500L, 0L } },
 				new object[0], "", 0L,
 			} } });
-		}
-
-		/// <summary>Three frames (RectTransforms) under the owner, which the blank layout mirrors as views.</summary>
-		static System.Collections.Generic.List<RectTransform> Frames(Transform owner, string name)
-		{
-			System.Collections.Generic.List<RectTransform> frames = new System.Collections.Generic.List<RectTransform>();
-			for (int i = 0; i < 3; i++)
-			{
-				GameObject go = new GameObject(name + "_" + i, typeof(RectTransform));
-				go.transform.SetParent(owner, false);
-				frames.Add((RectTransform)go.transform);
-			}
-			return frames;
 		}
 
 		/// <summary>Presses the draw-once button of gacha 301 (the view reports it to the screen), then YES in the confirmation.</summary>
@@ -62,9 +41,7 @@ namespace LandeLor.Tests.Economy
 
 		GachaTop OpenGacha()
 		{
-			OpenHomeMenus();
-			// The camera of the models the gacha shows.
-			RegisterUIPrefab(UIAssetManager.Type.MenuModelCamera, typeof(Camera), false);
+			OpenHome();
 			// The footer's GACHA.
 			DyScene.Instance.CommonMenu.OnClick_PlayableButton((int)CommonMenu.ePlayableButton.GACHA);
 			return WaitScreen<GachaTop>(UIAssetManager.Type.GachaTop);
@@ -77,8 +54,6 @@ namespace LandeLor.Tests.Economy
 			m_server.On("closet/getEquipEffectList", r => new object[] { new object[0] });
 			GachaTop top = OpenGacha();
 			Assert.Single(Sent("gacha/getGachaList"));
-			// The single draw's result view.
-			GameWorld.RegisterUI(UIAssetManager.Type.GachaResultSingle, typeof(GchRsltSingleView));
 			int n = m_server.requests.Count;
 
 			DrawOnce(top);
@@ -97,7 +72,6 @@ namespace LandeLor.Tests.Economy
 		public void WithoutEnoughMCTheConfirmationLeadsToTheMCShopAndNothingIsDrawn()
 		{
 			m_freeMC = 30;
-			ListsOf<ShpMCInternalView>();
 			m_server.On("store/getProductList", r => new object[] { 0L, 0L, 0L, new object[0] });
 			GachaTop top = OpenGacha();
 			int n = m_server.requests.Count;

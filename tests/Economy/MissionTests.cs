@@ -20,7 +20,6 @@ namespace LandeLor.Tests.Economy
 
 		public MissionTests()
 		{
-			ListsOf<MssnView>();
 			// Mission 101 (daily, cleared: 1 of 1, two stamina drinks) until its reward is taken; mission 102 (0 of 3).
 			m_server.On("mission/getMission", r => new object[] { m_rewarded
 				? new object[] { Mission(102, 3, 0) }
@@ -36,7 +35,7 @@ namespace LandeLor.Tests.Economy
 		/// <summary>Logs in and opens the missions over Home as the footer's MISSION does, with its list loaded.</summary>
 		Mission OpenMissions()
 		{
-			OpenHomeMenus();
+			OpenHome();
 			// The footer's MISSION (its home-only button 2).
 			DyScene.Instance.CommonMenu.OnClick_HomeOnlyButton(2);
 			Mission mission = null;

@@ -6,7 +6,6 @@ using LandeLor.Game.Dy;
 using LandeLor.Net;
 using LanbeTix;
 using LandeLor.Servers;
-using LandeLor.Start;
 using LandeLor.Tests.Data;
 using Xunit;
 
@@ -25,8 +24,6 @@ namespace LandeLor.Tests.Economy
 		{
 			Purchase.Store.Reset();
 			Purchase.Store.SetProduct(new PurchaseProductInfo(PRODUCT, "100 MC", "MC", "120", 120000000, "JPY"));
-			ListsOf<ShpMCInternalView>();
-			Prefab.overrides["ShopMCMenu.m_ctrlObj"] = owner => owner.GetComponent<ShopMC>();
 			// The texts of the purchase's errors (the common sheet, downloaded at login).
 			m_files.Put("message/message_common_jp_00000000", FileServer.Bundle(("message_common_jp_00000000.bytes",
 				System.Text.Encoding.UTF8.GetBytes("shop_mc_error_cancel\tpurchase canceled\nshop_mc_error_appstore\tstore error\n"))));
@@ -36,9 +33,7 @@ namespace LandeLor.Tests.Economy
 
 		ShopMCMenu OpenShopMC()
 		{
-			OpenHomeMenus();
-			// The MC shop's prefab holds the menu with its view controller (ShopMC).
-			GameWorld.RegisterUI(UIAssetManager.Type.ShopMC, typeof(ShopMCMenu));
+			OpenHome();
 			// The footer's MC.
 			DyScene.Instance.CommonMenu.OnClick_PlayableButton((int)CommonMenu.ePlayableButton.MC);
 			return WaitScreen<ShopMCMenu>(UIAssetManager.Type.ShopMC);

@@ -4,7 +4,6 @@ using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Net;
 using LandeLor.Servers;
-using LandeLor.Start;
 using Xunit;
 
 namespace LandeLor.Tests.Economy
@@ -20,16 +19,12 @@ namespace LandeLor.Tests.Economy
 
 		public ShopTests()
 		{
-			ListsOf<ShpInternalView>();
-			Prefab.overrides["ShopMenu.m_ctrlObj"] = owner => owner.GetComponent<Shop>();
 			m_server.On("store/getExchangeList", r => new object[] { 0L, 0L, 0L, new object[] { s_goods } });
 		}
 
 		ShopMenu OpenShop()
 		{
-			OpenHomeMenus();
-			// The shop's prefab holds the menu with its view controller (Shop).
-			GameWorld.RegisterUI(UIAssetManager.Type.Shop, typeof(ShopMenu));
+			OpenHome();
 			// The footer's SHOP.
 			DyScene.Instance.CommonMenu.OnClick_PlayableButton((int)CommonMenu.ePlayableButton.SHOP);
 			return WaitScreen<ShopMenu>(UIAssetManager.Type.Shop);

@@ -4,8 +4,6 @@ using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Game.Menu;
 using LandeLor.Net;
-using LandeLor.Start;
-using UnityEngine;
 using Xunit;
 using AreaSelect1001 = LandeLor.Game.Dy.EventBig1001.AreaSelect;
 using AreaSelectView1001 = LandeLor.Game.Dy.EventBig1001.AreaSelectView;
@@ -27,20 +25,6 @@ namespace LandeLor.Tests.Events
 			m_server.On("event/getEventArea", r => new object[] { new object[] { new object[] { 1L, "", 1690000000L, 1710000000L, 0L, 0L } } });
 			m_server.On("event/getRanking", r => new object[] { 12L, 3400L, new object[0], new object[0] });
 			PutSheet("big_event_1001", "label\tx");
-			Prefab.overrides["AreaSelectView.m_Btns"] = owner => Prefab.List<LandeLor.Game.Dy.EventBig1001.AreaSelectViewBtn>(owner, "area_btn", 1);
-			RegisterWithViews(UIAssetManager.Type.EvBig1001AreaSelect, typeof(AreaSelect1001), "root_1_area_select_btn_01");
-			// The lists of the ranking pages and of the top page.
-			ListOf(typeof(EventBigRanking), "m_scroll");
-			Prefab.overrides["EventBigDetailTop.m_scrollSp"] = owner =>
-			{
-				GameObject frame = new GameObject("m_scrollSp", typeof(RectTransform));
-				frame.transform.SetParent(owner, false);
-				UnityEngine.UI.ScrollRect rect = frame.AddComponent<UnityEngine.UI.ScrollRect>();
-				GameObject content = new GameObject("content", typeof(RectTransform));
-				content.transform.SetParent(frame.transform, false);
-				rect.content = (RectTransform)content.transform;
-				return frame.AddComponent<LanbeTix.Gfx.LayoutUGUIScrollSupport>();
-			};
 		}
 
 		/// <summary>The event's detail settings: its menus, the top page showing the rank, its own ranking only, back to the area select.</summary>
@@ -66,12 +50,6 @@ namespace LandeLor.Tests.Events
 		EventBigDetail OpenDetail()
 		{
 			AreaSelect1001 areas = OpenEvent<AreaSelect1001>(DyConst.QuestType.BigEvent, EVENT, UIAssetManager.Type.EvBig1001AreaSelect, Detail());
-			// The detail's prefab holds no view of its own (its pages are prefabs it loads by the settings).
-			GameObject prefab = Resources.Load<GameObject>(UIAssetManager.GetPrefabPath(UIAssetManager.Type.EventBigDetail));
-			UnityEngine.Object.DestroyImmediate(prefab.GetComponent<UIObject>(), true);
-			// The ranking list items' medal and class marks (under the player's and the others' rows).
-			NestViews(UIAssetManager.Type.EventBigRankingListItem, "player", "medal_tc", "class_tc");
-			NestViews(UIAssetManager.Type.EventBigRankingListItem, "other", "medal_tc", "class_tc");
 			areas.GetComponent<AreaSelectView1001>().NotifySelected(0);
 			EventBigDetail detail = WaitScreen<EventBigDetail>(UIAssetManager.Type.EventBigDetail);
 			WaitRequest("event/getRanking", 2);

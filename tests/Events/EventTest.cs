@@ -6,7 +6,6 @@ using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Servers;
-using LandeLor.Start;
 using LandeLor.Tests.Social;
 using UnityEngine;
 
@@ -24,7 +23,6 @@ namespace LandeLor.Tests.Events
 		{
 			m_server.On("battle/getQuest", r => new object[] { new object[0] });
 			m_server.On("event/getEventQuest", r => new object[] { new object[0], new object[0] });
-			ListOf<QstSelView>("m_scroll");
 			// The account's team 1 (leader at the centre), with no girls in it yet.
 			m_server.On("formation/getTeamList", r => new object[] { new object[] { new object[] { 1L, 2L, -1L, -1L, -1L, -1L, -1L, "team", 0L, 0L, 0L, 0L, 0L, 0L, 0L } }, new object[0], new object[0] });
 		}
@@ -54,59 +52,12 @@ namespace LandeLor.Tests.Events
 		{
 			OpenHome();
 			PutSettings(eventID, settings);
-			// The quest list's background and the events' own backgrounds (art that fades in; 1011's and 1021's have a script).
-			foreach (UIAssetManager.Type bg in Enum.GetValues(typeof(UIAssetManager.Type)))
-			{
-				if (bg == UIAssetManager.Type.BattleBackground || bg.ToString().Contains("CommonBG"))
-				{
-					GameWorld.RegisterUI(bg, bg == UIAssetManager.Type.EvBig1021CommonBG ? typeof(LandeLor.Game.Dy.EventBig1021.CommonBG)
-						: bg == UIAssetManager.Type.EvBig1011CommonBG ? typeof(LandeLor.Game.Dy.EventBig1011.CommonBG) : typeof(MenuBGAnimIn));
-				}
-			}
-			if (Resources.Load<GameObject>(UIAssetManager.GetPrefabPath(type)) == null)
-			{
-				GameWorld.RegisterUI(type, typeof(T));
-			}
 			DyScene.Instance.MenuTransition(UIAssetManager.Type.QuestSelect);
 			QuestSelect quests = WaitScreen<QuestSelect>(UIAssetManager.Type.QuestSelect);
 			quests.GetComponent<QstSelView>().touchQuest(((int)questType), eventID);
 			T screen = WaitScreen<T>(type);
 			AssertNoErrors();
 			return screen;
-		}
-
-		/// <summary>The view's list as its prefab holds it (ScreenTest.ListOf), under the class that declares the field.</summary>
-		protected static void ListOf(Type view, string field)
-		{
-			Type declaring = null;
-			for (Type t = view; declaring == null; t = t.BaseType)
-			{
-				declaring = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) != null ? t : null;
-			}
-			typeof(ScreenTest).GetMethod("ListOf", BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(declaring).Invoke(null, new object[] { field });
-		}
-
-		/// <summary>
-		/// Registers the screen's prefab (GameWorld.RegisterUI) with a blank layout that also holds the views named (names the
-		/// code builds with interpolated strings, which BlankLayout cannot read from the code).
-		/// </summary>
-		protected static void RegisterWithViews(UIAssetManager.Type type, Type script, params string[] names)
-		{
-			GameObject prefab = GameWorld.RegisterUI(type, script);
-			BlankLayout.Fill(prefab.GetComponent<LanbeTix.Gfx.LayoutUGUIRuntime>(), names);
-		}
-
-		/// <summary>
-		/// Puts views under a view of a registered prefab's blank layout (a blank layout is flat; some code looks views up
-		/// under their parent, e.g. "player" → "medal_tc"). Call after the app started.
-		/// </summary>
-		protected static void NestViews(UIAssetManager.Type type, string parent, params string[] children)
-		{
-			LanbeTix.Gfx.LayoutUGUIRuntime runtime = Resources.Load<GameObject>(UIAssetManager.GetPrefabPath(type)).GetComponent<LanbeTix.Gfx.LayoutUGUIRuntime>();
-			FieldInfo data = typeof(LanbeTix.Gfx.LayoutUGUIRuntime).GetField("m_layoutData", BindingFlags.Instance | BindingFlags.NonPublic);
-			string line = "\tabs " + parent + "\n";
-			string text = ((TextAsset)data.GetValue(runtime)).text;
-			data.SetValue(runtime, new TextAsset(text.Replace(line, line + "\t\tabs " + string.Join("\n\t\tabs ", children) + "\n")));
 		}
 
 		/// <summary>An area of battle/getStage: index, not cleared, unlocked, no rank or score, no cut scenes, no rewards.</summary>

@@ -3,7 +3,6 @@ using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Game.Dy.EventPic.Base;
-using LandeLor.Start;
 using Xunit;
 
 namespace LandeLor.Tests.Events
@@ -34,7 +33,6 @@ namespace LandeLor.Tests.Events
 			UIAssetManager.Type type = (UIAssetManager.Type)Enum.Parse(typeof(UIAssetManager.Type), "EvBig" + eventID + "RootMenu");
 			bool points = viewType.GetProperty("eventPointHave") != null;
 			PutSheet(sheet, "info_active_event_value\tあと{0}回");
-			ListOf(viewType, "m_scroll");
 			string pic = $$"""
 				{
 					"type": "LandeLor.Game.Dy.EventPic.EventPicSetting",
@@ -44,10 +42,10 @@ namespace LandeLor.Tests.Events
 					"MainMenuAssetName": "{{type}}"
 				}
 				""";
-			GameWorld.RegisterUI(type, menuType);
 
 			BaseRootMenu menu = OpenEvent<BaseRootMenu>(DyConst.QuestType.BigEvent, eventID, type, ("EventPicSetting", pic));
 
+			Assert.IsType(menuType, menu);
 			Assert.EndsWith("event/getEvent,event/getActiveEventInfo," + (points ? "event/getEventData," : "") + "battle/getStage,user/getItemList,closet/getCharacterConditionList", Actions());
 			Assert.Equal(eventID, Convert.ToInt32(Sent("event/getActiveEventInfo")[0].parameters[0]));
 			Assert.Equal(Database.Instance.school.sortieData.playAreaID.stageID, Sent("battle/getStage")[0].parameters[0]);

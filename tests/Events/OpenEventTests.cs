@@ -4,11 +4,9 @@ using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Net;
 using LandeLor.Servers;
-using LandeLor.Start;
 using UnityEngine;
 using Xunit;
 using AreaSelect1001 = LandeLor.Game.Dy.EventBig1001.AreaSelect;
-using AreaSelectView1001Btn = LandeLor.Game.Dy.EventBig1001.AreaSelectViewBtn;
 using Select1011 = LandeLor.Game.Dy.EventBig1011.Select;
 using RootMenu1021 = LandeLor.Game.Dy.EventBig1021.RootMenu;
 using RootMenu1041 = LandeLor.Game.Dy.EventBig1041.RootMenu;
@@ -116,11 +114,11 @@ namespace LandeLor.Tests.Events
 			m_server.On("friend/getEffectFriendHist", r => new object[] { new object[0] });
 			PutSheet("big_event_" + eventID, "label\tx");
 			UIAssetManager.Type type = (UIAssetManager.Type)Enum.Parse(typeof(UIAssetManager.Type), "EvBig" + eventID + "RootMenu");
-			GameWorld.RegisterUI(type, menuType);
 
 			TransitionRoot menu = OpenEvent<TransitionRoot>(DyConst.QuestType.BigEvent, eventID, type);
 			WaitRequest("event/getTreasure");
 
+			Assert.IsType(menuType, menu);
 			Assert.Contains("event/getEvent," + info + ",event/getRanking,closet/getCharacterConditionList", Actions());
 			Assert.Equal(eventID, Convert.ToInt32(Sent(info)[0].parameters[0]));
 			Component view = menu.GetComponent(viewType);
@@ -133,8 +131,6 @@ namespace LandeLor.Tests.Events
 			// Areas: no. 1 (cleared 4 times) and no. 2 (not yet), open over the period, no bonus time.
 			m_server.On("event/getEventArea", r => new object[] { new object[] { new object[] { 1L, "", 1690000000L, 1710000000L, 0L, 4L }, new object[] { 2L, "", 1690000000L, 1710000000L, 0L, 0L } } });
 			PutSheet("big_event_1001", "label\tx");
-			Prefab.overrides["AreaSelectView.m_Btns"] = owner => Prefab.List<AreaSelectView1001Btn>(owner, "area_btn", 3);
-			RegisterWithViews(UIAssetManager.Type.EvBig1001AreaSelect, typeof(AreaSelect1001), "root_1_area_select_btn_01", "root_1_area_select_btn_02", "root_1_area_select_btn_03");
 
 			AreaSelect1001 menu = OpenEvent<AreaSelect1001>(DyConst.QuestType.BigEvent, 1001, UIAssetManager.Type.EvBig1001AreaSelect);
 

@@ -4,7 +4,6 @@ using LandeLor.Game.Dy.EventPic;
 using LandeLor.Game.Dy.EventPic.Base;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
-using LandeLor.Start;
 using Xunit;
 
 namespace LandeLor.Tests.Events
@@ -25,8 +24,6 @@ namespace LandeLor.Tests.Events
 		public void Pic3001ListsTheAreasOfTheEventStage()
 		{
 			PutSheet("pic_event_3001", "label\tpic");
-			ListOf<LandeLor.Game.Dy.EventPic3001.RootMenuView>("m_scroll");
-			GameWorld.RegisterUI(UIAssetManager.Type.EvPic3001RootMenu, typeof(LandeLor.Game.Dy.EventPic3001.RootMenu));
 
 			LandeLor.Game.Dy.EventPic3001.RootMenu menu = OpenEvent<LandeLor.Game.Dy.EventPic3001.RootMenu>(DyConst.QuestType.PickUp, 3001, UIAssetManager.Type.EvPic3001RootMenu);
 
@@ -51,7 +48,6 @@ namespace LandeLor.Tests.Events
 			string sheet = "pic_event_" + eventID;
 			UIAssetManager.Type type = (UIAssetManager.Type)Enum.Parse(typeof(UIAssetManager.Type), "EvPic" + eventID + "RootMenu");
 			PutSheet(sheet, "info_active_event_value\tあと{0}回");
-			ListOf(viewType, "m_scroll");
 			m_server.On("event/getActiveEventInfo", r => new object[] { 7L, 2L });
 			string pic = $$"""
 				{
@@ -63,10 +59,10 @@ namespace LandeLor.Tests.Events
 					"ActiveEventAssetName": "ActiveCleaning"
 				}
 				""";
-			GameWorld.RegisterUI(type, menuType);
 
 			BaseRootMenu menu = OpenEvent<BaseRootMenu>(DyConst.QuestType.PickUp, eventID, type, ("EventPicSetting", pic));
 
+			Assert.IsType(menuType, menu);
 			string info = eventID == 3005 ? "" : "event/getActiveEventInfo,";
 			Assert.EndsWith("event/getEvent," + info + "battle/getStage" + (eventID == 3005 ? "" : ",user/getItemList,closet/getCharacterConditionList"), Actions());
 			Assert.Equal(Database.Instance.school.sortieData.playAreaID.stageID, Sent("battle/getStage")[0].parameters[0]);

@@ -1,15 +1,10 @@
 using System;
-using System.Collections.Generic;
-using System.Reflection;
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Servers;
-using LandeLor.Start;
 using LandeLor.Tests.Data;
 using LandeLor.Tests.Quests;
-using UnityEngine;
-using UnityEngine.UI;
 
 namespace LandeLor.Tests.Menus
 {
@@ -31,18 +26,6 @@ namespace LandeLor.Tests.Menus
 
 		/// <summary>How many requests were sent before the part under test.</summary>
 		int m_mark;
-
-		static MenuTest()
-		{
-			// The equipment and clothes lists' item places (a page of 8).
-			Prefab.overrides["EqpChngView.m_attachEquipList"] = owner => UIParts(owner, "equip", 8);
-			Prefab.overrides["ClthChngView.m_attachEquipList"] = owner => UIParts(owner, "equip", 8);
-			// The girls' list's new marks: one under each of its buttons (equipment, clothes, crystals).
-			Prefab.overrides["StdChrSelView.m_attachNewMark"] = owner => new List<Transform>
-			{
-				UIPart(UIPart(owner, "closet1"), "new"), UIPart(UIPart(owner, "closet2"), "new"), UIPart(UIPart(owner, "jewel"), "new"),
-			};
-		}
 
 		protected MenuTest()
 		{
@@ -67,9 +50,6 @@ namespace LandeLor.Tests.Menus
 				// The girls' own file lists: nothing to install.
 				m_files.Put(string.Format("system/update_list_ch{0:D4}.bytes", i), FileList());
 			}
-			GameWorld.RegisterUI(UIAssetManager.Type.TrainingCharacterSelect, typeof(TrainigCharacterSelect));
-			GameWorld.RegisterUI(UIAssetManager.Type.CmnClotheListRemoveItem, typeof(CmnListRemoveItem));
-			GameWorld.RegisterUI(UIAssetManager.Type.MenuModelCamera, typeof(Camera));
 		}
 
 		/// <summary>
@@ -100,111 +80,14 @@ namespace LandeLor.Tests.Menus
 			m_server.On("closet/getCharacterCrystals", r => new object[] { 2L, 1L, 0L, 0L, 0L, 0L, new object[0] });
 		}
 
-		/// <summary>Logs in and waits for Home to settle; the menus' prefabs are then made ready (see PrepareMenus).</summary>
+		/// <summary>Logs in and waits for Home to settle.</summary>
 		protected void Login()
 		{
 			m_files.Put("database/database_00000000", FileServer.Bundle(("database_00000000.bytes", m_db.ToBytes())));
-			OpenHomeMenus();
+			OpenHome();
 			RunUntil(() => !DyScene.Instance.IsChangeGroup, 30f, "the school's group");
 			m_attending = true;
-			PrepareMenus();
 			Mark();
-		}
-
-		/// <summary>
-		/// What the menus' prefabs hold beyond their scripts' fields: the views a screen takes from its own object, the
-		/// ScrollRect around each list (whose item updates go to the view's OnUpdateItem).
-		/// </summary>
-		static void PrepareMenus()
-		{
-			AddViews(UIAssetManager.Type.CrystalChange, typeof(CryChngView), typeof(CryChngSkillPopup));
-			foreach (UIAssetManager.Type type in Enum.GetValues(typeof(UIAssetManager.Type)))
-			{
-				GameObject prefab = Resources.Load<GameObject>(UIAssetManager.GetPrefabPath(type));
-				if (prefab != null)
-				{
-					PutScrollsInScrollRects(prefab);
-				}
-			}
-		}
-
-		/// <summary>Adds views to a screen's prefab (scripts its code takes by GetComponent), with their layout views.</summary>
-		static void AddViews(UIAssetManager.Type type, params Type[] views)
-		{
-			GameObject prefab = Resources.Load<GameObject>(UIAssetManager.GetPrefabPath(type));
-			foreach (Type view in views)
-			{
-				if (prefab.GetComponent(view) == null)
-				{
-					Prefab.Wire(prefab.AddComponent(view), 6);
-				}
-			}
-			BlankLayout.Fill(prefab.GetComponent<LanbeTix.Gfx.LayoutUGUIRuntime>());
-			Prefab.FillLayouts(prefab);
-		}
-
-		/// <summary>A list part sits in a ScrollRect (its holder) whose content it is; its item updates go to the view.</summary>
-		static void PutScrollsInScrollRects(GameObject prefab)
-		{
-			if (prefab.GetComponent<DragDropBox>() != null)
-			{
-				// A uGUI part (its script takes its RectTransform).
-				prefab.AddComponent<RectTransform>();
-			}
-			List<Component> parts = new List<Component>();
-			parts.AddRange(prefab.GetComponentsInChildren<UnlimitedScroll>(true));
-			parts.AddRange(prefab.GetComponentsInChildren<UnuniformUnlimitedScroll>(true));
-			parts.AddRange(prefab.GetComponentsInChildren<ScrollFocus>(true));
-			foreach (Component part in parts)
-			{
-				bool inScroll = false;
-				for (Transform t = part.transform; t != null; t = t.parent)
-				{
-					inScroll |= t.GetComponent<ScrollRect>() != null;
-				}
-				if (inScroll || part.transform.parent == null)
-				{
-					continue;
-				}
-				part.transform.parent.gameObject.AddComponent<ScrollRect>().content = (RectTransform)part.transform;
-				if (part.GetComponent<LayoutElement>() == null)
-				{
-					part.gameObject.AddComponent<LayoutElement>();
-				}
-				FieldInfo onUpdate = part.GetType().GetField("onUpdateItem");
-				for (Transform t = part.transform.parent; onUpdate != null && t != null; t = t.parent)
-				{
-					foreach (Component view in t.GetComponents<Component>())
-					{
-						if (view != null && view.GetType().GetMethod("OnUpdateItem") != null)
-						{
-							typeof(UnityEngine.Events.UnityEventBase).GetMethod("AddPersistentCall", BindingFlags.Instance | BindingFlags.NonPublic)
-								.Invoke(onUpdate.GetValue(part), new object[] { view, "OnUpdateItem" });
-							onUpdate = null;
-							break;
-						}
-					}
-				}
-			}
-		}
-
-		/// <summary>Count uGUI child objects of the owner.</summary>
-		static List<RectTransform> UIParts(Transform owner, string name, int count)
-		{
-			List<RectTransform> parts = new List<RectTransform>();
-			for (int i = 0; i < count; i++)
-			{
-				parts.Add((RectTransform)UIPart(owner, name + "_" + i));
-			}
-			return parts;
-		}
-
-		/// <summary>A uGUI child object of the owner.</summary>
-		static Transform UIPart(Transform owner, string name)
-		{
-			GameObject go = new GameObject(name, typeof(RectTransform));
-			go.transform.SetParent(owner, false);
-			return go.transform;
 		}
 
 		/// <summary>Logs in and opens the girls' list as the footer's STUDENT button does (the Student root hands over to it).</summary>

@@ -2,7 +2,6 @@ using System;
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
-using LandeLor.Start;
 using Xunit;
 
 namespace LandeLor.Tests.Menus
@@ -24,7 +23,6 @@ namespace LandeLor.Tests.Menus
 			// The master DB's training 1: no cost, no skill, gains and exp per level, no skill chance, the show of event 0.
 			m_db.Pack(TRAINING).Int(1, 0, 0).Ints(18, 1).Int(0);
 			ServeCharacters(1, 2);
-			GameWorld.RegisterUI(UIAssetManager.Type.TrainingSupportSelect, typeof(TrainingSupporterSelect));
 			// Each girl: no crystals of 3 (but the full girl), training 1 (level 1, costume 0 version 1), no history.
 			m_server.On("training/getTraining", r => new object[] { Array.ConvertAll(new[] { 1L, 2L }, id => (object)new object[]
 			{

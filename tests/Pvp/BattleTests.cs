@@ -1,14 +1,10 @@
 using System;
-using System.Collections.Generic;
-using System.Reflection;
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Game.Dy.Pvp;
 using LandeLor.Net;
 using LandeLor.Servers;
-using LandeLor.Start;
-using UnityEngine;
 using Xunit;
 using PvpGame = LandeLor.Game.Dy.Pvp.Game;
 
@@ -30,6 +26,8 @@ namespace LandeLor.Tests.Pvp
 				new object[] { 9L, "Akari", 3L, 1500L, 1L, new object[] { Member(LEADER, 4, true) } },
 				new object[] { (long)RIVAL, "Rival", 3L, 1480L, 3L, new object[] { Member(RIVAL_LEADER, 1, true) } },
 			} });
+			// The battle's short event (event/shortevent/67000000): a script that ends at once.
+			m_files.Put("event/shortevent/67000000_ch0000", FileServer.Bundle(("script.bytes", TestArt.Script("WaitSecond", "0"))));
 			// Turn 1; each team: leader, [character, position, initial HP, HP, finisher]; no active skills.
 			m_server.On("pvp/pvpGetBattleInfo", r => new object[] { 1L, new object[]
 			{
@@ -38,39 +36,12 @@ namespace LandeLor.Tests.Pvp
 			}, new object[0], new object[0] });
 		}
 
-		/// <summary>What the battle's prefabs and bundles hold (call after the app started): blank parts, and its short event.</summary>
-		void PutBattleParts()
-		{
-			// The battle view's root is the battle screen it belongs to (a reference within the prefab).
-			GameObject prefab = Resources.Load<GameObject>(UIAssetManager.GetPrefabPath(UIAssetManager.Type.PvpBattle));
-			typeof(GameView).GetField("m_root", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(prefab.GetComponent<GameView>(), prefab.GetComponent<PvpGame>());
-			// The finisher cut scene's emulator (Resources Day/ShCutSceneEmu).
-			Resources.Register("Day/ShCutSceneEmu/ShCutSceneEmu", Prefab.Build<ShCutSceneEmu>().gameObject);
-			// The movies' views, one per movie (start, win, lose, draw, turn), named in the movie prefab.
-			GameObject movie = Resources.Load<GameObject>(UIAssetManager.GetPrefabPath(UIAssetManager.Type.PvpBattleMovie));
-			List<string> movies = new List<string> { "mov_01", "mov_02", "mov_03", "mov_04", "mov_05" };
-			typeof(GameMovieView).GetField("mViewIdList", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(movie.GetComponent<GameMovieView>(), movies);
-			LanbeTix.Gfx.LayoutUGUIRuntime runtime = movie.GetComponent<LanbeTix.Gfx.LayoutUGUIRuntime>();
-			BlankLayout.Fill(runtime, movies);
-			// Each movie's animated part under its view.
-			FieldInfo data = typeof(LanbeTix.Gfx.LayoutUGUIRuntime).GetField("m_layoutData", BindingFlags.Instance | BindingFlags.NonPublic);
-			string text = ((TextAsset)data.GetValue(runtime)).text;
-			foreach (string name in movies)
-			{
-				text = text.Replace("\tabs " + name + "\n", "\tabs " + name + "\n\t\tabs " + name + "_anim\n");
-			}
-			data.SetValue(runtime, new TextAsset(text));
-			// The battle's short event (event/shortevent/67000000): a script that ends at once.
-			m_files.Put("event/shortevent/67000000_ch0000", FileServer.Bundle(("script.bytes", TestArt.Script("WaitSecond", "0"))));
-		}
-
 		[Fact]
 		public void ALostTurnLeadsToTheResult()
 		{
 			// Lost: no actions, both girls' states.
 			m_server.On("pvp/pvpBattle", r => new object[] { (long)NetConst.ePvpSideResult.eL, 0L, 1L, new object[0], new object[0], new object[0] });
 			OpenPvp();
-			PutBattleParts();
 			PvpGame game = WaitScreen<PvpGame>(UIAssetManager.Type.PvpBattle);
 
 			game.OnClickCommand(1);

@@ -15,8 +15,7 @@ namespace LandeLor.Tests.Pvp
 {
 	/// <summary>
 	/// Base of the PvP tests: an account with one girl logs in to Home (HomeTest), then the test opens the PvP screens as
-	/// the quest list does (DyScene.MenuTransition(PvpRootMenu, eventID)). The PvP screens' prefabs hold the scripts of
-	/// LandeLor.Game.Dy.Pvp (their classes are named otherwise than their UI types).
+	/// the quest list does (DyScene.MenuTransition(PvpRootMenu, eventID)).
 	/// </summary>
 	public abstract class PvpTest : HomeTest
 	{
@@ -95,7 +94,6 @@ namespace LandeLor.Tests.Pvp
 		{
 			OpenHome();
 			RunUntil(() => !DyScene.Instance.IsChangeGroup, 30f, "Home's talk");
-			RegisterPvpUI();
 			// The event's settings bundle: its sounds (the locker room's BGM).
 			m_files.Put(string.Format("open_event_setting/id_{0:D4}", EVENT), FileServer.Bundle(("OpenEventSoundSetting.asset", System.Text.Encoding.UTF8.GetBytes($$"""
 				{
@@ -105,54 +103,6 @@ namespace LandeLor.Tests.Pvp
 				}
 				"""))));
 			DyScene.Instance.MenuTransition(UIAssetManager.Type.PvpRootMenu, true, EVENT);
-		}
-
-		static void RegisterPvpUI()
-		{
-			GameWorld.RegisterUI(UIAssetManager.Type.PvpRootMenu, typeof(LandeLor.Game.Dy.Pvp.RootMenu));
-			GameWorld.RegisterUI(UIAssetManager.Type.PvpLockerRoom, typeof(LandeLor.Game.Dy.Pvp.LockerRoom));
-			GameWorld.RegisterUI(UIAssetManager.Type.PvpPlayEvent, typeof(LandeLor.Game.Dy.Pvp.PlayEvent));
-			ScrollOf("MatchingView.m_uiScroll");
-			GameWorld.RegisterUI(UIAssetManager.Type.PvpMatching, typeof(LandeLor.Game.Dy.Pvp.Matching));
-			GameWorld.RegisterUI(UIAssetManager.Type.PvpBattle, typeof(LandeLor.Game.Dy.Pvp.Game));
-			// The battle's parts: the command select, the movies, the encounter, the move arrows, the combat, the team list,
-			// hit effects and damage numbers.
-			GameWorld.RegisterUI(UIAssetManager.Type.PvpBattleSelect, typeof(GameCommandView));
-			GameWorld.RegisterUI(UIAssetManager.Type.PvpBattleMovie, typeof(GameMovieView));
-			GameWorld.RegisterUI(UIAssetManager.Type.PvpBattleEncounter, typeof(GameEncounterView));
-			GameWorld.RegisterUI(UIAssetManager.Type.PvpBattleMoveArrow, typeof(GameMoveArrowView));
-			GameWorld.RegisterUI(UIAssetManager.Type.PvpBattleCombat, typeof(GameCombatView));
-			GameWorld.RegisterUI(UIAssetManager.Type.PvpBattleFormationListItem, typeof(GameFormationItem));
-			GameWorld.RegisterUI(UIAssetManager.Type.PvpBattleDamage2, typeof(GameDamageView));
-			GameWorld.RegisterUI(UIAssetManager.Type.PvpBattleHitEffect, typeof(GameHitEffectView));
-			GameWorld.RegisterUI(UIAssetManager.Type.PvpFormation, typeof(LandeLor.Game.Dy.Pvp.Formation));
-			GameWorld.RegisterUI(UIAssetManager.Type.PvpFormationInfo, typeof(FormationInfo));
-			GameWorld.RegisterUI(UIAssetManager.Type.PvpFormRangePowerRank, typeof(FormRangePowerRankItem));
-			GameWorld.RegisterUI(UIAssetManager.Type.PvpResult, typeof(LandeLor.Game.Dy.Pvp.Result));
-			// The versus window shows the two leaders, each through a model camera.
-			Prefab.overrides["VersusWindowView.m_paramCompList"] = owner => Prefab.List<VsPlayerParamParts>(owner, "param", 2);
-			GameWorld.RegisterUI(UIAssetManager.Type.PvpVs, typeof(LandeLor.Game.Dy.Pvp.VersusWindow));
-			GameWorld.RegisterUI(UIAssetManager.Type.MenuModelCamera, typeof(Camera));
-			// The PvP screens' background (MenuBG's battle background).
-			GameWorld.RegisterUI(UIAssetManager.Type.BattleBackground, typeof(MenuBGAnimIn));
-			// The formation screen: its switcher puts the PvP member select on it.
-			GameWorld.RegisterUI(UIAssetManager.Type.Formation, typeof(FormationSwitcher));
-		}
-
-		/// <summary>A view's list as its prefab holds it: an UnlimitedScroll on the content of a ScrollRect (no list items).</summary>
-		static void ScrollOf(string field)
-		{
-			Prefab.overrides[field] = owner =>
-			{
-				GameObject frame = new GameObject(field, typeof(RectTransform));
-				frame.transform.SetParent(owner, false);
-				UnityEngine.UI.ScrollRect rect = frame.AddComponent<UnityEngine.UI.ScrollRect>();
-				GameObject content = new GameObject("content", typeof(RectTransform));
-				content.transform.SetParent(frame.transform, false);
-				content.AddComponent<UnityEngine.UI.LayoutElement>();
-				rect.content = (RectTransform)content.transform;
-				return content.AddComponent<UnlimitedScroll>();
-			};
 		}
 
 		/// <summary>Waits until the screen of the type is the current one and its entry is over.</summary>

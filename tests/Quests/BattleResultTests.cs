@@ -31,12 +31,19 @@ namespace LandeLor.Tests.Quests
 				new object[] { new object[] { 5001L, 1L, 1L } }, new object[0], new object[0], new object[0],
 				10L, 20L, 0L, 0L, new object[0],
 			});
-			// The shooter scene as far as the result needs it: its menu canvas (TransitionManager) and the result controller.
+			// The shooter scene as far as the result needs it: its menu canvas (TransitionManager), the result controller and
+			// the players' controller with the girl the battle's clear scene puts on top (her voice ends the result's show).
 			Engine.RegisterScene("shooter", () =>
 			{
 				m_shooter = true;
 				Prefab.Create<TransitionManager>("TransitionManager");
 				Prefab.Create<ShResultMenuController>("ResultMenuController");
+				GameObject girl = new GameObject("Player");
+				girl.SetActive(false);
+				ShPlayer top = girl.AddComponent<ShPlayer>();
+				top.SetupID(0, 11, false);
+				typeof(ShPlayer).GetProperty("voice").SetValue(top, new ShSoundPlayerVoice(top));
+				Prefab.Create<ShPlayerController>("PlayerController").resultTopPlayer = top;
 			});
 		}
 
@@ -44,9 +51,6 @@ namespace LandeLor.Tests.Quests
 		ShResultMenuController ClearBattle()
 		{
 			Formation formation = OpenFormation(11, 12);
-			ListsOf<ResUsrView>();
-			ListsOf<ResChrView>();
-			AddToPrefab(UIAssetManager.Type.Result, typeof(ResUsrView), typeof(ResChrView));
 			formation.frmView.onClickDecide();
 			RunUntil(() => m_shooter && ShResultMenuController.Instance != null, 30f, "the shooter scene");
 
@@ -59,6 +63,12 @@ namespace LandeLor.Tests.Quests
 			ShResultMenuController controller = ShResultMenuController.Instance;
 			controller.RequestStart();
 			return controller;
+		}
+
+		/// <summary>Whether the menus' buttons take touches (their layer, which the result turns off while it shows a page).</summary>
+		static bool TakesTouches()
+		{
+			return (MenuTouchManager.Instance.touchFlags & (1 << (int)MenuDefines.Layer.List)) != 0;
 		}
 
 		[Fact]
@@ -79,7 +89,11 @@ namespace LandeLor.Tests.Quests
 			Assert.Equal(0L, Convert.ToInt64(((object[])girls[1])[1]));
 			Assert.Equal(20L, UserData.Instance.freeMC);
 
+			// The user touches NEXT once the player's page has been shown, and HOME once the girls' page has (the screen takes
+			// touches again after each show).
+			RunUntil(TakesTouches, 30f, "the player's page");
 			screen.GetComponent<ResUsrView>().OnClick_Next();
+			RunUntil(TakesTouches, 30f, "the girls' page");
 			screen.GetComponent<ResChrView>().OnClick_Home();
 			RunUntil(() => !controller.isRunning, 30f, "the result to end");
 			Assert.False(controller.doContinue);

@@ -18,8 +18,6 @@ namespace LandeLor.Tests.Quests
 			// Girl 3's chain (event 2003), open.
 			m_server.On("battle/getCharacterStage", r => new object[] { new object[] { new object[] { 3L, 2003L, "", 0L, 1L } } });
 			m_server.On("battle/getStage", r => new object[] { new object[] { Stage(1, Area(1, true), Area(2, false)) } });
-			ListOf<ChrQstSelectView, UnlimitedScroll>("m_scroll");
-			ListOf<ChrQstStageSelectView, UnlimitedScroll>("m_scroll");
 		}
 
 		ChrQstStageSelect OpenChain()

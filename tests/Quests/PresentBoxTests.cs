@@ -18,7 +18,6 @@ namespace LandeLor.Tests.Quests
 
 		public PresentBoxTests()
 		{
-			ListsOf<PrsntView>();
 			// Two gifts (jewels and a condition item) until they are received; room for 100.
 			m_server.On("present/getPresentList", r => new object[] { 100L, m_received ? new object[0] : new object[]
 			{
@@ -29,7 +28,7 @@ namespace LandeLor.Tests.Quests
 
 		PresentBox OpenPresentBox()
 		{
-			OpenHomeMenus();
+			OpenHome();
 			DyScene.Instance.CommonMenu.OnClick_NoticeButton((int)CommonMenu.eNoticeButton.PRESENT);
 			return WaitScreen<PresentBox>(UIAssetManager.Type.PresentBox);
 		}

@@ -56,7 +56,7 @@ namespace LandeLor.Tests.Quests
 		public void AnExpiredQuestListReturnsToHome()
 		{
 			m_server.On("battle/getQuest", r => new GameServer.Reply { returnCode = (long)NetConst.ReturnCode.EVENT_OUT_PERIOD });
-			OpenHomeMenus();
+			OpenHome();
 			int n = m_server.requests.Count;
 			DyScene.Instance.CommonMenu.OnClick_HomeOnlyButton(0);
 

@@ -4,17 +4,14 @@ using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Servers;
-using LandeLor.Start;
 using LandeLor.Tests.Data;
 using LandeLor.Tests.Start;
-using UnityEngine;
-using UnityEngine.UI;
 
 namespace LandeLor.Tests.Quests
 {
 	/// <summary>
 	/// Base of the quest, battle and shop screen tests: an account that logs in to Home (HomeTest), then the screen
-	/// under test opened as the user opens it, with the parts its prefab holds.
+	/// under test opened as the user opens it.
 	/// </summary>
 	public abstract class QuestTest : HomeTest
 	{
@@ -27,7 +24,6 @@ namespace LandeLor.Tests.Quests
 				new object[] { "C", 2L, "", 0L, 0L, "", 0L, 1L },
 			} });
 			m_server.On("event/getEventQuest", r => new object[] { new object[0], new object[0] });
-			ListOf<QstSelView>("m_scroll");
 		}
 
 		/// <summary>
@@ -72,46 +68,8 @@ namespace LandeLor.Tests.Quests
 		protected void ServeStory()
 		{
 			ServeQuests();
-			ScrollSupportOf<StgSelView>("m_stageListSp");
 			m_server.On("battle/getWorld", r => new object[] { 0L, new object[] { new object[] { 1L, 1L } } });
 			m_server.On("battle/getStage", r => new object[] { new object[] { Stage(1, Area(1, true, 5001), Area(2, false)) } });
-		}
-
-		/// <summary>
-		/// Logs in to Home (HomeTest.OpenHome) and puts in place what the menus show around the screens: the menu
-		/// backgrounds' prefabs (MenuBGAnimIn, named by their background).
-		/// </summary>
-		protected void OpenHomeMenus()
-		{
-			OpenHome();
-			foreach (UIAssetManager.Type bg in new[] { UIAssetManager.Type.Background00, UIAssetManager.Type.Background01, UIAssetManager.Type.Background02,
-				UIAssetManager.Type.Background03, UIAssetManager.Type.Background04, UIAssetManager.Type.BackgroundShop, UIAssetManager.Type.BackgroundShopPt,
-				UIAssetManager.Type.BattleBackground, UIAssetManager.Type.CharaQuestBackGround })
-			{
-				GameWorld.RegisterUI(bg, typeof(MenuBGAnimIn));
-			}
-		}
-
-		/// <summary>
-		/// What the formation screens need after the login: the girls (served) and the formation's prefab as it is (the
-		/// switcher with the formation view and the partner view).
-		/// </summary>
-		protected void PrepareFormation(params long[] girls)
-		{
-			ServeGirls(girls);
-			ListsOf<FrmView>();
-			ListsOf<FrmPrtnrSelView>();
-			Prefab.overrides["FrmView.m_attachTeam"] = owner => InScrollRect(owner, "attach_team");
-			Prefab.overrides["FrmTeamListItem.m_charaItemList"] = owner => Prefab.List<FrmTeamCharaListItem>(owner, "chara", 5);
-			RegisterUIPrefab(UIAssetManager.Type.DragDropBox, typeof(DragDropBox));
-			RegisterUIPrefab(UIAssetManager.Type.FrmTeamGroupItem, typeof(FrmTeamListItem));
-			RegisterUIPrefab(UIAssetManager.Type.MenuModelCamera, typeof(Camera), false);
-			// The formations' prefab holds the switcher, which adds the quest formation (or PvP's member select) at its start.
-			foreach (UIAssetManager.Type type in new[] { UIAssetManager.Type.Formation, UIAssetManager.Type.Formation2 })
-			{
-				GameWorld.RegisterUI(type, typeof(FormationSwitcher));
-				AddToPrefab(type, typeof(FrmView), typeof(FrmPrtnrSelView));
-			}
 		}
 
 		/// <summary>
@@ -121,7 +79,7 @@ namespace LandeLor.Tests.Quests
 		protected Formation OpenFormation(params long[] girls)
 		{
 			QuestSelect quests = OpenQuestSelect();
-			PrepareFormation(girls);
+			ServeGirls(girls);
 			Call(quests.GetComponent<QstSelView>(), "OnClick_Quest", (int)DyConst.QuestType.Normal, 1);
 			StgSelView view = WaitScreen<StageSelect>(UIAssetManager.Type.StageSelect).GetComponent<StgSelView>();
 			view.OnClick_World(1);
@@ -135,7 +93,7 @@ namespace LandeLor.Tests.Quests
 		/// <summary>Logs in and opens the quest select as Home's START does.</summary>
 		protected QuestSelect OpenQuestSelect()
 		{
-			OpenHomeMenus();
+			OpenHome();
 			// The footer's START.
 			DyScene.Instance.CommonMenu.OnClick_HomeOnlyButton(0);
 			return WaitScreen<QuestSelect>(UIAssetManager.Type.QuestSelect);
@@ -157,137 +115,6 @@ namespace LandeLor.Tests.Quests
 			return new object[] { index, new object[] { new object[] { "N", "", areas, 0L, 0L } } };
 		}
 
-		/// <summary>
-		/// The view's list as its prefab holds it: the scroll (UnuniformUnlimitedScroll) on the content of a ScrollRect,
-		/// reporting its items to the view's OnUpdateItem (the persistent call the prefab sets), with the item prefab of
-		/// each item id where the item has a UI type. Call before the app starts (GameWorld builds the UI).
-		/// </summary>
-		protected static void ListOf<TView>(string field, params (int id, UIAssetManager.Type asset)[] items) where TView : Component
-		{
-			ListOf<TView, UnuniformUnlimitedScroll>(field, items);
-		}
-
-		/// <summary>The view's list as its prefab holds it, with a scroll of the type (UnlimitedScroll or UnuniformUnlimitedScroll).</summary>
-		protected static void ListOf<TView, TScroll>(string field, params (int id, UIAssetManager.Type asset)[] items) where TView : Component where TScroll : Component
-		{
-			ListOf<TView, TScroll>(field, typeof(TView), items);
-		}
-
-		static void ListOf<TView, TScroll>(string field, Type declaring, params (int id, UIAssetManager.Type asset)[] items) where TView : Component where TScroll : Component
-		{
-			Prefab.overrides[declaring.Name + "." + field] = owner =>
-			{
-				GameObject frame = new GameObject(field, typeof(RectTransform));
-				frame.transform.SetParent(owner, false);
-				ScrollRect rect = frame.AddComponent<ScrollRect>();
-				GameObject content = new GameObject("content", typeof(RectTransform));
-				content.transform.SetParent(frame.transform, false);
-				content.AddComponent<LayoutElement>();
-				TScroll scroll = content.AddComponent<TScroll>();
-				rect.content = (RectTransform)content.transform;
-				System.Collections.Generic.List<ScrollItemData> bases = (System.Collections.Generic.List<ScrollItemData>)typeof(TScroll)
-					.GetField("m_itemBaseList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(scroll);
-				foreach ((int id, UIAssetManager.Type asset) item in items)
-				{
-					bases.Add(new ScrollItemData { id = item.id, assetID = item.asset, itemNum = 4 });
-				}
-				if (declaring.GetMethod("OnUpdateItem", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null)
-				{
-					object onUpdate = typeof(TScroll).GetField("onUpdateItem").GetValue(scroll);
-					typeof(UnityEngine.Events.UnityEventBase).GetMethod("AddPersistentCall", BindingFlags.Instance | BindingFlags.NonPublic)
-						.Invoke(onUpdate, new object[] { owner.GetComponent(declaring), "OnUpdateItem" });
-				}
-				return scroll;
-			};
-		}
-
-		/// <summary>A RectTransform on the content of a ScrollRect (a frame the layout scrolls), under the owner.</summary>
-		protected static RectTransform InScrollRect(Transform owner, string name)
-		{
-			GameObject frame = new GameObject(name + "_scroll", typeof(RectTransform));
-			frame.transform.SetParent(owner, false);
-			ScrollRect rect = frame.AddComponent<ScrollRect>();
-			GameObject content = new GameObject(name, typeof(RectTransform));
-			content.transform.SetParent(frame.transform, false);
-			rect.content = (RectTransform)content.transform;
-			return rect.content;
-		}
-
-		/// <summary>Every list of the view (its serialized scroll fields) as its prefab holds it, with no item prefabs.</summary>
-		protected static void ListsOf<TView>() where TView : Component
-		{
-			for (Type t = typeof(TView); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-			{
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					if (f.FieldType == typeof(UnlimitedScroll))
-					{
-						ListOf<TView, UnlimitedScroll>(f.Name, t);
-					}
-					else if (f.FieldType == typeof(UnuniformUnlimitedScroll))
-					{
-						ListOf<TView, UnuniformUnlimitedScroll>(f.Name, t);
-					}
-					else if (f.FieldType == typeof(LanbeTix.Gfx.LayoutUGUIScrollSupport))
-					{
-						ScrollSupportOf<TView>(f.Name, t);
-					}
-				}
-			}
-		}
-
-		/// <summary>A list area of the view as its prefab holds it: a LayoutUGUIScrollSupport on a ScrollRect with its content.</summary>
-		protected static void ScrollSupportOf<TView>(string field, Type declaring = null) where TView : Component
-		{
-			Prefab.overrides[(declaring ?? typeof(TView)).Name + "." + field] = owner =>
-			{
-				GameObject frame = new GameObject(field, typeof(RectTransform));
-				frame.transform.SetParent(owner, false);
-				ScrollRect rect = frame.AddComponent<ScrollRect>();
-				GameObject content = new GameObject("content", typeof(RectTransform));
-				content.transform.SetParent(frame.transform, false);
-				rect.content = (RectTransform)content.transform;
-				return frame.AddComponent<LanbeTix.Gfx.LayoutUGUIScrollSupport>();
-			};
-		}
-
-		/// <summary>
-		/// Adds the views a screen's prefab holds beside its script (those the script takes with GetComponent) to the
-		/// registered prefab, wired, and gives its layout the views they ask for. Call after the app has started.
-		/// </summary>
-		protected static void AddToPrefab(UIAssetManager.Type type, params Type[] views)
-		{
-			GameObject prefab = Resources.Load<GameObject>(UIAssetManager.GetPrefabPath(type));
-			foreach (Type view in views)
-			{
-				if (prefab.GetComponent(view) == null)
-				{
-					Prefab.Wire(prefab.AddComponent(view), 6);
-				}
-			}
-			BlankLayout.Fill(prefab.GetComponent<LanbeTix.Gfx.LayoutUGUIRuntime>());
-		}
-
-		/// <summary>
-		/// Makes a UI prefab of a plain uGUI script (a RectTransform with the script, wired) loadable by UIAssetManager,
-		/// or of a layout script under its type (GameWorld.RegisterUI). Call after the app has started.
-		/// </summary>
-		protected static void RegisterUIPrefab(UIAssetManager.Type type, Type script, bool ui = true)
-		{
-			if (typeof(LanbeTix.Gfx.ILayoutUGUIPaste).IsAssignableFrom(script))
-			{
-				GameWorld.RegisterUI(type, script);
-				return;
-			}
-			GameObject go = Engine.NewPrefab(type.ToString());
-			if (ui)
-			{
-				go.AddComponent<RectTransform>();
-			}
-			Prefab.Wire(go.AddComponent(script), 6);
-			Resources.Register(UIAssetManager.GetPrefabPath(type), go);
-		}
-
 		/// <summary>Calls a private method of the object (a view's callback that its pressed button or item calls).</summary>
 		protected static object Call(object target, string method, params object[] args)
 		{
@@ -301,7 +128,8 @@ namespace LandeLor.Tests.Quests
 			FieldInfo update = typeof(PopupWindow).GetField("mUpdate", BindingFlags.Instance | BindingFlags.NonPublic);
 			RunUntil(() => popup.visible && update.GetValue(popup) is Delegate d && d.Method.Name == "Update_Stay", 30f, what);
 			Call(popup, "OnClick", button);
-			RunUntil(() => !popup.visible, 30f, what + " to close");
+			// Closed, or closed and opening again (the next popup, which the game opens in the frame the last one closes).
+			RunUntil(() => !popup.visible || update.GetValue(popup) is Delegate o && o.Method.Name == "Update_Open", 30f, what + " to close");
 			return popup;
 		}
 

@@ -15,7 +15,6 @@ namespace LandeLor.Tests.Quests
 		public StageSelectTests()
 		{
 			ServeQuests();
-			ScrollSupportOf<StgSelView>("m_stageListSp");
 			m_server.On("battle/getStage", r => new object[] { new object[] { Stage(1, Area(1, true, 5001), Area(2, false)) } });
 		}
 

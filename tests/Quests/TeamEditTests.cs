@@ -15,8 +15,8 @@ namespace LandeLor.Tests.Quests
 	{
 		Formation OpenTeams()
 		{
-			OpenHomeMenus();
-			PrepareFormation(11, 12, 13);
+			OpenHome();
+			ServeGirls(11, 12, 13);
 			// Girls 11 and 12 in team 1 (11 leads at the centre); 13 waits in the list.
 			m_server.On("formation/getTeamList", r => new object[] { new object[]
 			{

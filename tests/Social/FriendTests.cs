@@ -20,7 +20,6 @@ namespace LandeLor.Tests.Social
 
 		public FriendTests()
 		{
-			ListOf<FrndView>("m_scroll");
 			PutSheet("common", "num_per_num\t{0}/{1}");
 		}
 

@@ -4,11 +4,9 @@ using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Servers;
-using LandeLor.Start;
 using LandeLor.Tests.Data;
 using LandeLor.Tests.Start;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace LandeLor.Tests.Social
 {
@@ -38,46 +36,12 @@ namespace LandeLor.Tests.Social
 			m_server.On("mission/updateMission", r => new object[0]);
 		}
 
-		/// <summary>
-		/// The screen's list as its prefab holds it: the scroll (the field's class, e.g. UnuniformUnlimitedScroll) on the
-		/// content of a ScrollRect, reporting its items to the view's OnUpdateItem (the persistent call the prefab sets). The
-		/// list items' prefabs have no UI type here, so the list holds no item objects. Call before the screen's prefab is
-		/// built (GameWorld builds the UI when the app starts).
-		/// </summary>
-		protected static void ListOf<TView>(string field) where TView : Component
-		{
-			Type scrollType = typeof(TView).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).FieldType;
-			Prefab.overrides[typeof(TView).Name + "." + field] = owner =>
-			{
-				GameObject frame = new GameObject(field, typeof(RectTransform));
-				frame.transform.SetParent(owner, false);
-				ScrollRect rect = frame.AddComponent<ScrollRect>();
-				GameObject content = new GameObject("content", typeof(RectTransform));
-				content.transform.SetParent(frame.transform, false);
-				content.AddComponent<LayoutElement>();
-				Component scroll = content.AddComponent(scrollType);
-				rect.content = (RectTransform)content.transform;
-				FieldInfo onUpdate = scrollType.GetField("onUpdateItem");
-				if (onUpdate != null)
-				{
-					typeof(UnityEngine.Events.UnityEventBase).GetMethod("AddPersistentCall", BindingFlags.Instance | BindingFlags.NonPublic)
-						.Invoke(onUpdate.GetValue(scroll), new object[] { owner.GetComponent<TView>(), "OnUpdateItem" });
-				}
-				return scroll;
-			};
-		}
-
 		/// <summary>Logs in and waits for Home to settle.</summary>
 		protected void OpenHome()
 		{
 			SaveAccount("login-9", 9);
 			m_files.Put("database/database_00000000", FileServer.Bundle(("database_00000000.bytes", m_db.ToBytes())));
 			Title title = OpenTitle();
-			// The menus' backgrounds (art prefabs that fade in).
-			foreach (UIAssetManager.Type bg in new[] { UIAssetManager.Type.Background00, UIAssetManager.Type.Background01, UIAssetManager.Type.Background02, UIAssetManager.Type.Background03, UIAssetManager.Type.Background04 })
-			{
-				GameWorld.RegisterUI(bg, typeof(MenuBGAnimIn));
-			}
 			title.GetComponent<TtlView>().OnClick_Start();
 			RunUntil(() => (object)TransitionRoot.crnt != null && TransitionRoot.crnt.transitionName == UIAssetManager.Type.Home, 60f, "Home");
 		}

@@ -138,13 +138,17 @@ namespace LandeLor.Tests
 			}
 		}
 
-		/// <summary>Ticks frames until the condition holds; fails the test if it doesn't within the time.</summary>
+		/// <summary>
+		/// Ticks frames until the condition holds; fails the test if it doesn't within the seconds of the game's time (its
+		/// frames), and not before as much real time has passed, which the server's answers take.
+		/// </summary>
 		protected void RunUntil(Func<bool> condition, float seconds = 60f, string what = "condition")
 		{
+			int frames = (int)(seconds / Engine.frameTime);
 			DateTime end = DateTime.UtcNow.AddSeconds(seconds);
-			while (!condition())
+			for (int frame = 0; !condition(); frame++)
 			{
-				if (DateTime.UtcNow > end)
+				if (frame >= frames && DateTime.UtcNow > end)
 				{
 					throw new TimeoutException("Timed out waiting for " + what + "\n" + LogText());
 				}

@@ -92,6 +92,7 @@ namespace UnityEngine
 		public static AssetBundle LoadFromMemory(byte[] binary)
 		{
 			AssetBundle bundle = new AssetBundle();
+			List<KeyValuePair<string, byte[]>> files = new List<KeyValuePair<string, byte[]>>();
 			using (ZipArchive zip = new ZipArchive(new MemoryStream(binary), ZipArchiveMode.Read))
 			{
 				foreach (ZipArchiveEntry entry in zip.Entries)
@@ -104,10 +105,11 @@ namespace UnityEngine
 					{
 						MemoryStream ms = new MemoryStream();
 						s.CopyTo(ms);
-						bundle.m_assets.AddRange(AssetFile.Read(entry.Name, ms.ToArray()));
+						files.Add(new KeyValuePair<string, byte[]>(entry.Name, ms.ToArray()));
 					}
 				}
 			}
+			bundle.m_assets.AddRange(AssetFile.Read(files));
 			return bundle;
 		}
 
@@ -125,10 +127,12 @@ namespace UnityEngine
 			{
 				AssetBundle bundle = new AssetBundle();
 				bundle.name = Path.GetFileName(path);
+				List<KeyValuePair<string, byte[]>> files = new List<KeyValuePair<string, byte[]>>();
 				foreach (string file in Directory.GetFiles(path))
 				{
-					bundle.m_assets.AddRange(AssetFile.Read(file, File.ReadAllBytes(file)));
+					files.Add(new KeyValuePair<string, byte[]>(file, File.ReadAllBytes(file)));
 				}
+				bundle.m_assets.AddRange(AssetFile.Read(files));
 				return bundle;
 			}
 			if (!File.Exists(path))
