@@ -1,20 +1,18 @@
 using System;
-using System.IO;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Game.Sh;
-using LandeLor.Servers;
 using LandeLor.Start;
-using LandeLor.Tests.Data;
 using UnityEngine;
 using Xunit;
 
 namespace LandeLor.Tests.Quests
 {
 	/// <summary>
-	/// The shooting battle from the formation's sortie: the shooter scene built whole, its art the file server's
-	/// placeholders (the girls, their weapon with its bullets, the enemy asset, the background). The girls clear the area,
-	/// which the result reports; from the result's formation they sortie again, and retiring leads back to the Day scene.
+	/// The shooting battle from the formation's sortie: the shooter scene built whole, on the shipped master DB (the girls,
+	/// the handgun 100001 and its bullet, the battle's settings, enemy 101), its art the file server's placeholders (the
+	/// girls, their weapon with its bullets, the enemy asset, the background). The girls clear the area, which the result
+	/// reports; from the result's formation they sortie again, and retiring leads back to the Day scene.
 	/// </summary>
 	public class ShooterBattleTests : QuestTest
 	{
@@ -24,24 +22,6 @@ namespace LandeLor.Tests.Quests
 		{
 			ServeSortie();
 			Scenes.Register();
-			// The shipped master DB with girls 0 to 2 (found by their place in the list), the handgun (bullet 0 of the
-			// bullet list, 30 shots), the battle's settings (the defence line at z -3) and enemy 101 (life 1, kill sound 0).
-			byte[] shipped = File.ReadAllBytes(Path.Combine(GameServer.shippedFolder, "files", "database", "database_00000000", "database_00000000.bytes"));
-			DbFile db = new DbFile();
-			for (int i = 0; i < DbFile.PACK_COUNT; i++)
-			{
-				db.Pack(i).Byte(shipped.AsSpan(BitConverter.ToInt32(shipped, 4 + i * 8), BitConverter.ToInt32(shipped, 8 + i * 8)).ToArray());
-			}
-			for (int id = 0; id < 3; id++)
-			{
-				db.Pack(DbFile.CHARACTER).Int(id).String("girl" + id).Int(1).Int(1, 100, 300).Int(1, 10, 30).Ints(15, 0).Int(0).Ints(4, 0).Ints(5, 0);
-			}
-			db.Pack(DbFile.WEAPON).Int(WEAPON).String("Blaster").Short(2).Int(1, 1, 0, 0).Byte(0xff, 1, 0, 0).Short(0, 0)
-				.Ints(3, 30).Ints(3, 1000).Ints(3, 1000).Ints(3, 1000).Ints(3, 100).Ints(3, 0).Ints(3, 50).Short(0).Ints(3, 0).Int(0, 0, 4).Ints(18, 0).Int(50).Ints(12, 0);
-			db.Pack(9).Int(0).String("bullet").Int(20, 1000, 100);
-			db.Pack(17).Ints(10, 1000).Short(150, 0, 0).Byte(new byte[2 * 25]).Ints(44, 0).Int(-3, 0, 1000, 0, 100, 0);
-			db.Pack(18).Int(101).String("enemy").Int(1, 10, 0, 0, 0, 100, 0, 0, 0, 100).Short(100, 100).Int(0).Byte(0, 0, 0, 0, 0, 0, 0, 0, 0).Int(0);
-			m_files.Put("database/database_00000000", FileServer.Bundle(("database_00000000.bytes", db.ToBytes())));
 			// The clear's report: player exp 120 of level 3, the clear reward item 5001; girl 1 gains 40 exp.
 			m_server.On("battle/result", r => new object[]
 			{
