@@ -34,17 +34,6 @@ namespace LandeLor.Start
 			}
 		}
 
-		/// <summary>Layout text with one abs view for each name (under a root abs).</summary>
-		public static string LayoutText(IEnumerable<string> names)
-		{
-			Dictionary<string, string> views = new Dictionary<string, string>();
-			foreach (string name in names)
-			{
-				views[name] = "abs";
-			}
-			return LayoutText(null, views);
-		}
-
 		/// <summary>
 		/// Layout text: a root abs holding a view for each object under the root (nested as the objects are, so the parts a
 		/// prefab holds sit on views) and then one view of the kind given (abs, img, btn, text, scroll) for each name; a
@@ -162,7 +151,7 @@ namespace LandeLor.Start
 		/// Animation text giving each view the standard labels (ViewBase.ANIMLABEL_*), each a frame long: an animation
 		/// that the code starts plays for a frame, as the art's animations take their frames.
 		/// </summary>
-		public static string AnimText(IEnumerable<string> names)
+		static string AnimText(IEnumerable<string> names)
 		{
 			StringBuilder sb = new StringBuilder();
 			foreach (string name in names.Distinct())
