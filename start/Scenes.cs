@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using LandeLor.Core;
 using LandeLor.Game;
 using LandeLor.Game.Sh;
@@ -38,6 +39,7 @@ namespace LandeLor.Start
 			Engine.RegisterScene("Debug", () =>
 			{
 				GameWorld.Start();
+				Prefab.overrides["DebugScene.m_sceneSelector"] = owner => SceneSelector();
 				Prefab.Create<DebugScene>();
 			});
 			foreach (Type script in s_sceneScripts)
@@ -50,6 +52,15 @@ namespace LandeLor.Start
 					c.name = sceneScript.Name;
 				});
 			}
+		}
+
+		/// <summary>The Debug scene's selector: a button for the boot scene and for each sample and test scene.</summary>
+		static DebugSceneSelector SceneSelector()
+		{
+			DebugSceneSelector selector = new DebugSceneSelector { x = 5, y = 5, buttonWidth = 90, buttonHeight = 8 };
+			selector.sceneList = new[] { BOOT }.Concat(s_sceneScripts.Select(script => script.Name))
+				.Select(name => new DebugSceneInfo { displayName = name, sceneName = name }).ToList();
+			return selector;
 		}
 	}
 }

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 namespace LandeLor.Game
 {
 	/// <summary>
@@ -5,5 +7,18 @@ namespace LandeLor.Game
 	/// </summary>
 	public class DebugScene : LandeLor.Core.MainSceneBase
 	{
+		/// <summary>
+		/// The scene selector.
+		/// </summary>
+		[SerializeField]
+		private DebugSceneSelector m_sceneSelector;
+
+		protected override void DoOnGUI()
+		{
+			if (m_sceneSelector.OnGUI() == DebugSceneSelector.State.Next)
+			{
+				NextScene(m_sceneSelector.selectedSceneName);
+			}
+		}
 	}
 }
