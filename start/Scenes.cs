@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using LandeLor.Core;
 using LandeLor.Game;
+using LandeLor.Game.Common;
+using LandeLor.Game.Dy;
 using LandeLor.Game.Sh;
 using LandeLor.Sample;
 using LandeLor.Test;
@@ -26,6 +29,17 @@ namespace LandeLor.Start
 			typeof(EvnoLix.TestScene), typeof(TestShCutScene), typeof(TestPlayerViewer), typeof(TestWeaponViewer),
 		};
 
+		/// <summary>
+		/// What a sample or test scene holds beside its script's wired parts, as its scene file does (given the script's
+		/// object before it is put into the scene).
+		/// </summary>
+		static readonly Dictionary<Type, Action<GameObject>> s_sceneParts = new Dictionary<Type, Action<GameObject>>
+		{
+			// SampleInput's script sits on the scene's camera.
+			{ typeof(SampleInput), go => go.AddComponent<Camera>() },
+			{ typeof(TestPlayerWalkScene), WalkParts },
+		};
+
 		/// <summary>Registers every scene with the engine.</summary>
 		public static void Register()
 		{
@@ -48,9 +62,41 @@ namespace LandeLor.Start
 				Engine.RegisterScene(script.Name, () =>
 				{
 					GameWorld.Start();
-					Component c = UnityEngine.Object.Instantiate(Prefab.Build(sceneScript));
+					// The system message sheet, which the boot scene loads first (the error popups read it).
+					MessageLoader.Instance.Request(MessageLoader.eSheet.system);
+					Component prefab = Prefab.Build(sceneScript);
+					Action<GameObject> parts;
+					if (s_sceneParts.TryGetValue(sceneScript, out parts))
+					{
+						parts(prefab.gameObject);
+					}
+					Component c = UnityEngine.Object.Instantiate(prefab);
 					c.name = sceneScript.Name;
 				});
+			}
+		}
+
+		/// <summary>
+		/// TestPlayerWalkScene: the character loader, whose model is the player object of the Day scene (DyPlayer on a
+		/// model controller), and the four points the girl walks to, under the script's points.
+		/// </summary>
+		static void WalkParts(GameObject go)
+		{
+			Prefab.overrides["TestPlayerLoader.m_modelRoot"] = owner =>
+			{
+				GameObject model = Engine.NewPrefab("PlayerObject");
+				model.AddComponent<PlayerModelController>();
+				Prefab.Wire(model.AddComponent<DyPlayerHit>(), 2);
+				Prefab.Wire(model.AddComponent<DyPlayer>(), 2);
+				model.transform.Find("m_shadowProjecter").gameObject.AddComponent<Projector>();
+				return model;
+			};
+			Prefab.Create<TestPlayerLoader>("TestPlayerLoader");
+			Transform points = go.transform.Find("m_points");
+			Vector3[] at = { new Vector3(1f, 0f, 0f), new Vector3(1f, 0f, 1f), new Vector3(-1f, 0f, 1f), Vector3.zero };
+			for (int i = 0; i < at.Length; i++)
+			{
+				GameWorld.Part<Transform>(points, "point_" + i).localPosition = at[i];
 			}
 		}
 

@@ -170,7 +170,7 @@ namespace LandeLor.Test
                 1,
                 CharacterLoader.LoadMode.High);
 
-            while (SingletonBehaviour<GameAssetManager>.Instance.isLoading )
+            while (SingletonBehaviour<CharacterLoader>.Instance.isLoading )
             {
                 yield return null;
             }
