@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using LandeLor.Core;
 using LandeLor.Game;
 using LandeLor.Game.Common;
@@ -9,6 +10,7 @@ using LandeLor.Game.Sh;
 using LandeLor.Sample;
 using LandeLor.Test;
 using UnityEngine;
+using Button = UnityEngine.UI.Button;
 
 namespace LandeLor.Start
 {
@@ -38,6 +40,7 @@ namespace LandeLor.Start
 			// SampleInput's script sits on the scene's camera.
 			{ typeof(SampleInput), go => go.AddComponent<Camera>() },
 			{ typeof(TestPlayerWalkScene), WalkParts },
+			{ typeof(TestPlayerViewer), ViewerParts },
 		};
 
 		/// <summary>Registers every scene with the engine.</summary>
@@ -98,6 +101,39 @@ namespace LandeLor.Start
 			{
 				GameWorld.Part<Transform>(points, "point_" + i).localPosition = at[i];
 			}
+		}
+
+		/// <summary>
+		/// TestPlayerViewer: its two views (the character select, the main view), the costume's level (1, 2), cloth size
+		/// (S, M, L), bust size (1 to 3) and body size (default, S, M, L) buttons, a part for each mode (the joint editor
+		/// is the Joint mode's, shown only in that mode).
+		/// </summary>
+		static void ViewerParts(GameObject go)
+		{
+			TestPlayerViewer viewer = go.GetComponent<TestPlayerViewer>();
+			Set(viewer, "m_UIRootTable", Parts<Transform>(go.transform, "view", 2).Select(view => view.gameObject).ToArray());
+			Set(viewer, "m_CosLvButtons", Parts<Button>(go.transform, "cos_lv", 2));
+			Set(viewer, "m_CosClothSizeButtons", Parts<Button>(go.transform, "cos_cloth_size", 3));
+			Set(viewer, "m_CosBustSizeButtons", Parts<Button>(go.transform, "cos_bust_size", 3));
+			Set(viewer, "m_sizeButton", Parts<Button>(go.transform, "size", 4));
+			GameObject[] modes = Parts<Transform>(go.transform, "mode", 4).Select(mode => mode.gameObject).ToArray();
+			viewer.uiModeObject = modes.Concat(new[] { go.GetComponentInChildren<TestPlayerViewerJNT>(true).gameObject }).ToArray();
+			foreach (GameObject mode in viewer.uiModeObject)
+			{
+				mode.SetActive(false);
+			}
+		}
+
+		/// <summary>Count children of the owner with the component.</summary>
+		static T[] Parts<T>(Transform owner, string name, int count) where T : Component
+		{
+			return Enumerable.Range(0, count).Select(i => GameWorld.Part<T>(owner, name + "_" + i)).ToArray();
+		}
+
+		/// <summary>Sets a serialized field of the script.</summary>
+		static void Set(Component script, string field, object value)
+		{
+			script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(script, value);
 		}
 
 		/// <summary>The Debug scene's selector: a button for the boot scene and for each sample and test scene.</summary>

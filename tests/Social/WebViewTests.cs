@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using LandeLor.Game;
+using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using UnityEngine;
 using Xunit;
@@ -41,6 +42,19 @@ namespace LandeLor.Tests.Social
 			Assert.False(page.GetVisibility());
 			Assert.Equal(new[] { true, false }, called);
 			Assert.Equal(browser ?? opened, Application.lastOpenedURL);
+		}
+
+		/// <summary>The footer's CHAT opens the official community page in the browser, as on a device without its app.</summary>
+		[Fact]
+		public void ChatOpensTheCommunityPage()
+		{
+			OpenHome();
+			RunUntil(() => DyScene.Instance.CommonMenu != null && TransitionRoot.IsFinishChangeTransition(), 30f, "the footer");
+
+			DyScene.Instance.CommonMenu.OnClick_NoticeButton((int)CommonMenu.eNoticeButton.CHAT);
+
+			Assert.Equal("https://web.lobi.co/special/community-lp/majigirl?backScheme=belletra.majigirl://jp.co.belletra.majigirl:", Application.lastOpenedURL);
+			AssertNoErrors();
 		}
 	}
 }

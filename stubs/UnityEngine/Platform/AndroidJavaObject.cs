@@ -1,6 +1,8 @@
-// Stand-in for UnityEngine.AndroidJavaObject and AndroidJavaClass (Unity engine). There is no JVM here: an object
-// only remembers its Java class name, and Call / CallStatic / Get / GetStatic reach nothing and return the
-// default value of the type asked for (null for objects), as no Java object stands behind them.
+// Stand-in for UnityEngine.AndroidJavaObject and AndroidJavaClass (Unity engine). There is no JVM here: it stands for
+// a device on which no other app is installed. A call or static field that gives a Java object gives an object that
+// stands for it (keeping the name of the method or field it came from), except another app's launch intent
+// (getLaunchIntentForPackage), which is null; values (numbers, texts) are the default of their type, and a void call
+// reaches nothing.
 using System;
 
 namespace UnityEngine
@@ -8,6 +10,9 @@ namespace UnityEngine
 	/// <summary>A Java object (stand-in: keeps its class name only).</summary>
 	public class AndroidJavaObject : IDisposable
 	{
+		/// <summary>The method whose result is another app's launch intent.</summary>
+		const string LAUNCH_INTENT = "getLaunchIntentForPackage";
+
 		readonly string m_className;
 
 		public AndroidJavaObject(string className, params object[] args)
@@ -15,7 +20,7 @@ namespace UnityEngine
 			m_className = className;
 		}
 
-		/// <summary>The Java class name given at creation.</summary>
+		/// <summary>The Java class name given at creation (for an object a call gave: the method or field it came from).</summary>
 		internal string className
 		{
 			get { return m_className; }
@@ -26,22 +31,35 @@ namespace UnityEngine
 		{
 		}
 
-		/// <summary>Calls a Java method: without a JVM, the default of ReturnType.</summary>
+		/// <summary>Calls a Java method: see Result.</summary>
 		public ReturnType Call<ReturnType>(string methodName, params object[] args)
 		{
-			return default(ReturnType);
+			return Result<ReturnType>(methodName);
 		}
 
-		/// <summary>Calls a static Java method: without a JVM, the default of ReturnType.</summary>
+		/// <summary>Calls a static Java method: see Result.</summary>
 		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
 		{
-			return default(ReturnType);
+			return Result<ReturnType>(methodName);
 		}
 
-		/// <summary>Reads a static Java field: without a JVM, the default of FieldType.</summary>
+		/// <summary>Reads a static Java field: see Result.</summary>
 		public FieldType GetStatic<FieldType>(string fieldName)
 		{
-			return default(FieldType);
+			return Result<FieldType>(fieldName);
+		}
+
+		/// <summary>
+		/// What the method or field gives: a Java object for an object (none for another app's launch intent, as no other
+		/// app is installed), else the default of the type.
+		/// </summary>
+		static T Result<T>(string member)
+		{
+			if (typeof(T) != typeof(AndroidJavaObject) || member == LAUNCH_INTENT)
+			{
+				return default(T);
+			}
+			return (T)(object)new AndroidJavaObject(member);
 		}
 
 		public void Dispose()
