@@ -399,7 +399,7 @@ namespace LandeLor.Start
 		}
 
 		/// <summary>Calls visit for each instruction of the method's IL (the operand starts at pos).</summary>
-		static void ReadIL(MethodBase method, Action<OpCode, byte[], int> visit)
+		public static void ReadIL(MethodBase method, Action<OpCode, byte[], int> visit)
 		{
 			MethodBody body = method.GetMethodBody();
 			if (body == null)

@@ -115,6 +115,7 @@ namespace LandeLor.Start
 			{
 				m_out.WriteLine("gui: " + string.Join(" | ", GUI.shownTexts));
 			}
+			int row = 0;
 			foreach (KeyValuePair<string, GameObject> part in Parts())
 			{
 				Component main = MainComponent(part.Value);
@@ -135,7 +136,110 @@ namespace LandeLor.Start
 				{
 					m_out.WriteLine("  buttons: " + string.Join(", ", handlers));
 				}
+				ScreenRows(part.Value, ref row);
 			}
+		}
+
+		/// <summary>
+		/// Prints the lists of the part that show rows, each row with its script, texts and handlers, numbered on from row
+		/// (#1 the screen's first row).
+		/// </summary>
+		void ScreenRows(GameObject part, ref int row)
+		{
+			foreach (KeyValuePair<string, List<GameObject>> list in Lists(part).Where(l => l.Value.Count > 0))
+			{
+				m_out.WriteLine("  list " + list.Key + ": " + list.Value.Count + " row(s)");
+				foreach (GameObject item in list.Value)
+				{
+					row++;
+					List<string> texts = Texts(item);
+					List<string> handlers = Handlers(item).Select(Signature).Distinct().ToList();
+					Component script = item.GetComponents<MonoBehaviour>().FirstOrDefault(c => !(c is LanbeTix.Gfx.LayoutUGUIRuntime)) ?? MainComponent(item);
+					m_out.WriteLine("    #" + row + " (" + script.GetType().Name + ")"
+						+ (texts.Count > 0 ? " texts: " + string.Join(" | ", texts) : "")
+						+ (handlers.Count > 0 ? " buttons: " + string.Join(", ", handlers) : ""));
+				}
+			}
+		}
+
+		/// <summary>
+		/// The lists of a part (its scrolls: UnlimitedScroll, UnuniformUnlimitedScroll, LayoutUGUIScrollSupport), each by
+		/// the name of its ScrollRect, with the rows it shows (its items that are shown, from the top left).
+		/// </summary>
+		static List<KeyValuePair<string, List<GameObject>>> Lists(GameObject part)
+		{
+			List<KeyValuePair<string, List<GameObject>>> lists = new List<KeyValuePair<string, List<GameObject>>>();
+			foreach (Component scroll in part.GetComponentsInChildren<Component>())
+			{
+				Transform content;
+				if (scroll is UnlimitedScroll || scroll is UnuniformUnlimitedScroll)
+				{
+					content = scroll.transform;
+				}
+				else if (scroll is LanbeTix.Gfx.LayoutUGUIScrollSupport)
+				{
+					ScrollRect rect = scroll.GetComponentInParent<ScrollRect>();
+					content = rect != null && rect.content != null ? rect.content : scroll.transform;
+				}
+				else
+				{
+					continue;
+				}
+				List<GameObject> rows = new List<GameObject>();
+				for (int i = 0; i < content.childCount; i++)
+				{
+					if (content.GetChild(i).gameObject.activeInHierarchy)
+					{
+						rows.Add(content.GetChild(i).gameObject);
+					}
+				}
+				rows = rows.OrderBy(r => -Position(r).y).ThenBy(r => Position(r).x).ToList();
+				ScrollRect frame = scroll.GetComponentInParent<ScrollRect>();
+				lists.Add(new KeyValuePair<string, List<GameObject>>(frame != null ? frame.name : scroll.name, rows));
+			}
+			return lists;
+		}
+
+		static Vector2 Position(GameObject row)
+		{
+			RectTransform rt = row.transform as RectTransform;
+			return rt != null ? rt.anchoredPosition : Vector2.zero;
+		}
+
+		/// <summary>Presses the handler of the name (taking the arguments) of the screen's row #N, as the row's button would.</summary>
+		void PressRow(string number, string name, string[] args)
+		{
+			int n;
+			List<GameObject> rows = Parts().SelectMany(part => Lists(part.Value)).SelectMany(list => list.Value).ToList();
+			if (!int.TryParse(number.TrimStart('#'), out n) || n < 1 || n > rows.Count)
+			{
+				m_out.WriteLine("no row " + number + " on the screen (" + rows.Count + " row(s))");
+				return;
+			}
+			foreach (KeyValuePair<Component, MethodInfo> handler in Handlers(rows[n - 1]))
+			{
+				ParameterInfo[] ps = handler.Value.GetParameters();
+				if (handler.Value.Name != name || ps.Length != args.Length)
+				{
+					continue;
+				}
+				object[] values = new object[ps.Length];
+				for (int i = 0; i < ps.Length; i++)
+				{
+					values[i] = Convert(args[i], ps[i].ParameterType, handler.Key.GetType());
+				}
+				m_out.WriteLine("pressed " + name + " on row " + number + " (" + handler.Key.GetType().Name + ")");
+				try
+				{
+					handler.Value.Invoke(handler.Key, values);
+				}
+				catch (TargetInvocationException e)
+				{
+					Debug.LogException(e.InnerException);
+				}
+				return;
+			}
+			m_out.WriteLine("no button " + name + " with " + args.Length + " argument(s) on row " + number);
 		}
 
 		/// <summary>
@@ -289,6 +393,11 @@ namespace LandeLor.Start
 		/// <summary>Presses the button whose handler has the name (and takes the arguments), or the OnGUI button of the label.</summary>
 		public void Press(string name, string[] args)
 		{
+			if (name.StartsWith("#") && args.Length > 0)
+			{
+				PressRow(name, args[0], args.Skip(1).ToArray());
+				return;
+			}
 			foreach (KeyValuePair<string, GameObject> part in Parts())
 			{
 				foreach (KeyValuePair<Component, MethodInfo> handler in Handlers(part.Value))

@@ -412,6 +412,7 @@ namespace LandeLor.Start
 			{ UIAssetManager.Type.FlowerPanel, typeof(FlowerMenuPanel) },
 			{ UIAssetManager.Type.BattleBackground, typeof(MenuBGAnimIn) },
 			{ UIAssetManager.Type.CmnClotheListRemoveItem, typeof(CmnListRemoveItem) },
+			{ UIAssetManager.Type.CmnSortListPopup, typeof(CmnSortListPopupMenu) },
 			{ UIAssetManager.Type.Formation, typeof(FormationSwitcher) },
 			{ UIAssetManager.Type.GachaResultSingle, typeof(GchRsltSingleView) },
 			{ UIAssetManager.Type.MenuModelCamera, typeof(Camera) },

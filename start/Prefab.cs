@@ -217,9 +217,9 @@ namespace LandeLor.Start
 
 		/// <summary>
 		/// A list of a view: a ScrollRect with its content, the scroll (UnlimitedScroll, UnuniformUnlimitedScroll) on the
-		/// content, reporting its items to the view's OnUpdateItem (the persistent call the prefab sets), or a
-		/// LayoutUGUIScrollSupport on the ScrollRect; a ScrollFocus (which scrolls the ScrollRect above it) sits on the
-		/// content too. The items' prefabs are not written: the list holds no item objects.
+		/// content, holding the item data of its rows and reporting its rows to the view's OnUpdate... method (the
+		/// persistent call the prefab sets; see ListRows), or a LayoutUGUIScrollSupport on the ScrollRect; a ScrollFocus
+		/// (which scrolls the ScrollRect above it) sits on the content too.
 		/// </summary>
 		static Component List(Transform owner, string name, Type type, object view)
 		{
@@ -236,10 +236,16 @@ namespace LandeLor.Start
 			content.AddComponent<LayoutElement>();
 			Component scroll = content.AddComponent(type);
 			FieldInfo onUpdate = type.GetField("onUpdateItem");
-			if (onUpdate != null && view is UnityEngine.Object && view.GetType().GetMethod("OnUpdateItem", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null)
+			MethodInfo listener = view is UnityEngine.Object ? ListRows.Listener(view.GetType(), type, name) : null;
+			if (onUpdate != null && listener != null)
 			{
 				typeof(UnityEngine.Events.UnityEventBase).GetMethod("AddPersistentCall", BindingFlags.Instance | BindingFlags.NonPublic)
-					.Invoke(onUpdate.GetValue(scroll), new object[] { view, "OnUpdateItem" });
+					.Invoke(onUpdate.GetValue(scroll), new object[] { view, listener.Name });
+			}
+			FieldInfo items = type.GetField("m_itemBaseList", BindingFlags.Instance | BindingFlags.NonPublic);
+			if (items != null && view is UnityEngine.Object)
+			{
+				((List<ScrollItemData>)items.GetValue(scroll)).AddRange(ListRows.Items(view.GetType(), name, type));
 			}
 			return scroll;
 		}
