@@ -56,6 +56,39 @@ namespace LandeLor.Tests.Menus
 			AssertNoErrors();
 		}
 
+		[Fact]
+		public void CrystalsSetIntoTheSlotsAreSentOnLeaving()
+		{
+			// 3 crystal slots, 2 skill slots (the next at level 20: a locked row), two crystals.
+			m_server.On("closet/getCharacterCrystals", r => new object[] { 3L, 2L, 0L, 3L, 20L, 2L, new object[]
+			{
+				new object[] { 11L, 0L, 0L, 0L, 1L, 100L, 100L, 100L, 100L, 0L, 1L },
+				new object[] { 12L, 0L, 0L, 0L, 1L, 100L, 100L, 100L, 100L, 0L, 1L },
+			} });
+			m_server.On("closet/changeCharacterCrystals", r => new object[0]);
+			StudentCharacterSelect list = OpenStudentList();
+			System.IO.StringWriter output = new System.IO.StringWriter();
+			LandeLor.Start.Device device = new LandeLor.Start.Device(output, seconds => UnityEngine.Engine.Run(Math.Max(1, (int)(seconds / UnityEngine.Engine.frameTime))));
+
+			list.OnClick_Crystal();
+			WaitScreen<CrystalChange>(UIAssetManager.Type.CrystalChange);
+			device.Command("screen");
+			Assert.Contains("#3 (CryChngSkillItem)", output.ToString());
+			device.Command("press OnClick_Auto");
+			RunUntil(() => WindowManager.Instance.currentWindow != null || TransitionRoot.crnt.childMenus.Exists(m => m is CmnSortListPopupMenu && !m.IsExecTransition), 30f, "the auto setting");
+			device.Command("press OnClick_Key Auto 2");
+			device.Command("press OnClick_OK");
+			device.Command("wait 2");
+			device.Command("press OnClick_Back");
+			RunUntil(() => m_server.requests.Exists(r => r.action == "closet/changeCharacterCrystals"), 30f, "the crystals sent");
+
+			// Girl 2's slots 0 and 1 hold crystals 11 and 12.
+			object[] sent = m_server.requests.Find(r => r.action == "closet/changeCharacterCrystals").parameters;
+			Assert.Equal(2L, Convert.ToInt64(sent[0]));
+			Assert.Equal(2, ((object[])sent[2]).Length);
+			AssertNoErrors();
+		}
+
 		/// <summary>Opens the equipment change for the selected girl (2) from the list.</summary>
 		EquipChange OpenEquip()
 		{

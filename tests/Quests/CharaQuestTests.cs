@@ -47,6 +47,26 @@ namespace LandeLor.Tests.Quests
 		}
 
 		[Fact]
+		public void AnAreaRowPressedOnTheDeviceGoesToTheFormation()
+		{
+			ChrQstStageSelect chain = OpenChain();
+			System.IO.StringWriter output = new System.IO.StringWriter();
+			LandeLor.Start.Device device = new LandeLor.Start.Device(output, seconds => UnityEngine.Engine.Run(System.Math.Max(1, (int)(seconds / UnityEngine.Engine.frameTime))));
+			RunUntil(() =>
+			{
+				device.Command("screen");
+				return output.ToString().Contains("#2 (ChrQstStageSelectListItem)");
+			}, 30f, "the areas' rows");
+
+			device.Command("press #2 OnClickQstStageSelectBtn");
+			RunUntil(() => chain.nextTransition == UIAssetManager.Type.Formation || TransitionRoot.crnt.transitionName == UIAssetManager.Type.Formation, 30f, "the formation");
+
+			Assert.Contains("pressed OnClickQstStageSelectBtn on row #2", output.ToString());
+			Assert.Equal("C_01_001_N_2003_02", Database.Instance.school.sortieData.playAreaID.areaID);
+			AssertNoErrors();
+		}
+
+		[Fact]
 		public void ALockedAreaStaysOnTheList()
 		{
 			ChrQstStageSelect chain = OpenChain();
