@@ -28,6 +28,28 @@ namespace LandeLor.Tests.Data
 			}
 		}
 
+		/// <summary>The shipped sheets give the popups and the item names their texts, in the forms the code formats.</summary>
+		[Fact]
+		public void ShippedSheetsHoldTheTextsThePopupsRead()
+		{
+			using (FileServer files = new FileServer())
+			{
+				GameWorld.Start();
+				foreach (MessageLoader.eSheet sheet in new[] { MessageLoader.eSheet.common, MessageLoader.eSheet.day, MessageLoader.eSheet.item })
+				{
+					Singleton<MessageManager>.Instance.ReleaseBank(sheet.ToString());
+					MessageLoader.Instance.Request(sheet);
+					RunUntil(() => !MessageLoader.Instance.IsLoading, 30f, sheet.ToString());
+				}
+
+				Assert.Equal("Network error", Singleton<MessageManager>.Instance.GetMessage("common", "net_error_title"));
+				Assert.Equal("Mail address", Singleton<MessageManager>.Instance.GetMessage("day", "ENTRY_INPUT_MAIL_ADDRESS_TITLE"));
+				Assert.Equal("Lv.12", DyUtility.GetLevelText(12));
+				Assert.Equal("Crystal 1 x2", DyUtility.GetItemNameQuantity(4100001, 2));
+				Assert.Contains("Pilch", string.Format(Singleton<MessageManager>.Instance.GetMessage("common", "recover_item_single_before"), "Pilch", "Akari"));
+			}
+		}
+
 		[Theory]
 		[InlineData("title", 0, "LandeLor")]
 		[InlineData("two_lines", 0, "one\ntwo\\three\tfour")]

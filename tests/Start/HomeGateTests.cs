@@ -32,6 +32,50 @@ namespace LandeLor.Tests.Start
 			AssertNoErrors();
 		}
 
+		/// <summary>Home's normal talk (the placeholder script) ends, and after the talk's pause the school moves on (school/updPhase).</summary>
+		[Fact]
+		public void HomesNormalTalkEndsAndTheSchoolMovesOnToTheNextPhase()
+		{
+			OpenHome();
+
+			RunUntil(() => Actions().Contains("school/updPhase"), 60f, "the next phase");
+			Assert.False(DyScene.Instance.TalkManager.Scheduler.IsExecuting);
+			AssertNoErrors();
+		}
+
+		/// <summary>
+		/// The login bonus plays its short event (the shipped placeholder's main part and its SECTION_ENTER, SECTION_JANKEN...
+		/// parts) through the greeting to the choice, and the chosen hand goes to bonus/janken.
+		/// </summary>
+		[Fact]
+		public void TheLoginBonusPlaysItsEventToTheJanken()
+		{
+			object[] bonus = { new object[] { 1L, new object[] { new object[] { 1000001L, 1L } } } };
+			m_server.On("bonus/loginBonusExist", r => new object[] { 1L, 0L, 0L, 1L, bonus, bonus });
+			m_server.On("bonus/janken", r => new object[] { 1L });
+			// The girl who greets: girl 1 of the shipped master DB, owned, with the handgun.
+			m_server.On("closet/getCharacterList", r => new object[] { new object[] { new object[]
+			{
+				1L, 10L, 0L, 100001L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 1L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, new object[0], 0L, 0L, 0L, 0L,
+			} } });
+			SaveAccount("login-9", 9);
+			Title title = OpenTitle();
+			title.GetComponent<TtlView>().OnClick_Start();
+			RunUntil(() => TransitionRoot.crnt != null && TransitionRoot.crnt.transitionName == UIAssetManager.Type.LoginBonusCount, 30f, "the login bonus");
+			LgnBnsView view = Object.FindObjectOfType<LgnBnsView>();
+
+			// The user taps the next button and then a hand, as often as the screen takes them.
+			RunUntil(() =>
+			{
+				typeof(LgnBnsView).GetMethod("OnClickNextButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(view, null);
+				view.OnClick_Janken(JankenType.Rock);
+				return Actions().Contains("bonus/janken");
+			}, 60f, "bonus/janken");
+
+			Assert.Equal((long)JankenType.Rock, System.Convert.ToInt64(m_server.requests.Find(r => r.action == "bonus/janken").parameters[0]));
+			AssertNoErrors();
+		}
+
 		/// <summary>
 		/// Back from the battle (the shooter scene marks IsFromQuest): the Day scene loads its data, asks user/status and
 		/// goes through the gate to Home, without the title.
