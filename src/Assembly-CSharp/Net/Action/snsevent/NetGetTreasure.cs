@@ -108,9 +108,6 @@ namespace LandeLor.Net
 		/// </summary>
 		protected override void DoRequest()
 		{
-			AddParam( reqEventID );
-			AddParam( reqBoxID );
-
 			base.DoRequest();
 		}
 	}

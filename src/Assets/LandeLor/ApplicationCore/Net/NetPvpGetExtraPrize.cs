@@ -23,6 +23,16 @@ namespace LandeLor.Net
 		}
 
 		/// <summary>
+		/// リクエスト.
+		/// </summary>
+		protected override void DoRequest()
+		{
+			AddParam(reqEventID);
+			AddParam(reqBoxID);
+			base.DoRequest();
+		}
+
+		/// <summary>
 		/// レスポンスを解析する.
 		/// </summary>
 		protected override bool AnalyzeResult()
