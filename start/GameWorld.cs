@@ -408,6 +408,7 @@ namespace LandeLor.Start
 			{ UIAssetManager.Type.Home, typeof(HomeScene) },
 			{ UIAssetManager.Type.Back, typeof(MenuBG) },
 			{ UIAssetManager.Type.LoginBonusCount, typeof(LoginBonus) },
+			{ UIAssetManager.Type.EvBig1051AlertRoot, typeof(LandeLor.Game.Dy.EventCommon.EvCmnOpenAlertRoot) },
 			{ UIAssetManager.Type.None, typeof(CommonMenu) },
 			{ UIAssetManager.Type.FlowerPanel, typeof(FlowerMenuPanel) },
 			{ UIAssetManager.Type.BattleBackground, typeof(MenuBGAnimIn) },
