@@ -24,32 +24,12 @@ namespace LandeLor.Tests.Events
 			// The summer adventure's area select (the way in): one area.
 			m_server.On("event/getEventArea", r => new object[] { new object[] { new object[] { 1L, "", 1690000000L, 1710000000L, 0L, 0L } } });
 			m_server.On("event/getRanking", r => new object[] { 12L, 3400L, new object[0], new object[0] });
-			PutSheet("big_event_1001", "label\tx");
-		}
-
-		/// <summary>The event's detail settings: its menus, the top page showing the rank, its own ranking only, back to the area select.</summary>
-		static (string name, string json) Detail()
-		{
-			return ("EventDetailSetting", $$"""
-				{
-					"type": "LandeLor.Game.Dy.EventDetailSetting",
-					"TopMenuPartSettings": ["EventBigDetailRankItem"],
-					"MenuSettings": [
-						{"MenuType": "Top", "MenuAsset": "EventBigDetailTop"},
-						{"MenuType": "Ranking", "MenuAsset": "EventBigRanking"},
-						{"MenuType": "FriendRanking", "MenuAsset": "EventBigFriendRanking"},
-						{"MenuType": "History", "MenuAsset": "EventBigHistory"}
-					],
-					"Transition": {"NextTransition": "EvBig1001AreaSelect"},
-					"RelationalEventIDs": [{{EVENT}}]
-				}
-				""");
 		}
 
 		/// <summary>Opens the event's area select and touches its info button; waits until the detail's top page is in.</summary>
 		EventBigDetail OpenDetail()
 		{
-			AreaSelect1001 areas = OpenEvent<AreaSelect1001>(DyConst.QuestType.BigEvent, EVENT, UIAssetManager.Type.EvBig1001AreaSelect, Detail());
+			AreaSelect1001 areas = OpenEvent<AreaSelect1001>(DyConst.QuestType.BigEvent, EVENT, UIAssetManager.Type.EvBig1001AreaSelect);
 			areas.GetComponent<AreaSelectView1001>().NotifySelected(0);
 			EventBigDetail detail = WaitScreen<EventBigDetail>(UIAssetManager.Type.EventBigDetail);
 			WaitRequest("event/getRanking", 2);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Text;
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
@@ -13,9 +12,8 @@ namespace LandeLor.Tests.Events
 {
 	/// <summary>
 	/// Base of the event screen tests: the account logs in to Home, opens the quest list (Home's START) and touches an
-	/// event's quest, which joins the event (joinOpenEventData) and opens the event's root menu. Each event has a settings
-	/// bundle (open_event_setting/id_NNNN: its sound setting, and for picture events its EventPicSetting) and a message
-	/// sheet, both served by the file server.
+	/// event's quest, which joins the event (joinOpenEventData) and opens the event's root menu. Each event's settings
+	/// bundle (open_event_setting/id_NNNN) and message sheet are the ones the file server ships.
 	/// </summary>
 	public abstract class EventTest : ScreenTest
 	{
@@ -28,30 +26,12 @@ namespace LandeLor.Tests.Events
 		}
 
 		/// <summary>
-		/// Serves the event's settings bundle: a sound setting with no sounds (OpenEventSoundSetting, its extra SE bank named
-		/// event_ID) and the other setting assets given (each JSON named as the code asks for it).
-		/// </summary>
-		protected void PutSettings(int eventID, params (string name, string json)[] others)
-		{
-			List<(string name, byte[] bytes)> assets = new List<(string name, byte[] bytes)>
-			{
-				("OpenEventSoundSetting.asset", Encoding.UTF8.GetBytes($$"""{"type": "LandeLor.Game.Dy.OpenEventSoundSetting", "ExtraSeBankName": "event_{{eventID}}"}""")),
-			};
-			foreach ((string name, string json) in others)
-			{
-				assets.Add((name + ".asset", Encoding.UTF8.GetBytes(json)));
-			}
-			m_files.Put(string.Format("open_event_setting/id_{0:D4}", eventID), FileServer.Bundle(assets.ToArray()));
-		}
-
-		/// <summary>
 		/// Logs in, opens the quest list and touches the event's quest (its list item calls the view's quest callback);
-		/// waits until the screen of the type is in, and fails if the game logged an error on the way. The settings bundle is served first (see PutSettings).
+		/// waits until the screen of the type is in, and fails if the game logged an error on the way.
 		/// </summary>
-		protected T OpenEvent<T>(DyConst.QuestType questType, int eventID, UIAssetManager.Type type, params (string name, string json)[] settings) where T : TransitionRoot
+		protected T OpenEvent<T>(DyConst.QuestType questType, int eventID, UIAssetManager.Type type) where T : TransitionRoot
 		{
 			OpenHome();
-			PutSettings(eventID, settings);
 			DyScene.Instance.MenuTransition(UIAssetManager.Type.QuestSelect);
 			QuestSelect quests = WaitScreen<QuestSelect>(UIAssetManager.Type.QuestSelect);
 			quests.GetComponent<QstSelView>().touchQuest(((int)questType), eventID);

@@ -29,28 +29,17 @@ namespace LandeLor.Tests.Events
 		[InlineData(1151, typeof(LandeLor.Game.Dy.EventBig1151.RootMenu), typeof(LandeLor.Game.Dy.EventBig1151.RootMenuView))]
 		public void ListRootMenuShowsTheEventInfo(int eventID, Type menuType, Type viewType)
 		{
-			string sheet = "big_event_" + eventID;
 			UIAssetManager.Type type = (UIAssetManager.Type)Enum.Parse(typeof(UIAssetManager.Type), "EvBig" + eventID + "RootMenu");
 			bool points = viewType.GetProperty("eventPointHave") != null;
-			PutSheet(sheet, "info_active_event_value\tあと{0}回");
-			string pic = $$"""
-				{
-					"type": "LandeLor.Game.Dy.EventPic.EventPicSetting",
-					"EventMainID": {{eventID}},
-					"ActiveEventCond": "AchieveZeroCond",
-					"MessageSheetName": "{{sheet}}",
-					"MainMenuAssetName": "{{type}}"
-				}
-				""";
 
-			BaseRootMenu menu = OpenEvent<BaseRootMenu>(DyConst.QuestType.BigEvent, eventID, type, ("EventPicSetting", pic));
+			BaseRootMenu menu = OpenEvent<BaseRootMenu>(DyConst.QuestType.BigEvent, eventID, type);
 
 			Assert.IsType(menuType, menu);
 			Assert.EndsWith("event/getEvent,event/getActiveEventInfo," + (points ? "event/getEventData," : "") + "battle/getStage,user/getItemList,closet/getCharacterConditionList", Actions());
 			Assert.Equal(eventID, Convert.ToInt32(Sent("event/getActiveEventInfo")[0].parameters[0]));
 			Assert.Equal(Database.Instance.school.sortieData.playAreaID.stageID, Sent("battle/getStage")[0].parameters[0]);
 			Assert.Equal(2, menu.AreaDataList.Count);
-			Assert.Equal("あと2回", Value<UnityEngine.UI.Text>(menu.GetComponent(viewType), "m_txtCondition").text);
+			Assert.Equal("2 more to go", Value<UnityEngine.UI.Text>(menu.GetComponent(viewType), "m_txtCondition").text);
 			if (points)
 			{
 				Assert.StartsWith("35", Value<ReplaceTextFont>(menu.GetComponent(viewType), "m_rptxtEvPointHave").uiText.text);

@@ -36,13 +36,14 @@ namespace LandeLor.Tests.Events
 			m_server.On("event/getHalloweenInfo", r => new object[] { 1L });
 			// Sub-ranking: sub-event 10213 (round 3), rank, top 5 %, score 800, 40 points to come, open, ends.
 			m_server.On("event/getSubRanking", r => new object[] { 10213L, 7L, 5L, 800L, 40L, 1L, 1700100000L });
-			PutSheet("big_event_1021", "label\tx");
 
 			RootMenu1021 menu = OpenEvent<RootMenu1021>(DyConst.QuestType.BigEvent, 1021, UIAssetManager.Type.EvBig1021RootMenu);
 			WaitRequest("event/getTreasure");
 
 			Assert.Contains("event/getHalloweenInfo,event/getRanking,event/getSubRanking", Actions());
 			Assert.Equal(1021, Convert.ToInt32(Sent("event/getRanking")[0].parameters[0]));
+			// Once in, it looks for a treasure of the event: the event, the box and no chance, each once.
+			Assert.Equal(new long[] { 1021, 0, 0 }, Array.ConvertAll(Sent("event/getTreasure")[0].parameters, Convert.ToInt64));
 			LandeLor.Game.Dy.EventBig1021.RootMenuView view = menu.GetComponent<LandeLor.Game.Dy.EventBig1021.RootMenuView>();
 			Assert.Equal((12, 3400, 2), (view.rank, view.eventPoint, view.openNo));
 		}
@@ -52,7 +53,6 @@ namespace LandeLor.Tests.Events
 		{
 			// Spa info: no rare boss, active event open (no girls chosen yet), 2 tickets.
 			m_server.On("event/getSpaInfo", r => new object[] { 0L, 0L, 1L, new object[0], 2L });
-			PutSheet("big_event_1041", "label\tx");
 
 			RootMenu1041 menu = OpenEvent<RootMenu1041>(DyConst.QuestType.BigEvent, 1041, UIAssetManager.Type.EvBig1041RootMenu);
 
@@ -68,7 +68,6 @@ namespace LandeLor.Tests.Events
 		{
 			// Xmas info: no rare boss, 30 AP, no boss area, 120 EP, tree at 3, no girls' socks or presents.
 			m_server.On("event/getXmasInfo", r => new object[] { 0L, 0L, 30L, "", 120L, 3L, new object[0], 0L, 1L, 5L });
-			PutSheet("big_event_1051", "label\tx");
 
 			RootMenu1051 menu = OpenEvent<RootMenu1051>(DyConst.QuestType.BigEvent, 1051, UIAssetManager.Type.EvBig1051RootMenu);
 
@@ -82,7 +81,6 @@ namespace LandeLor.Tests.Events
 		{
 			// Sengoku info: no boss, 30 AP, 900 EP won, patrols 1/5, active event closed, no nabe items, 250 EP had, no girls.
 			m_server.On("event/getSengokuInfo", r => new object[] { 0L, 0L, 30L, "", 900L, 1L, 5L, 0L, new object[0], 250L, new object[0], -1L });
-			PutSheet("big_event_1071", "label\tx");
 
 			RootMenu1071 menu = OpenEvent<RootMenu1071>(DyConst.QuestType.BigEvent, 1071, UIAssetManager.Type.EvBig1071RootMenu);
 
@@ -112,7 +110,6 @@ namespace LandeLor.Tests.Events
 				: new object[] { 0L, 0L, 30L, "", 0L, 0L, 1L, 5L, 0L, -1L, 0L, 0L, 0L, new object[0], 0L, 0L, 1L };
 			m_server.On(info, r => reply);
 			m_server.On("friend/getEffectFriendHist", r => new object[] { new object[0] });
-			PutSheet("big_event_" + eventID, "label\tx");
 			UIAssetManager.Type type = (UIAssetManager.Type)Enum.Parse(typeof(UIAssetManager.Type), "EvBig" + eventID + "RootMenu");
 
 			TransitionRoot menu = OpenEvent<TransitionRoot>(DyConst.QuestType.BigEvent, eventID, type);
@@ -130,7 +127,6 @@ namespace LandeLor.Tests.Events
 		{
 			// Areas: no. 1 (cleared 4 times) and no. 2 (not yet), open over the period, no bonus time.
 			m_server.On("event/getEventArea", r => new object[] { new object[] { new object[] { 1L, "", 1690000000L, 1710000000L, 0L, 4L }, new object[] { 2L, "", 1690000000L, 1710000000L, 0L, 0L } } });
-			PutSheet("big_event_1001", "label\tx");
 
 			AreaSelect1001 menu = OpenEvent<AreaSelect1001>(DyConst.QuestType.BigEvent, 1001, UIAssetManager.Type.EvBig1001AreaSelect);
 
@@ -146,9 +142,8 @@ namespace LandeLor.Tests.Events
 		public void Festival1011ShowsTheCardsAndRank()
 		{
 			m_server.On("campus/getInfo", r => new object[] { 6L, 0L });
-			PutSheet("big_event_1011", "label\tx");
 
-			Select1011 menu = OpenEvent<Select1011>(DyConst.QuestType.BigEvent, 1011, UIAssetManager.Type.EvBig1011Select, ("SelectSetting", """{"type": "LandeLor.Game.Dy.EventBig1011.SelectSetting"}"""));
+			Select1011 menu = OpenEvent<Select1011>(DyConst.QuestType.BigEvent, 1011, UIAssetManager.Type.EvBig1011Select);
 
 			Assert.EndsWith("campus/getInfo,event/getRanking", Actions());
 			Assert.Equal(6, Database.Instance.school.haveSchoolFesCard);

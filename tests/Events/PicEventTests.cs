@@ -23,8 +23,6 @@ namespace LandeLor.Tests.Events
 		[Fact]
 		public void Pic3001ListsTheAreasOfTheEventStage()
 		{
-			PutSheet("pic_event_3001", "label\tpic");
-
 			LandeLor.Game.Dy.EventPic3001.RootMenu menu = OpenEvent<LandeLor.Game.Dy.EventPic3001.RootMenu>(DyConst.QuestType.PickUp, 3001, UIAssetManager.Type.EvPic3001RootMenu);
 
 			Assert.Equal(Database.Instance.school.sortieData.playAreaID.stageID, Sent("battle/getStage")[0].parameters[0]);
@@ -36,31 +34,19 @@ namespace LandeLor.Tests.Events
 		/// The later picture events share EventPic.Base: 3002 is opened by the quest list itself, 3003-3005 through the menu
 		/// their settings name (EventPicSetting.MainMenuAssetName). The root menu asks for the event's info (3005 only for the
 		/// events and the stage), lists the stage's areas and, where the active event opens once a count reaches zero, shows
-		/// the count in the message sheet's format.
+		/// the count in the message sheet's format; the settings name its mini-game (EventPicSetting.ActiveEventAssetName).
 		/// </summary>
 		[Theory]
-		[InlineData(3002, typeof(LandeLor.Game.Dy.EventPic.P3002.RootMenu), typeof(LandeLor.Game.Dy.EventPic.P3002.RootMenuView), EventPicCommon.eActiveEventCond.UseEventItem)]
-		[InlineData(3003, typeof(LandeLor.Game.Dy.EventPic.P3003.RootMenu), typeof(LandeLor.Game.Dy.EventPic.P3003.RootMenuView), EventPicCommon.eActiveEventCond.AchieveZeroCond)]
-		[InlineData(3004, typeof(LandeLor.Game.Dy.EventPic.P3004.RootMenu), typeof(LandeLor.Game.Dy.EventPic.P3004.RootMenuView), EventPicCommon.eActiveEventCond.AchieveZeroCond)]
-		[InlineData(3005, typeof(LandeLor.Game.Dy.EventPic.P3005.RootMenu), typeof(LandeLor.Game.Dy.EventPic.P3005.RootMenuView), EventPicCommon.eActiveEventCond.None)]
-		public void PicRootMenuShowsTheEventInfo(int eventID, Type menuType, Type viewType, EventPicCommon.eActiveEventCond cond)
+		[InlineData(3002, typeof(LandeLor.Game.Dy.EventPic.P3002.RootMenu), typeof(LandeLor.Game.Dy.EventPic.P3002.RootMenuView), EventPicCommon.eActiveEventCond.UseEventItem, UIAssetManager.Type.ActiveHeroDrink)]
+		[InlineData(3003, typeof(LandeLor.Game.Dy.EventPic.P3003.RootMenu), typeof(LandeLor.Game.Dy.EventPic.P3003.RootMenuView), EventPicCommon.eActiveEventCond.AchieveZeroCond, UIAssetManager.Type.ActiveCleaning)]
+		[InlineData(3004, typeof(LandeLor.Game.Dy.EventPic.P3004.RootMenu), typeof(LandeLor.Game.Dy.EventPic.P3004.RootMenuView), EventPicCommon.eActiveEventCond.AchieveZeroCond, UIAssetManager.Type.ActiveCooking)]
+		[InlineData(3005, typeof(LandeLor.Game.Dy.EventPic.P3005.RootMenu), typeof(LandeLor.Game.Dy.EventPic.P3005.RootMenuView), EventPicCommon.eActiveEventCond.None, UIAssetManager.Type.UNDEFINED)]
+		public void PicRootMenuShowsTheEventInfo(int eventID, Type menuType, Type viewType, EventPicCommon.eActiveEventCond cond, UIAssetManager.Type active)
 		{
-			string sheet = "pic_event_" + eventID;
 			UIAssetManager.Type type = (UIAssetManager.Type)Enum.Parse(typeof(UIAssetManager.Type), "EvPic" + eventID + "RootMenu");
-			PutSheet(sheet, "info_active_event_value\tあと{0}回");
 			m_server.On("event/getActiveEventInfo", r => new object[] { 7L, 2L });
-			string pic = $$"""
-				{
-					"type": "LandeLor.Game.Dy.EventPic.EventPicSetting",
-					"EventMainID": {{eventID}},
-					"ActiveEventCond": "{{cond}}",
-					"MessageSheetName": "{{sheet}}",
-					"MainMenuAssetName": "{{type}}",
-					"ActiveEventAssetName": "ActiveCleaning"
-				}
-				""";
 
-			BaseRootMenu menu = OpenEvent<BaseRootMenu>(DyConst.QuestType.PickUp, eventID, type, ("EventPicSetting", pic));
+			BaseRootMenu menu = OpenEvent<BaseRootMenu>(DyConst.QuestType.PickUp, eventID, type);
 
 			Assert.IsType(menuType, menu);
 			string info = eventID == 3005 ? "" : "event/getActiveEventInfo,";
@@ -68,10 +54,11 @@ namespace LandeLor.Tests.Events
 			Assert.Equal(Database.Instance.school.sortieData.playAreaID.stageID, Sent("battle/getStage")[0].parameters[0]);
 			Assert.Equal(3, menu.AreaDataList.Count);
 			Assert.Equal(cond, menu.ActiveEventCond);
+			Assert.Equal(active, menu.ActiveEventTransition);
 			if (cond == EventPicCommon.eActiveEventCond.AchieveZeroCond)
 			{
 				Assert.Equal(eventID, Convert.ToInt32(Sent("event/getActiveEventInfo")[0].parameters[0]));
-				Assert.Equal("あと2回", Value<UnityEngine.UI.Text>(menu.GetComponent(viewType), "m_txtCondition").text);
+				Assert.Equal("2 more to go", Value<UnityEngine.UI.Text>(menu.GetComponent(viewType), "m_txtCondition").text);
 			}
 		}
 	}

@@ -94,14 +94,6 @@ namespace LandeLor.Tests.Pvp
 		{
 			OpenHome();
 			RunUntil(() => !DyScene.Instance.IsChangeGroup, 30f, "Home's talk");
-			// The event's settings bundle: its sounds (the locker room's BGM).
-			m_files.Put(string.Format("open_event_setting/id_{0:D4}", EVENT), FileServer.Bundle(("OpenEventSoundSetting.asset", System.Text.Encoding.UTF8.GetBytes($$"""
-				{
-					"type": "LandeLor.Game.Dy.OpenEventSoundSetting",
-					"ExtraSeBankName": "pvp_{{EVENT}}",
-					"SoundDefineList": [{"SettingName": "BGM_LockerRoom", "SoundType": "Bgm", "BgmID": 1003}]
-				}
-				"""))));
 			DyScene.Instance.MenuTransition(UIAssetManager.Type.PvpRootMenu, true, EVENT);
 		}
 

@@ -79,5 +79,30 @@ namespace LandeLor.Tests.Start
 				Assert.IsType<NetLoginBonusExist>(TransitionRoot.crnt.TransitionArgs[0]);
 			}
 		}
+
+		/// <summary>
+		/// An event that has just opened (event/getEvent's page transition flag) is announced before Home: the open alert of
+		/// the event (a PvP event's own alert) with its id and period; closing it goes on through the gate to Home.
+		/// </summary>
+		[Theory]
+		[InlineData(1021, UIAssetManager.Type.EvCmnOpenAlertRoot)]
+		[InlineData(9001, UIAssetManager.Type.EvBig1051AlertRoot)]
+		public void JustOpenedEventShowsItsAlertThenHome(int eventID, UIAssetManager.Type alert)
+		{
+			// The event: no item, its period, not an active event, the page transition flag on.
+			m_server.On("event/getEvent", r => new object[] { new object[] { new object[] { (long)eventID, 0L, 0L, 1700000000L, 1900000000L, 0L, 1L, -1L, 0L, 0L } }, new object[0], new object[0] });
+			SaveAccount("login-9", 9);
+			Title title = OpenTitle();
+
+			title.GetComponent<TtlView>().OnClick_Start();
+			RunUntil(() => TransitionRoot.crnt != null && TransitionRoot.crnt.transitionName == alert && TransitionRoot.IsFinishChangeTransition(), 30f, alert.ToString());
+			Assert.Equal(new object[] { eventID, 1700000000L, 1900000000L }, TransitionRoot.crnt.TransitionArgs);
+			Assert.EndsWith(GROUP_CALLS + "," + BONUS_CALLS, Actions());
+
+			((MenuBase)TransitionRoot.crnt).OnClick_Back();
+			RunUntil(() => TransitionRoot.crnt != null && TransitionRoot.crnt.transitionName == UIAssetManager.Type.Home && TransitionRoot.IsFinishChangeTransition(), 30f, "Home");
+			Assert.EndsWith(HOME_CALLS, Actions());
+			AssertNoErrors();
+		}
 	}
 }
