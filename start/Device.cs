@@ -8,16 +8,18 @@ using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 namespace LandeLor.Start
 {
 	/// <summary>
 	/// The device's screen and fingers as typed commands, one a line (the engine stand-in draws nothing and has no touch
-	/// screen): screen, press NAME [ARG...], type TEXT, touch X Y, drag X1 Y1 X2 Y2 SECONDS, wait SECONDS, quit.
-	/// A press calls the handler that a button part of the open window, the open menu or the footer menu would call
-	/// (their methods named OnClick... or OnCallback...); on a scene that draws with OnGUI (Debug, the samples) it presses
-	/// the button of that label.
+	/// screen): screen, press NAME [ARG...], type [#N] TEXT, page MESSAGE, touch X Y, drag X1 Y1 X2 Y2 SECONDS, wait SECONDS,
+	/// quit. A press calls the handler that a button part of the open window, the open menu, the footer menu or the scene's
+	/// own scripts would call (their methods named OnClick... or OnCallback..., on them or on the views and parts shown
+	/// inside them), or presses a button part (AnimButtonBaseEx) by its class; on a scene that draws with OnGUI (Debug, the
+	/// samples) it presses the button of that label.
 	/// </summary>
 	public sealed class Device
 	{
@@ -54,7 +56,17 @@ namespace LandeLor.Start
 					Press(args[0], args.Skip(1).ToArray());
 					break;
 				case "type":
-					Type(string.Join(" ", args));
+					if (args.Length > 1 && args[0].StartsWith("#"))
+					{
+						Type(string.Join(" ", args.Skip(1)), int.Parse(args[0].Substring(1)));
+					}
+					else
+					{
+						Type(string.Join(" ", args), 0);
+					}
+					break;
+				case "page":
+					Page(string.Join(" ", args));
 					break;
 				case "touch":
 					Touch(Number(args[0]), Number(args[1]));
@@ -69,7 +81,7 @@ namespace LandeLor.Start
 					quit = true;
 					break;
 				default:
-					m_out.WriteLine("unknown command: " + words[0] + " (screen, press, type, touch, drag, wait, quit)");
+					m_out.WriteLine("unknown command: " + words[0] + " (screen, press, type, page, touch, drag, wait, quit)");
 					break;
 				}
 			}
@@ -113,13 +125,22 @@ namespace LandeLor.Start
 			m_out.WriteLine("scene: " + Engine.activeScene);
 			if (GUI.shownTexts.Count > 0)
 			{
-				m_out.WriteLine("gui: " + string.Join(" | ", GUI.shownTexts));
+				m_out.WriteLine("gui: " + string.Join(" | ", GUI.shownTexts.Select(t => t.Replace("\n", " "))));
+			}
+			WebViewObject web = UnityEngine.Object.FindObjectOfType<WebViewObject>();
+			if (web != null && web.url != null)
+			{
+				m_out.WriteLine("web view: " + web.url + (web.GetVisibility() ? " (shown)" : " (hidden)"));
+			}
+			if (Application.lastOpenedURL != null)
+			{
+				m_out.WriteLine("opened URL: " + Application.lastOpenedURL);
 			}
 			foreach (KeyValuePair<string, GameObject> part in Parts())
 			{
 				Component main = MainComponent(part.Value);
 				TransitionRoot root = main as TransitionRoot;
-				m_out.WriteLine(part.Key + ": " + (root != null ? root.transitionName + " " : "") + "(" + main.GetType().FullName + ")");
+				m_out.WriteLine(part.Key + ": " + (root != null ? root.transitionName + " " : part.Key == "script" ? part.Value.name + " " : "") + "(" + main.GetType().FullName + ")");
 				List<string> texts = Texts(part.Value);
 				PopupWindow popup = main as PopupWindow;
 				if (popup != null)
@@ -135,12 +156,17 @@ namespace LandeLor.Start
 				{
 					m_out.WriteLine("  buttons: " + string.Join(", ", handlers));
 				}
+				List<string> buttonParts = ButtonParts(part.Value).GroupBy(b => b.GetType().Name).Select(g => g.Count() > 1 ? g.Key + " 0-" + (g.Count() - 1) : g.Key).ToList();
+				if (buttonParts.Count > 0)
+				{
+					m_out.WriteLine("  parts: " + string.Join(", ", buttonParts));
+				}
 			}
 		}
 
 		/// <summary>
 		/// The parts of the screen that take presses, the first first: the open windows (once they stand open), the open
-		/// menu and the footer (once the menu has changed).
+		/// menu and the footer (once the menu has changed), then the scene's own scripts.
 		/// </summary>
 		static List<KeyValuePair<string, GameObject>> Parts()
 		{
@@ -158,7 +184,7 @@ namespace LandeLor.Start
 			TransitionRoot menu = TransitionRoot.crnt;
 			if (menu == null)
 			{
-				return parts;
+				return WithScene(parts);
 			}
 			TransitionRoot footer = DyScene.Instance != null ? DyScene.Instance.CommonMenu : null;
 			for (int i = menu.childMenus.Count - 1; i >= 0; i--)
@@ -172,12 +198,28 @@ namespace LandeLor.Start
 			if (!TransitionRoot.IsFinishChangeTransition())
 			{
 				// (The menu takes no touch while it changes.)
-				return parts;
+				return WithScene(parts);
 			}
 			parts.Add(new KeyValuePair<string, GameObject>("menu", menu.gameObject));
 			if (footer != null && footer.gameObject.activeInHierarchy)
 			{
 				parts.Add(new KeyValuePair<string, GameObject>("footer", footer.gameObject));
+			}
+			return WithScene(parts);
+		}
+
+		/// <summary>
+		/// Adds the scene's own scripts that take presses: each root object of the scene (not a screen, not one kept from
+		/// the scenes before) whose shown scripts have handlers or button parts.
+		/// </summary>
+		static List<KeyValuePair<string, GameObject>> WithScene(List<KeyValuePair<string, GameObject>> parts)
+		{
+			foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
+			{
+				if (root.activeInHierarchy && root.GetComponent<TransitionRoot>() == null && (Handlers(root).Any() || ButtonParts(root).Any()))
+				{
+					parts.Add(new KeyValuePair<string, GameObject>("script", root));
+				}
 			}
 			return parts;
 		}
@@ -204,43 +246,109 @@ namespace LandeLor.Start
 		static List<string> Texts(GameObject go)
 		{
 			List<string> texts = new List<string>();
-			foreach (Text text in go.GetComponentsInChildren<Text>())
+			HashSet<GameObject> shown = new HashSet<GameObject>(Shown(go));
+			foreach (Text text in go.GetComponentsInChildren<Text>().Where(t => shown.Contains(t.gameObject)))
 			{
 				if (!string.IsNullOrEmpty(text.text) && text.GetComponentInParent<InputField>() == null)
 				{
 					texts.Add(text.text.Replace("\n", " "));
 				}
 			}
-			foreach (InputField field in go.GetComponentsInChildren<InputField>())
+			foreach (InputField field in Fields(go))
 			{
 				texts.Add("[" + field.text + "]");
 			}
 			return texts;
 		}
 
+		/// <summary>The text fields shown in the part, in the order of the hierarchy.</summary>
+		static InputField[] Fields(GameObject go)
+		{
+			HashSet<GameObject> shown = new HashSet<GameObject>(Shown(go));
+			return go.GetComponentsInChildren<InputField>().Where(f => shown.Contains(f.gameObject)).ToArray();
+		}
+
 		/// <summary>
 		/// The handlers of the part's buttons, sliders and toggles: the methods named OnClick... or OnCallback... of its
-		/// scripts, the views' first (their parts call them; a screen's own are what its view calls on).
+		/// scripts and of the views and parts shown inside it, the innermost first (they lie on top); on one object the
+		/// views' first (their parts call them; a screen's own are what its view calls on).
 		/// </summary>
 		static IEnumerable<KeyValuePair<Component, MethodInfo>> Handlers(GameObject go)
 		{
-			foreach (Component c in go.GetComponents<Component>().OrderBy(c => c is TransitionRoot))
+			foreach (GameObject shown in Shown(go))
 			{
-				if (!(c is MonoBehaviour) || c.GetType().Assembly != typeof(GameManager).Assembly)
+				foreach (Component c in shown.GetComponents<Component>().OrderBy(c => c is TransitionRoot))
 				{
-					continue;
+					if (!(c is MonoBehaviour) || c.GetType().Assembly != typeof(GameManager).Assembly)
+					{
+						continue;
+					}
+					foreach (MethodInfo m in HandlersOf(c.GetType()))
+					{
+						yield return new KeyValuePair<Component, MethodInfo>(c, m);
+					}
 				}
-				for (System.Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+			}
+		}
+
+		static readonly Dictionary<System.Type, List<MethodInfo>> s_handlers = new Dictionary<System.Type, List<MethodInfo>>();
+
+		/// <summary>The script's methods named OnClick... or OnCallback... that a part can call (void, arguments that can be typed).</summary>
+		static List<MethodInfo> HandlersOf(System.Type type)
+		{
+			List<MethodInfo> handlers;
+			if (!s_handlers.TryGetValue(type, out handlers))
+			{
+				handlers = new List<MethodInfo>();
+				for (System.Type t = type; t != typeof(MonoBehaviour); t = t.BaseType)
 				{
 					foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					{
 						if ((m.Name.StartsWith("OnClick") || m.Name.StartsWith("OnCallback")) && m.ReturnType == typeof(void) && m.GetParameters().All(p => Convertible(p.ParameterType)))
 						{
-							yield return new KeyValuePair<Component, MethodInfo>(c, m);
+							handlers.Add(m);
 						}
 					}
 				}
+				s_handlers[type] = handlers;
 			}
+			return handlers;
+		}
+
+		/// <summary>
+		/// The object and the active objects inside it, the innermost first and of siblings the last (drawn on top) first;
+		/// another screen inside it (an object with its own TransitionRoot) is not part of it, nor are the system popup's
+		/// windows of the other types (PopupWindow.Open shows the frame of its window type).
+		/// </summary>
+		static IEnumerable<GameObject> Shown(GameObject go)
+		{
+			PopupWindow popup = go.GetComponent<PopupWindow>();
+			for (int i = go.transform.childCount - 1; i >= 0; i--)
+			{
+				GameObject child = go.transform.GetChild(i).gameObject;
+				if (child.activeSelf && child.GetComponent<TransitionRoot>() == null
+					&& (popup == null || !child.name.StartsWith("swtbl_pop_type_pop_") || child.name == string.Format("swtbl_pop_type_pop_{0:D2}", (int)popup.windowType + 1)))
+				{
+					foreach (GameObject inner in Shown(child))
+					{
+						yield return inner;
+					}
+				}
+			}
+			yield return go;
+		}
+
+		/// <summary>
+		/// The button parts (AnimButtonBaseEx: a touch's state change decides, as CallbackDecide) shown in the part, in the
+		/// order of the hierarchy; `press CLASS [N]` presses the Nth of that class (from 0). A part whose images are all
+		/// turned off is not drawn, and takes no touch.
+		/// </summary>
+		static List<AnimButtonBaseEx> ButtonParts(GameObject go)
+		{
+			List<AnimButtonBaseEx> buttons = Shown(go).SelectMany(g => g.GetComponents<AnimButtonBaseEx>())
+				.Where(b => b.enabled && (b.GetComponentsInChildren<Graphic>().Length == 0 || b.GetComponentsInChildren<Graphic>().Any(g => g.enabled))).ToList();
+			buttons.Reverse();
+			return buttons;
 		}
 
 		static string Signature(KeyValuePair<Component, MethodInfo> handler)
@@ -312,13 +420,30 @@ namespace LandeLor.Start
 					{
 						Debug.LogException(e.InnerException);
 					}
+					TouchTutorial();
 					return;
 				}
 			}
-			string label = string.Join(" ", new[] { name }.Concat(args));
-			if (GUI.shownTexts.Contains(label))
+			int index = 0;
+			if (args.Length == 0 || (args.Length == 1 && int.TryParse(args[0], out index)))
 			{
-				GUI.QueueClick(label);
+				foreach (KeyValuePair<string, GameObject> part in Parts())
+				{
+					List<AnimButtonBaseEx> buttons = ButtonParts(part.Value).Where(b => b.GetType().Name == name).ToList();
+					if (index < buttons.Count)
+					{
+						m_out.WriteLine("pressed " + name + " " + index + " on " + part.Key);
+						PressPart(buttons[index]);
+						TouchTutorial();
+						return;
+					}
+				}
+			}
+			string label = string.Join(" ", new[] { name }.Concat(args));
+			string shown = GUI.shownTexts.FirstOrDefault(t => t.Replace("\n", " ") == label);
+			if (shown != null)
+			{
+				GUI.QueueClick(shown);
 				m_out.WriteLine("pressed " + label);
 				m_run(0f);
 				return;
@@ -326,23 +451,84 @@ namespace LandeLor.Start
 			m_out.WriteLine("no button " + name + " with " + args.Length + " argument(s) on the screen");
 		}
 
-		/// <summary>Types the text into the open window's first empty text field (or its first), or an OnGUI text field.</summary>
-		public void Type(string text)
+		/// <summary>
+		/// A touch on a button part, down and up, as the button manager passes it (On, Decide); the part decides (its
+		/// CallbackDecide) when its state has come back from Off to OffIdle, a few frames on.
+		/// </summary>
+		void PressPart(AnimButtonBaseEx button)
+		{
+			button.On();
+			button.Decide();
+			bool left = false;
+			for (int i = 0; i < 30 && button; i++)
+			{
+				m_run(0f);
+				if (button.currentState != AnimButtonBaseEx.State.OffIdle)
+				{
+					left = true;
+				}
+				else if (left)
+				{
+					break;
+				}
+			}
+		}
+
+		/// <summary>
+		/// While a tutorial step waits for its button, only that button takes a touch (TutorialManager.SetButtonLayer), and
+		/// its TutorialButton tells the tutorial of the press (TutorialButton.OnChangeState); the blank layouts hold no
+		/// TutorialButton, so a press tells it here.
+		/// </summary>
+		static void TouchTutorial()
+		{
+			if (TutorialManager.IsValid)
+			{
+				TutorialManager.Instance.TouchButton();
+			}
+		}
+
+		/// <summary>
+		/// Types the text into a text field of the open window (its field number (from 1) if given, else its first empty field
+		/// or its first) and ends the edit (onEndEdit, as the keyboard's done does), or into an OnGUI text field (the same way).
+		/// </summary>
+		public void Type(string text, int number)
 		{
 			foreach (KeyValuePair<string, GameObject> part in Parts())
 			{
-				InputField[] fields = part.Value.GetComponentsInChildren<InputField>();
+				InputField[] fields = Fields(part.Value);
 				if (fields.Length == 0)
 				{
 					continue;
 				}
-				InputField field = fields.FirstOrDefault(f => string.IsNullOrEmpty(f.text)) ?? fields[0];
+				InputField field = number > 0 ? fields.ElementAtOrDefault(number - 1) : fields.FirstOrDefault(f => string.IsNullOrEmpty(f.text)) ?? fields[0];
+				if (field == null)
+				{
+					m_out.WriteLine("no text field #" + number + " on " + part.Key);
+					return;
+				}
 				field.text = text;
+				field.onEndEdit.Invoke(field.text);
 				m_out.WriteLine("typed into " + part.Key + " (" + field.name + ")");
 				return;
 			}
-			GUI.QueueText(null, text);
-			m_out.WriteLine("typed into the GUI");
+			IList<string> guiFields = GUI.shownFields;
+			int index = number > 0 ? number - 1 : Math.Max(0, guiFields.IndexOf(""));
+			GUI.QueueText(index, text);
+			m_out.WriteLine("typed into the GUI's text field #" + (index + 1));
+			m_run(0f);
+		}
+
+		/// <summary>A message from the page the web view shows (what the page's script sends, e.g. "close"), to the game's callback.</summary>
+		public void Page(string message)
+		{
+			WebViewObject web = UnityEngine.Object.FindObjectOfType<WebViewObject>();
+			if (web == null || !web.GetVisibility())
+			{
+				m_out.WriteLine("no page is shown");
+				return;
+			}
+			m_out.WriteLine("page " + web.url + " sent " + message);
+			web.CallFromJS(message);
 		}
 
 		/// <summary>A finger down and up at a point (screen pixels from the bottom left).</summary>

@@ -47,7 +47,20 @@ namespace LandeLor.Start
 				// (Kept from the scene before, as DontDestroyOnLoad keeps it.)
 				return GameManager.Instance;
 			}
-			Prefab.overrides["GameManager.popupPrefab"] = owner => Prefab.Build<PopupWindow>("PopupWindow").gameObject;
+			Prefab.overrides["GameManager.popupPrefab"] = owner =>
+			{
+				// The system popup; its input window (pop 05) holds its two text fields where it looks them up (swtbl_input_input_0N),
+				// its friend request window (pop 06) the place of the friend's item.
+				PopupWindow popup = Prefab.Build<PopupWindow>("PopupWindow");
+				RectTransform input = Part<RectTransform>(Part<RectTransform>(popup.transform, "swtbl_pop_type_pop_05"), "sw_pop_05_input");
+				for (int i = 1; i <= 2; i++)
+				{
+					Part<InputField>(Part<RectTransform>(input, "swtbl_input_input_0" + i), "input_field", typeof(RectTransform));
+				}
+				Part<RectTransform>(Part<RectTransform>(popup.transform, "swtbl_pop_type_pop_06"), "sw_pop_06_common_friend_sel");
+				BlankLayout.Fill(popup.GetComponent<LanbeTix.Gfx.LayoutUGUIRuntime>());
+				return popup.gameObject;
+			};
 			Prefab.overrides["SoundController.mixer"] = owner => AudioMixer.Create("GameMixer", "Master", "Master/BGM", "Master/SE", "Master/SE/SEInner", "Master/Voice");
 			PutUIParts();
 			RegisterAllUI();

@@ -268,9 +268,14 @@ namespace LandeLor.Servers
 		void HandlePage(HttpListenerContext ctx)
 		{
 			string path = ctx.Request.Url.AbsolutePath.TrimStart('/');
+			Request request = new Request { action = path, parameters = new object[0] };
 			lock (m_requests)
 			{
-				m_requests.Add(new Request { action = path, parameters = new object[0] });
+				m_requests.Add(request);
+			}
+			if (onRequest != null)
+			{
+				onRequest(request);
 			}
 			string body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
 			Func<string, string> page;

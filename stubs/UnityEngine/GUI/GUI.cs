@@ -1,8 +1,9 @@
 // Stand-in for UnityEngine.GUI, GUILayout and GUILayoutOption (Unity engine): the immediate-mode GUI draws nothing;
 // its calls return what the user's input gives. A host queues that input (GUI.QueueClick at a point or on a
-// control's text, GUI.QueueText for a text field); it holds for the frame it was queued in and the next, and the
-// first control it fits takes it. With no input, buttons return false, toggles, sliders and text fields return
-// the value they were given. The texts shown this frame are kept in GUI.shownTexts. GUILayout places its controls
+// control's text, GUI.QueueText for a text field by its text or its number); it holds for the frame it was queued in
+// and the next, and the first control it fits takes it. With no input, buttons return false, toggles, sliders and text
+// fields return the value they were given. The texts shown this frame are kept in GUI.shownTexts, the text fields' in
+// GUI.shownFields. GUILayout places its controls
 // with a simple layout so that clicks at a point reach them too.
 using System;
 using System.Collections.Generic;
@@ -22,6 +23,7 @@ namespace UnityEngine
 			internal Vector2? m_point;
 			internal string m_label;
 			internal string m_newText;
+			internal int m_fieldIndex = -1;
 			internal int m_frame;
 		}
 
@@ -30,6 +32,7 @@ namespace UnityEngine
 		static readonly Stack<Vector2> s_offsets = new Stack<Vector2>();
 		static Vector2 s_offset;
 		static readonly List<string> s_shown = new List<string>();
+		static readonly List<string> s_shownFields = new List<string>();
 		static int s_shownFrame = -1;
 
 		/// <summary>The styles the controls use when given none.</summary>
@@ -66,6 +69,22 @@ namespace UnityEngine
 			Queue(new Pending { m_isText = true, m_label = currentText, m_newText = newText ?? "" });
 		}
 
+		/// <summary>Host: typing into the text field of that number (from 0, in the order they are drawn in a frame), leaving newText.</summary>
+		public static void QueueText(int fieldIndex, string newText)
+		{
+			Queue(new Pending { m_isText = true, m_fieldIndex = fieldIndex, m_newText = newText ?? "" });
+		}
+
+		/// <summary>The texts of the text fields shown in the current frame, in the order they are drawn.</summary>
+		public static IList<string> shownFields
+		{
+			get
+			{
+				Show(null);
+				return s_shownFields.AsReadOnly();
+			}
+		}
+
 		/// <summary>The texts of the labels, boxes, buttons and fields shown in the current frame.</summary>
 		public static IList<string> shownTexts
 		{
@@ -93,6 +112,7 @@ namespace UnityEngine
 			{
 				s_shownFrame = Time.frameCount;
 				s_shown.Clear();
+				s_shownFields.Clear();
 			}
 			if (!string.IsNullOrEmpty(text))
 			{
@@ -145,10 +165,12 @@ namespace UnityEngine
 		internal static string TakeText(string text, int maxLength)
 		{
 			Prune();
+			Show(null);
+			int index = s_shownFields.Count;
 			text = text ?? "";
 			foreach (Pending p in s_pending)
 			{
-				if (p.m_isText && (p.m_label == null || p.m_label == text))
+				if (p.m_isText && (p.m_fieldIndex >= 0 ? p.m_fieldIndex == index : p.m_label == null || p.m_label == text))
 				{
 					s_pending.Remove(p);
 					text = p.m_newText;
@@ -160,6 +182,7 @@ namespace UnityEngine
 				text = text.Substring(0, maxLength);
 			}
 			Show(text);
+			s_shownFields.Add(text);
 			return text;
 		}
 

@@ -1,5 +1,7 @@
 // Stand-in for UnityEngine.SceneManagement (Unity engine): scene loads go to the builders a host registered
 // with Engine.RegisterScene.
+using System.Linq;
+
 namespace UnityEngine.SceneManagement
 {
 	public enum LoadSceneMode
@@ -12,6 +14,12 @@ namespace UnityEngine.SceneManagement
 	public struct Scene
 	{
 		public string name { get; internal set; }
+
+		/// <summary>The objects at the top of the scene's hierarchy (not those kept by DontDestroyOnLoad).</summary>
+		public GameObject[] GetRootGameObjects()
+		{
+			return Engine.AllGameObjects().Where(go => go.transform.parent == null && !go.m_dontDestroyOnLoad).ToArray();
+		}
 	}
 
 	/// <summary>Loads scenes by name at the start of the next frame.</summary>
