@@ -190,7 +190,7 @@ namespace LandeLor.Start
 			for (int i = menu.childMenus.Count - 1; i >= 0; i--)
 			{
 				TransitionRoot child = menu.childMenus[i];
-				if (child != null && child != footer && child.gameObject.activeInHierarchy && !child.IsExecTransition)
+				if (child != null && child != footer && child.gameObject.activeInHierarchy && !child.IsExecTransition && IsShown(child))
 				{
 					parts.Add(new KeyValuePair<string, GameObject>("window", child.gameObject));
 				}
@@ -206,6 +206,35 @@ namespace LandeLor.Start
 				parts.Add(new KeyValuePair<string, GameObject>("footer", footer.gameObject));
 			}
 			return WithScene(parts);
+		}
+
+		/// <summary>
+		/// Whether a child menu is shown: one opened as a child (IsVisible), or one that the menu's prefab opens with it
+		/// (its additional menus, always there) once a view of its layout has played its way in and stands at the in-label
+		/// (ViewBase.ANIMLABEL_IN_END): the movie pane once it has come in, SalaryDetail not until it is opened.
+		/// </summary>
+		static bool IsShown(TransitionRoot child)
+		{
+			return child.IsVisible || child.GetComponentsInChildren<LanbeTix.Gfx.LayoutUGUIRuntime>().Any(r => r.Layout != null && StandsIn(r.Layout.Root));
+		}
+
+		static bool StandsIn(LanbeTix.Gfx.ViewBase view)
+		{
+			LanbeTix.Gfx.ViewFrameAnimation anim = view.FrameAnimation;
+			LanbeTix.Gfx.ViewFrameAnimation.Label label;
+			if (anim != null && !anim.IsPlaying && anim.LabelDic.TryGetValue(LanbeTix.Gfx.ViewBase.ANIMLABEL_IN_END, out label) && Mathf.RoundToInt(anim.AnimCount / anim.FrameSec) == label.FrameIdx)
+			{
+				return true;
+			}
+			LanbeTix.Gfx.AbsoluteLayout layout = view as LanbeTix.Gfx.AbsoluteLayout;
+			for (int i = 0; layout != null && i < layout.viewCount; i++)
+			{
+				if (StandsIn(layout[i]))
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		/// <summary>
@@ -317,8 +346,8 @@ namespace LandeLor.Start
 
 		/// <summary>
 		/// The object and the active objects inside it, the innermost first and of siblings the last (drawn on top) first;
-		/// another screen inside it (an object with its own TransitionRoot) is not part of it, nor are the system popup's
-		/// windows of the other types (PopupWindow.Open shows the frame of its window type).
+		/// another screen inside it (an object with its own TransitionRoot) is not part of it, nor is a popup that is not
+		/// open, nor are a popup's windows of the other types (PopupWindow.Open shows the frame of its window type).
 		/// </summary>
 		static IEnumerable<GameObject> Shown(GameObject go)
 		{
@@ -326,7 +355,7 @@ namespace LandeLor.Start
 			for (int i = go.transform.childCount - 1; i >= 0; i--)
 			{
 				GameObject child = go.transform.GetChild(i).gameObject;
-				if (child.activeSelf && child.GetComponent<TransitionRoot>() == null
+				if (child.activeSelf && child.GetComponent<TransitionRoot>() == null && (child.GetComponent<PopupWindow>() == null || child.GetComponent<PopupWindow>().visible)
 					&& (popup == null || !child.name.StartsWith("swtbl_pop_type_pop_") || child.name == string.Format("swtbl_pop_type_pop_{0:D2}", (int)popup.windowType + 1)))
 				{
 					foreach (GameObject inner in Shown(child))

@@ -42,6 +42,19 @@ namespace LandeLor.Tests.Data
 			}
 		}
 
+		/// <summary>The device's typing reaches an OnGUI scene's second text field by its number (the push sample's URL).</summary>
+		[Fact]
+		public void TheDeviceTypesIntoTheSecondGuiField()
+		{
+			SamplePushNotification sample = new GameObject("SamplePushNotification").AddComponent<SamplePushNotification>();
+			Frames(2);
+			new Device(new System.IO.StringWriter(), seconds => Frames(1)).Command("type #2 http://127.0.0.1:1/db");
+			Frames(1);
+
+			Assert.Equal("http://127.0.0.1:1/db", Value<string>(sample, "mURL"));
+			Assert.Equal("YOUR_SENDER_ID", Value<string>(sample, "mSenderId"));
+		}
+
 		[Fact]
 		public void MessageSampleShowsTheSheetLoadedFromAFile()
 		{
