@@ -281,7 +281,7 @@ namespace LandeLor.Start
 				parts.Add(new KeyValuePair<string, GameObject>("popup", game.systemPopup.gameObject));
 			}
 			WindowManager windows = WindowManager.Instance;
-			if (windows != null && windows.currentWindow != null)
+			if (windows != null && windows.currentWindow != null && !windows.currentWindow.isTransition)
 			{
 				parts.Add(new KeyValuePair<string, GameObject>("window", windows.currentWindow.gameObject));
 			}
@@ -342,14 +342,14 @@ namespace LandeLor.Start
 		}
 
 		/// <summary>
-		/// Adds the scene's own scripts that take presses: each root object of the scene (not a screen, not one kept from
-		/// the scenes before) whose shown scripts have handlers or button parts.
+		/// Adds the scene's own scripts that take presses: each root object of the scene (not a screen or a window, not one
+		/// kept from the scenes before) whose shown scripts have handlers or button parts.
 		/// </summary>
 		static List<KeyValuePair<string, GameObject>> WithScene(List<KeyValuePair<string, GameObject>> parts)
 		{
 			foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
 			{
-				if (root.activeInHierarchy && root.GetComponent<TransitionRoot>() == null && (Handlers(root).Any() || ButtonParts(root).Any()))
+				if (root.activeInHierarchy && root.GetComponent<TransitionRoot>() == null && root.GetComponent<WindowBase>() == null && (Handlers(root).Any() || ButtonParts(root).Any()))
 				{
 					parts.Add(new KeyValuePair<string, GameObject>("script", root));
 				}
@@ -367,7 +367,7 @@ namespace LandeLor.Start
 			}
 			foreach (Component c in go.GetComponents<Component>())
 			{
-				if (c is MonoBehaviour && c.GetType().Assembly == typeof(GameManager).Assembly)
+				if (c is MonoBehaviour && !(c is LanbeTix.Gfx.LayoutUGUIRuntime) && c.GetType().Assembly == typeof(GameManager).Assembly)
 				{
 					return c;
 				}
