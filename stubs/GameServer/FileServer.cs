@@ -75,13 +75,21 @@ namespace LandeLor.Servers
 				{
 					m_requests.Add(path);
 				}
-				byte[] bytes = path.StartsWith("files/") ? File(path.Substring("files/".Length)) : null;
-				ctx.Response.StatusCode = bytes == null ? 404 : 200;
-				if (bytes != null)
+				try
 				{
-					ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+					byte[] bytes = path.StartsWith("files/") ? File(path.Substring("files/".Length)) : null;
+					ctx.Response.StatusCode = bytes == null ? 404 : 200;
+					if (bytes != null)
+					{
+						ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+					}
+					ctx.Response.Close();
 				}
-				ctx.Response.Close();
+				catch (Exception)
+				{
+					// The client left or the server was disposed while answering (or the file couldn't be read): drop the connection.
+					ctx.Response.Abort();
+				}
 			}
 		}
 

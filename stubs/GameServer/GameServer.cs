@@ -257,10 +257,17 @@ namespace LandeLor.Servers
 				}
 				catch (Exception e)
 				{
-					ctx.Response.StatusCode = 500;
-					byte[] msg = Encoding.UTF8.GetBytes(e.ToString());
-					ctx.Response.OutputStream.Write(msg, 0, msg.Length);
-					ctx.Response.Close();
+					try
+					{
+						ctx.Response.StatusCode = 500;
+						byte[] msg = Encoding.UTF8.GetBytes(e.ToString());
+						ctx.Response.OutputStream.Write(msg, 0, msg.Length);
+						ctx.Response.Close();
+					}
+					catch (Exception)
+					{
+						// The client left or the server was disposed while answering: there is no one to answer.
+					}
 				}
 			}
 		}
