@@ -65,10 +65,14 @@ namespace LandeLor.Tests.Quests
 
 			box.OnClick_Present(8);
 			Press(0, "the not-found notice");
-			RunUntil(() => Sent("present/getPresentList").Count == 2, 30f, "the box to reload");
+			RunUntil(() => Sent("present/getPresentList").Count == 2 && !box.GetComponent<PrsntView>().isRefreshing, 30f, "the box to reload");
+			// (A second notice, "received", would follow the reload within moments.)
+			DateTime settled = DateTime.UtcNow.AddSeconds(1);
+			RunUntil(() => GameManager.Instance.systemPopup.visible || DateTime.UtcNow > settled, 30f, "the box to settle");
 
 			Assert.Equal(8L, Convert.ToInt64(Sent("present/receiptPresent")[0].parameters[0]));
 			Assert.Equal("present/receiptPresent,present/getPresentList", ActionsSince(n));
+			Assert.False(GameManager.Instance.systemPopup.visible);
 			AssertNoErrors();
 		}
 	}

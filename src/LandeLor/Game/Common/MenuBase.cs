@@ -134,7 +134,7 @@ namespace LandeLor.Game.Common
 
 		/// <summary>
 		/// 直前の通信(Co_RequestNet)が成功したかどうか.
-		/// 例外処理(Co_CatchNetExceptionError)でリトライが成功したら true にすること.
+		/// 例外処理(Co_CatchNetExceptionError)の後もこの通信の結果 (例外処理が行った別の通信ではない. 同じ通信のリトライが成功したら true).
 		/// </summary>
 		public bool isLatestRequestNetSuccess { get; protected set; }
 
@@ -163,7 +163,6 @@ namespace LandeLor.Game.Common
 			if (isException)
 			{
 				yield return StartCoroutine(Co_CatchNetExceptionError((NetConst.ReturnCode)_net.returnCode, _net));
-				yield break;
 			}
 
 			isLatestRequestNetSuccess = (_net.returnCode == (long)NetConst.ReturnCode.NO_ERROR);
