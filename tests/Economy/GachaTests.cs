@@ -65,6 +65,10 @@ namespace LandeLor.Tests.Economy
 			Assert.Equal("gacha/execute,closet/getEquipEffectList", ActionsSince(n));
 			// The draw's reply: the MC left (50 of 100).
 			Assert.Equal(50L, Database.Instance.user.totalMC);
+			// The result loads its effects (school_fx/gacha_result) and plays the draw.
+			GchRsltViewBase view = Value<GchRsltViewBase>(GachaResult.instance, "m_myView");
+			RunUntil(() => view.isDirecting || GameManager.Instance.systemPopup.visible, 30f, "the draw's show");
+			Assert.False(GameManager.Instance.systemPopup.visible);
 			AssertNoErrors();
 		}
 
