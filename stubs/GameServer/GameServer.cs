@@ -2,8 +2,14 @@
 // takes the client's MessagePack POSTs to /mc/<action> ([sessionID, sequenceID, [params]]) and answers the six
 // common slots (return code, version, service mode, text, server time, client data version) and the action's
 // fields: those of a handler that code set, else those of the replies file (replies.json beside this assembly, or the
-// file LANDELOR_REPLIES names), else none. The one state it keeps is the accounts (auth/start1, auth/login,
-// user/registNickname), in its data folder with the login id's key pair. It also answers plain pages (json_test.php).
+// file LANDELOR_REPLIES names), else none. An action of the replies file answers {"returnCode": n, "serviceMode": n,
+// "clientDataVersion": n, "fields": [...]} (each part may be left out), or a list of such answers, used in turn, the
+// last one for every ask after it. A "clientDataVersion" is the one the server serves from that answer on (1, that of
+// the shipped files/system/update_list_base_00000001, until one sets another; the shipped list of version 2 is
+// update_list_base_00000002). Those file lists name the bundles with a row "folder/*" for each top folder of files/ and
+// placeholders/ (a bundle no list names stays on the device once downloaded: a new top folder needs its row in each
+// update_list_base_*). The one state it keeps is the accounts (auth/start1, auth/login, user/registNickname),
+// in its data folder with the login id's key pair. It also answers plain pages (json_test.php).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -57,6 +63,7 @@ namespace LandeLor.Servers
 		readonly Dictionary<string, Func<Request, Reply>> m_handlers = new Dictionary<string, Func<Request, Reply>>();
 		readonly Dictionary<string, Func<string, string>> m_pages = new Dictionary<string, Func<string, string>>();
 		readonly Dictionary<string, JsonElement> m_replies = new Dictionary<string, JsonElement>();
+		readonly Dictionary<string, int> m_turns = new Dictionary<string, int>();
 		readonly List<Request> m_requests = new List<Request>();
 		readonly List<Account> m_accounts = new List<Account>();
 		readonly Dictionary<string, Account> m_sessions = new Dictionary<string, Account>();
@@ -65,7 +72,7 @@ namespace LandeLor.Servers
 		/// <summary>The server time (common slot 4) in unix seconds; 0: the clock's.</summary>
 		public long serverTime;
 
-		/// <summary>The client data version the server serves (every reply carries it in common slot 5): the shipped file lists'.</summary>
+		/// <summary>The client data version the server serves (every reply carries it in common slot 5): the shipped file lists' until an answer of the replies file sets another.</summary>
 		public long clientDataVersion = 1;
 
 		/// <summary>Called with each action request the server takes (on its thread).</summary>
@@ -182,8 +189,9 @@ namespace LandeLor.Servers
 		}
 
 		/// <summary>
-		/// The replies file: a JSON object that maps an action to {"returnCode": n, "fields": [...]} and a page path to
-		/// {"body": "..."}. In the fields, "{session}" and "{nickname}" stand for the session and nickname of the account.
+		/// The replies file: a JSON object that maps an action to {"returnCode": n, "serviceMode": n, "clientDataVersion": n,
+		/// "fields": [...]} or to a list of them (used in turn, the last one repeated), and a page path to {"body": "..."}.
+		/// In the fields, "{session}" and "{nickname}" stand for the session and nickname of the account.
 		/// </summary>
 		void LoadReplies(string file)
 		{
@@ -375,13 +383,26 @@ namespace LandeLor.Servers
 			}
 		}
 
-		/// <summary>The replies file's answer to the action (return code 0 and no fields when it doesn't name it).</summary>
+		/// <summary>
+		/// The replies file's answer to the action (return code 0 and no fields when it doesn't name it): of a list, the
+		/// answer of this turn (the last one once the list is used up).
+		/// </summary>
 		Reply FileReply(Request request, string session)
 		{
 			JsonElement entry;
 			if (!m_replies.TryGetValue(request.action, out entry))
 			{
 				return new Reply();
+			}
+			if (entry.ValueKind == JsonValueKind.Array)
+			{
+				int turn;
+				lock (m_turns)
+				{
+					m_turns.TryGetValue(request.action, out turn);
+					m_turns[request.action] = turn + 1;
+				}
+				entry = entry[Math.Min(turn, entry.GetArrayLength() - 1)];
 			}
 			session = session ?? request.sessionID ?? "";
 			Account account;
@@ -398,6 +419,10 @@ namespace LandeLor.Servers
 			if (entry.TryGetProperty("serviceMode", out value))
 			{
 				reply.serviceMode = value.GetInt64();
+			}
+			if (entry.TryGetProperty("clientDataVersion", out value))
+			{
+				clientDataVersion = value.GetInt64();
 			}
 			if (entry.TryGetProperty("fields", out value))
 			{

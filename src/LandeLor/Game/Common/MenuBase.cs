@@ -165,7 +165,8 @@ namespace LandeLor.Game.Common
 				yield return StartCoroutine(Co_CatchNetExceptionError((NetConst.ReturnCode)_net.returnCode, _net));
 			}
 
-			isLatestRequestNetSuccess = (_net.returnCode == (long)NetConst.ReturnCode.NO_ERROR);
+			// クライアントデータ更新の通知 (タイトルへ戻る) も失敗.
+			isLatestRequestNetSuccess = (_net.returnCode == (long)NetConst.ReturnCode.NO_ERROR) && !NetState.isUpdateClientDataVersion;
 		}
 
 		/// <summary>
