@@ -35,7 +35,7 @@ namespace LandeLor.Start
 			{ "Entrance", UIAssetManager.Type.CmnMovie },
 			{ "Walking", UIAssetManager.Type.CmnMovie },
 			{ "WalkingMenu", UIAssetManager.Type.CmnMovie },
-			{ "MenuMenu", UIAssetManager.Type.MemberComment },
+			{ "MemberConfirm", UIAssetManager.Type.MemberComment },
 			{ "SalaryConfirm", UIAssetManager.Type.SalaryDetail },
 		};
 
@@ -89,8 +89,10 @@ namespace LandeLor.Start
 			Prefab.overrides["CommonMenu.m_fader"] = owner => Part<UGUIFaderRawImageEx>(owner, "fader", typeof(LanbeTix.Gfx.RawImageEx));
 			Prefab.overrides["CommonMenuGroupButton.m_baseImage"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "base", 3).ToArray();
 			Prefab.overrides["CommonMenuGroupButton.m_charaImage"] = owner => Prefab.List<LoadImageIcon>(owner, "chara", DyGroupSetting.GroupState.MEMBER_MAX).ToArray();
-			// Gacha: the result's picture of the drawn model; the description's frames for one to three lines, each with its text.
+			// Gacha: the results' picture of the drawn model (one draw, and each of ten); the description's frames for one to three lines, each with its text.
 			Prefab.overrides["GchRsltSnglResultItem.m_uiModelImages"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "model", 1);
+			Prefab.overrides["GchRsltMltDirectItem.m_uiModelImages"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "model", 1);
+			Prefab.overrides["GchRsltMltDetailItem.m_uiModelImages"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "model", 1);
 			Prefab.overrides["GchTpDescriptionListItem.m_windowRoots"] = owner => UIParts(owner, "window", 3);
 			Prefab.overrides["GchTpDescriptionListItem.m_uiDescriptions"] = owner => UIParts(owner, "text", 3).ConvertAll(f => f.gameObject.AddComponent<Text>());
 			// Terms list: its seven buttons, numbered.
@@ -107,6 +109,13 @@ namespace LandeLor.Start
 			// Formation: the team's place, the content of a ScrollRect (which the view stops); a team's five girls.
 			Prefab.overrides["FrmView.m_attachTeam"] = owner => InScrollRect(owner, "attach_team");
 			Prefab.overrides["FrmTeamListItem.m_charaItemList"] = owner => Prefab.List<FrmTeamCharaListItem>(owner, "chara", 5);
+			// The supporter's setting: the team's five places.
+			Prefab.overrides["SpprtrSettingWindowView.m_charaItemList"] = owner => Prefab.List<FrmTeamCharaListItem>(owner, "chara", 5);
+			// A team shown (a friend's) and the team edit: the five girls' pictures and the places of their loading marks.
+			Prefab.overrides["TeamShowWindowView.m_uiCharaImageList"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "chara", 5);
+			Prefab.overrides["TeamShowWindowView.m_attachLoaingList"] = owner => UIParts(owner, "loading", 5);
+			Prefab.overrides["FormationEditView.m_uiCharaImageList"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "chara", 5);
+			Prefab.overrides["FormationEditView.m_attachLoaingList"] = owner => UIParts(owner, "loading", 5);
 			// Battle result: the clear time's digits (centiseconds, seconds, minutes; two each).
 			Prefab.overrides["ResUsrView.m_uiTimeImageList"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "time", 6);
 			// Equipment and clothes change: the list's item places (a page of 8).
@@ -408,10 +417,12 @@ namespace LandeLor.Start
 			{ UIAssetManager.Type.Home, typeof(HomeScene) },
 			{ UIAssetManager.Type.Back, typeof(MenuBG) },
 			{ UIAssetManager.Type.LoginBonusCount, typeof(LoginBonus) },
+			{ UIAssetManager.Type.NewCharacterCutScene, typeof(Entrance) },
 			{ UIAssetManager.Type.None, typeof(CommonMenu) },
 			{ UIAssetManager.Type.FlowerPanel, typeof(FlowerMenuPanel) },
 			{ UIAssetManager.Type.BattleBackground, typeof(MenuBGAnimIn) },
 			{ UIAssetManager.Type.CmnClotheListRemoveItem, typeof(CmnListRemoveItem) },
+			{ UIAssetManager.Type.CmnSortListPopup, typeof(CmnSortListPopupMenu) },
 			{ UIAssetManager.Type.Formation, typeof(FormationSwitcher) },
 			{ UIAssetManager.Type.GachaResultSingle, typeof(GchRsltSingleView) },
 			{ UIAssetManager.Type.MenuModelCamera, typeof(Camera) },
