@@ -140,6 +140,15 @@ namespace LandeLor.Start
 			Prefab.overrides["ShDropItemController.pool"] = owner => PoolOf<ShDropItemPool, ShDropItemObject>(32, false);
 			Prefab.overrides["ShDropItemObject.itemObjects"] = owner => Parts(owner, "item", Enum.GetValues(typeof(DropItemType)).Length - 1);
 			Prefab.overrides["ShBulletManager.enemyPools"] = owner => EnemyBulletPools();
+			// The laser pointer that a touch shows: its materials (PointerType order: Normal, Reload) and its touch marker
+			// (an image with the animator that plays its start).
+			Prefab.overrides["ShPlayerLaserPointer.m_pointerMaterials"] = owner => new[] { new Material(Shader.Find("Standard")) { name = "pointer_normal" }, new Material(Shader.Find("Standard")) { name = "pointer_reload" } };
+			Prefab.overrides["ShPlayerLaserPointer.m_touchMarker"] = owner =>
+			{
+				Image marker = UIPart<Image>(owner, "touch_marker", typeof(Animator));
+				marker.sprite = Sprites(1)[0];
+				return marker;
+			};
 			BlankArt();
 
 			// Players: the formation's places, the weapon of each process id, the tuning.
