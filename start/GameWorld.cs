@@ -177,9 +177,21 @@ namespace LandeLor.Start
 				}
 				return list;
 			};
+			Prefab.overrides["DyPlayerHit.m_wholeHitObjs"] = owner =>
+			{
+				// A girl's touch hits on the Player layer, which DyPlayerHit puts under her model's joints: her head and her
+				// body (from the feet to the neck, around the waist).
+				SphereCollider head = Part<SphereCollider>(owner, "whole_hit_head");
+				head.radius = 0.15f;
+				BoxCollider body = Part<BoxCollider>(owner, "whole_hit_waist");
+				body.center = new Vector3(0f, -0.2f, 0f);
+				body.size = new Vector3(0.45f, 1.3f, 0.3f);
+				head.gameObject.layer = body.gameObject.layer = (int)UserLayer.Player;
+				return new[] { head.gameObject, body.gameObject };
+			};
 			Prefab.overrides["DyPlayerManager.m_modelRoot"] = owner =>
 			{
-				// The player object the manager copies for each girl: DyPlayer on a model controller.
+				// The player object the manager copies for each girl: DyPlayer on a model controller, with her touch hits.
 				GameObject go = Engine.NewPrefab("PlayerObject");
 				go.AddComponent<PlayerModelController>();
 				Prefab.Wire(go.AddComponent<DyPlayerHit>(), 2);
@@ -191,7 +203,9 @@ namespace LandeLor.Start
 			Prefab.Create<TransitionManager>("TransitionManager");
 			Prefab.Create<DyPlayerManager>("PlayerManager");
 			Instantiate<DyTalkManager>(typeof(DyEventScheduler));
-			Instantiate<DyCameraControl>(typeof(Camera), typeof(DyCameraShake));
+			DyCameraControl cameraControl = Instantiate<DyCameraControl>(typeof(Camera), typeof(DyCameraShake));
+			// The 3D UI camera copies the main camera.
+			typeof(DyCameraCopy).GetField("m_srcCamera", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(scene.Get3DUICamera.GetComponent<DyCameraCopy>(), cameraControl.GetComponent<Camera>());
 			Instantiate<DyFxManager>(typeof(DyFxTouch));
 			Prefab.Create<DyEventItemManager>("EventItemManager");
 			Prefab.Create<DySchoolManager>("SchoolManager");
