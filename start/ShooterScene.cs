@@ -90,6 +90,16 @@ namespace LandeLor.Start
 				return cameras != null ? cameras.characterCamara : GameWorld.Part<Camera>(owner, "m_shCharaCamera");
 			};
 
+			// The characters' camera: behind and above the girls, looking down the field (towards -z, where the enemies come
+			// from), so that a touch on the screen meets the ground in front of them.
+			Prefab.overrides["ShCameraManager.character"] = owner =>
+			{
+				Camera camera = GameWorld.Part<Camera>(owner, "character");
+				camera.transform.localPosition = new Vector3(0f, 5f, 6f);
+				camera.transform.localRotation = Quaternion.LookRotation(new Vector3(0f, -5f, -9f));
+				return camera;
+			};
+
 			// The menu canvas, as the Day scene has it.
 			Prefab.overrides["TransitionManager.m_canvas"] = owner => GameWorld.Part<Canvas>(owner, "Canvas");
 			Prefab.overrides["TransitionManager.m_back"] = owner => GameWorld.Part<Transform>(owner.Find("Canvas"), "Back").gameObject;

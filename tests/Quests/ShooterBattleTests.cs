@@ -33,17 +33,22 @@ namespace LandeLor.Tests.Quests
 			{ new object[] { 1L, new object[] { new object[] { 2L, 0L, 0L, 0L } } }, new object[] { 2L, new object[] { new object[] { 1L, 0L, 0L, 0L } } } } });
 		}
 
-		[Fact]
-		public void TheSortieClearsTheBattleAndAfterARestartRetiringLeadsBackToDay()
+		/// <summary>Goes to the formation with girls 1 and 2 carrying the handgun (at its first level) and sorties.</summary>
+		void Sortie()
 		{
 			Formation formation = OpenFormation(1, 2);
-			// The girls carry the handgun (at its first level).
 			foreach (int id in new[] { 1, 2 })
 			{
 				Database.Instance.chara.GetData_(id).status.equipWeaponID = WEAPON;
 				Database.Instance.chara.GetData_(id).status.equipWeaponLv = 1;
 			}
 			formation.frmView.onClickDecide();
+		}
+
+		[Fact]
+		public void TheSortieClearsTheBattleAndAfterARestartRetiringLeadsBackToDay()
+		{
+			Sortie();
 			RunUntil(() => ShScene.Instance != null && ShScene.Instance.inGame, 60f, "the battle");
 			// The back girl shoots the enemy down: the area is cleared and reported. (The result's buttons take a touch once
 			// its views have played, when the menus' touch layer is on again.)
@@ -67,6 +72,26 @@ namespace LandeLor.Tests.Quests
 			pause.OnClick_Retire();
 			Press(1, "the retire popup");
 			RunUntil(() => Engine.activeScene == "Day" && DyScene.Instance != null && TransitionRoot.crnt != null && TransitionRoot.IsFinishChangeTransition(), 60f, "Day");
+			AssertNoErrors();
+		}
+
+		/// <summary>
+		/// In battle the finger aims the girl the user controls (the centre girl): a finger drawn across the screen fires
+		/// her handgun (its magazine empties as she fires) where it points, and a touch elsewhere turns her aim there.
+		/// </summary>
+		[Fact]
+		public void AFingerInBattleAimsAndFiresTheControlledGirl()
+		{
+			Sortie();
+			ShPlayer girl = null;
+			RunUntil(() => ShScene.Instance != null && ShScene.Instance.inGame && (girl = ShPlayerController.Instance.GetControlablePlayer()) != null, 60f, "the battle");
+			Device device = new Device(new System.IO.StringWriter(), seconds => Engine.Run(Mathf.Max(1, (int)(seconds / Engine.frameTime))));
+
+			device.Command("drag 320 300 960 300 1");
+			Assert.True(girl.weapon.remainBulletCount < girl.weapon.maxBulletCount);
+			Vector3 right = girl.fireTarget;
+			device.Command("touch 320 300");
+			Assert.NotEqual(right.x, girl.fireTarget.x);
 			AssertNoErrors();
 		}
 	}
