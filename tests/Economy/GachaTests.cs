@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
@@ -65,6 +66,49 @@ namespace LandeLor.Tests.Economy
 			Assert.Equal("gacha/execute,closet/getEquipEffectList", ActionsSince(n));
 			// The draw's reply: the MC left (50 of 100).
 			Assert.Equal(50L, Database.Instance.user.totalMC);
+			AssertNoErrors();
+		}
+
+		/// <summary>
+		/// Drawing ten times (gacha/execute for 10) shows the ten results: the draws' cut-in, skipped, leads to the list of
+		/// the ten, and a result's detail shows its drawn model.
+		/// </summary>
+		[Fact]
+		public void DrawingTenTimesShowsTheTenResults()
+		{
+			m_freeMC = 1000;
+			object[] draws = new object[10];
+			for (int i = 0; i < draws.Length; i++)
+			{
+				draws[i] = new object[] { 5000003L, 1L, 1L };
+			}
+			m_server.On("gacha/execute", r => new object[] { 0L, 500L, new object[0], draws, new object[0] });
+			m_server.On("closet/getEquipEffectList", r => new object[] { new object[0] });
+			// The result's effects (GachaResult's seven, as its effect bundle lists them).
+			m_files.Put("school_fx/gacha_result", FileServer.Bundle(("DyFxCustomList.asset", Encoding.UTF8.GetBytes(
+				"{\"type\": \"LandeLor.Game.Dy.DyFxCustomList\", \"m_effectList\": [" + string.Join(", ", Array.ConvertAll(
+				new[] { "prime", "mid", "normal", "prime_11shot", "mid_11shot", "normal_11shot", "total_bg" },
+				fx => "\"" + fx + ": UnityEngine.ParticleSystem, LandeLor.Game.Dy.DyFxParticleObject\"")) + "]}"))));
+			GachaTop top = OpenGacha();
+
+			top.OnClick_Gacha(GACHA, 10);
+			GachaConfirmWindow window = null;
+			RunUntil(() => (window = WindowManager.Instance.currentWindow as GachaConfirmWindow) != null && window.isVisible && !window.isTransition
+				&& window.onClickYes != null, 30f, "the confirmation");
+			window.OnClick_Yes();
+			GchRsltMultiView view = null;
+			RunUntil(() => (view = UnityEngine.Object.FindObjectOfType<GchRsltMultiView>()) != null && view.isDirecting && view.isValidSkip, 30f, "the draws' cut-in");
+			// A tap skips the cut-in; the first result shows, whose skip button skips the rest.
+			view.isSkipStep = true;
+			GchRsltMltDirectItem first = view.GetComponentInChildren<GchRsltMltDirectItem>();
+			RunUntil(() => Value<object>(first, "m_resultData") != null && view.isValidSkip, 30f, "the first result");
+			view.OnClick_Skip();
+			RunUntil(() => !view.isDirecting, 30f, "the list of the results");
+			view.OnClick_Detail(9);
+			RunUntil(() => !view.isPlayTransition, 30f, "the detail");
+
+			Assert.Equal(10L, Convert.ToInt64(Sent("gacha/execute")[0].parameters[1]));
+			Assert.Equal(10, Value<System.Collections.IList>(view, "m_dataList").Count);
 			AssertNoErrors();
 		}
 

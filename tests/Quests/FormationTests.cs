@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
@@ -46,6 +47,56 @@ namespace LandeLor.Tests.Quests
 			Assert.Equal(2, sortie.leaderPositionIndex);
 			Assert.Equal(3, sortie.scheduledDropItemGroup[0].quantity);
 			Assert.True(Database.Instance.school.IsFromQuest);
+			AssertNoErrors();
+		}
+
+		/// <summary>Auto opens the sort popup on its auto keys; its OK arranges the team by the key chosen (HP).</summary>
+		[Fact]
+		public void AutoOpensTheSortPopupWhoseKeyArrangesTheTeam()
+		{
+			Formation formation = OpenFormation(11, 12);
+
+			formation.frmView.OnClick_Auto();
+			CmnSortListPopupMenu popup = WaitWindow<CmnSortListPopupMenu>(UIAssetManager.Type.CmnSortListPopup, w => true);
+			// (A key's row calls the popup's handler with its key.)
+			CmnSortListPopup view = popup.GetComponent<CmnSortListPopup>();
+			view.OnClick_Key(CmnSortListButtonItem.UseType.Auto, (int)DataConst.AutoKey.HP);
+			view.OnClick_OK();
+			RunUntil(() => !popup.IsVisible, 30f, "the popup to close");
+
+			Assert.Equal(DataConst.AutoKey.HP, popup.selectedAutoKey);
+			Assert.Equal(new[] { -1, 12, 11, -1, -1 }, new[] { 0, 1, 2, 3, 4 }.Select(formation.frmView.currentTeamData.GetCharacterID).ToArray());
+			AssertNoErrors();
+		}
+
+		/// <summary>
+		/// A partner (user 501 with her girl 11) joins: the supporter's setting shows the team's five places, the place
+		/// tapped (1) is hers, and its decision starts the battle with her as the guest at that place.
+		/// </summary>
+		[Fact]
+		public void APartnerJoinsAtThePlaceChosenInTheSupportersSetting()
+		{
+			m_server.On("friend/getBattlePartnerList", r => new object[] { new object[] { new object[]
+			{
+				501L, "Mio", 0L, "", 11L, 10L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, new object[0], 1L, 5L, 0L, 0L,
+			} } });
+			Formation formation = OpenFormation(11, 12);
+			formation.frmView.onClickDecide();
+			RunUntil(() => Sent("friend/getBattlePartnerList").Count == 1 && !formation.IsExecTransition, 30f, "the partners");
+			Engine.Run(30);
+
+			formation.OnClick_Partner(501);
+			SupporterSettingWindow window = WaitWindow<SupporterSettingWindow>(UIAssetManager.Type.SupporterSettingWindow, w => true);
+			// (A place's item calls the view's handler with its place and girl.)
+			SpprtrSettingWindowView view = window.GetComponent<SpprtrSettingWindowView>();
+			view.OnClick_Position(1, -1);
+			Engine.Run(5);
+			view.OnClick_Decide();
+			RunUntil(() => m_loaded != null, 30f, "the shooter scene");
+
+			object[] start = Sent("battle/start")[0].parameters;
+			Assert.Equal(501L, Convert.ToInt64(start[1]));
+			Assert.Equal(1, Database.Instance.school.sortieData.supporterPositionIndex);
 			AssertNoErrors();
 		}
 

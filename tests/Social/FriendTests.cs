@@ -43,5 +43,27 @@ namespace LandeLor.Tests.Social
 			Assert.Equal("friend/cancelFriend,friend/getFriendList", ActionsSince(sent));
 			Assert.Equal(501L, Convert.ToInt64(m_server.requests[sent].parameters[0]));
 		}
+
+		/// <summary>A friend's team (formation/getFriendTeam) shows her girls 1 and 2 at their places.</summary>
+		[Fact]
+		public void AFriendsTeamShowsHerGirls()
+		{
+			m_server.On("friend/getFriendList", r => new object[] { new object[] { User(501, "Mio") }, 30L });
+			m_server.On("formation/getFriendTeam", r => new object[] { "Mio's team", 0L, new object[]
+			{
+				new object[] { 1L, 5L, 2L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, -1L },
+				new object[] { 2L, 5L, 3L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, -1L },
+			} });
+			Friend friend = Open<Friend>(UIAssetManager.Type.Friend);
+
+			friend.OnClick_Team(501, "Mio");
+			WaitWindow<TeamShowWindow>(UIAssetManager.Type.FormationEditTeamShow, w => true);
+			DyPlayerManager players = DyScene.Instance.PlayerManager;
+			RunUntil(() => players.GetPlayerScript(1) != null && players.GetPlayerScript(1).gameObject.activeSelf
+				&& players.GetPlayerScript(2) != null && players.GetPlayerScript(2).gameObject.activeSelf, 30f, "the friend's girls");
+
+			Assert.Equal(501L, Convert.ToInt64(WaitRequest("formation/getFriendTeam").parameters[0]));
+			AssertNoErrors();
+		}
 	}
 }
