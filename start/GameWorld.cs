@@ -35,7 +35,7 @@ namespace LandeLor.Start
 			{ "Entrance", UIAssetManager.Type.CmnMovie },
 			{ "Walking", UIAssetManager.Type.CmnMovie },
 			{ "WalkingMenu", UIAssetManager.Type.CmnMovie },
-			{ "MenuMenu", UIAssetManager.Type.MemberComment },
+			{ "MemberConfirm", UIAssetManager.Type.MemberComment },
 			{ "SalaryConfirm", UIAssetManager.Type.SalaryDetail },
 		};
 
@@ -102,8 +102,10 @@ namespace LandeLor.Start
 			Prefab.overrides["CommonMenu.m_fader"] = owner => Part<UGUIFaderRawImageEx>(owner, "fader", typeof(LanbeTix.Gfx.RawImageEx));
 			Prefab.overrides["CommonMenuGroupButton.m_baseImage"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "base", 3).ToArray();
 			Prefab.overrides["CommonMenuGroupButton.m_charaImage"] = owner => Prefab.List<LoadImageIcon>(owner, "chara", DyGroupSetting.GroupState.MEMBER_MAX).ToArray();
-			// Gacha: the result's picture of the drawn model; the description's frames for one to three lines, each with its text.
+			// Gacha: the results' picture of the drawn model (one draw, and each of ten); the description's frames for one to three lines, each with its text.
 			Prefab.overrides["GchRsltSnglResultItem.m_uiModelImages"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "model", 1);
+			Prefab.overrides["GchRsltMltDirectItem.m_uiModelImages"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "model", 1);
+			Prefab.overrides["GchRsltMltDetailItem.m_uiModelImages"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "model", 1);
 			Prefab.overrides["GchTpDescriptionListItem.m_windowRoots"] = owner => UIParts(owner, "window", 3);
 			Prefab.overrides["GchTpDescriptionListItem.m_uiDescriptions"] = owner => UIParts(owner, "text", 3).ConvertAll(f => f.gameObject.AddComponent<Text>());
 			// Terms list: its seven buttons, numbered.
@@ -120,6 +122,13 @@ namespace LandeLor.Start
 			// Formation: the team's place, the content of a ScrollRect (which the view stops); a team's five girls.
 			Prefab.overrides["FrmView.m_attachTeam"] = owner => InScrollRect(owner, "attach_team");
 			Prefab.overrides["FrmTeamListItem.m_charaItemList"] = owner => Prefab.List<FrmTeamCharaListItem>(owner, "chara", 5);
+			// The supporter's setting: the team's five places.
+			Prefab.overrides["SpprtrSettingWindowView.m_charaItemList"] = owner => Prefab.List<FrmTeamCharaListItem>(owner, "chara", 5);
+			// A team shown (a friend's) and the team edit: the five girls' pictures and the places of their loading marks.
+			Prefab.overrides["TeamShowWindowView.m_uiCharaImageList"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "chara", 5);
+			Prefab.overrides["TeamShowWindowView.m_attachLoaingList"] = owner => UIParts(owner, "loading", 5);
+			Prefab.overrides["FormationEditView.m_uiCharaImageList"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "chara", 5);
+			Prefab.overrides["FormationEditView.m_attachLoaingList"] = owner => UIParts(owner, "loading", 5);
 			// Battle result: the clear time's digits (centiseconds, seconds, minutes; two each).
 			Prefab.overrides["ResUsrView.m_uiTimeImageList"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "time", 6);
 			// Equipment and clothes change: the list's item places (a page of 8).
@@ -181,9 +190,21 @@ namespace LandeLor.Start
 				}
 				return list;
 			};
+			Prefab.overrides["DyPlayerHit.m_wholeHitObjs"] = owner =>
+			{
+				// A girl's touch hits on the Player layer, which DyPlayerHit puts under her model's joints: her head and her
+				// body (from the feet to the neck, around the waist).
+				SphereCollider head = Part<SphereCollider>(owner, "whole_hit_head");
+				head.radius = 0.15f;
+				BoxCollider body = Part<BoxCollider>(owner, "whole_hit_waist");
+				body.center = new Vector3(0f, -0.2f, 0f);
+				body.size = new Vector3(0.45f, 1.3f, 0.3f);
+				head.gameObject.layer = body.gameObject.layer = (int)UserLayer.Player;
+				return new[] { head.gameObject, body.gameObject };
+			};
 			Prefab.overrides["DyPlayerManager.m_modelRoot"] = owner =>
 			{
-				// The player object the manager copies for each girl: DyPlayer on a model controller.
+				// The player object the manager copies for each girl: DyPlayer on a model controller, with her touch hits.
 				GameObject go = Engine.NewPrefab("PlayerObject");
 				go.AddComponent<PlayerModelController>();
 				Prefab.Wire(go.AddComponent<DyPlayerHit>(), 2);
@@ -195,7 +216,9 @@ namespace LandeLor.Start
 			Prefab.Create<TransitionManager>("TransitionManager");
 			Prefab.Create<DyPlayerManager>("PlayerManager");
 			Instantiate<DyTalkManager>(typeof(DyEventScheduler));
-			Instantiate<DyCameraControl>(typeof(Camera), typeof(DyCameraShake));
+			DyCameraControl cameraControl = Instantiate<DyCameraControl>(typeof(Camera), typeof(DyCameraShake));
+			// The 3D UI camera copies the main camera.
+			typeof(DyCameraCopy).GetField("m_srcCamera", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(scene.Get3DUICamera.GetComponent<DyCameraCopy>(), cameraControl.GetComponent<Camera>());
 			Instantiate<DyFxManager>(typeof(DyFxTouch));
 			Prefab.Create<DyEventItemManager>("EventItemManager");
 			Prefab.Create<DySchoolManager>("SchoolManager");
@@ -422,6 +445,7 @@ namespace LandeLor.Start
 			{ UIAssetManager.Type.Back, typeof(MenuBG) },
 			{ UIAssetManager.Type.LoginBonusCount, typeof(LoginBonus) },
 			{ UIAssetManager.Type.EvBig1051AlertRoot, typeof(LandeLor.Game.Dy.EventCommon.EvCmnOpenAlertRoot) },
+			{ UIAssetManager.Type.NewCharacterCutScene, typeof(Entrance) },
 			{ UIAssetManager.Type.None, typeof(CommonMenu) },
 			{ UIAssetManager.Type.FlowerPanel, typeof(FlowerMenuPanel) },
 			{ UIAssetManager.Type.BattleBackground, typeof(MenuBGAnimIn) },

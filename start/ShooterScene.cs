@@ -90,6 +90,16 @@ namespace LandeLor.Start
 				return cameras != null ? cameras.characterCamara : GameWorld.Part<Camera>(owner, "m_shCharaCamera");
 			};
 
+			// The characters' camera: behind and above the girls, looking down the field (towards -z, where the enemies come
+			// from), so that a touch on the screen meets the ground in front of them.
+			Prefab.overrides["ShCameraManager.character"] = owner =>
+			{
+				Camera camera = GameWorld.Part<Camera>(owner, "character");
+				camera.transform.localPosition = new Vector3(0f, 5f, 6f);
+				camera.transform.localRotation = Quaternion.LookRotation(new Vector3(0f, -5f, -9f));
+				return camera;
+			};
+
 			// The menu canvas, as the Day scene has it.
 			Prefab.overrides["TransitionManager.m_canvas"] = owner => GameWorld.Part<Canvas>(owner, "Canvas");
 			Prefab.overrides["TransitionManager.m_back"] = owner => GameWorld.Part<Transform>(owner.Find("Canvas"), "Back").gameObject;
@@ -140,6 +150,15 @@ namespace LandeLor.Start
 			Prefab.overrides["ShDropItemController.pool"] = owner => PoolOf<ShDropItemPool, ShDropItemObject>(32, false);
 			Prefab.overrides["ShDropItemObject.itemObjects"] = owner => Parts(owner, "item", Enum.GetValues(typeof(DropItemType)).Length - 1);
 			Prefab.overrides["ShBulletManager.enemyPools"] = owner => EnemyBulletPools();
+			// The laser pointer that a touch shows: its materials (PointerType order: Normal, Reload) and its touch marker
+			// (an image with the animator that plays its start).
+			Prefab.overrides["ShPlayerLaserPointer.m_pointerMaterials"] = owner => new[] { new Material(Shader.Find("Standard")) { name = "pointer_normal" }, new Material(Shader.Find("Standard")) { name = "pointer_reload" } };
+			Prefab.overrides["ShPlayerLaserPointer.m_touchMarker"] = owner =>
+			{
+				Image marker = UIPart<Image>(owner, "touch_marker", typeof(Animator));
+				marker.sprite = Sprites(1)[0];
+				return marker;
+			};
 			BlankArt();
 
 			// Players: the formation's places, the weapon of each process id, the tuning.
