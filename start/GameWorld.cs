@@ -151,6 +151,9 @@ namespace LandeLor.Start
 			// PvP battle: its view's root is the battle screen beside it; the movie pane names its movies' views.
 			Prefab.overrides["GameView.m_root"] = owner => owner.GetComponent<LandeLor.Game.Dy.Pvp.Game>();
 			Prefab.overrides["GameMovieView.mViewIdList"] = owner => new List<string>(s_pvpMovies);
+			// A mini-game's goal guide and its result (ActiveWakeupGuide, ActiveWakeupSuccess, ...): the view they animate.
+			Prefab.overrides["ActiveGuideBase.m_absName"] = owner => "guide";
+			Prefab.overrides["CommuSingleResult.m_absName"] = owner => "result";
 		}
 
 		/// <summary>
@@ -201,6 +204,21 @@ namespace LandeLor.Start
 				body.size = new Vector3(0.45f, 1.3f, 0.3f);
 				head.gameObject.layer = body.gameObject.layer = (int)UserLayer.Player;
 				return new[] { head.gameObject, body.gameObject };
+			};
+			Prefab.overrides["DyPlayerHitObjectList.m_originHitObj"] = owner =>
+			{
+				// The touch points a mini-game puts on a girl, on the Player layer, each named with the joint it goes under
+				// ("hit_head_JNT_head"): her head, her breast (below the neck) and her stomach (at the waist).
+				GameObject head = Engine.NewPrefab("hit_head_JNT_head");
+				head.AddComponent<SphereCollider>().radius = 0.15f;
+				GameObject breast = Engine.NewPrefab("hit_breast_JNT_neck");
+				BoxCollider breastBox = breast.AddComponent<BoxCollider>();
+				breastBox.center = new Vector3(0f, -0.25f, 0f);
+				breastBox.size = new Vector3(0.35f, 0.25f, 0.3f);
+				GameObject stomach = Engine.NewPrefab("hit_stomack_c_JNT_waist");
+				stomach.AddComponent<BoxCollider>().size = new Vector3(0.35f, 0.25f, 0.3f);
+				head.layer = breast.layer = stomach.layer = (int)UserLayer.Player;
+				return new[] { head, breast, stomach };
 			};
 			Prefab.overrides["DyPlayerManager.m_modelRoot"] = owner =>
 			{
