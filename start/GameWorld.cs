@@ -146,6 +146,9 @@ namespace LandeLor.Start
 			Prefab.overrides["AreaSelectView.m_Btns"] = owner => owner.GetComponent<LandeLor.Game.Dy.EventBig1001.AreaSelectView>() != null
 				? Prefab.List<LandeLor.Game.Dy.EventBig1001.AreaSelectViewBtn>(owner, "area_btn", 3)
 				: null;
+			// Halloween (1021) sub stages: the area and reward buttons of its three rows (root_1_stg_02_listN, see s_layoutViews).
+			Prefab.overrides["SubStgView.m_areaBtns"] = owner => StgButtons(owner, "area_btn", LandeLor.Game.Dy.EventBig1021.CommonStgBtnParts.PartsType.Area);
+			Prefab.overrides["SubStgView.m_rewardBtns"] = owner => StgButtons(owner, "reward_btn", LandeLor.Game.Dy.EventBig1021.CommonStgBtnParts.PartsType.Reward);
 			// PvP versus window: the two leaders' parameters.
 			Prefab.overrides["VersusWindowView.m_paramCompList"] = owner => Prefab.List<LandeLor.Game.Dy.Pvp.VsPlayerParamParts>(owner, "param", 2);
 			// PvP battle: its view's root is the battle screen beside it; the movie pane names its movies' views.
@@ -240,6 +243,15 @@ namespace LandeLor.Start
 				f.SetValue(parts[i], i + 1);
 			}
 			return parts;
+		}
+
+		/// <summary>Halloween's (1021) three stage buttons of the kind (an area's or its reward's) under the owner.</summary>
+		static List<LandeLor.Game.Dy.EventBig1021.CommonStgBtnParts> StgButtons(Transform owner, string name, LandeLor.Game.Dy.EventBig1021.CommonStgBtnParts.PartsType kind)
+		{
+			List<LandeLor.Game.Dy.EventBig1021.CommonStgBtnParts> buttons = Prefab.List<LandeLor.Game.Dy.EventBig1021.CommonStgBtnParts>(owner, name, 3);
+			FieldInfo f = typeof(LandeLor.Game.Dy.EventBig1021.CommonStgBtnParts).GetField("m_partsType", BindingFlags.Instance | BindingFlags.NonPublic);
+			buttons.ForEach(button => f.SetValue(button, kind));
+			return buttons;
 		}
 
 		/// <summary>Count places (RectTransforms) under the owner, which the blank layout mirrors as views.</summary>
@@ -356,6 +368,8 @@ namespace LandeLor.Start
 		{
 			// Summer adventure (1001) area select: its three area buttons ($"root_1_area_select_btn_{num:D2}").
 			{ UIAssetManager.Type.EvBig1001AreaSelect, new[] { "root_1_area_select_btn_01", "root_1_area_select_btn_02", "root_1_area_select_btn_03" } },
+			// Halloween (1021) sub stages: its three rows ($"root_1_stg_02_list{n}"), each with its complete mark.
+			{ UIAssetManager.Type.EvBig1021SubStg, new[] { "root_1_stg_02_list1/sw_stg_02_sel_ic_reword_comp", "root_1_stg_02_list2/sw_stg_02_sel_ic_reword_comp", "root_1_stg_02_list3/sw_stg_02_sel_ic_reword_comp" } },
 			// Event ranking row: the medal and class marks under the player's row and under the others' row.
 			{ UIAssetManager.Type.EventBigRankingListItem, new[] { "player/medal_tc", "player/class_tc", "other/medal_tc", "other/class_tc" } },
 			// PvP battle movie pane: each movie's view with its animated part (the first view under it).
