@@ -388,6 +388,37 @@ namespace LandeLor.Start
 			{ UIAssetManager.Type.CrystalChange, new[] { typeof(CryChngView), typeof(CryChngSkillPopup) } },
 		};
 
+		/// <summary>
+		/// The transition buttons of the events' root menus whose buttons call the menu itself (the event's BaseMenuBtnParts
+		/// finds its BaseMenu), by the categories of the menu's OnClick_Transition, in order.
+		/// </summary>
+		static readonly Dictionary<UIAssetManager.Type, string[]> s_menuButtons = new Dictionary<UIAssetManager.Type, string[]>
+		{
+			{ UIAssetManager.Type.EvBig1051RootMenu, new[] { "Patrol", "StageNml", "Boss", "Customize", "Customize2", "Shop", "Detail" } },
+			{ UIAssetManager.Type.EvBig1071RootMenu, new[] { "Patrol", "StageNml", "Boss", "Shop", "Exchange", "Detail" } },
+			{ UIAssetManager.Type.EvBig1081RootMenu, new[] { "Patrol", "StageNml", "ApBattle", "Customize", "Customize2", "Shop", "Detail" } },
+			{ UIAssetManager.Type.EvBig1101RootMenu, new[] { "Patrol", "StageNml", "Boss", "Customize", "Customize2", "Shop", "Exchange", "Detail" } },
+			{ UIAssetManager.Type.EvBig1121RootMenu, new[] { "Patrol", "StageNml", "Boss", "Customize", "Customize2", "Shop", "Exchange", "Detail" } },
+			{ UIAssetManager.Type.EvBig1141RootMenu, new[] { "Patrol", "StageNml", "Boss", "Customize", "Customize2", "Shop", "Exchange", "Detail" } },
+			{ UIAssetManager.Type.EvBig1161RootMenu, new[] { "Patrol", "StageNml", "Boss", "Customize", "Customize2", "Shop", "Exchange", "Detail" } },
+		};
+
+		/// <summary>The menu's transition buttons (its namespace's BaseMenuBtnParts) under the owner, one of each category, first.</summary>
+		static void MenuButtons(Transform owner, Type menu, string[] categories)
+		{
+			Type parts = menu.Assembly.GetType(menu.Namespace + ".BaseMenuBtnParts");
+			FieldInfo kind = parts.GetField("m_partsType", BindingFlags.Instance | BindingFlags.NonPublic);
+			FieldInfo category = parts.GetField("m_CategoryType", BindingFlags.Instance | BindingFlags.NonPublic);
+			for (int i = 0; i < categories.Length; i++)
+			{
+				Component button = Part<RectTransform>(owner, "btn_" + categories[i]).gameObject.AddComponent(parts);
+				button.transform.SetSiblingIndex(i);
+				Prefab.Wire(button, 1);
+				kind.SetValue(button, Enum.Parse(kind.FieldType, "Transition"));
+				category.SetValue(button, Enum.Parse(category.FieldType, categories[i]));
+			}
+		}
+
 		/// <summary>Screens whose prefab holds no menu view: the event hub, whose pages are prefabs it loads.</summary>
 		static readonly HashSet<UIAssetManager.Type> s_noMenuView = new HashSet<UIAssetManager.Type> { UIAssetManager.Type.EventBigDetail };
 
@@ -428,6 +459,11 @@ namespace LandeLor.Start
 						Prefab.Wire(go.AddComponent(view), UI_DEPTH);
 					}
 				}
+			}
+			string[] categories;
+			if (s_menuButtons.TryGetValue(type, out categories))
+			{
+				MenuButtons(go.transform, component, categories);
 			}
 			List<string> names = new List<string>();
 			Type user;
