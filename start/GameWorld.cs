@@ -389,12 +389,14 @@ namespace LandeLor.Start
 		};
 
 		/// <summary>
-		/// The transition buttons of the events' root menus whose buttons call the menu itself (the event's BaseMenuBtnParts
-		/// finds its BaseMenu), by the categories of the menu's OnClick_Transition, in order.
+		/// The buttons of the events' menus whose buttons call the menu itself (the event's BaseMenuBtnParts finds its
+		/// BaseMenu), in order: a root menu's by the categories of its OnClick_Transition; "Execute Category" is a button of
+		/// its OnClick_Execute (the Christmas boss's battles).
 		/// </summary>
 		static readonly Dictionary<UIAssetManager.Type, string[]> s_menuButtons = new Dictionary<UIAssetManager.Type, string[]>
 		{
 			{ UIAssetManager.Type.EvBig1051RootMenu, new[] { "Patrol", "StageNml", "Boss", "Customize", "Customize2", "Shop", "Detail" } },
+			{ UIAssetManager.Type.EvBig1051BossMenu, new[] { "Execute ApRecover", "Execute ApFullRecover", "Execute BossBattle", "Execute BossPowerBattle" } },
 			{ UIAssetManager.Type.EvBig1071RootMenu, new[] { "Patrol", "StageNml", "Boss", "Shop", "Exchange", "Detail" } },
 			{ UIAssetManager.Type.EvBig1081RootMenu, new[] { "Patrol", "StageNml", "ApBattle", "Customize", "Customize2", "Shop", "Detail" } },
 			{ UIAssetManager.Type.EvBig1101RootMenu, new[] { "Patrol", "StageNml", "Boss", "Customize", "Customize2", "Shop", "Exchange", "Detail" } },
@@ -403,7 +405,7 @@ namespace LandeLor.Start
 			{ UIAssetManager.Type.EvBig1161RootMenu, new[] { "Patrol", "StageNml", "Boss", "Customize", "Customize2", "Shop", "Exchange", "Detail" } },
 		};
 
-		/// <summary>The menu's transition buttons (its namespace's BaseMenuBtnParts) under the owner, one of each category, first.</summary>
+		/// <summary>The menu's buttons (its namespace's BaseMenuBtnParts) under the owner, one of each category, first.</summary>
 		static void MenuButtons(Transform owner, Type menu, string[] categories)
 		{
 			Type parts = menu.Assembly.GetType(menu.Namespace + ".BaseMenuBtnParts");
@@ -411,11 +413,12 @@ namespace LandeLor.Start
 			FieldInfo category = parts.GetField("m_CategoryType", BindingFlags.Instance | BindingFlags.NonPublic);
 			for (int i = 0; i < categories.Length; i++)
 			{
-				Component button = Part<RectTransform>(owner, "btn_" + categories[i]).gameObject.AddComponent(parts);
+				string[] words = categories[i].Split(' ');
+				Component button = Part<RectTransform>(owner, "btn_" + words[words.Length - 1]).gameObject.AddComponent(parts);
 				button.transform.SetSiblingIndex(i);
 				Prefab.Wire(button, 1);
-				kind.SetValue(button, Enum.Parse(kind.FieldType, "Transition"));
-				category.SetValue(button, Enum.Parse(category.FieldType, categories[i]));
+				kind.SetValue(button, Enum.Parse(kind.FieldType, words.Length > 1 ? words[0] : "Transition"));
+				category.SetValue(button, Enum.Parse(category.FieldType, words[words.Length - 1]));
 			}
 		}
 
