@@ -149,6 +149,10 @@ namespace LandeLor.Start
 			// Halloween (1021) sub stages: the area and reward buttons of its three rows (root_1_stg_02_listN, see s_layoutViews).
 			Prefab.overrides["SubStgView.m_areaBtns"] = owner => StgButtons(owner, "area_btn", LandeLor.Game.Dy.EventBig1021.CommonStgBtnParts.PartsType.Area);
 			Prefab.overrides["SubStgView.m_rewardBtns"] = owner => StgButtons(owner, "reward_btn", LandeLor.Game.Dy.EventBig1021.CommonStgBtnParts.PartsType.Reward);
+			// Event ranking row: the name, points and rank of its player's and its others' variant.
+			Prefab.overrides["EventBigRankingListItem.m_uiUserNames"] = owner => UIParts(owner, "name", 2).ConvertAll(f => f.gameObject.AddComponent<Text>());
+			Prefab.overrides["EventBigRankingListItem.m_uiPoints"] = owner => UIParts(owner, "point", 2).ConvertAll(f => f.gameObject.AddComponent<Text>());
+			Prefab.overrides["EventBigRankingListItem.m_uiRanks"] = owner => UIParts(owner, "rank", 2).ConvertAll(f => f.gameObject.AddComponent<Text>());
 			// PvP versus window: the two leaders' parameters.
 			Prefab.overrides["VersusWindowView.m_paramCompList"] = owner => Prefab.List<LandeLor.Game.Dy.Pvp.VsPlayerParamParts>(owner, "param", 2);
 			// PvP battle: its view's root is the battle screen beside it; the movie pane names its movies' views.
