@@ -29,6 +29,19 @@ namespace LandeLor.Tests.Events
 			m_server.On("event/getRanking", r => new object[] { 12L, 3400L, new object[0], new object[0] });
 		}
 
+		/// <summary>The device's fingers on the screen (the start's typed commands).</summary>
+		LandeLor.Start.Device Device()
+		{
+			return new LandeLor.Start.Device(new System.IO.StringWriter(), seconds => Engine.Run(Math.Max(1, (int)(seconds / Engine.frameTime))));
+		}
+
+		/// <summary>Waits for the formation of the area and for its briefing; returns the briefed stage.</summary>
+		string WaitFormation()
+		{
+			WaitScreen<FormationSwitcher>(UIAssetManager.Type.Formation);
+			return (string)WaitRequest("battle/briefing").parameters[0];
+		}
+
 		/// <summary>Halloween (1021): its info, ranking and sub-ranking; the root menu shows the rank, points and the sub-event's round.</summary>
 		[Fact]
 		public void Halloween1021ShowsTheRankingOfTheEvent()
@@ -47,6 +60,23 @@ namespace LandeLor.Tests.Events
 			LandeLor.Game.Dy.EventBig1021.RootMenuView view = menu.GetComponent<LandeLor.Game.Dy.EventBig1021.RootMenuView>();
 			Assert.Equal((12, 3400, 2), (view.rank, view.eventPoint, view.openNo));
 		}
+		/// <summary>Halloween (1021) sub stages: the round's stage lists its areas on its area buttons; the first opens the formation of the round's first area.</summary>
+		[Fact]
+		public void Halloween1021SubStageAreaOpensTheFormation()
+		{
+			m_server.On("event/getHalloweenInfo", r => new object[] { 1L });
+			m_server.On("event/getSubRanking", r => new object[] { 10213L, 7L, 5L, 800L, 40L, 1L, 1700100000L });
+			m_server.On("battle/getStage", r => Stage(Area(1), Area(2)));
+			RootMenu1021 menu = OpenEvent<RootMenu1021>(DyConst.QuestType.BigEvent, 1021, UIAssetManager.Type.EvBig1021RootMenu);
+
+			menu.GetComponent<LandeLor.Game.Dy.EventBig1021.RootMenuView>().OnClick_Execute(LandeLor.Game.Dy.EventBig1021.RootMenuViewBtnParts.CategoryType.SubStage);
+			WaitScreen<LandeLor.Game.Dy.EventBig1021.SubStg>(UIAssetManager.Type.EvBig1021SubStg);
+			Assert.Equal("B_01_001_N_10213", Sent("battle/getStage")[0].parameters[0]);
+			Device().Command("press CommonStgBtnParts 0");
+
+			Assert.Equal("B_01_001_N_10213_01", WaitFormation());
+			AssertNoErrors();
+		}
 		/// <summary>Hot spring (1041): the events, its spa info, the ranking and the girls' conditions; the root menu shows the rank, the points and the tickets.</summary>
 		[Fact]
 		public void Spa1041ShowsTheRankingAndTickets()
@@ -62,22 +92,39 @@ namespace LandeLor.Tests.Events
 			Assert.Equal((12, 3400, 2), (Value<int>(view, "rankNo"), Value<int>(view, "eventPoint"), Value<int>(view, "m_activeEventTicketNum")));
 		}
 
-		/// <summary>Christmas (1051): the events, its Christmas info, the ranking and the girls' conditions; the root menu shows the rank and points.</summary>
+		/// <summary>
+		/// Christmas (1051): the events, its Christmas info, the ranking and the girls' conditions; the root menu shows the
+		/// rank and points. Its boss button opens the boss menu (the boss's info), whose battle, once confirmed, opens the
+		/// formation of the boss's area.
+		/// </summary>
 		[Fact]
-		public void Xmas1051ShowsTheRanking()
+		public void Xmas1051ShowsTheRankingAndFightsTheBoss()
 		{
-			// Xmas info: no rare boss, 30 AP, no boss area, 120 EP, tree at 3, no girls' socks or presents.
-			m_server.On("event/getXmasInfo", r => new object[] { 0L, 0L, 30L, "", 120L, 3L, new object[0], 0L, 1L, 5L });
+			// Xmas info: no rare boss, 30 AP, the boss's area, 120 EP, tree at 3, no girls' socks or presents.
+			m_server.On("event/getXmasInfo", r => new object[] { 0L, 0L, 30L, "B_01_001_N_1051_99", 120L, 3L, new object[0], 0L, 1L, 5L });
+			// Boss info: none defeated, escapes later, 3 AP of 3, a battle costs 1.
+			m_server.On("event/getSpaBossInfo", r => new object[] { 0L, 100000L, 100000L, 1900000000L, 3L, -1L, 3L, 1L, 3L, 100000L, 100000L, -1L });
 
 			RootMenu1051 menu = OpenEvent<RootMenu1051>(DyConst.QuestType.BigEvent, 1051, UIAssetManager.Type.EvBig1051RootMenu);
 
 			Assert.Contains("event/getEvent,event/getXmasInfo,event/getRanking,closet/getCharacterConditionList", Actions());
 			LandeLor.Game.Dy.EventBig1051.RootMenuView view = menu.GetComponent<LandeLor.Game.Dy.EventBig1051.RootMenuView>();
 			Assert.Equal((12, 3400), (Value<int>(view, "rankNo"), Value<int>(view, "eventPoint")));
+
+			LandeLor.Start.Device device = Device();
+			device.Command("press BaseMenuBtnParts 2");
+			WaitScreen<LandeLor.Game.Dy.EventBig1051.BossMenu>(UIAssetManager.Type.EvBig1051BossMenu);
+			WaitRequest("event/getSpaBossInfo");
+			device.Command("press BaseMenuBtnParts 2");
+			Press(1, "the battle's confirmation");
+			Assert.Equal("B_01_001_N_1051_99", WaitFormation());
 		}
-		/// <summary>Sengoku nabe (1071): the events and its Sengoku info (with the boss first-seen flag kept), the girls' conditions; the root menu shows the points had and won.</summary>
+		/// <summary>
+		/// Sengoku nabe (1071): the events and its Sengoku info (with the boss first-seen flag kept), the girls' conditions;
+		/// the root menu shows the points had and won, and its stage button opens the stage menu, whose area opens the formation.
+		/// </summary>
 		[Fact]
-		public void Sengoku1071ShowsTheEventPoints()
+		public void Sengoku1071ShowsTheEventPointsAndOpensItsStages()
 		{
 			// Sengoku info: no boss, 30 AP, 900 EP won, patrols 1/5, active event closed, no nabe items, 250 EP had, no girls.
 			m_server.On("event/getSengokuInfo", r => new object[] { 0L, 0L, 30L, "", 900L, 1L, 5L, 0L, new object[0], 250L, new object[0], -1L });
@@ -89,12 +136,30 @@ namespace LandeLor.Tests.Events
 			LandeLor.Game.Dy.EventBig1071.RootMenuView view = menu.GetComponent<LandeLor.Game.Dy.EventBig1071.RootMenuView>();
 			Assert.StartsWith("250", Value<ReplaceTextFont>(view, "m_rptxtEvPointHave").uiText.text);
 			Assert.StartsWith("900", Value<ReplaceTextFont>(view, "m_rptxtEvPointTotal").uiText.text);
+			OpenStageFormation(1071);
+		}
+
+		/// <summary>
+		/// Presses the root menu's stage button (the second of its transition buttons, StageNml), waits for the event's stage
+		/// menu and touches its first area: the formation opens for the area's stage.
+		/// </summary>
+		void OpenStageFormation(int eventID)
+		{
+			m_server.On("battle/getStage", r => Stage(Area(1), Area(2)));
+			LandeLor.Start.Device device = Device();
+			device.Command("press BaseMenuBtnParts 1");
+			WaitScreen<TransitionRoot>((UIAssetManager.Type)Enum.Parse(typeof(UIAssetManager.Type), "EvBig" + eventID + "StageMenu"));
+			device.Command("press OnClick_Area 0");
+
+			Assert.EndsWith("_01", WaitFormation());
+			AssertNoErrors();
 		}
 
 		/// <summary>
 		/// The events whose root menu shares one plan (Valentine 1081, Alice 1101, spring 1121, RPG 1141, wedding 1161): the
 		/// events, the event's info (its boss, AP, patrols...), the ranking and the girls' conditions, then a treasure check
-		/// once in; the root menu shows the rank and the AP.
+		/// once in; the root menu shows the rank and the AP, and its stage button opens the stage menu, whose area opens the
+		/// formation.
 		/// </summary>
 		[Theory]
 		[InlineData(1081, "event/getValentineInfo", typeof(LandeLor.Game.Dy.EventBig1081.RootMenu), typeof(LandeLor.Game.Dy.EventBig1081.RootMenuView))]
@@ -102,7 +167,7 @@ namespace LandeLor.Tests.Events
 		[InlineData(1121, "event/getSpringInfo", typeof(LandeLor.Game.Dy.EventBig1121.RootMenu), typeof(LandeLor.Game.Dy.EventBig1121.RootMenuView))]
 		[InlineData(1141, "event/getRpgInfo", typeof(LandeLor.Game.Dy.EventBig1141.RootMenu), typeof(LandeLor.Game.Dy.EventBig1141.RootMenuView))]
 		[InlineData(1161, "event/getWeddingInfo", typeof(LandeLor.Game.Dy.EventBig1161.RootMenu), typeof(LandeLor.Game.Dy.EventBig1161.RootMenuView))]
-		public void BossEventRootMenuShowsTheRankAndAp(int eventID, string info, Type menuType, Type viewType)
+		public void BossEventRootMenuShowsTheRankAndApAndOpensItsStages(int eventID, string info, Type menuType, Type viewType)
 		{
 			// Info: no boss, 30 AP, no boss area, then zeros and empty lists (Valentine's fields differ after the patrols).
 			object[] reply = eventID == 1081
@@ -120,6 +185,7 @@ namespace LandeLor.Tests.Events
 			Assert.Equal(eventID, Convert.ToInt32(Sent(info)[0].parameters[0]));
 			Component view = menu.GetComponent(viewType);
 			Assert.Equal((12, 30), (Value<int>(view, "rankNo"), Value<int>(view, "m_nowAP")));
+			OpenStageFormation(eventID);
 		}
 		/// <summary>Summer adventure (1001): the event's areas and the ranking; the area select shows each open area's clear count.</summary>
 		[Fact]
