@@ -40,6 +40,19 @@ namespace LandeLor.Tests.Events
 			return screen;
 		}
 
+		/// <summary>The device's fingers on the screen (the start's typed commands).</summary>
+		protected LandeLor.Start.Device Device()
+		{
+			return new LandeLor.Start.Device(new System.IO.StringWriter(), seconds => Engine.Run(Math.Max(1, (int)(seconds / Engine.frameTime))));
+		}
+
+		/// <summary>Waits for the formation of the area and for its briefing; returns the briefed stage.</summary>
+		protected string WaitFormation()
+		{
+			WaitScreen<FormationSwitcher>(UIAssetManager.Type.Formation);
+			return (string)WaitRequest("battle/briefing").parameters[0];
+		}
+
 		/// <summary>An area of battle/getStage: index, not cleared, unlocked, no rank or score, no cut scenes, no rewards.</summary>
 		protected static object[] Area(int index)
 		{

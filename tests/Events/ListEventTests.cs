@@ -45,5 +45,17 @@ namespace LandeLor.Tests.Events
 				Assert.StartsWith("35", Value<ReplaceTextFont>(menu.GetComponent(viewType), "m_rptxtEvPointHave").uiText.text);
 			}
 		}
+
+		/// <summary>A list event's area (the root menu's area button, as 1061's) opens the formation of that area.</summary>
+		[Fact]
+		public void ListEventAreaOpensTheFormation()
+		{
+			OpenEvent<BaseRootMenu>(DyConst.QuestType.BigEvent, 1061, UIAssetManager.Type.EvBig1061RootMenu);
+
+			Device().Command("press OnClick_Area 0");
+
+			Assert.Equal("B_01_001_N_1061_01", WaitFormation());
+			AssertNoErrors();
+		}
 	}
 }

@@ -29,19 +29,6 @@ namespace LandeLor.Tests.Events
 			m_server.On("event/getRanking", r => new object[] { 12L, 3400L, new object[0], new object[0] });
 		}
 
-		/// <summary>The device's fingers on the screen (the start's typed commands).</summary>
-		LandeLor.Start.Device Device()
-		{
-			return new LandeLor.Start.Device(new System.IO.StringWriter(), seconds => Engine.Run(Math.Max(1, (int)(seconds / Engine.frameTime))));
-		}
-
-		/// <summary>Waits for the formation of the area and for its briefing; returns the briefed stage.</summary>
-		string WaitFormation()
-		{
-			WaitScreen<FormationSwitcher>(UIAssetManager.Type.Formation);
-			return (string)WaitRequest("battle/briefing").parameters[0];
-		}
-
 		/// <summary>Halloween (1021): its info, ranking and sub-ranking; the root menu shows the rank, points and the sub-event's round.</summary>
 		[Fact]
 		public void Halloween1021ShowsTheRankingOfTheEvent()
@@ -60,6 +47,35 @@ namespace LandeLor.Tests.Events
 			LandeLor.Game.Dy.EventBig1021.RootMenuView view = menu.GetComponent<LandeLor.Game.Dy.EventBig1021.RootMenuView>();
 			Assert.Equal((12, 3400, 2), (view.rank, view.eventPoint, view.openNo));
 		}
+		/// <summary>
+		/// A treasure of the event waits once in the root menu (Halloween's): its window shows the boxes, and a box opened
+		/// sends the event, the box and no chance, and shows what it held.
+		/// </summary>
+		[Fact]
+		public void Halloween1021OpensATreasureBox()
+		{
+			m_server.On("event/getHalloweenInfo", r => new object[] { 1L });
+			m_server.On("event/getSubRanking", r => new object[] { 10213L, 7L, 5L, 800L, 40L, 1L, 1700100000L });
+			// Three boxes of item 1000001 (10, 20, 30), the second a rare one; after the first box opened, it is open and held 10.
+			m_server.On("event/getTreasure", r => Sent("event/getTreasure").Count == 1
+				? new object[] { new object[] { Box(10, 0, 0), Box(20, 0, 1), Box(30, 0, 0) }, new object[0], 0L, 0L, 0L, 1L, 0L, 0L, 0L }
+				: new object[] { new object[] { Box(10, 1, 0), Box(20, 0, 1), Box(30, 0, 0) }, new object[] { new object[] { 1000001L, 10L } }, 0L, 0L, 10L, 1L, 0L, 0L, 0L });
+			OpenEvent<RootMenu1021>(DyConst.QuestType.BigEvent, 1021, UIAssetManager.Type.EvBig1021RootMenu);
+			RunUntil(() => UnityEngine.Object.FindObjectOfType<EvBigTreasureWindow>() != null, 30f, "the treasure window");
+			Engine.Run(60);
+
+			Device().Command("press OnClick_Box 1");
+
+			Assert.Equal(new long[] { 1021, 1, 0 }, Array.ConvertAll(WaitRequest("event/getTreasure", 2).parameters, Convert.ToInt64));
+			AssertNoErrors();
+		}
+
+		/// <summary>A treasure box of event/getTreasure: item 1000001, its number, opened or not, rare or not.</summary>
+		static object[] Box(int num, int open, int rare)
+		{
+			return new object[] { 1000001L, (long)num, (long)open, (long)rare };
+		}
+
 		/// <summary>Halloween (1021) sub stages: the round's stage lists its areas on its area buttons; the first opens the formation of the round's first area.</summary>
 		[Fact]
 		public void Halloween1021SubStageAreaOpensTheFormation()
@@ -77,9 +93,12 @@ namespace LandeLor.Tests.Events
 			Assert.Equal("B_01_001_N_10213_01", WaitFormation());
 			AssertNoErrors();
 		}
-		/// <summary>Hot spring (1041): the events, its spa info, the ranking and the girls' conditions; the root menu shows the rank, the points and the tickets.</summary>
+		/// <summary>
+		/// Hot spring (1041): the events, its spa info, the ranking and the girls' conditions; the root menu shows the rank,
+		/// the points and the tickets, and its normal stage's first area opens the formation.
+		/// </summary>
 		[Fact]
-		public void Spa1041ShowsTheRankingAndTickets()
+		public void Spa1041ShowsTheRankingAndTicketsAndOpensItsStage()
 		{
 			// Spa info: no rare boss, active event open (no girls chosen yet), 2 tickets.
 			m_server.On("event/getSpaInfo", r => new object[] { 0L, 0L, 1L, new object[0], 2L });
@@ -90,6 +109,14 @@ namespace LandeLor.Tests.Events
 			Assert.Equal(1041, Convert.ToInt32(Sent("event/getSpaInfo")[0].parameters[0]));
 			LandeLor.Game.Dy.EventBig1041.RootMenuView view = menu.GetComponent<LandeLor.Game.Dy.EventBig1041.RootMenuView>();
 			Assert.Equal((12, 3400, 2), (Value<int>(view, "rankNo"), Value<int>(view, "eventPoint"), Value<int>(view, "m_activeEventTicketNum")));
+
+			m_server.On("battle/getStage", r => Stage(Area(1), Area(2)));
+			LandeLor.Start.Device device = Device();
+			device.Command("press OnClick_Transition StageNml");
+			WaitScreen<TransitionRoot>(UIAssetManager.Type.EvBig1041Stage1);
+			device.Command("press OnClick_AreaSelect 0");
+			Assert.Equal("B_01_001_N_1041_01", WaitFormation());
+			AssertNoErrors();
 		}
 
 		/// <summary>
@@ -203,9 +230,12 @@ namespace LandeLor.Tests.Events
 			Assert.True(view.m_Btns[2].TextClearNum.text == null || view.m_Btns[2].TextClearNum.text == "");
 		}
 
-		/// <summary>School festival (1011): its settings, the campus info (guardian cards, bonus time) and the ranking; the select screen keeps the cards and shows the rank.</summary>
+		/// <summary>
+		/// School festival (1011): its settings, the campus info (guardian cards, bonus time) and the ranking; the select
+		/// screen keeps the cards and shows the rank. Its shooting lists the festival's areas, whose easy one opens the formation.
+		/// </summary>
 		[Fact]
-		public void Festival1011ShowsTheCardsAndRank()
+		public void Festival1011ShowsTheCardsAndRankAndOpensItsShooting()
 		{
 			m_server.On("campus/getInfo", r => new object[] { 6L, 0L });
 
@@ -215,6 +245,21 @@ namespace LandeLor.Tests.Events
 			Assert.Equal(6, Database.Instance.school.haveSchoolFesCard);
 			LandeLor.Game.Dy.EventBig1011.SelectView view = menu.GetComponent<LandeLor.Game.Dy.EventBig1011.SelectView>();
 			Assert.Equal((6, 12, 3400), (Value<int>(view, "haveCard"), Value<int>(view, "rank"), Value<int>(view, "eventPoint")));
+
+			// Shooting areas: easy, normal and hard, each with its stage, not yet played.
+			m_server.On("campus/getShootingList", r => new object[] { new object[] { ShootingArea(1), ShootingArea(2), ShootingArea(3) } });
+			LandeLor.Start.Device device = Device();
+			device.Command("press OnClick_Play Shooting");
+			WaitScreen<TransitionRoot>(UIAssetManager.Type.EvBig1011AreaSelect);
+			device.Command("press OnClick_Area Easy");
+			Assert.Equal("B_01_001_N_1011_01", WaitFormation());
+			AssertNoErrors();
+		}
+
+		/// <summary>A row of campus/getShootingList: the area, its stage, no plays, no rewards.</summary>
+		static object[] ShootingArea(int area)
+		{
+			return new object[] { (long)area, "B_01_001_N_1011_0" + area, 0L, 0L, 0L, 0L, 0L, new object[0], new object[0], new object[0], new object[0], new object[0] };
 		}
 	}
 }
