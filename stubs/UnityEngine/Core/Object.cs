@@ -290,6 +290,7 @@ namespace UnityEngine
 					copy = (Component)c.MemberwiseClone();
 					copy.m_instanceID = s_nextInstanceID++;
 					copy.ResetRuntimeState(go);
+					FreshUnserialized(copy);
 					go.m_components.Add(copy);
 				}
 				map[c] = copy;
@@ -301,6 +302,32 @@ namespace UnityEngine
 				go.transform.m_children.Add(childCopy.transform);
 			}
 			return go;
+		}
+
+		/// <summary>
+		/// A script's fields that Unity doesn't serialize (neither public nor [SerializeField], or [NonSerialized]) and that
+		/// hold an object of their own (a queue, a dictionary, a delegate...) start on the copy as on a new instance, as
+		/// Instantiate constructs the script and copies only what is serialized: the copy shares none with its original.
+		/// </summary>
+		static void FreshUnserialized(Component copy)
+		{
+			Component fresh = null;
+			for (Type type = copy.GetType(); type.Assembly != typeof(Object).Assembly; type = type.BaseType)
+			{
+				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (f.FieldType.IsValueType || f.FieldType == typeof(string) || typeof(Object).IsAssignableFrom(f.FieldType)
+						|| ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsNotSerialized))
+					{
+						continue;
+					}
+					if (fresh == null)
+					{
+						fresh = (Component)Activator.CreateInstance(copy.GetType(), true);
+					}
+					f.SetValue(copy, f.GetValue(fresh));
+				}
+			}
 		}
 
 		static void RemapFields(Object target, Dictionary<Object, Object> map)
