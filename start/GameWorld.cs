@@ -146,11 +146,21 @@ namespace LandeLor.Start
 			Prefab.overrides["AreaSelectView.m_Btns"] = owner => owner.GetComponent<LandeLor.Game.Dy.EventBig1001.AreaSelectView>() != null
 				? Prefab.List<LandeLor.Game.Dy.EventBig1001.AreaSelectViewBtn>(owner, "area_btn", 3)
 				: null;
+			// Halloween (1021) sub stages: the area and reward buttons of its three rows (root_1_stg_02_listN, see s_layoutViews).
+			Prefab.overrides["SubStgView.m_areaBtns"] = owner => StgButtons(owner, "area_btn", LandeLor.Game.Dy.EventBig1021.CommonStgBtnParts.PartsType.Area);
+			Prefab.overrides["SubStgView.m_rewardBtns"] = owner => StgButtons(owner, "reward_btn", LandeLor.Game.Dy.EventBig1021.CommonStgBtnParts.PartsType.Reward);
+			// Event ranking row: the name, points and rank of its player's and its others' variant.
+			Prefab.overrides["EventBigRankingListItem.m_uiUserNames"] = owner => UIParts(owner, "name", 2).ConvertAll(f => f.gameObject.AddComponent<Text>());
+			Prefab.overrides["EventBigRankingListItem.m_uiPoints"] = owner => UIParts(owner, "point", 2).ConvertAll(f => f.gameObject.AddComponent<Text>());
+			Prefab.overrides["EventBigRankingListItem.m_uiRanks"] = owner => UIParts(owner, "rank", 2).ConvertAll(f => f.gameObject.AddComponent<Text>());
 			// PvP versus window: the two leaders' parameters.
 			Prefab.overrides["VersusWindowView.m_paramCompList"] = owner => Prefab.List<LandeLor.Game.Dy.Pvp.VsPlayerParamParts>(owner, "param", 2);
 			// PvP battle: its view's root is the battle screen beside it; the movie pane names its movies' views.
 			Prefab.overrides["GameView.m_root"] = owner => owner.GetComponent<LandeLor.Game.Dy.Pvp.Game>();
 			Prefab.overrides["GameMovieView.mViewIdList"] = owner => new List<string>(s_pvpMovies);
+			// A mini-game's goal guide and its result (ActiveWakeupGuide, ActiveWakeupSuccess, ...): the view they animate.
+			Prefab.overrides["ActiveGuideBase.m_absName"] = owner => "guide";
+			Prefab.overrides["CommuSingleResult.m_absName"] = owner => "result";
 		}
 
 		/// <summary>
@@ -202,6 +212,21 @@ namespace LandeLor.Start
 				head.gameObject.layer = body.gameObject.layer = (int)UserLayer.Player;
 				return new[] { head.gameObject, body.gameObject };
 			};
+			Prefab.overrides["DyPlayerHitObjectList.m_originHitObj"] = owner =>
+			{
+				// The touch points a mini-game puts on a girl, on the Player layer, each named with the joint it goes under
+				// ("hit_head_JNT_head"): her head, her breast (below the neck) and her stomach (at the waist).
+				GameObject head = Engine.NewPrefab("hit_head_JNT_head");
+				head.AddComponent<SphereCollider>().radius = 0.15f;
+				GameObject breast = Engine.NewPrefab("hit_breast_JNT_neck");
+				BoxCollider breastBox = breast.AddComponent<BoxCollider>();
+				breastBox.center = new Vector3(0f, -0.25f, 0f);
+				breastBox.size = new Vector3(0.35f, 0.25f, 0.3f);
+				GameObject stomach = Engine.NewPrefab("hit_stomack_c_JNT_waist");
+				stomach.AddComponent<BoxCollider>().size = new Vector3(0.35f, 0.25f, 0.3f);
+				head.layer = breast.layer = stomach.layer = (int)UserLayer.Player;
+				return new[] { head, breast, stomach };
+			};
 			Prefab.overrides["DyPlayerManager.m_modelRoot"] = owner =>
 			{
 				// The player object the manager copies for each girl: DyPlayer on a model controller, with her touch hits.
@@ -240,6 +265,15 @@ namespace LandeLor.Start
 				f.SetValue(parts[i], i + 1);
 			}
 			return parts;
+		}
+
+		/// <summary>Halloween's (1021) three stage buttons of the kind (an area's or its reward's) under the owner.</summary>
+		static List<LandeLor.Game.Dy.EventBig1021.CommonStgBtnParts> StgButtons(Transform owner, string name, LandeLor.Game.Dy.EventBig1021.CommonStgBtnParts.PartsType kind)
+		{
+			List<LandeLor.Game.Dy.EventBig1021.CommonStgBtnParts> buttons = Prefab.List<LandeLor.Game.Dy.EventBig1021.CommonStgBtnParts>(owner, name, 3);
+			FieldInfo f = typeof(LandeLor.Game.Dy.EventBig1021.CommonStgBtnParts).GetField("m_partsType", BindingFlags.Instance | BindingFlags.NonPublic);
+			buttons.ForEach(button => f.SetValue(button, kind));
+			return buttons;
 		}
 
 		/// <summary>Count places (RectTransforms) under the owner, which the blank layout mirrors as views.</summary>
@@ -356,6 +390,8 @@ namespace LandeLor.Start
 		{
 			// Summer adventure (1001) area select: its three area buttons ($"root_1_area_select_btn_{num:D2}").
 			{ UIAssetManager.Type.EvBig1001AreaSelect, new[] { "root_1_area_select_btn_01", "root_1_area_select_btn_02", "root_1_area_select_btn_03" } },
+			// Halloween (1021) sub stages: its three rows ($"root_1_stg_02_list{n}"), each with its complete mark.
+			{ UIAssetManager.Type.EvBig1021SubStg, new[] { "root_1_stg_02_list1/sw_stg_02_sel_ic_reword_comp", "root_1_stg_02_list2/sw_stg_02_sel_ic_reword_comp", "root_1_stg_02_list3/sw_stg_02_sel_ic_reword_comp" } },
 			// Event ranking row: the medal and class marks under the player's row and under the others' row.
 			{ UIAssetManager.Type.EventBigRankingListItem, new[] { "player/medal_tc", "player/class_tc", "other/medal_tc", "other/class_tc" } },
 			// PvP battle movie pane: each movie's view with its animated part (the first view under it).
@@ -373,6 +409,40 @@ namespace LandeLor.Start
 			// Crystal change: the crystals' view and the skill popup.
 			{ UIAssetManager.Type.CrystalChange, new[] { typeof(CryChngView), typeof(CryChngSkillPopup) } },
 		};
+
+		/// <summary>
+		/// The buttons of the events' menus whose buttons call the menu itself (the event's BaseMenuBtnParts finds its
+		/// BaseMenu), in order: a root menu's by the categories of its OnClick_Transition; "Execute Category" is a button of
+		/// its OnClick_Execute (the Christmas boss's battles).
+		/// </summary>
+		static readonly Dictionary<UIAssetManager.Type, string[]> s_menuButtons = new Dictionary<UIAssetManager.Type, string[]>
+		{
+			{ UIAssetManager.Type.EvBig1051RootMenu, new[] { "Patrol", "StageNml", "Boss", "Customize", "Customize2", "Shop", "Detail" } },
+			{ UIAssetManager.Type.EvBig1051BossMenu, new[] { "Execute ApRecover", "Execute ApFullRecover", "Execute BossBattle", "Execute BossPowerBattle" } },
+			{ UIAssetManager.Type.EvBig1071RootMenu, new[] { "Patrol", "StageNml", "Boss", "Shop", "Exchange", "Detail" } },
+			{ UIAssetManager.Type.EvBig1081RootMenu, new[] { "Patrol", "StageNml", "ApBattle", "Customize", "Customize2", "Shop", "Detail" } },
+			{ UIAssetManager.Type.EvBig1101RootMenu, new[] { "Patrol", "StageNml", "Boss", "Customize", "Customize2", "Shop", "Exchange", "Detail" } },
+			{ UIAssetManager.Type.EvBig1121RootMenu, new[] { "Patrol", "StageNml", "Boss", "Customize", "Customize2", "Shop", "Exchange", "Detail" } },
+			{ UIAssetManager.Type.EvBig1141RootMenu, new[] { "Patrol", "StageNml", "Boss", "Customize", "Customize2", "Shop", "Exchange", "Detail" } },
+			{ UIAssetManager.Type.EvBig1161RootMenu, new[] { "Patrol", "StageNml", "Boss", "Customize", "Customize2", "Shop", "Exchange", "Detail" } },
+		};
+
+		/// <summary>The menu's buttons (its namespace's BaseMenuBtnParts) under the owner, one of each category, first.</summary>
+		static void MenuButtons(Transform owner, Type menu, string[] categories)
+		{
+			Type parts = menu.Assembly.GetType(menu.Namespace + ".BaseMenuBtnParts");
+			FieldInfo kind = parts.GetField("m_partsType", BindingFlags.Instance | BindingFlags.NonPublic);
+			FieldInfo category = parts.GetField("m_CategoryType", BindingFlags.Instance | BindingFlags.NonPublic);
+			for (int i = 0; i < categories.Length; i++)
+			{
+				string[] words = categories[i].Split(' ');
+				Component button = Part<RectTransform>(owner, "btn_" + words[words.Length - 1]).gameObject.AddComponent(parts);
+				button.transform.SetSiblingIndex(i);
+				Prefab.Wire(button, 1);
+				kind.SetValue(button, Enum.Parse(kind.FieldType, words.Length > 1 ? words[0] : "Transition"));
+				category.SetValue(button, Enum.Parse(category.FieldType, words[words.Length - 1]));
+			}
+		}
 
 		/// <summary>Screens whose prefab holds no menu view: the event hub, whose pages are prefabs it loads.</summary>
 		static readonly HashSet<UIAssetManager.Type> s_noMenuView = new HashSet<UIAssetManager.Type> { UIAssetManager.Type.EventBigDetail };
@@ -414,6 +484,11 @@ namespace LandeLor.Start
 						Prefab.Wire(go.AddComponent(view), UI_DEPTH);
 					}
 				}
+			}
+			string[] categories;
+			if (s_menuButtons.TryGetValue(type, out categories))
+			{
+				MenuButtons(go.transform, component, categories);
 			}
 			List<string> names = new List<string>();
 			Type user;
