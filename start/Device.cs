@@ -136,6 +136,14 @@ namespace LandeLor.Start
 			{
 				m_out.WriteLine("opened URL: " + Application.lastOpenedURL);
 			}
+			if (TutorialManager.IsValid)
+			{
+				// (The tutorial's step names the button its arrow points at; its message waits for a touch.)
+				TutorialMessage message = UnityEngine.Object.FindObjectOfType<TutorialMessage>();
+				Text shown = message != null && message.IsOpen ? message.GetComponentInChildren<Text>() : null;
+				m_out.WriteLine("tutorial: " + typeof(TutorialManager).GetField("m_step", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(TutorialManager.Instance)
+					+ (shown != null ? " | message: " + shown.text.Replace("\n", " ") : ""));
+			}
 			int row = 0;
 			foreach (KeyValuePair<string, GameObject> part in Parts())
 			{

@@ -108,6 +108,8 @@ namespace LandeLor.Start
 			Prefab.overrides["GchRsltMltDetailItem.m_uiModelImages"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "model", 1);
 			Prefab.overrides["GchTpDescriptionListItem.m_windowRoots"] = owner => UIParts(owner, "window", 3);
 			Prefab.overrides["GchTpDescriptionListItem.m_uiDescriptions"] = owner => UIParts(owner, "text", 3).ConvertAll(f => f.gameObject.AddComponent<Text>());
+			// The tutorial's message: the text shown and the next one coming in.
+			Prefab.overrides["TutorialMessage.m_texts"] = owner => Prefab.List<Text>(owner, "text", 2).ToArray();
 			// Salary: a bill row's item icon places (one icon in the middle of three, two, three, or four in the row below).
 			Prefab.overrides["SlryCnfrmBillItem.m_attachItemIcons"] = owner => UIParts(owner, "item", 7).ToArray();
 			// Terms list: its seven buttons, numbered.
