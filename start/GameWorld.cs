@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -142,9 +143,10 @@ namespace LandeLor.Start
 				Part<RectTransform>(Part<RectTransform>(owner, "jewel"), "new"),
 			};
 			// Summer adventure (1001) area select: its area buttons, one for each root_1_area_select_btn_NN view (see
-			// s_layoutViews). The key names any AreaSelectView's field; the buttons are the 1001 view's.
+			// s_layoutViews), numbered from 1 (the info button is area 0). The key names any AreaSelectView's field; the
+			// buttons are the 1001 view's.
 			Prefab.overrides["AreaSelectView.m_Btns"] = owner => owner.GetComponent<LandeLor.Game.Dy.EventBig1001.AreaSelectView>() != null
-				? Prefab.List<LandeLor.Game.Dy.EventBig1001.AreaSelectViewBtn>(owner, "area_btn", 3)
+				? Numbered(Prefab.List<LandeLor.Game.Dy.EventBig1001.AreaSelectViewBtn>(owner, "area_btn", 3), "AreaIndex")
 				: null;
 			// Halloween (1021) sub stages: the area and reward buttons of its three rows (root_1_stg_02_listN, see s_layoutViews).
 			Prefab.overrides["SubStgView.m_areaBtns"] = owner => StgButtons(owner, "area_btn", LandeLor.Game.Dy.EventBig1021.CommonStgBtnParts.PartsType.Area);
@@ -161,6 +163,9 @@ namespace LandeLor.Start
 			// A mini-game's goal guide and its result (ActiveWakeupGuide, ActiveWakeupSuccess, ...): the view they animate.
 			Prefab.overrides["ActiveGuideBase.m_absName"] = owner => "guide";
 			Prefab.overrides["CommuSingleResult.m_absName"] = owner => "result";
+			// PvP battle encounter: the two sides' attack letters (the player's, the rival's).
+			Prefab.overrides["GameEncounterView.m_uiAttackImage"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "attack", 2);
+			Prefab.overrides["GameMoveArrowView.mViewIdList"] = owner => new List<string>(s_pvpArrows);
 		}
 
 		/// <summary>
@@ -382,6 +387,9 @@ namespace LandeLor.Start
 		/// <summary>The PvP battle's movies (start, win, lose, draw, turn): the views the movie pane's prefab names.</summary>
 		static readonly string[] s_pvpMovies = { "mov_01", "mov_02", "mov_03", "mov_04", "mov_05" };
 
+		/// <summary>The PvP battle's move arrows, one for each situation (the player's command * 4 + the rival's): the views the arrow pane's prefab names.</summary>
+		static readonly string[] s_pvpArrows = Enumerable.Range(0, 16).Select(id => "mov_arrow_" + id.ToString("D2")).ToArray();
+
 		/// <summary>
 		/// Views a prefab's layout holds that its code doesn't name in literals (BlankLayout): names it builds with
 		/// interpolated strings, and views it looks up under another view ("parent/child").
@@ -396,6 +404,11 @@ namespace LandeLor.Start
 			{ UIAssetManager.Type.EventBigRankingListItem, new[] { "player/medal_tc", "player/class_tc", "other/medal_tc", "other/class_tc" } },
 			// PvP battle movie pane: each movie's view with its animated part (the first view under it).
 			{ UIAssetManager.Type.PvpBattleMovie, Array.ConvertAll(s_pvpMovies, movie => movie + "/" + movie + "_anim") },
+			// PvP battle encounter: its animated root with the part whose play it waits for (the first view under it).
+			{ UIAssetManager.Type.PvpBattleEncounter, new[] { "root_1_encounter_layout_root/encounter_anim" } },
+			{ UIAssetManager.Type.PvpBattleCombat, new[] { "root_1_combat_layout_root/combat_anim" } },
+			// PvP battle move arrows: each situation's arrows ($"mov_arrow_{id:D2}_arrow_01", _02) under its view.
+			{ UIAssetManager.Type.PvpBattleMoveArrow, s_pvpArrows.SelectMany(arrow => new[] { arrow + "/" + arrow + "_arrow_01", arrow + "/" + arrow + "_arrow_02" }).ToArray() },
 		};
 
 		/// <summary>Views a screen's prefab holds beside its script (views its code takes with GetComponent).</summary>
@@ -444,6 +457,25 @@ namespace LandeLor.Start
 			}
 		}
 
+		/// <summary>Button parts a prefab holds that its view finds among its children (GetComponentsInChildren), each of its kind.</summary>
+		static readonly Dictionary<UIAssetManager.Type, Action<Transform>> s_childButtons = new Dictionary<UIAssetManager.Type, Action<Transform>>
+		{
+			// Summer adventure (1001) map: its search and cancel buttons; its search result: battle, run away and OK.
+			{ UIAssetManager.Type.EvBig1001AdventureMap, owner =>
+				{
+					List<LandeLor.Game.Dy.EventBig1001.AdventureMapViewBtn> map = Prefab.List<LandeLor.Game.Dy.EventBig1001.AdventureMapViewBtn>(owner, "map_btn", 2);
+					map[0].m_ButtonType = LandeLor.Game.Dy.EventBig1001.AdventureMapView.ButtonType.Execute;
+					map[1].m_ButtonType = LandeLor.Game.Dy.EventBig1001.AdventureMapView.ButtonType.Canel;
+				} },
+			{ UIAssetManager.Type.EvBig1001SearchResult, owner =>
+				{
+					List<LandeLor.Game.Dy.EventBig1001.SearchResultViewBtn> result = Prefab.List<LandeLor.Game.Dy.EventBig1001.SearchResultViewBtn>(owner, "result_btn", 3);
+					result[0].m_ButtonType = LandeLor.Game.Dy.EventBig1001.AdventureMapView.ButtonType.Battle;
+					result[1].m_ButtonType = LandeLor.Game.Dy.EventBig1001.AdventureMapView.ButtonType.RunAway;
+					result[2].m_ButtonType = LandeLor.Game.Dy.EventBig1001.AdventureMapView.ButtonType.Ok;
+				} },
+		};
+
 		/// <summary>Screens whose prefab holds no menu view: the event hub, whose pages are prefabs it loads.</summary>
 		static readonly HashSet<UIAssetManager.Type> s_noMenuView = new HashSet<UIAssetManager.Type> { UIAssetManager.Type.EventBigDetail };
 
@@ -489,6 +521,11 @@ namespace LandeLor.Start
 			if (s_menuButtons.TryGetValue(type, out categories))
 			{
 				MenuButtons(go.transform, component, categories);
+			}
+			Action<Transform> buttons;
+			if (s_childButtons.TryGetValue(type, out buttons))
+			{
+				buttons(go.transform);
 			}
 			List<string> names = new List<string>();
 			Type user;
@@ -546,6 +583,8 @@ namespace LandeLor.Start
 			{ UIAssetManager.Type.PvpBattleSelect, typeof(LandeLor.Game.Dy.Pvp.GameCommandView) },
 			{ UIAssetManager.Type.PvpFormRangePowerRank, typeof(LandeLor.Game.Dy.Pvp.FormRangePowerRankItem) },
 			{ UIAssetManager.Type.PvpVs, typeof(LandeLor.Game.Dy.Pvp.VersusWindow) },
+			{ UIAssetManager.Type.PvpDetailRankingListItem, typeof(LandeLor.Game.Dy.Pvp.PvpRankingPvpListItem) },
+			{ UIAssetManager.Type.PvpDetailFriendRankingListItem, typeof(LandeLor.Game.Dy.Pvp.PvpFriendRankingListItem) },
 			{ UIAssetManager.Type.DyHome, typeof(HomeScene) },
 			{ UIAssetManager.Type.Formation2, typeof(FormationSwitcher) },
 			{ UIAssetManager.Type.FormationEditTop, typeof(FormationEdit) },
