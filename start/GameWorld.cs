@@ -478,6 +478,13 @@ namespace LandeLor.Start
 					result[1].m_ButtonType = LandeLor.Game.Dy.EventBig1001.AdventureMapView.ButtonType.RunAway;
 					result[2].m_ButtonType = LandeLor.Game.Dy.EventBig1001.AdventureMapView.ButtonType.Ok;
 				} },
+			// Team edit popup: the team name's field and the button over it, where the popup looks them up (sw_form_edit_window_01_teamname_input).
+			{ UIAssetManager.Type.FormationEditWindow, owner =>
+				{
+					RectTransform input = Part<RectTransform>(owner, "sw_form_edit_window_01_teamname_input");
+					Part<FormationEditPopupWindowInputFieldButton>(input, "input_button", typeof(RectTransform));
+					Part<InputField>(input, "input_field", typeof(RectTransform));
+				} },
 		};
 
 		/// <summary>Screens whose prefab holds no menu view: the event hub, whose pages are prefabs it loads.</summary>
