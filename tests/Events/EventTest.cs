@@ -7,6 +7,7 @@ using LandeLor.Game.Dy;
 using LandeLor.Servers;
 using LandeLor.Tests.Social;
 using UnityEngine;
+using Xunit;
 
 namespace LandeLor.Tests.Events
 {
@@ -38,6 +39,34 @@ namespace LandeLor.Tests.Events
 			T screen = WaitScreen<T>(type);
 			AssertNoErrors();
 			return screen;
+		}
+
+		/// <summary>
+		/// Logs in to Home with the master DB that the file server ships and three girls (1, 2 and 3, present and well),
+		/// and fails unless each of Home's groups plays a normal talk (a group without one would go to the special event screen).
+		/// </summary>
+		protected void OpenHomeWithThreeGirls()
+		{
+			long[] ids = { 1, 2, 3 };
+			m_server.On("closet/getCharacterList", r => new object[] { Array.ConvertAll(ids, id => (object)new object[]
+			{
+				id, 10L, 0L, 100001L, 0L, 6100001L + id, id, 6100001L + id, 0L, 0L, 0L, 0L, 0L, 1L, 1L, 0L, 0L, 0L, 0L, 0L, 0L, new object[0], 0L, 0L, 1L, 0L,
+			}) });
+			// Neutral to each other, and at school.
+			m_server.On("closet/getCharacterRelation", r => new object[] { Array.ConvertAll(ids, id => (object)new object[]
+			{
+				id, Array.ConvertAll(Array.FindAll(ids, to => to != id), to => (object)new object[] { to, 0L, 0L, 0L }),
+			}) });
+			m_server.On("closet/getCharacterConditionList", r => new object[]
+			{
+				Array.ConvertAll(ids, id => (object)new object[] { id, (long)DyConst.Condition.Normal, 0L, (long)DyConst.AttendanceType.Career, new object[0], 0L, 0L, 0L }),
+				new object[0],
+			});
+			SaveAccount("login-9", 9);
+			OpenTitle().GetComponent<TtlView>().OnClick_Start();
+			RunUntil(() => (object)TransitionRoot.crnt != null && TransitionRoot.crnt.transitionName == UIAssetManager.Type.Home, 60f, "Home");
+			List<DyGroupSetting.GroupState> groups = Value<DyGroupSetting>(DyScene.Instance, "m_groupSetting").GroupList;
+			Assert.All(groups, g => Assert.True(g.IsNormalTalk, "group " + g + " has no normal talk"));
 		}
 
 		/// <summary>The device's fingers on the screen (the start's typed commands).</summary>

@@ -145,6 +145,7 @@ namespace LandeLor.Tests.Events
 			device.Command("press BaseMenuBtnParts 2");
 			Press(1, "the battle's confirmation");
 			Assert.Equal("B_01_001_N_1051_99", WaitFormation());
+			AssertNoErrors();
 		}
 		/// <summary>
 		/// Sengoku nabe (1071): the events and its Sengoku info (with the boss first-seen flag kept), the girls' conditions;
@@ -253,6 +254,40 @@ namespace LandeLor.Tests.Events
 			WaitScreen<TransitionRoot>(UIAssetManager.Type.EvBig1011AreaSelect);
 			device.Command("press OnClick_Area Easy");
 			Assert.Equal("B_01_001_N_1011_01", WaitFormation());
+			AssertNoErrors();
+		}
+
+		/// <summary>
+		/// School festival (1011) walking (with the shipped master DB): three girls go out (the member list), the walk plays the short event's
+		/// courtyard or corridor sections (the placeholder's) and the screen's taps walk on until campus/execute is sent.
+		/// </summary>
+		[Fact]
+		public void Festival1011WalkingSendsTheWalk()
+		{
+			m_server.On("campus/getInfo", r => new object[] { 6L, 0L });
+			// The walk's result: chocolate banana, no items, 100 points won, no schedule change, 100 points had.
+			m_server.On("campus/execute", r => new object[] { 11L, new object[0], 100L, 0L, 100L });
+			OpenHomeWithThreeGirls();
+			DyScene.Instance.MenuTransition(UIAssetManager.Type.QuestSelect);
+			WaitScreen<QuestSelect>(UIAssetManager.Type.QuestSelect).GetComponent<QstSelView>().touchQuest((int)DyConst.QuestType.BigEvent, 1011);
+			WaitScreen<Select1011>(UIAssetManager.Type.EvBig1011Select);
+
+			LandeLor.Start.Device device = Device();
+			device.Command("press OnClick_Play Walk");
+			WaitScreen<TransitionRoot>(UIAssetManager.Type.EvBig1011MemberList);
+			device.Command("press OnClick_Chara 1");
+			device.Command("press OnClick_Chara 2");
+			device.Command("press OnClick_Chara 3");
+			device.Command("press OnClick_GoSearch");
+			WaitScreen<LandeLor.Game.Dy.EventBig1011.Walking>(UIAssetManager.Type.EvBig1011Walking);
+			RunUntil(() =>
+			{
+				device.Command("press OnClick_ScreenTap");
+				device.Command("wait 1");
+				return Sent("campus/execute").Count > 0;
+			}, 60f, "campus/execute");
+
+			Assert.Equal(1011, Convert.ToInt32(Sent("campus/execute")[0].parameters[0]));
 			AssertNoErrors();
 		}
 
