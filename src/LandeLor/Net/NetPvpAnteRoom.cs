@@ -8,7 +8,8 @@ namespace LandeLor.Net
 	/// enemy in battle (user id, NPC flag), the event to play before entering (0: none), the player's PvP status into
 	/// Database.pvp.userStatus (class, rate, latest battle date and result, AP now / max / max by auto recovery,
 	/// AP recovery times, battle and win counts, rest and needed counts, class type, next class, total wins, medals,
-	/// rank), then the locker room (object type, leader, member ids) into Database.pvp.lockerRoomStatus.
+	/// rank), then the locker room (object type, leader, member ids) into Database.pvp.lockerRoomStatus and the girl
+	/// fallen in the arena (-1: none, left out too) into Database.pvp.fallCharaID, who then leads the room's active talk.
 	/// </summary>
 	public class NetPvpAnteRoom : NetBase
 	{
@@ -105,6 +106,7 @@ namespace LandeLor.Net
 					lockerRoom.AddMember(cdb.GetData_((int)GetElementValue<long>(memberArray, i)));
 				}
 			}
+			pdb.fallCharaID = (int)NextResultValue<long>(-1L);				// アリーナの倒れたキャラ (-1: なし)
 
 			return true;
 		}
