@@ -145,6 +145,8 @@ namespace LandeLor.Start
 			// items (a model for each DropItemType), the enemies' bullets (a pool for each EnemyBulletType).
 			Prefab.overrides["ShUIController.m_enemyLifePool"] = owner => PoolOf<ShUIEnemyLifePool, ShUIEnemyLife>(32, true);
 			Prefab.overrides["ShUIController.m_enemyDamagePool"] = owner => PoolOf<ShUIEnemyDamagePool, ShUIEnemyDamage>(32, true);
+			// A damage number's scale by its DamageEfficiency (each shown at its size).
+			Prefab.overrides["ShUIEnemyDamage.m_scaleTable"] = owner => new float[] { 1f, 1f, 1f, 1f, 1f, 1f };
 			Prefab.overrides["ShUIController.m_avoidBonusPool"] = owner => PoolOf<ShUIScoreBonusPool, ShUIScoreBonus>(MEMBER_MAX, true);
 			Prefab.overrides["ShUILockOnController.m_pool"] = owner => PoolOf<ShUILockOnController.ShUILockOnObjectPool, ShUILockOn>(16, true, typeof(Animator));
 			Prefab.overrides["ShDropItemController.pool"] = owner => PoolOf<ShDropItemPool, ShDropItemObject>(32, false);
