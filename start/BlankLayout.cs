@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
@@ -85,7 +86,14 @@ namespace LandeLor.Start
 
 		static void Mirror(Transform t, int depth, StringBuilder sb)
 		{
-			sb.Append('\t', depth).Append("abs ").Append(t.name).Append('\n');
+			sb.Append('\t', depth).Append("abs ").Append(t.name);
+			RectTransform place = t as RectTransform;
+			if (place != null && place.anchoredPosition != Vector2.zero)
+			{
+				// A part the prefab puts in its place keeps it (the layout's y runs down).
+				sb.Append(string.Format(CultureInfo.InvariantCulture, " x={0} y={1} w={2} h={3}", place.anchoredPosition.x, -place.anchoredPosition.y, place.sizeDelta.x, place.sizeDelta.y));
+			}
+			sb.Append('\n');
 			if (t.GetComponent<LayoutUGUIRuntime>() != null)
 			{
 				return;

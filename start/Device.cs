@@ -170,8 +170,30 @@ namespace LandeLor.Start
 				{
 					m_out.WriteLine("  parts: " + string.Join(", ", buttonParts));
 				}
+				List<string> drops = Shown(part.Value).SelectMany(g => g.GetComponents<DragDropBox>()).Where(d => d.enabled)
+					.Select(d => d.transform.parent.name + " " + At(d.transform)).ToList();
+				if (drops.Count > 0)
+				{
+					m_out.WriteLine("  drop places: " + string.Join(", ", drops));
+				}
 				ScreenRows(part.Value, ref row);
 			}
+		}
+
+		/// <summary>Where the object is on the screen: "at X,Y", the middle of its rect in screen pixels (as its canvas's camera sees it).</summary>
+		static string At(Transform t)
+		{
+			RectTransform rt = t as RectTransform;
+			if (rt == null)
+			{
+				return "";
+			}
+			Vector3[] corners = new Vector3[4];
+			rt.GetWorldCorners(corners);
+			Canvas canvas = rt.GetComponentInParent<Canvas>();
+			Camera camera = canvas != null && canvas.renderMode != RenderMode.ScreenSpaceOverlay ? canvas.rootCanvas.worldCamera : null;
+			Vector2 middle = (RectTransformUtility.WorldToScreenPoint(camera, corners[0]) + RectTransformUtility.WorldToScreenPoint(camera, corners[2])) * 0.5f;
+			return "at " + Mathf.RoundToInt(middle.x) + "," + Mathf.RoundToInt(middle.y);
 		}
 
 		/// <summary>

@@ -65,6 +65,8 @@ namespace LandeLor.Start
 			Prefab.overrides["SoundController.mixer"] = owner => AudioMixer.Create("GameMixer", "Master", "Master/BGM", "Master/SE", "Master/SE/SEInner", "Master/Voice");
 			PutUIParts();
 			RegisterAllUI();
+			// A drop box (the crystal change's drags) catches the finger with its prefab's clear image.
+			Resources.Load<GameObject>(UIAssetManager.GetPrefabPath(UIAssetManager.Type.DragDropBox)).AddComponent<Image>().color = Color.clear;
 			// The finisher cut scene's emulator, which the PvP battle loads from Resources.
 			Resources.Register("Day/ShCutSceneEmu/ShCutSceneEmu", Prefab.Build<ShCutSceneEmu>().gameObject);
 			GameManager prefab = Prefab.Build<GameManager>("GameManagerPrefab");
@@ -74,6 +76,7 @@ namespace LandeLor.Start
 			go.AddComponent<MessageLoader>();
 			go.AddComponent<GameAssetManager>();
 			go.AddComponent<MenuTouchManager>();
+			go.AddComponent<AnimButtonManager>();
 			go.AddComponent<TextureLoader>();
 			go.AddComponent<UITouchManager>();
 			go.AddComponent<CharacterLoader>();
@@ -90,6 +93,21 @@ namespace LandeLor.Start
 		/// </summary>
 		static void PutUIParts()
 		{
+			// Crystal change (from the middle of the screen, where its slots sit around the girl): the recycle area at the bottom right, the crystal list at the left.
+			Prefab.overrides["CryChngView.m_attachRecycle"] = owner => Placed(Part<RectTransform>(owner, "attach_recycle"), new Vector2(540f, -260f), new Vector2(100f, 100f));
+			Prefab.overrides["CryChngView.m_scroll"] = owner =>
+			{
+				Component scroll = Prefab.List(owner, "crystal_scroll", typeof(UnlimitedScroll), owner.GetComponent<CryChngView>());
+				Placed((RectTransform)scroll.transform.parent, new Vector2(-540f, 260f), new Vector2(200f, 500f));
+				return scroll;
+			};
+			// A crystal of a list: its button covers the icon, which gives the item its size.
+			Prefab.overrides["CmnListCrystalItem.m_btnParts"] = owner =>
+			{
+				CmnListCrystalItemBtnParts button = Prefab.List<CmnListCrystalItemBtnParts>(owner, "btn_parts", 1)[0];
+				Placed((RectTransform)button.transform.parent, new Vector2(50f, -50f), new Vector2(100f, 100f));
+				return button;
+			};
 			// Tips: its four pictures and two buttons.
 			Prefab.overrides["CmnTips.m_uiTipsImageList"] = owner => Prefab.List<LoadImageIcon>(owner, "tips_image", 4);
 			Prefab.overrides["CmnTips.m_btnList"] = owner => Prefab.List<CmnTipsBtnParts>(owner, "tips_btn", 2);
@@ -182,7 +200,7 @@ namespace LandeLor.Start
 		public static DyScene BuildDay()
 		{
 			Prefab.overrides["DyScene.m_3DUICamera"] = owner => Part<Camera>(owner, "3DUICamera", typeof(DyCameraCopy));
-			Prefab.overrides["TransitionManager.m_canvas"] = owner => Part<Canvas>(owner, "Canvas");
+			Prefab.overrides["TransitionManager.m_canvas"] = owner => Part<Canvas>(owner, "Canvas", typeof(Canvas), typeof(GraphicRaycaster));
 			Prefab.overrides["TransitionManager.m_back"] = owner => Part<Transform>(owner.Find("Canvas"), "Back").gameObject;
 			Prefab.overrides["TransitionManager.m_front"] = owner => Part<Transform>(owner.Find("Canvas"), "Front").gameObject;
 			Prefab.overrides["DyTalkManager.m_fukidashiObj"] = owner => Part<DyFukidashiManager>(owner, "Fukidashi").gameObject;
@@ -283,6 +301,14 @@ namespace LandeLor.Start
 			FieldInfo f = typeof(LandeLor.Game.Dy.EventBig1021.CommonStgBtnParts).GetField("m_partsType", BindingFlags.Instance | BindingFlags.NonPublic);
 			buttons.ForEach(button => f.SetValue(button, kind));
 			return buttons;
+		}
+
+		/// <summary>Puts a place at the position (from its parent's pivot) with the size, as the prefab's art does.</summary>
+		static RectTransform Placed(RectTransform place, Vector2 position, Vector2 size)
+		{
+			place.anchoredPosition = position;
+			place.sizeDelta = size;
+			return place;
 		}
 
 		/// <summary>Count places (RectTransforms) under the owner, which the blank layout mirrors as views.</summary>

@@ -221,7 +221,7 @@ namespace LandeLor.Start
 		/// persistent call the prefab sets; see ListRows), or a LayoutUGUIScrollSupport on the ScrollRect; a ScrollFocus
 		/// (which scrolls the ScrollRect above it) sits on the content too.
 		/// </summary>
-		static Component List(Transform owner, string name, Type type, object view)
+		public static Component List(Transform owner, string name, Type type, object view)
 		{
 			GameObject frame = new GameObject(name, typeof(RectTransform));
 			frame.transform.SetParent(owner, false);
