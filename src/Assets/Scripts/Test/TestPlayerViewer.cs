@@ -889,7 +889,7 @@ namespace LandeLor.Test
 				yield return null;
 			}
 			mainObject = m_ModelRoot.transform.GetChild(0).gameObject;
-			mPlayerModel = mainObject.GetComponentInChildren<PlayerModel>();
+			mPlayerModel = mainObject.GetComponentInChildren<PlayerModel>(true);
 
 			//アニメーション読込み
 			CharacterLoader.Instance.LoadBodyAnimationForViewer(mPlayerModel, mLoadCharaID, CharacterLoader.AnimPackType.Battle);
