@@ -41,6 +41,7 @@ namespace LandeLor.Start
 			{ typeof(SampleInput), go => go.AddComponent<Camera>() },
 			{ typeof(TestPlayerWalkScene), WalkParts },
 			{ typeof(TestPlayerViewer), ViewerParts },
+			{ typeof(TestWeaponViewer), MainCamera },
 		};
 
 		/// <summary>Registers every scene with the engine.</summary>
@@ -104,12 +105,13 @@ namespace LandeLor.Start
 		}
 
 		/// <summary>
-		/// TestPlayerViewer: its two views (the character select, the main view), the costume's level (1, 2), cloth size
+		/// TestPlayerViewer: the main camera, its two views (the character select, the main view), the costume's level (1, 2), cloth size
 		/// (S, M, L), bust size (1 to 3) and body size (default, S, M, L) buttons, a part for each mode (the joint editor
 		/// is the Joint mode's, shown only in that mode).
 		/// </summary>
 		static void ViewerParts(GameObject go)
 		{
+			MainCamera(go);
 			TestPlayerViewer viewer = go.GetComponent<TestPlayerViewer>();
 			Set(viewer, "m_UIRootTable", Parts<Transform>(go.transform, "view", 2).Select(view => view.gameObject).ToArray());
 			Set(viewer, "m_CosLvButtons", Parts<Button>(go.transform, "cos_lv", 2));
@@ -122,6 +124,12 @@ namespace LandeLor.Start
 			{
 				mode.SetActive(false);
 			}
+		}
+
+		/// <summary>The viewer scene's main camera, which the viewer moves (its reset, its exit).</summary>
+		static void MainCamera(GameObject go)
+		{
+			new GameObject("Main Camera").AddComponent<Camera>();
 		}
 
 		/// <summary>Count children of the owner with the component.</summary>
