@@ -131,6 +131,13 @@ namespace LandeLor.Start
 			Prefab.overrides["TutorialMessage.m_texts"] = owner => Prefab.List<Text>(owner, "text", 2).ToArray();
 			// Salary: a bill row's item icon places (one icon in the middle of three, two, three, or four in the row below).
 			Prefab.overrides["SlryCnfrmBillItem.m_attachItemIcons"] = owner => UIParts(owner, "item", 7).ToArray();
+			// User profile's record: a row's three items (high score, event points, rank), each a text, its title, its number's frame and its base.
+			Prefab.overrides["RecordListItem.m_uiText"] = owner => Prefab.List<Text>(owner, "text", 3);
+			Prefab.overrides["RecordListItem.m_uiTitleImage"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "title", 3);
+			Prefab.overrides["RecordListItem.m_uiKetaImage"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "keta", 3);
+			Prefab.overrides["RecordListItem.m_uiBase"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "base", 3);
+			// Friend mission row: the text of each of its conditions.
+			Prefab.overrides["MssnFriendListItem.m_uiConditionTextList"] = owner => Prefab.List<Text>(owner, "condition", 3);
 			// Terms list: its seven buttons, numbered.
 			Prefab.overrides["TrmsLstView.m_btnList"] = owner => Numbered(Prefab.List<TrmsLstViewBtnParts>(owner, "btn", 7), "m_Index");
 			// Every screen: the menus its prefab opens with it.
@@ -157,6 +164,8 @@ namespace LandeLor.Start
 			// Equipment and clothes change: the list's item places (a page of 8).
 			Prefab.overrides["EqpChngView.m_attachEquipList"] = owner => UIParts(owner, "equip", 8);
 			Prefab.overrides["ClthChngView.m_attachEquipList"] = owner => UIParts(owner, "equip", 8);
+			// Enhance select: the material equipment's item places (a page of 8).
+			Prefab.overrides["EnhSelView.m_attachEquipList"] = owner => UIParts(owner, "equip", 8);
 			// Girls' list: a new mark under each of its buttons (equipment, clothes, crystals).
 			Prefab.overrides["StdChrSelView.m_attachNewMark"] = owner => new List<Transform>
 			{
@@ -177,6 +186,11 @@ namespace LandeLor.Start
 			Prefab.overrides["EventBigRankingListItem.m_uiUserNames"] = owner => UIParts(owner, "name", 2).ConvertAll(f => f.gameObject.AddComponent<Text>());
 			Prefab.overrides["EventBigRankingListItem.m_uiPoints"] = owner => UIParts(owner, "point", 2).ConvertAll(f => f.gameObject.AddComponent<Text>());
 			Prefab.overrides["EventBigRankingListItem.m_uiRanks"] = owner => UIParts(owner, "rank", 2).ConvertAll(f => f.gameObject.AddComponent<Text>());
+			// PvP ranking row: the name, wins, rate and rank of its player's and its others' variant.
+			Prefab.overrides["PvpRankingPvpListItem.m_uiUserNames"] = owner => UIParts(owner, "name", 2).ConvertAll(f => f.gameObject.AddComponent<Text>());
+			Prefab.overrides["PvpRankingPvpListItem.m_uiWins"] = owner => UIParts(owner, "win", 2).ConvertAll(f => f.gameObject.AddComponent<Text>());
+			Prefab.overrides["PvpRankingPvpListItem.m_uiRates"] = owner => UIParts(owner, "rate", 2).ConvertAll(f => f.gameObject.AddComponent<Text>());
+			Prefab.overrides["PvpRankingPvpListItem.m_uiRanks"] = owner => UIParts(owner, "rank", 2).ConvertAll(f => f.gameObject.AddComponent<Text>());
 			// PvP versus window: the two leaders' parameters.
 			Prefab.overrides["VersusWindowView.m_paramCompList"] = owner => Prefab.List<LandeLor.Game.Dy.Pvp.VsPlayerParamParts>(owner, "param", 2);
 			// PvP battle: its view's root is the battle screen beside it; the movie pane names its movies' views.

@@ -421,6 +421,7 @@ namespace LandeLor.Game.Common
 			PvpFriendRanking,
 			PvpLockerRoom,
 			PvpMatching,
+			PvpMtchngListItem,
 			PvpPlayEvent,
 			PvpRanking,
 			PvpResult,
