@@ -107,7 +107,7 @@ namespace LandeLor.Start
 		/// <summary>
 		/// TestPlayerViewer: the main camera, its two views (the character select, the main view), the costume's level (1, 2), cloth size
 		/// (S, M, L), bust size (1 to 3) and body size (default, S, M, L) buttons, a part for each mode (the joint editor
-		/// is the Joint mode's, shown only in that mode).
+		/// is the Joint mode's, shown only in that mode), the facial slider's label and the motions it plays.
 		/// </summary>
 		static void ViewerParts(GameObject go)
 		{
@@ -120,6 +120,9 @@ namespace LandeLor.Start
 			Set(viewer, "m_sizeButton", Parts<Button>(go.transform, "size", 4));
 			GameObject[] modes = Parts<Transform>(go.transform, "mode", 4).Select(mode => mode.gameObject).ToArray();
 			viewer.uiModeObject = modes.Concat(new[] { go.GetComponentInChildren<TestPlayerViewerJNT>(true).gameObject }).ToArray();
+			// The facial slider's name label beside it; the motions of the battle's animations (ShPlayer's), which the viewer loads.
+			GameWorld.Part<UnityEngine.UI.Text>(viewer.UISlider_Facial.transform.parent, "TextName");
+			viewer.motionNameList = new[] { "standby", "attack", "attack_loop", "reload", "reload_loop", "avoid", "down", "avoid_back", "avoid_left", "avoid_right" };
 			foreach (GameObject mode in viewer.uiModeObject)
 			{
 				mode.SetActive(false);
