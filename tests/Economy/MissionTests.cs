@@ -10,7 +10,8 @@ namespace LandeLor.Tests.Economy
 {
 	/// <summary>
 	/// Missions: the list of the user's missions (mission/getMission, the cleared ones first); claiming a cleared
-	/// mission's reward (mission/rewardMission) gives its items, and the list is updated and reloaded.
+	/// mission's reward (mission/rewardMission) gives its items, and the list is updated and reloaded; a friend mission's row
+	/// (mission/getMissionFriend) shows its conditions.
 	/// </summary>
 	public class MissionTests : EconomyTest
 	{
@@ -66,6 +67,25 @@ namespace LandeLor.Tests.Economy
 			Assert.Equal(101L, Convert.ToInt64(sent.parameters[0]));
 			Assert.Equal((long)NetMissionConst.MissionType.Daily, Convert.ToInt64(sent.parameters[1]));
 			Assert.Equal(2, Database.Instance.user.GetOwnDataQuantity(STAMINA_DRINK));
+			AssertNoErrors();
+		}
+
+		[Fact]
+		public void AFriendMissionRowShowsItsConditions()
+		{
+			// Friend mission 1: two conditions (one cleared), with girl 1, two stamina drinks.
+			m_server.On("mission/getMissionFriend", r => new object[] { new object[] { new object[] { 1L, 2L, 1L,
+				new object[] { new object[] { "Clear an area", 1L }, new object[] { "Win a PvP battle", 0L } }, 1800000000L,
+				new object[] { new object[] { 1L } }, new object[] { new object[] { (long)STAMINA_DRINK, 2L } } } } });
+			MssnView view = OpenMissions().GetComponent<MssnView>();
+
+			view.OnClick_Tab(MssnView.Mode.Friend);
+			MssnFriendListItem row = null;
+			RunUntil(() => (row = UnityEngine.Object.FindObjectOfType<MssnFriendListItem>()) != null && row.missionID == 1 && !view.isRefreshing, 30f, "the friend mission");
+
+			string[] texts = Array.ConvertAll(row.GetComponentsInChildren<UnityEngine.UI.Text>(), t => t.text);
+			Assert.Contains("Clear an area", texts);
+			Assert.Contains("Win a PvP battle", texts);
 			AssertNoErrors();
 		}
 
