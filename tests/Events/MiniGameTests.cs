@@ -14,7 +14,7 @@ namespace LandeLor.Tests.Events
 	/// The mini-games (active events) that the event root menus open: 3001's wakeup, 3003's cleaning, 3004's cooking and
 	/// 1091's maid cafe, each with girl 1 (whom event/getActiveEventInfo names) and the script the file server ships for
 	/// her, played with the device's fingers or the game scene's buttons until the result is sent (event/activeEventResult)
-	/// and its popup is closed, back at the root menu.
+	/// and its popup is closed, back at the root menu; and girl 1's single communication when she is depressed at Home.
 	/// </summary>
 	public class MiniGameTests : EventTest
 	{
@@ -153,6 +153,35 @@ namespace LandeLor.Tests.Events
 			cafe.OnClick(ActiveMaidCafeScene.ButtonType.End);
 
 			Assert.Contains("went well", Result(UIAssetManager.Type.EvBig1091RootMenu));
+		}
+
+		/// <summary>
+		/// Girl 1 depressed at Home: a tap on her and yes open her single communication; two taps on her head (her script's
+		/// TAP_HEAD fills half the gauge each) cheer her up: the result is sent with her id and the popup's OK returns to Home.
+		/// </summary>
+		[Fact]
+		public void TwoTapsOnHerHeadCheerUpADepressedGirl()
+		{
+			m_server.On("school/getSchoolStatus", r => new object[] { 1L, 0L, new object[] { new object[] { 1L, (long)DyConst.Condition.Normal, (long)DyConst.AttendanceType.Career, (long)DyConst.CharacterState.Depress, 5L, 0L, 0L } }, new object[0], new object[0] });
+			m_server.On("school/communicationResult", r => new object[0]);
+			OpenHome();
+			DyPlayer girl = null;
+			RunUntil(() => (girl = DyScene.Instance.PlayerManager.GetPlayerScript(1)) != null && girl.gameObject.activeInHierarchy && !DyScene.Instance.TalkManager.IsLoadingScript(), 60f, "girl 1 at Home");
+			Vector3 p = Camera.main.WorldToScreenPoint(girl.transform.position + Vector3.up);
+			m_device.Command("touch " + (int)p.x + " " + (int)p.y);
+			Press(1, "the communication popup");
+			WaitGame<CommuSingleScene>(UIAssetManager.Type.CommuSingle);
+
+			// (She reacts to one tap at a time: the next waits for her reaction's end.)
+			Tap("hit_head");
+			m_device.Command("wait 1");
+			Tap("hit_head");
+
+			WaitRequest("school/communicationResult");
+			Press(1, "the result popup");
+			WaitScreen<TransitionRoot>(UIAssetManager.Type.Home);
+			Assert.Equal(1, Convert.ToInt32(Sent("school/communicationResult")[0].parameters[0]));
+			AssertNoErrors();
 		}
 	}
 }
