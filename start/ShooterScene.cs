@@ -133,6 +133,9 @@ namespace LandeLor.Start
 				new ShUIDefenceGauge.IconInfo { m_enduranceRate = 33 },
 				new ShUIDefenceGauge.IconInfo { m_enduranceRate = 0 },
 			};
+			// The defence gauge's icon image: its icons are the battle texture bundle's sprites (pg_hp_tower_icon1..3), which
+			// the blank texture bundle doesn't hold; the gauge goes without it, as ShUIDefenceGauge.SetupIcon allows.
+			Prefab.overrides["ShUIDefenceGauge.m_icon"] = owner => null;
 			Prefab.overrides["ShUIFukidashiController.m_fukidashiObjectTable"] = owner => Parts<ShUIFukidashiObject>(owner, "fukidashi", MEMBER_MAX);
 			Prefab.overrides["ShUICutSceneController.m_CaptionTable"] = owner => Parts<ShUICutSceneCaption>(owner, "caption", 2);
 			// The formation panel: a button for each front place (a player's button with her gauge), the places of both lines,
