@@ -72,8 +72,11 @@ namespace LandeLor.Tests.Quests
 			m_server.On("battle/getStage", r => new object[] { new object[] { Stage(1, Area(1, true, 5001), Area(2, false)) } });
 		}
 
+		/// <summary>The story's area that OpenFormation goes to.</summary>
+		protected int m_area = 2;
+
 		/// <summary>
-		/// Logs in and goes to the formation of the story's area 2 (quest select, world 1, stage 1, area 2) with the girls
+		/// Logs in and goes to the formation of the story's area (quest select, world 1, stage 1, area m_area) with the girls
 		/// (they join after the login, whose first load would fetch their art).
 		/// </summary>
 		protected Formation OpenFormation(params long[] girls)
@@ -86,7 +89,7 @@ namespace LandeLor.Tests.Quests
 			RunUntil(() => view.currentMode == StgSelConst.Mode.StageSelect && !view.isRebuilding && !view.isPlayTransition, 30f, "the stages");
 			view.OnClick_Stage(1);
 			RunUntil(() => !view.isOpenOrCloseArea, 30f, "the areas");
-			view.OnClick_Area(2);
+			view.OnClick_Area(m_area);
 			return WaitScreen<FormationSwitcher>(UIAssetManager.Type.Formation).GetComponent<Formation>();
 		}
 

@@ -76,6 +76,24 @@ namespace LandeLor.Tests.Quests
 		}
 
 		/// <summary>
+		/// The story's area 3 is a defence mission whose enemy reaches the school's defence line: the battle is lost and the
+		/// continue popup opens; refusing it (no, then retire) reports the lost battle and leads back to the Day scene.
+		/// </summary>
+		[Fact]
+		public void ALostBattleOffersToContinueAndRefusingReportsTheDefeat()
+		{
+			m_server.On("battle/getStage", r => new object[] { new object[] { Stage(1, Area(1, true, 5001), Area(2, false), Area(3, false)) } });
+			m_area = 3;
+			Sortie();
+			RunUntil(() => ShScene.Instance != null && ShScene.Instance.inGame, 60f, "the battle");
+			Press(0, "the continue popup");
+			Press(0, "the retire confirmation");
+			RunUntil(() => Engine.activeScene == "Day" && DyScene.Instance != null && TransitionRoot.crnt != null && TransitionRoot.IsFinishChangeTransition(), 60f, "Day");
+			Assert.Equal((long)Net.NetConst.ResultType.Defeat, Convert.ToInt64(Sent("battle/result")[0].parameters[1]));
+			AssertNoErrors();
+		}
+
+		/// <summary>
 		/// In battle the finger aims the girl the user controls (the centre girl): a finger drawn across the screen fires
 		/// her handgun (its magazine empties as she fires) where it points, and a touch elsewhere turns her aim there.
 		/// </summary>
