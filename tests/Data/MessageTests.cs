@@ -28,14 +28,14 @@ namespace LandeLor.Tests.Data
 			}
 		}
 
-		/// <summary>The shipped sheets give the popups and the item names their texts, in the forms the code formats.</summary>
+		/// <summary>The shipped sheets give the popups, the item names, the girls' names and the cut scenes their texts, in the forms the code formats.</summary>
 		[Fact]
 		public void ShippedSheetsHoldTheTextsThePopupsRead()
 		{
 			using (FileServer files = new FileServer())
 			{
 				GameWorld.Start();
-				foreach (MessageLoader.eSheet sheet in new[] { MessageLoader.eSheet.common, MessageLoader.eSheet.day, MessageLoader.eSheet.item })
+				foreach (MessageLoader.eSheet sheet in new[] { MessageLoader.eSheet.common, MessageLoader.eSheet.day, MessageLoader.eSheet.item, MessageLoader.eSheet.cut_scene })
 				{
 					Singleton<MessageManager>.Instance.ReleaseBank(sheet.ToString());
 					MessageLoader.Instance.Request(sheet);
@@ -46,6 +46,8 @@ namespace LandeLor.Tests.Data
 				Assert.Equal("Mail address", Singleton<MessageManager>.Instance.GetMessage("day", "ENTRY_INPUT_MAIL_ADDRESS_TITLE"));
 				Assert.Equal("Lv.12", DyUtility.GetLevelText(12));
 				Assert.Equal("Crystal 1 x2", DyUtility.GetItemNameQuantity(4100001, 2));
+				Assert.Equal("Aoyama Yui", Database.Instance.chara.GetFullName(1));
+				Assert.Equal("Opening", Singleton<MessageManager>.Instance.GetMessage("cut_scene", "scene_name_65000100"));
 				Assert.Contains("Pilch", string.Format(Singleton<MessageManager>.Instance.GetMessage("common", "recover_item_single_before"), "Pilch", "Akari"));
 			}
 		}
