@@ -108,6 +108,8 @@ namespace LandeLor.Start
 				Placed((RectTransform)button.transform.parent, new Vector2(50f, -50f), new Vector2(100f, 100f));
 				return button;
 			};
+			// Album: an episode's icons of its main girls.
+			Prefab.overrides["AlbmCharaLoves.m_uiCharaIconList"] = owner => Prefab.List<LoadImageIcon>(owner, "chara", DyGroupSetting.GroupState.MEMBER_MAX);
 			// Tips: its four pictures and two buttons.
 			Prefab.overrides["CmnTips.m_uiTipsImageList"] = owner => Prefab.List<LoadImageIcon>(owner, "tips_image", 4);
 			Prefab.overrides["CmnTips.m_btnList"] = owner => Prefab.List<CmnTipsBtnParts>(owner, "tips_btn", 2);
