@@ -20,6 +20,7 @@ namespace UnityEngine
 		internal readonly string m_methodName;
 		internal bool m_finished;
 		readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
+		readonly List<Coroutine> m_waiters = new List<Coroutine>();
 		object m_waitFor;
 		int m_waitFrame;
 		float m_waitUntil;
@@ -108,6 +109,11 @@ namespace UnityEngine
 				}
 				m_waitFor = yielded;
 				m_waitFrame = Time.frameCount;
+				Coroutine awaited = yielded as Coroutine;
+				if (awaited != null && !awaited.m_finished)
+				{
+					awaited.m_waiters.Add(this);
+				}
 				WaitForSeconds seconds = yielded as WaitForSeconds;
 				if (seconds != null)
 				{
@@ -121,6 +127,15 @@ namespace UnityEngine
 				return;
 			}
 			m_finished = true;
+			// Those that wait on this one go on at once, in the same pass, as in Unity.
+			foreach (Coroutine waiter in m_waiters.ToArray())
+			{
+				if (waiter.m_waitFor == this && !waiter.m_finished && !waiter.m_owner.m_destroyed)
+				{
+					waiter.Step(phase);
+				}
+			}
+			m_waiters.Clear();
 		}
 	}
 
