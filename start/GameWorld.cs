@@ -428,6 +428,8 @@ namespace LandeLor.Start
 		{
 			// Summer adventure (1001) area select: its three area buttons ($"root_1_area_select_btn_{num:D2}").
 			{ UIAssetManager.Type.EvBig1001AreaSelect, new[] { "root_1_area_select_btn_01", "root_1_area_select_btn_02", "root_1_area_select_btn_03" } },
+			// Summer adventure (1001) search result: its seven results' views under the result's root.
+			{ UIAssetManager.Type.EvBig1001SearchResult, Enumerable.Range(1, 7).Select(n => "root_1_result_result/swtbl_result_" + n).ToArray() },
 			// Halloween (1021) sub stages: its three rows ($"root_1_stg_02_list{n}"), each with its complete mark.
 			{ UIAssetManager.Type.EvBig1021SubStg, new[] { "root_1_stg_02_list1/sw_stg_02_sel_ic_reword_comp", "root_1_stg_02_list2/sw_stg_02_sel_ic_reword_comp", "root_1_stg_02_list3/sw_stg_02_sel_ic_reword_comp" } },
 			// Event ranking row: the medal and class marks under the player's row and under the others' row.
