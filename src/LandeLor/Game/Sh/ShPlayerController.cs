@@ -48,6 +48,9 @@ namespace LandeLor.Game.Sh
 		[SerializeField]
 		private ShPlayerLaserPointer m_laserPointer;
 
+		/// <summary>射線の最長: 射線のメッシュ (15 点) が引けるのは 14 まで.</summary>
+		private const float LaserPointerLength = 13.0f;
+
 		/// <summary>出撃演出の時間.</summary>
 		[SerializeField]
 		private float m_appearDemoTime = 1.0f;
@@ -952,6 +955,11 @@ namespace LandeLor.Game.Sh
 			if (null == m_laserPointer)
 			{
 				return;
+			}
+			Vector3 line = end - start;
+			if (line.magnitude > LaserPointerLength)
+			{
+				end = start + line.normalized * LaserPointerLength;
 			}
 			m_laserPointer.Show(start, end);
 		}
