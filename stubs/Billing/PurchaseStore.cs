@@ -1,8 +1,9 @@
 // Stand-in for the store's billing plug-in (Google Play billing / App Store, native code in the app): the store
-// side of LandeLor.Core.Purchase. It knows no product and answers every payment unpaid, unless a test's own call
-// sets a product or a paid result.
+// side of LandeLor.Core.Purchase. It knows the app's products (products.txt beside it) and answers every payment
+// unpaid, unless a test's own call sets a product or a paid result.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using LanbeTix;
 
 namespace LandeLor.Core
@@ -12,14 +13,14 @@ namespace LandeLor.Core
 		//==================================================================================================
 		// ストアの課金プラグインとの境目.
 		// アプリではストアの課金サービス(Google Play の課金 / App Store)にネイティブのプラグインを通して繋がる.
-		// ここにあるのはその代わり(スタンドイン): どの商品も知らず、どの購入も失敗(未払い)で答える.
-		// 商品を持たせる・支払いを成立させるのはテスト自身の呼び出し(Store.SetProduct / Store.SetPaid)だけ.
+		// ここにあるのはその代わり(スタンドイン): アプリの商品(products.txt)を知り、どの購入も失敗(未払い)で答える.
+		// ほかの商品を持たせる・支払いを成立させるのはテスト自身の呼び出し(Store.SetProduct / Store.SetPaid)だけ.
 		//==================================================================================================
 
 		/// <summary>
-		/// Stand-in for the store's billing plug-in (native code in the app, not available here). It lists no
-		/// product and answers every payment as failed (unpaid); only a test's own call to SetProduct / SetPaid
-		/// makes it list a product or complete a payment.
+		/// Stand-in for the store's billing plug-in (native code in the app, not available here). It lists the
+		/// app's products and answers every payment as failed (unpaid); only a test's own call to SetProduct / SetPaid
+		/// makes it list another product or complete a payment.
 		/// </summary>
 		public static class Store
 		{
@@ -27,6 +28,26 @@ namespace LandeLor.Core
 			static readonly List<PurchaseReceipt> s_owned = new List<PurchaseReceipt>();
 			static bool s_paid;
 			static int s_orderCount;
+
+			static Store()
+			{
+				LoadProducts();
+			}
+
+			/// <summary>The app's products as the store registers them: a line each of products.txt, id, title and price in yen.</summary>
+			static void LoadProducts()
+			{
+				using (StreamReader reader = new StreamReader(typeof(Store).Assembly.GetManifestResourceStream("products.txt")))
+				{
+					string line;
+					while ((line = reader.ReadLine()) != null)
+					{
+						string[] columns = line.Split('\t');
+						long yen = long.Parse(columns[2]);
+						SetProduct(new PurchaseProductInfo(columns[0], columns[1], columns[1], "¥" + yen, yen * 1000000L, "JPY"));
+					}
+				}
+			}
 
 			/// <summary>The licence key the game handed over at the last start.</summary>
 			public static string licenceKey { get; private set; }
@@ -43,10 +64,11 @@ namespace LandeLor.Core
 				s_paid = paid;
 			}
 
-			/// <summary>Test only: back to a store that knows no product, owns no purchase and answers unpaid.</summary>
+			/// <summary>Test only: back to a store that knows the app's products, owns no purchase and answers unpaid.</summary>
 			public static void Reset()
 			{
 				s_storeProducts.Clear();
+				LoadProducts();
 				s_owned.Clear();
 				s_paid = false;
 				s_orderCount = 0;
