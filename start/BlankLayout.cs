@@ -26,6 +26,9 @@ namespace LandeLor.Start
 		static readonly Regex s_name = new Regex(@"^[A-Za-z_][A-Za-z0-9_]*(\{[0-9](:[dD][0-9]?)?\}[A-Za-z0-9_]*)*$");
 		static readonly Regex s_placeholder = new Regex(@"\{([0-9])(:[dD][0-9]?)?\}");
 
+		/// <summary>Parts a prefab holds beside its layout, on no view ("Script.m_field"): the game's hiding of the views leaves them running.</summary>
+		public static readonly HashSet<string> besideLayout = new HashSet<string>();
+
 		static BlankLayout()
 		{
 			foreach (FieldInfo f in typeof(OpCodes).GetFields(BindingFlags.Public | BindingFlags.Static))
@@ -48,6 +51,10 @@ namespace LandeLor.Start
 			{
 				for (int i = 0; i < root.childCount; i++)
 				{
+					if (Array.Exists(root.GetComponents<MonoBehaviour>(), script => besideLayout.Contains(script.GetType().Name + "." + root.GetChild(i).name)))
+					{
+						continue;
+					}
 					top.Add(root.GetChild(i).name);
 					Mirror(root.GetChild(i), 1, sb);
 				}

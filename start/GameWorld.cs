@@ -123,6 +123,8 @@ namespace LandeLor.Start
 			Prefab.overrides["CommonMenuGroupButton.m_charaImage"] = owner => Prefab.List<LoadImageIcon>(owner, "chara", DyGroupSetting.GroupState.MEMBER_MAX).ToArray();
 			// Gacha: the results' picture of the drawn model (one draw, and each of ten); the description's frames for one to three lines, each with its text.
 			Prefab.overrides["GchRsltSnglResultItem.m_uiModelImages"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "model", 1);
+			// The one draw's picture of the girl loads while the result's views are hidden (GchRsltSingleView.Co_Restart).
+			BlankLayout.besideLayout.Add("GchRsltSnglResultItem.m_uiCharaImage");
 			Prefab.overrides["GchRsltMltDirectItem.m_uiModelImages"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "model", 1);
 			Prefab.overrides["GchRsltMltDetailItem.m_uiModelImages"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "model", 1);
 			Prefab.overrides["GchTpDescriptionListItem.m_windowRoots"] = owner => UIParts(owner, "window", 3);
