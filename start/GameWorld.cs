@@ -125,6 +125,8 @@ namespace LandeLor.Start
 			Prefab.overrides["CommonMenuGroupButton.m_charaImage"] = owner => Prefab.List<LoadImageIcon>(owner, "chara", DyGroupSetting.GroupState.MEMBER_MAX).ToArray();
 			// Gacha: the results' picture of the drawn model (one draw, and each of ten); the description's frames for one to three lines, each with its text.
 			Prefab.overrides["GchRsltSnglResultItem.m_uiModelImages"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "model", 1);
+			// The one draw's picture of the girl loads while the result's views are hidden (GchRsltSingleView.Co_Restart).
+			BlankLayout.besideLayout.Add("GchRsltSnglResultItem.m_uiCharaImage");
 			Prefab.overrides["GchRsltMltDirectItem.m_uiModelImages"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "model", 1);
 			Prefab.overrides["GchRsltMltDetailItem.m_uiModelImages"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "model", 1);
 			Prefab.overrides["GchTpDescriptionListItem.m_windowRoots"] = owner => UIParts(owner, "window", 3);
@@ -444,6 +446,8 @@ namespace LandeLor.Start
 		{
 			// Summer adventure (1001) area select: its three area buttons ($"root_1_area_select_btn_{num:D2}").
 			{ UIAssetManager.Type.EvBig1001AreaSelect, new[] { "root_1_area_select_btn_01", "root_1_area_select_btn_02", "root_1_area_select_btn_03" } },
+			// Summer adventure (1001) search result: its seven results' views under the result's root.
+			{ UIAssetManager.Type.EvBig1001SearchResult, Enumerable.Range(1, 7).Select(n => "root_1_result_result/swtbl_result_" + n).ToArray() },
 			// Halloween (1021) sub stages: its three rows ($"root_1_stg_02_list{n}"), each with its complete mark.
 			{ UIAssetManager.Type.EvBig1021SubStg, new[] { "root_1_stg_02_list1/sw_stg_02_sel_ic_reword_comp", "root_1_stg_02_list2/sw_stg_02_sel_ic_reword_comp", "root_1_stg_02_list3/sw_stg_02_sel_ic_reword_comp" } },
 			// Event ranking row: the medal and class marks under the player's row and under the others' row.
