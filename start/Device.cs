@@ -8,6 +8,7 @@ using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -127,8 +128,8 @@ namespace LandeLor.Start
 			{
 				m_out.WriteLine("gui: " + string.Join(" | ", GUI.shownTexts.Select(t => t.Replace("\n", " "))));
 			}
-			WebViewObject web = UnityEngine.Object.FindObjectOfType<WebViewObject>();
-			if (web != null && web.url != null)
+			WebViewObject web = WebView();
+			if (web != null)
 			{
 				m_out.WriteLine("web view: " + web.url + (web.GetVisibility() ? " (shown)" : " (hidden)"));
 			}
@@ -183,17 +184,27 @@ namespace LandeLor.Start
 		/// <summary>Where the object is on the screen: "at X,Y", the middle of its rect in screen pixels (as its canvas's camera sees it).</summary>
 		static string At(Transform t)
 		{
+			if (!(t is RectTransform))
+			{
+				return "";
+			}
+			Vector2 middle = Middle(t);
+			return "at " + Mathf.RoundToInt(middle.x) + "," + Mathf.RoundToInt(middle.y);
+		}
+
+		/// <summary>The middle of the object's rect in screen pixels (as its canvas's camera sees it); the screen's middle for an object with no rect.</summary>
+		static Vector2 Middle(Transform t)
+		{
 			RectTransform rt = t as RectTransform;
 			if (rt == null)
 			{
-				return "";
+				return new Vector2(UnityEngine.Screen.width, UnityEngine.Screen.height) * 0.5f;
 			}
 			Vector3[] corners = new Vector3[4];
 			rt.GetWorldCorners(corners);
 			Canvas canvas = rt.GetComponentInParent<Canvas>();
 			Camera camera = canvas != null && canvas.renderMode != RenderMode.ScreenSpaceOverlay ? canvas.rootCanvas.worldCamera : null;
-			Vector2 middle = (RectTransformUtility.WorldToScreenPoint(camera, corners[0]) + RectTransformUtility.WorldToScreenPoint(camera, corners[2])) * 0.5f;
-			return "at " + Mathf.RoundToInt(middle.x) + "," + Mathf.RoundToInt(middle.y);
+			return (RectTransformUtility.WorldToScreenPoint(camera, corners[0]) + RectTransformUtility.WorldToScreenPoint(camera, corners[2])) * 0.5f;
 		}
 
 		/// <summary>
@@ -266,34 +277,20 @@ namespace LandeLor.Start
 		void PressRow(string number, string name, string[] args)
 		{
 			int n;
-			List<GameObject> rows = Parts().SelectMany(part => Lists(part.Value)).SelectMany(list => list.Value).ToList();
+			List<KeyValuePair<string, GameObject>> rows = Parts().SelectMany(part => Lists(part.Value).SelectMany(list => list.Value)
+				.Select(row => new KeyValuePair<string, GameObject>(part.Key, row))).ToList();
 			if (!int.TryParse(number.TrimStart('#'), out n) || n < 1 || n > rows.Count)
 			{
 				m_out.WriteLine("no row " + number + " on the screen (" + rows.Count + " row(s))");
 				return;
 			}
-			foreach (KeyValuePair<Component, MethodInfo> handler in Handlers(rows[n - 1]))
+			foreach (KeyValuePair<Component, MethodInfo> handler in Handlers(rows[n - 1].Value))
 			{
-				ParameterInfo[] ps = handler.Value.GetParameters();
-				if (handler.Value.Name != name || ps.Length != args.Length)
+				if (handler.Value.Name == name && Typed(handler.Value) == args.Length)
 				{
-					continue;
+					Call(rows[n - 1].Key, "row " + number, handler, args);
+					return;
 				}
-				object[] values = new object[ps.Length];
-				for (int i = 0; i < ps.Length; i++)
-				{
-					values[i] = Convert(args[i], ps[i].ParameterType, handler.Key.GetType());
-				}
-				m_out.WriteLine("pressed " + name + " on row " + number + " (" + handler.Key.GetType().Name + ")");
-				try
-				{
-					handler.Value.Invoke(handler.Key, values);
-				}
-				catch (TargetInvocationException e)
-				{
-					Debug.LogException(e.InnerException);
-				}
-				return;
 			}
 			m_out.WriteLine("no button " + name + " with " + args.Length + " argument(s) on row " + number);
 		}
@@ -405,12 +402,12 @@ namespace LandeLor.Start
 			return go.transform;
 		}
 
-		/// <summary>The texts the part shows (its active Text and InputField components).</summary>
+		/// <summary>The texts the part shows (its active and enabled Text components, its InputField components).</summary>
 		static List<string> Texts(GameObject go)
 		{
 			List<string> texts = new List<string>();
 			HashSet<GameObject> shown = new HashSet<GameObject>(Shown(go));
-			foreach (Text text in go.GetComponentsInChildren<Text>().Where(t => shown.Contains(t.gameObject)))
+			foreach (Text text in go.GetComponentsInChildren<Text>().Where(t => t.enabled && shown.Contains(t.gameObject)))
 			{
 				if (!string.IsNullOrEmpty(text.text) && text.GetComponentInParent<InputField>() == null)
 				{
@@ -456,7 +453,10 @@ namespace LandeLor.Start
 
 		static readonly Dictionary<System.Type, List<MethodInfo>> s_handlers = new Dictionary<System.Type, List<MethodInfo>>();
 
-		/// <summary>The script's methods named OnClick... or OnCallback... that a part can call (void, arguments that can be typed).</summary>
+		/// <summary>
+		/// The script's methods named OnClick... or OnCallback... that a part can call (void, arguments that can be typed), and
+		/// those that its touch's events call with the pointer's event data (OnPointerDown_UseSp(BaseEventData)).
+		/// </summary>
 		static List<MethodInfo> HandlersOf(System.Type type)
 		{
 			List<MethodInfo> handlers;
@@ -467,7 +467,8 @@ namespace LandeLor.Start
 				{
 					foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					{
-						if ((m.Name.StartsWith("OnClick") || m.Name.StartsWith("OnCallback")) && m.ReturnType == typeof(void) && m.GetParameters().All(p => Convertible(p.ParameterType)))
+						if ((m.Name.StartsWith("OnClick") || m.Name.StartsWith("OnCallback") || m.Name.StartsWith("OnPointer")) && m.ReturnType == typeof(void)
+							&& m.GetParameters().All(p => Convertible(p.ParameterType) || (p.ParameterType == typeof(BaseEventData) && m.Name.Contains("_"))) && (!m.Name.StartsWith("OnPointer") || m.Name.Contains("_")))
 						{
 							handlers.Add(m);
 						}
@@ -481,10 +482,17 @@ namespace LandeLor.Start
 		/// <summary>
 		/// The object and the active objects inside it, the innermost first and of siblings the last (drawn on top) first;
 		/// another screen inside it (an object with its own TransitionRoot) is not part of it, nor is a popup that is not
-		/// open, nor are a popup's windows of the other types (PopupWindow.Open shows the frame of its window type).
+		/// open, nor are a popup's windows of the other types (PopupWindow.Open shows the frame of its window type), nor is a
+		/// layout whose views the game has all hidden (DyUtility.SetEnableChildView(..., false): the object stays active).
 		/// </summary>
 		static IEnumerable<GameObject> Shown(GameObject go)
 		{
+			LanbeTix.Gfx.LayoutUGUIRuntime runtime = go.GetComponent<LanbeTix.Gfx.LayoutUGUIRuntime>();
+			LanbeTix.Gfx.AbsoluteLayout root = runtime != null && runtime.Layout != null ? runtime.Layout.Root : null;
+			if (root != null && root.viewCount > 0 && Enumerable.Range(0, root.viewCount).All(i => !root[i].enabled))
+			{
+				yield break;
+			}
 			PopupWindow popup = go.GetComponent<PopupWindow>();
 			for (int i = go.transform.childCount - 1; i >= 0; i--)
 			{
@@ -569,27 +577,11 @@ namespace LandeLor.Start
 			{
 				foreach (KeyValuePair<Component, MethodInfo> handler in Handlers(part.Value))
 				{
-					ParameterInfo[] ps = handler.Value.GetParameters();
-					if (handler.Value.Name != name || ps.Length != args.Length)
+					if (handler.Value.Name == name && Typed(handler.Value) == args.Length)
 					{
-						continue;
+						Call(part.Key, part.Key, handler, args);
+						return;
 					}
-					object[] values = new object[ps.Length];
-					for (int i = 0; i < ps.Length; i++)
-					{
-						values[i] = Convert(args[i], ps[i].ParameterType, handler.Key.GetType());
-					}
-					m_out.WriteLine("pressed " + name + " on " + part.Key + " (" + handler.Key.GetType().Name + ")");
-					try
-					{
-						handler.Value.Invoke(handler.Key, values);
-					}
-					catch (TargetInvocationException e)
-					{
-						Debug.LogException(e.InnerException);
-					}
-					TouchTutorial();
-					return;
 				}
 			}
 			int index = 0;
@@ -600,9 +592,26 @@ namespace LandeLor.Start
 					List<AnimButtonBaseEx> buttons = ButtonParts(part.Value).Where(b => b.GetType().Name == name).ToList();
 					if (index < buttons.Count)
 					{
+						string refused = Refused(part.Key, buttons[index]);
+						if (refused != null)
+						{
+							m_out.WriteLine("refused " + name + " " + index + " on " + part.Key + ": " + refused);
+							return;
+						}
 						m_out.WriteLine("pressed " + name + " " + index + " on " + part.Key);
 						PressPart(buttons[index]);
-						TouchTutorial();
+						return;
+					}
+				}
+			}
+			foreach (KeyValuePair<string, GameObject> part in Parts())
+			{
+				foreach (KeyValuePair<Component, MethodInfo> handler in Handlers(part.Value))
+				{
+					// (A script of the scene whose one handler its object's touch calls, as ShUIFormationButton's OnClick.)
+					if (handler.Key.GetType().Name == name && HandlersOf(handler.Key.GetType()).Count == 1 && Typed(handler.Value) == args.Length)
+					{
+						Call(part.Key, part.Key, handler, args);
 						return;
 					}
 				}
@@ -643,16 +652,110 @@ namespace LandeLor.Start
 		}
 
 		/// <summary>
-		/// While a tutorial step waits for its button, only that button takes a touch (TutorialManager.SetButtonLayer), and
-		/// its TutorialButton tells the tutorial of the press (TutorialButton.OnChangeState); the blank layouts hold no
-		/// TutorialButton, so a press tells it here.
+		/// Calls the handler with the typed arguments (where it is, "on" what) as its button would, unless a touch there is
+		/// refused (Refused). A handler's button is its button part (PartOf), whose TutorialButton tells the tutorial of the
+		/// press (TutorialButton.OnChangeState). On the scene's own scripts, which read the fingers themselves (the battle's
+		/// buttons), finger 0 is on the screen at the object while the handler runs, as a tap's is; a handler that takes the
+		/// pointer's event data gets that finger's.
 		/// </summary>
-		static void TouchTutorial()
+		void Call(string part, string on, KeyValuePair<Component, MethodInfo> handler, string[] args)
 		{
-			if (TutorialManager.IsValid)
+			string name = handler.Value.Name;
+			AnimButtonBaseEx button = PartOf(handler);
+			string refused = Refused(part, button);
+			if (refused != null)
+			{
+				m_out.WriteLine("refused " + name + " on " + on + " (" + handler.Key.GetType().Name + "): " + refused);
+				return;
+			}
+			Vector2 at = Middle(handler.Key.transform);
+			ParameterInfo[] ps = handler.Value.GetParameters();
+			object[] values = new object[ps.Length];
+			for (int i = 0, typed = 0; i < ps.Length; i++)
+			{
+				values[i] = ps[i].ParameterType == typeof(BaseEventData)
+					? new PointerEventData(EventSystem.current) { pointerId = 0, position = at }
+					: Convert(args[typed++], ps[i].ParameterType, handler.Key.GetType());
+			}
+			m_out.WriteLine("pressed " + name + " on " + on + " (" + handler.Key.GetType().Name + ")");
+			bool finger = part == "script";
+			if (finger)
+			{
+				Input.SetTouches(new UnityEngine.Touch { fingerId = 0, position = at, phase = TouchPhase.Began, tapCount = 1 });
+				m_run(0f);
+			}
+			try
+			{
+				handler.Value.Invoke(handler.Key, values);
+			}
+			catch (TargetInvocationException e)
+			{
+				Debug.LogException(e.InnerException);
+			}
+			if (finger)
+			{
+				Input.SetTouches(new UnityEngine.Touch { fingerId = 0, position = at, phase = TouchPhase.Ended, tapCount = 1 });
+				m_run(0f);
+				Input.SetTouches();
+			}
+			if (button != null && button.GetComponent<TutorialButton>() != null && TutorialManager.IsValid)
 			{
 				TutorialManager.Instance.TouchButton();
 			}
+		}
+
+		/// <summary>How many of the handler's arguments are typed (the pointer's event data is not).</summary>
+		static int Typed(MethodInfo handler)
+		{
+			return handler.GetParameters().Count(p => p.ParameterType != typeof(BaseEventData));
+		}
+
+		/// <summary>
+		/// Why a touch on the button would be refused, or null: while the tutorial's message shows it covers the screen (a
+		/// touch goes on); a button of a window, the menu or the footer takes a touch only on a touch layer that
+		/// MenuTouchManager has on (the tutorial leaves on only the layer to which a step's TutorialButton raises its button)
+		/// and while its touch is on (its hit target's NotifyButton, which a view switches off). A handler without a button
+		/// part is a button on the standard layer (MenuDefines.Layer.List).
+		/// </summary>
+		static string Refused(string part, AnimButtonBaseEx button)
+		{
+			if (TutorialManager.IsValid && TutorialManager.Instance.IsDisplayMessage)
+			{
+				return "the tutorial's message covers the screen (a touch goes on)";
+			}
+			if (part == "script" || part == "popup" || !MenuTouchManager.HasInstance)
+			{
+				return null;
+			}
+			MenuTouchManager touch = MenuTouchManager.Instance;
+			int layer = button != null ? button.touchLayer : (int)MenuDefines.Layer.List;
+			if ((touch.touchMasterFlags & touch.touchFlags & (1 << layer)) == 0)
+			{
+				return "its touch layer " + layer + " is switched off";
+			}
+			if (button != null && button.notifyButton != null && !button.notifyButton.enableTouch)
+			{
+				return "the button is switched off";
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// The button part that calls the handler: a part of the handler's script (its m_root) whose kind (m_partsType)
+		/// names the handler (OnClick_OK: the part of kind OK), or null.
+		/// </summary>
+		static AnimButtonBaseEx PartOf(KeyValuePair<Component, MethodInfo> handler)
+		{
+			foreach (AnimButtonBaseEx button in handler.Key.GetComponentsInChildren<AnimButtonBaseEx>())
+			{
+				FieldInfo root = button.GetType().GetField("m_root", BindingFlags.Instance | BindingFlags.NonPublic);
+				FieldInfo kind = button.GetType().GetField("m_partsType", BindingFlags.Instance | BindingFlags.NonPublic);
+				if (root != null && kind != null && root.GetValue(button) == (object)handler.Key && "OnClick_" + kind.GetValue(button) == handler.Value.Name)
+				{
+					return button;
+				}
+			}
+			return null;
 		}
 
 		/// <summary>
@@ -689,7 +792,7 @@ namespace LandeLor.Start
 		/// <summary>A message from the page the web view shows (what the page's script sends, e.g. "close"), to the game's callback.</summary>
 		public void Page(string message)
 		{
-			WebViewObject web = UnityEngine.Object.FindObjectOfType<WebViewObject>();
+			WebViewObject web = WebView();
 			if (web == null || !web.GetVisibility())
 			{
 				m_out.WriteLine("no page is shown");
@@ -697,6 +800,16 @@ namespace LandeLor.Start
 			}
 			m_out.WriteLine("page " + web.url + " sent " + message);
 			web.CallFromJS(message);
+		}
+
+		/// <summary>
+		/// The web view object that holds a page (of several, the one shown first): GameManager keeps one of its own for its
+		/// notices beside the one that a scene makes.
+		/// </summary>
+		static WebViewObject WebView()
+		{
+			WebViewObject[] webs = UnityEngine.Object.FindObjectsOfType<WebViewObject>().Where(w => w.url != null).ToArray();
+			return webs.FirstOrDefault(w => w.GetVisibility()) ?? webs.FirstOrDefault();
 		}
 
 		/// <summary>A finger down and up at a point (screen pixels from the bottom left).</summary>

@@ -127,6 +127,15 @@ namespace LandeLor.Start
 			Prefab.overrides["GchRsltMltDetailItem.m_uiModelImages"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "model", 1);
 			Prefab.overrides["GchTpDescriptionListItem.m_windowRoots"] = owner => UIParts(owner, "window", 3);
 			Prefab.overrides["GchTpDescriptionListItem.m_uiDescriptions"] = owner => UIParts(owner, "text", 3).ConvertAll(f => f.gameObject.AddComponent<Text>());
+			// Training popup: its OK and Cancel (OK is switched off where the training can't be started); the 10-draw result
+			// list: its Back and Gacha. Each button's hit target holds the touch that the view switches off.
+			Prefab.overrides["TrnPopView.m_btnPartsList"] = owner => Kinds<TrnPopViewBtnParts>(owner, TrnPopViewBtnParts.PartsType.OK, TrnPopViewBtnParts.PartsType.Cancel);
+			Prefab.overrides["GchRsltMltListItem.m_btnParts"] = owner => Kinds<GchRsltMltListItemBtnParts>(owner, GchRsltMltListItemBtnParts.PartsType.Back, GchRsltMltListItemBtnParts.PartsType.Gacha);
+			// A gacha's draw button, which the tutorial raises (a TutorialButton with its step) at its gacha.
+			Prefab.overrides["GchTpGachaListItem.m_btnParts"] = owner => new List<GchTpGachaListItemBtnParts>
+			{
+				Tutorial(Kinds<GchTpGachaListItemBtnParts>(owner, GchTpGachaListItemBtnParts.PartsType.Gacha)[0], TutorialManager.Step.GachaGacha),
+			};
 			// The tutorial's message: the text shown and the next one coming in.
 			Prefab.overrides["TutorialMessage.m_texts"] = owner => Prefab.List<Text>(owner, "text", 2).ToArray();
 			// Salary: a bill row's item icon places (one icon in the middle of three, two, three, or four in the row below).
@@ -292,6 +301,30 @@ namespace LandeLor.Start
 				f.SetValue(parts[i], i + 1);
 			}
 			return parts;
+		}
+
+		/// <summary>Button parts under the owner, one of each kind (m_partsType), each with a NotifyButton on its hit target (where its touch is switched).</summary>
+		static List<T> Kinds<T>(Transform owner, params object[] kinds) where T : AnimButtonBaseEx
+		{
+			FieldInfo f = typeof(T).GetField("m_partsType", BindingFlags.Instance | BindingFlags.NonPublic);
+			List<T> buttons = new List<T>();
+			foreach (object kind in kinds)
+			{
+				T button = Part<RectTransform>(owner, "btn_" + kind).gameObject.AddComponent<T>();
+				f.SetValue(button, kind);
+				Prefab.Wire(button, 3);
+				button.hitTarget.gameObject.AddComponent<NotifyButton>();
+				buttons.Add(button);
+			}
+			return buttons;
+		}
+
+		/// <summary>Puts a TutorialButton on the button, which raises it to the tutorial's touch layer at the steps.</summary>
+		static T Tutorial<T>(T button, params TutorialManager.Step[] steps) where T : AnimButtonBaseEx
+		{
+			TutorialButton tutorial = button.gameObject.AddComponent<TutorialButton>();
+			typeof(TutorialButton).GetField("m_validStep", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tutorial, steps);
+			return button;
 		}
 
 		/// <summary>Halloween's (1021) three stage buttons of the kind (an area's or its reward's) under the owner.</summary>
@@ -503,6 +536,24 @@ namespace LandeLor.Start
 					result[0].m_ButtonType = LandeLor.Game.Dy.EventBig1001.AdventureMapView.ButtonType.Battle;
 					result[1].m_ButtonType = LandeLor.Game.Dy.EventBig1001.AdventureMapView.ButtonType.RunAway;
 					result[2].m_ButtonType = LandeLor.Game.Dy.EventBig1001.AdventureMapView.ButtonType.Ok;
+				} },
+			// Home's footer: the button that opens its menu and its playable buttons, numbered as CommonMenu.ePlayableButton (GACHA
+			// to GALLERY); the tutorial raises the menu's button, GACHA, FORMATION and TRAINING.
+			{ UIAssetManager.Type.None, owner =>
+				{
+					CommonMenuPopButton pop = Part<RectTransform>(owner, "pop_btn").gameObject.AddComponent<CommonMenuPopButton>();
+					typeof(CommonMenuPopButton).GetField("m_manager", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(pop, owner.GetComponent<CommonMenu>().slideMgr);
+					Prefab.Wire(pop, 1);
+					Tutorial(pop, TutorialManager.Step.GachaHome, TutorialManager.Step.VersionUpHome, TutorialManager.Step.TrainingHome);
+					List<CommonMenuPlayableButton> playable = Prefab.List<CommonMenuPlayableButton>(owner, "playable_btn", (int)CommonMenu.ePlayableButton.REGULAR_END + 1);
+					FieldInfo number = typeof(CommonMenuPlayableButton).GetField("m_number", BindingFlags.Instance | BindingFlags.NonPublic);
+					for (int i = 0; i < playable.Count; i++)
+					{
+						number.SetValue(playable[i], i);
+					}
+					Tutorial(playable[(int)CommonMenu.ePlayableButton.GACHA], TutorialManager.Step.GachaHomeGacha);
+					Tutorial(playable[(int)CommonMenu.ePlayableButton.FORMATION], TutorialManager.Step.VersionUpHomeFV);
+					Tutorial(playable[(int)CommonMenu.ePlayableButton.TRAINING], TutorialManager.Step.TrainingHomeTraining);
 				} },
 			// Team edit popup: the team name's field and the button over it, where the popup looks them up (sw_form_edit_window_01_teamname_input).
 			{ UIAssetManager.Type.FormationEditWindow, owner =>
