@@ -431,7 +431,8 @@ namespace LandeLor.Start
 		/// <summary>
 		/// The handlers of the part's buttons, sliders and toggles: the methods named OnClick... or OnCallback... of its
 		/// scripts and of the views and parts shown inside it, the innermost first (they lie on top); on one object the
-		/// views' first (their parts call them; a screen's own are what its view calls on).
+		/// views' first (their parts call them; a screen's own are what its view calls on). A button's hit target
+		/// (ButtonBaseEx) only passes its touch to its button.
 		/// </summary>
 		static IEnumerable<KeyValuePair<Component, MethodInfo>> Handlers(GameObject go)
 		{
@@ -439,7 +440,7 @@ namespace LandeLor.Start
 			{
 				foreach (Component c in shown.GetComponents<Component>().OrderBy(c => c is TransitionRoot))
 				{
-					if (!(c is MonoBehaviour) || c.GetType().Assembly != typeof(GameManager).Assembly)
+					if (!(c is MonoBehaviour) || c.GetType().Assembly != typeof(GameManager).Assembly || c is ButtonBaseEx)
 					{
 						continue;
 					}
