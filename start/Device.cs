@@ -19,8 +19,8 @@ namespace LandeLor.Start
 	/// screen): screen, press NAME [ARG...], type [#N] TEXT, page MESSAGE, touch X Y, drag X1 Y1 X2 Y2 SECONDS, wait SECONDS,
 	/// quit. A press calls the handler that a button part of the open window, the open menu, the footer menu or the scene's
 	/// own scripts would call (their methods named OnClick... or OnCallback..., on them or on the views and parts shown
-	/// inside them), or presses a button part (AnimButtonBaseEx) by its class; on a scene that draws with OnGUI (Debug, the
-	/// samples) it presses the button of that label.
+	/// inside them), or presses a button part (AnimButtonBaseEx) by its class, unless a touch there would be refused; on a
+	/// scene that draws with OnGUI (Debug, the samples) it presses the button of that label.
 	/// </summary>
 	public sealed class Device
 	{
