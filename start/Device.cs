@@ -483,8 +483,9 @@ namespace LandeLor.Start
 		/// <summary>
 		/// The object and the active objects inside it, the innermost first and of siblings the last (drawn on top) first;
 		/// another screen inside it (an object with its own TransitionRoot) is not part of it, nor is a popup that is not
-		/// open, nor are a popup's windows of the other types (PopupWindow.Open shows the frame of its window type), nor is a
-		/// layout whose views the game has all hidden (DyUtility.SetEnableChildView(..., false): the object stays active).
+		/// open (a PopupBase until it appears: a team's character status window), nor are a popup's windows of the other
+		/// types (PopupWindow.Open shows the frame of its window type), nor is a layout whose views the game has all hidden
+		/// (DyUtility.SetEnableChildView(..., false): the object stays active).
 		/// </summary>
 		static IEnumerable<GameObject> Shown(GameObject go)
 		{
@@ -499,6 +500,7 @@ namespace LandeLor.Start
 			{
 				GameObject child = go.transform.GetChild(i).gameObject;
 				if (child.activeSelf && child.GetComponent<TransitionRoot>() == null && (child.GetComponent<PopupWindow>() == null || child.GetComponent<PopupWindow>().visible)
+					&& (child.GetComponent<PopupBase>() == null || child.GetComponent<PopupBase>().isVisible)
 					&& (popup == null || !child.name.StartsWith("swtbl_pop_type_pop_") || child.name == string.Format("swtbl_pop_type_pop_{0:D2}", (int)popup.windowType + 1)))
 				{
 					foreach (GameObject inner in Shown(child))
