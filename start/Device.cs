@@ -145,6 +145,20 @@ namespace LandeLor.Start
 				m_out.WriteLine("tutorial: " + typeof(TutorialManager).GetField("m_step", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(TutorialManager.Instance)
 					+ (shown != null ? " | message: " + shown.text.Replace("\n", " ") : ""));
 			}
+			LandeLor.Game.Sh.ShPlayerController players = UnityEngine.Object.FindObjectOfType<LandeLor.Game.Sh.ShPlayerController>();
+			if (players != null)
+			{
+				// (The battle's girls, each at her place of the formation, where the characters' camera shows her: in the
+				// formation change a drag from one girl to another's place swaps them.)
+				Camera camera = LanbeTix.SingletonBehaviour<LandeLor.Game.Sh.ShCameraManager>.Instance.characterCamara;
+				List<string> girls = new List<string>();
+				players.ForEachLivingPlayer(p =>
+				{
+					Vector3 at = camera.WorldToScreenPoint(p.transform.position);
+					girls.Add(p.characterId + " " + p.postFormId + " at " + Mathf.RoundToInt(at.x) + "," + Mathf.RoundToInt(at.y));
+				});
+				m_out.WriteLine("girls: " + string.Join(", ", girls));
+			}
 			int row = 0;
 			foreach (KeyValuePair<string, GameObject> part in Parts())
 			{
