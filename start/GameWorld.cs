@@ -133,6 +133,8 @@ namespace LandeLor.Start
 			Prefab.overrides["GchTpDescriptionListItem.m_uiDescriptions"] = owner => UIParts(owner, "text", 3).ConvertAll(f => f.gameObject.AddComponent<Text>());
 			// Training popup: its OK and Cancel (OK is switched off where the training can't be started); the 10-draw result
 			// list: its Back and Gacha. Each button's hit target holds the touch that the view switches off.
+			// The formation's Decide, which the tutorial raises at its battle's formation.
+			Prefab.overrides["FrmView.m_btnPartsList"] = owner => new List<FrmViewBtnParts> { Tutorial(Kinds<FrmViewBtnParts>(owner, FrmViewBtnParts.PartsType.Decide)[0], TutorialManager.Step.BattleFormation) };
 			Prefab.overrides["TrnPopView.m_btnPartsList"] = owner => Kinds<TrnPopViewBtnParts>(owner, TrnPopViewBtnParts.PartsType.OK, TrnPopViewBtnParts.PartsType.Cancel);
 			Prefab.overrides["GchRsltMltListItem.m_btnParts"] = owner => Kinds<GchRsltMltListItemBtnParts>(owner, GchRsltMltListItemBtnParts.PartsType.Back, GchRsltMltListItemBtnParts.PartsType.Gacha);
 			// A gacha's draw button, which the tutorial raises (a TutorialButton with its step) at its gacha.
@@ -558,13 +560,18 @@ namespace LandeLor.Start
 					result[2].m_ButtonType = LandeLor.Game.Dy.EventBig1001.AdventureMapView.ButtonType.Ok;
 				} },
 			// Home's footer: the button that opens its menu and its playable buttons, numbered as CommonMenu.ePlayableButton (GACHA
-			// to GALLERY); the tutorial raises the menu's button, GACHA, FORMATION and TRAINING.
+			// to GALLERY), and its sortie button (HomeOnlyButton 0); the tutorial raises the sortie, the menu's button, GACHA, FORMATION and TRAINING.
 			{ UIAssetManager.Type.None, owner =>
 				{
 					CommonMenuPopButton pop = Part<RectTransform>(owner, "pop_btn").gameObject.AddComponent<CommonMenuPopButton>();
 					typeof(CommonMenuPopButton).GetField("m_manager", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(pop, owner.GetComponent<CommonMenu>().slideMgr);
 					Prefab.Wire(pop, 1);
 					Tutorial(pop, TutorialManager.Step.GachaHome, TutorialManager.Step.VersionUpHome, TutorialManager.Step.TrainingHome);
+					CommonMenuButton sortie = Part<RectTransform>(owner, "start_btn").gameObject.AddComponent<CommonMenuButton>();
+					typeof(CommonMenuButton).GetField("m_commonMenu", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(sortie, owner.GetComponent<CommonMenu>());
+					typeof(CommonMenuButton).GetField("m_number", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(sortie, 0);
+					Prefab.Wire(sortie, 1);
+					Tutorial(sortie, TutorialManager.Step.BattleHome);
 					List<CommonMenuPlayableButton> playable = Prefab.List<CommonMenuPlayableButton>(owner, "playable_btn", (int)CommonMenu.ePlayableButton.REGULAR_END + 1);
 					FieldInfo number = typeof(CommonMenuPlayableButton).GetField("m_number", BindingFlags.Instance | BindingFlags.NonPublic);
 					for (int i = 0; i < playable.Count; i++)
