@@ -131,10 +131,10 @@ namespace LandeLor.Start
 			Prefab.overrides["GchRsltMltDetailItem.m_uiModelImages"] = owner => Prefab.List<LanbeTix.Gfx.RawImageEx>(owner, "model", 1);
 			Prefab.overrides["GchTpDescriptionListItem.m_windowRoots"] = owner => UIParts(owner, "window", 3);
 			Prefab.overrides["GchTpDescriptionListItem.m_uiDescriptions"] = owner => UIParts(owner, "text", 3).ConvertAll(f => f.gameObject.AddComponent<Text>());
-			// Training popup: its OK and Cancel (OK is switched off where the training can't be started); the 10-draw result
-			// list: its Back and Gacha. Each button's hit target holds the touch that the view switches off.
 			// The formation's Decide, which the tutorial raises at its battle's formation.
 			Prefab.overrides["FrmView.m_btnPartsList"] = owner => new List<FrmViewBtnParts> { Tutorial(Kinds<FrmViewBtnParts>(owner, FrmViewBtnParts.PartsType.Decide)[0], TutorialManager.Step.BattleFormation) };
+			// Training popup: its OK and Cancel (OK is switched off where the training can't be started); the 10-draw result
+			// list: its Back and Gacha. Each button's hit target holds the touch that the view switches off.
 			Prefab.overrides["TrnPopView.m_btnPartsList"] = owner => Kinds<TrnPopViewBtnParts>(owner, TrnPopViewBtnParts.PartsType.OK, TrnPopViewBtnParts.PartsType.Cancel);
 			Prefab.overrides["GchRsltMltListItem.m_btnParts"] = owner => Kinds<GchRsltMltListItemBtnParts>(owner, GchRsltMltListItemBtnParts.PartsType.Back, GchRsltMltListItemBtnParts.PartsType.Gacha);
 			// A gacha's draw button, which the tutorial raises (a TutorialButton with its step) at its gacha.
