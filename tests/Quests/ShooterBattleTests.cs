@@ -94,6 +94,27 @@ namespace LandeLor.Tests.Quests
 		}
 
 		/// <summary>
+		/// The story's area 4 holds twelve enemies. With the girls' special gauges full, a tap on a gauge plays that girl's
+		/// special shot (its cut scene, then the shot), which brings down the enemies it hits, and the area is cleared.
+		/// </summary>
+		[Fact]
+		public void ATapOnAFullGaugeFiresTheSpecialShotThatClearsTheArea()
+		{
+			m_server.On("battle/getStage", r => new object[] { new object[] { Stage(1, Area(1, true, 5001), Area(2, false), Area(3, false), Area(4, false)) } });
+			m_area = 4;
+			Sortie();
+			RunUntil(() => ShScene.Instance != null && ShScene.Instance.inGame, 60f, "the battle");
+			ShPlayerController.Instance.ForEachLivingPlayer(p => p.AddSpSkill(ShPlayerStatus.MAX_SPSKILL));
+			Device device = new Device(new System.IO.StringWriter(), seconds => Engine.Run(Mathf.Max(1, (int)(seconds / Engine.frameTime))));
+			device.Command("press OnPointerDown_UseSp");
+			device.Command("press OnPointerUp_UseSp");
+			Assert.True(ShPlayerController.Instance.spSkillPlaying || !ShPlayerController.Instance.isEmptySpShotPlayers);
+			WaitScreen<Result>(UIAssetManager.Type.Result);
+			Assert.Equal((long)Net.NetConst.ResultType.Win, Convert.ToInt64(Sent("battle/result")[0].parameters[1]));
+			AssertNoErrors();
+		}
+
+		/// <summary>
 		/// In battle the finger aims the girl the user controls (the centre girl): a finger drawn across the screen fires
 		/// her handgun (its magazine empties as she fires) where it points, and a touch elsewhere turns her aim there.
 		/// </summary>

@@ -293,6 +293,21 @@ namespace LandeLor.Game.Sh
 					{
 						yield return null;
 					}
+
+					// 必殺技のカットシーン.
+					assetManager.loadedCallback = Co_LoadedSpCutScene;
+					if (ShConst.IsNewCutSceneId(wep.spCutSceneID))
+					{
+						mWeaponHashList.Add(assetManager.Load(GameAssetManager.FileType.BattleCutWeaponSPSH, wep.weapon_type, ShConst.GetNewCutSceneGroup(wep.spCutSceneID)));
+					}
+					else
+					{
+						mWeaponHashList.Add(assetManager.Load(GameAssetManager.FileType.BattleCharaCutScene, player.characterId, wep.spCutSceneID));
+					}
+					while (assetManager.isLoading)
+					{
+						yield return null;
+					}
 					mWeaponLoadingPlayer = null;
 				}
 
@@ -319,6 +334,21 @@ namespace LandeLor.Game.Sh
 				{
 					mWeaponLoadingPlayer.modelController.SetupWeaponModel(go);
 				}
+			}
+			yield break;
+		}
+
+		private IEnumerator Co_LoadedSpCutScene(UnityEngine.Object[] objs)
+		{
+			ShPlayer player = mWeaponLoadingPlayer;
+			DbWeapon wep = SingletonBehaviour<Database>.Instance.weapon.GetDbData(player.charaStatus.equipWeaponID);
+			if (ShConst.IsNewCutSceneId(wep.spCutSceneID))
+			{
+				SingletonBehaviour<ShCutSceneController>.Instance.RegisterSpshDataByWeapon(objs, wep.weapon_type, player.index);
+			}
+			else
+			{
+				SingletonBehaviour<ShCutSceneController>.Instance.RegisterSpshData(player.index, player.characterId, objs);
 			}
 			yield break;
 		}
@@ -1102,6 +1132,9 @@ namespace LandeLor.Game.Sh
 					p.ExitSpShot();
 				}
 			}
+			// 必殺技で体力の尽きた敵を倒し、皆を持ち場へ戻す.
+			ShEnemyController.Instance.ForEachDeadStart(SingletonBehaviour<ShPlayerSpShotController>.Instance.lastRequestPlayer);
+			ForEachLivingPlayer((p) => p.ChangeAction(PlayerActionId.Idle));
 			ShRecord record = ShScene.Instance.record;
 			record.EndSp();
 			SingletonBehaviour<ShUIController>.Instance.SetPlayingSpSkill(false);
