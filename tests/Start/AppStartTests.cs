@@ -129,5 +129,25 @@ namespace LandeLor.Tests.Start
 			}
 			AssertNoErrors();
 		}
+
+		/// <summary>After a failed takeover's popup, the title's buttons take touches again (a second takeover opens its window).</summary>
+		[Fact]
+		public void AFailedTakeoverLeavesTheTitlesButtonsOn()
+		{
+			TestArt.WriteMessageSheet(this, "system", "app_version\t{0}", "non_user_id\t-", "transfer_message_error\tnot found", "transfer_message_error_title\terror");
+			m_server.On("auth/accountShift", r => new GameServer.Reply { returnCode = -10102, fields = new object[0] });
+			Title title = OpenTitle();
+			title.GetComponent<TtlView>().OnClick_Takeover();
+			StartTakeoverWindow window = WaitWindow<StartTakeoverWindow>(UIAssetManager.Type.StartTakeoverWindow, w => w.onClickOK != null);
+			window.GetComponent<StrtTkvrWndwView>().OnClick_OK();
+			AnswerPopup("not found", PopupWindow.ButtonIndex.Single_or_Double_Right);
+			RunUntil(() => !AppStart.IsExecuting(), 30f, "the takeover to end");
+
+			System.IO.StringWriter output = new System.IO.StringWriter();
+			new LandeLor.Start.Device(output, seconds => Engine.Tick()).Command("press OnClick_Takeover");
+			Assert.StartsWith("pressed OnClick_Takeover", output.ToString());
+			WaitWindow<StartTakeoverWindow>(UIAssetManager.Type.StartTakeoverWindow, w => w.IsVisible);
+			AssertNoErrors();
+		}
 	}
 }

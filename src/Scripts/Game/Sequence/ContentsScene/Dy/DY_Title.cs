@@ -318,7 +318,12 @@ namespace LandeLor.Game.Dy
 			if( AppStart.IsCompleted() ){
 				StartCoroutine(CoroutineGotoMenu());
 			}else{
+				MenuTouchManager.Instance.SetEnableApply(1, true);
 				AppStart.End();
+				myView.Restart();
+				while( myView.doRefreshing ){
+					yield return null;
+				}
 			}
 		}
 
