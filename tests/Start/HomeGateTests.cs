@@ -148,5 +148,19 @@ namespace LandeLor.Tests.Start
 			Assert.EndsWith(HOME_CALLS, Actions());
 			AssertNoErrors();
 		}
+
+		/// <summary>Home's banner tag hides the footer's banner and shows it again.</summary>
+		[Fact]
+		public void HomesBannerTagHidesAndShowsTheBanner()
+		{
+			OpenHome();
+			CommonMenuBannerManager banner = DyScene.Instance.CommonMenu.GetComponentInChildren<CommonMenuBannerManager>(true);
+
+			banner.OnClick(false);
+			RunUntil(() => !Database.Instance.school.isBannerDisplay, 30f, "the banner to hide");
+			banner.OnClick(true);
+			RunUntil(() => Database.Instance.school.isBannerDisplay, 30f, "the banner to show");
+			AssertNoErrors();
+		}
 	}
 }

@@ -27,6 +27,7 @@ namespace LandeLor.Game.Dy
         /// <param name="uvMan">UvMan.</param>
         public override bool InitializeFromLayout(Layout layout, TexUVListManager uvMan)
         {
+            m_absBanner = layout.FindViewByExId("sw_com_main_banner") as AbsoluteLayout;
             this.OnEnable();
             return true;
         }
