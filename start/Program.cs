@@ -40,8 +40,10 @@ namespace LandeLor.Start
 				}) { IsBackground = true }.Start();
 				Stopwatch clock = Stopwatch.StartNew();
 				Device device = new Device(output, seconds => Run(seconds, clock));
+				bool quitting = false;
+				Application.quitting += () => quitting = true;
 				Engine.LoadScene(scene);
-				while (!device.quit)
+				while (!device.quit && !quitting)
 				{
 					string line;
 					if (lines.TryTake(out line, 0))

@@ -97,6 +97,23 @@ namespace LandeLor.Tests.Data
 			Purchase.Store.Reset();
 		}
 
+		/// <summary>The Debug scene's Exit ends the application.</summary>
+		[Fact]
+		public void DebugScenesExitQuits()
+		{
+			bool quit = false;
+			System.Action onQuit = () => quit = true;
+			Application.quitting += onQuit;
+			Scenes.Register();
+			Engine.LoadScene("Debug");
+			Frames(2);
+			GUI.QueueClick("Exit");
+			Frames(1);
+			Application.quitting -= onQuit;
+
+			Assert.True(quit);
+		}
+
 		[Fact]
 		public void CheatAndEchoSendTheirCommands()
 		{

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Application (Unity engine): the frame rate the game asks for (it sets the length of
-// the engine's default tick), running in background, the data folder (a host may set it) and OpenURL, which
-// opens nothing but remembers the last URL for a host to read.
+// the engine's default tick), running in background, the data folder (a host may set it), OpenURL, which
+// opens nothing but remembers the last URL for a host to read, and Quit, on which a host ends the program.
 using System;
 using System.IO;
 
@@ -57,6 +57,18 @@ namespace UnityEngine
 		public static void OpenURL(string url)
 		{
 			lastOpenedURL = url;
+		}
+
+		/// <summary>Raised by Quit: a host ends the program.</summary>
+		public static event Action quitting;
+
+		/// <summary>Ends the application: raises quitting, on which the host ends the program.</summary>
+		public static void Quit()
+		{
+			if (quitting != null)
+			{
+				quitting();
+			}
 		}
 	}
 }

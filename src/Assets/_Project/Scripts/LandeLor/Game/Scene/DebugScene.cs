@@ -15,9 +15,14 @@ namespace LandeLor.Game
 
 		protected override void DoOnGUI()
 		{
-			if (m_sceneSelector.OnGUI() == DebugSceneSelector.State.Next)
+			DebugSceneSelector.State state = m_sceneSelector.OnGUI();
+			if (state == DebugSceneSelector.State.Next)
 			{
 				NextScene(m_sceneSelector.selectedSceneName);
+			}
+			else if (state == DebugSceneSelector.State.Exit)
+			{
+				Application.Quit();
 			}
 		}
 	}
