@@ -492,10 +492,13 @@ namespace LandeLor.Start
 			return list;
 		}
 
-		/// <summary>The formation panel's buttons (a button and the player's gauge) for the five front places.</summary>
+		/// <summary>
+		/// The formation panel's buttons (a button and the player's gauge) for the five front places, in the panel's root
+		/// (formUIRootTform, wired before them), which the game switches off while the panel is hidden.
+		/// </summary>
 		static Transform FormationButtons(Transform owner)
 		{
-			Transform group = GameWorld.Part<RectTransform>(owner, "button_group");
+			Transform group = GameWorld.Part<RectTransform>(owner.Find("formUIRootTform"), "button_group");
 			for (int i = 0; i < 5; i++)
 			{
 				ShUICharaGauge gauge = UIPart<ShUICharaGauge>(group, "button_" + i);

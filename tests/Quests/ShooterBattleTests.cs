@@ -115,6 +115,21 @@ namespace LandeLor.Tests.Quests
 		}
 
 		/// <summary>
+		/// Right after the sortie, before the battle's gauges show, a tap on a special gauge finds none: the formation
+		/// panel's gauges are hidden with the panel.
+		/// </summary>
+		[Fact]
+		public void ATapOnASpecialGaugeBeforeTheBattleShowsThrowsNothing()
+		{
+			Sortie();
+			RunUntil(() => ShScene.Instance != null && ShUIFormationController.HasInstance, 60f, "the battle's scene");
+			Device device = new Device(new System.IO.StringWriter(), seconds => Engine.Run(Mathf.Max(1, (int)(seconds / Engine.frameTime))));
+			device.Command("press OnPointerDown_UseSp");
+			device.Command("press OnPointerUp_UseSp");
+			AssertNoErrors();
+		}
+
+		/// <summary>
 		/// In battle the finger aims the girl the user controls (the centre girl): a finger drawn across the screen fires
 		/// her handgun (its magazine empties as she fires) where it points, and a touch elsewhere turns her aim there.
 		/// </summary>
