@@ -577,7 +577,9 @@ namespace LandeLor.Start
 			}
 			if (type.IsEnum)
 			{
-				return Enum.Parse(type, s, true);
+				// A name that is none of the enum's is answered as a mistyped number is (FormatException).
+				object member;
+				return Enum.TryParse(type, s, true, out member) ? member : throw new FormatException();
 			}
 			return System.Convert.ChangeType(s, type, CultureInfo.InvariantCulture);
 		}
