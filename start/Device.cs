@@ -92,7 +92,7 @@ namespace LandeLor.Start
 			}
 			catch (FormatException)
 			{
-				m_out.WriteLine("not a number: " + line);
+				m_out.WriteLine("mistyped argument: " + line);
 			}
 		}
 
