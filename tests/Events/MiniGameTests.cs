@@ -118,6 +118,26 @@ namespace LandeLor.Tests.Events
 			Assert.Contains("went well", Result(UIAssetManager.Type.EvPic3003RootMenu));
 		}
 
+		/// <summary>
+		/// 3003: taps kept up past the win don't cut short the result's wait, so its telop's screen (CmnMovie) is in before
+		/// the result replaces it, and the popup's OK returns to the root menu.
+		/// </summary>
+		[Fact]
+		public void TapsKeptUpPastTheWinLeaveTheCleaning()
+		{
+			BaseRootMenu menu = OpenEvent<BaseRootMenu>(DyConst.QuestType.PickUp, 3003, UIAssetManager.Type.EvPic3003RootMenu);
+			menu.OnClick_UseEventItem();
+			Press(1, "the confirmation");
+			WaitGame<ActiveCleaningScene>(UIAssetManager.Type.ActiveCleaningScene);
+
+			for (int i = 0; i < 200 && Sent("event/activeEventResult").Count == 0; i++)
+			{
+				m_device.Command("touch 640 600");
+			}
+
+			Assert.Contains("went well", Result(UIAssetManager.Type.EvPic3003RootMenu));
+		}
+
 		/// <summary>3004: the board and the shrimp are set before her; touches on her breast anger her until the cooking fails.</summary>
 		[Fact]
 		public void HerAngerEndsTheCooking()
