@@ -40,9 +40,10 @@ namespace LandeLor.Start
 			{ "SalaryConfirm", UIAssetManager.Type.SalaryDetail },
 		};
 
-		/// <summary>Builds the GameManager prefab and starts it through GameManager.Create, as a scene does.</summary>
+		/// <summary>Builds the GameManager prefab and starts it through GameManager.Create, as a scene does (beside the scene's own MenuTouchManager).</summary>
 		public static GameManager Start()
 		{
+			SceneTouch();
 			if (GameManager.Instance != null)
 			{
 				// (Kept from the scene before, as DontDestroyOnLoad keeps it.)
@@ -75,7 +76,6 @@ namespace LandeLor.Start
 			go.AddComponent<NetController>();
 			go.AddComponent<MessageLoader>();
 			go.AddComponent<GameAssetManager>();
-			go.AddComponent<MenuTouchManager>();
 			go.AddComponent<AnimButtonManager>();
 			go.AddComponent<TextureLoader>();
 			go.AddComponent<UITouchManager>();
@@ -85,6 +85,18 @@ namespace LandeLor.Start
 			Prefab.Wire(go.AddComponent<GameSound>(), 1);
 			GameManager.Create(go);
 			return GameManager.Instance;
+		}
+
+		/// <summary>
+		/// The scene's own MenuTouchManager (every touch layer on), as each scene file holds one: it goes with the scene, so
+		/// that the layers one scene switched off (the tutorial's) don't stay off in the next.
+		/// </summary>
+		static void SceneTouch()
+		{
+			if (!MenuTouchManager.HasInstance)
+			{
+				new GameObject("MenuTouchManager").AddComponent<MenuTouchManager>();
+			}
 		}
 
 		/// <summary>
@@ -221,13 +233,14 @@ namespace LandeLor.Start
 
 		/// <summary>
 		/// Builds the Day scene as its scene file holds it: DyScene (3D canvas, 3D UI camera), the transition canvas
-		/// (TransitionManager with its back and front nodes), the home's managers (players with the object they copy for
-		/// each girl, talk with its scheduler and
+		/// (TransitionManager with its back and front nodes), its MenuTouchManager, the home's managers (players with the
+		/// object they copy for each girl, talk with its scheduler and
 		/// speech bubbles, camera, effects, event items, school, sound, exile) and the footer menus (CommonMenu,
 		/// FlowerMenu). The 3D parts are empty placeholders.
 		/// </summary>
 		public static DyScene BuildDay()
 		{
+			SceneTouch();
 			Prefab.overrides["DyScene.m_3DUICamera"] = owner => Part<Camera>(owner, "3DUICamera", typeof(DyCameraCopy));
 			Prefab.overrides["TransitionManager.m_canvas"] = owner => Part<Canvas>(owner, "Canvas", typeof(Canvas), typeof(GraphicRaycaster));
 			Prefab.overrides["TransitionManager.m_back"] = owner => Part<Transform>(owner.Find("Canvas"), "Back").gameObject;

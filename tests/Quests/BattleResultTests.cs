@@ -36,6 +36,7 @@ namespace LandeLor.Tests.Quests
 			Engine.RegisterScene("shooter", () =>
 			{
 				m_shooter = true;
+				GameWorld.Start();
 				Prefab.Create<TransitionManager>("TransitionManager");
 				Prefab.Create<ShResultMenuController>("ResultMenuController");
 				GameObject girl = new GameObject("Player");
