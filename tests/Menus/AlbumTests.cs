@@ -64,5 +64,24 @@ namespace LandeLor.Tests.Menus
 			Assert.Equal(new[] { (20000102, false), (20000101, true) }, friend.episodeList.ConvertAll(e => (e.eventID, e.isUnlocked)));
 			AssertNoErrors();
 		}
+
+		[Fact]
+		public void BackFromAnEpisodeShowsTheListAgain()
+		{
+			m_server.On("school/getAlbum", r => new object[] { new object[] { new object[] { new object[] { 1L, 1L }, new object[] { 2L, 0L } }, new object[0] } });
+			StudentCharacterSelect list = OpenStudentList();
+			list.OnClick_Album();
+			WaitScreen<AlbumList>(UIAssetManager.Type.AlbumList).GetComponentInChildren<AlbmLstView>().OnClick_Album(0);
+			AlbumEpisode episode = WaitScreen<AlbumEpisode>(UIAssetManager.Type.AlbumEpisode);
+
+			episode.GetComponentInChildren<AlbmEpsdView>().OnClick_Bakc();
+			AlbumList album = WaitScreen<AlbumList>(UIAssetManager.Type.AlbumList);
+
+			// The list asks school/getAlbum once per visit: its row is the one it had before the episode.
+			AlbumData own = album.GetComponentInChildren<AlbmLstView>().GetAlbumData(0);
+			Assert.NotNull(own);
+			Assert.Equal(2, Assert.Single(own.episodeList).eventID);
+			AssertNoErrors();
+		}
 	}
 }

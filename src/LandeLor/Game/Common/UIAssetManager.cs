@@ -514,6 +514,9 @@ namespace LandeLor.Game.Common
 		/// <summary>読み込み済みのプレハブ.</summary>
 		private readonly Dictionary<Type, GameObject> m_prefabs = new Dictionary<Type, GameObject>();
 
+		/// <summary>解放されたインスタンス(種類ごと). 同じ種類の次の LoadPrefab で渡す.</summary>
+		private readonly Dictionary<Type, List<GameObject>> m_freeInstances = new Dictionary<Type, List<GameObject>>();
+
 		/// <summary>
 		/// アセットバンドル名の取得.
 		/// </summary>
@@ -600,6 +603,7 @@ namespace LandeLor.Game.Common
 
 		/// <summary>
 		/// プレハブを読み込み、インスタンスを生成して(開始の後に)コールバックに渡す.
+		/// 同じ種類の解放されたインスタンスがあれば、生成せずにそれを渡す.
 		/// </summary>
 		public void LoadPrefab(Type type, Action<GameObject> onLoaded)
 		{
@@ -610,20 +614,24 @@ namespace LandeLor.Game.Common
 		{
 			yield return StartCoroutine(Co_LoadAssetBundle(GetAssetBundle(type)));
 
-			GameObject prefab;
-			if (!m_prefabs.TryGetValue(type, out prefab) || prefab == null)
+			GameObject go = TakeFreeInstance(type);
+			if (go == null)
 			{
-				prefab = Resources.Load<GameObject>(GetPrefabPath(type));
-				if (prefab == null)
+				GameObject prefab;
+				if (!m_prefabs.TryGetValue(type, out prefab) || prefab == null)
 				{
-					Debug.LogError("UIAssetManager: prefab not found: " + GetPrefabPath(type));
-					yield break;
+					prefab = Resources.Load<GameObject>(GetPrefabPath(type));
+					if (prefab == null)
+					{
+						Debug.LogError("UIAssetManager: prefab not found: " + GetPrefabPath(type));
+						yield break;
+					}
+					m_prefabs[type] = prefab;
 				}
-				m_prefabs[type] = prefab;
-			}
 
-			GameObject go = Instantiate(prefab);
-			go.name = type.ToString();
+				go = Instantiate(prefab);
+				go.name = type.ToString();
+			}
 			// 開始(レイアウトの構築)を待ってから渡す.
 			yield return null;
 			if (onLoaded != null)
@@ -634,6 +642,7 @@ namespace LandeLor.Game.Common
 
 		/// <summary>
 		/// LoadPrefab で生成したインスタンスの解放.
+		/// 破棄せずに非表示にして取っておき、同じ種類の次の LoadPrefab で渡す(シーンの切り替えで破棄される).
 		/// </summary>
 		public void FreePrefab(Type type, GameObject go)
 		{
@@ -642,7 +651,40 @@ namespace LandeLor.Game.Common
 				return;
 			}
 			go.transform.SetParent(null, false);
-			Destroy(go);
+			go.SetActive(false);
+			List<GameObject> instances;
+			if (!m_freeInstances.TryGetValue(type, out instances))
+			{
+				instances = new List<GameObject>();
+				m_freeInstances[type] = instances;
+			}
+			if (!instances.Contains(go))
+			{
+				instances.Add(go);
+			}
+		}
+
+		/// <summary>
+		/// 取っておいた解放済みのインスタンスを表示して取り出す. 無ければ(シーンの切り替えで破棄されていれば) null.
+		/// </summary>
+		private GameObject TakeFreeInstance(Type type)
+		{
+			List<GameObject> instances;
+			if (!m_freeInstances.TryGetValue(type, out instances))
+			{
+				return null;
+			}
+			while (instances.Count > 0)
+			{
+				GameObject go = instances[instances.Count - 1];
+				instances.RemoveAt(instances.Count - 1);
+				if (go != null)
+				{
+					go.SetActive(true);
+					return go;
+				}
+			}
+			return null;
 		}
 
 		/// <summary>
