@@ -101,29 +101,12 @@ namespace LandeLor.Tests.Events
 			AssertNoErrors();
 		}
 
-		/// <summary>3003: after the countdown, quick taps carry the camera to its goal before she reaches hers: the cleaning went well.</summary>
-		[Fact]
-		public void QuickTapsWinTheCleaning()
-		{
-			BaseRootMenu menu = OpenEvent<BaseRootMenu>(DyConst.QuestType.PickUp, 3003, UIAssetManager.Type.EvPic3003RootMenu);
-			menu.OnClick_UseEventItem();
-			Press(1, "the confirmation");
-			WaitGame<ActiveCleaningScene>(UIAssetManager.Type.ActiveCleaningScene);
-
-			for (int i = 0; i < 6; i++)
-			{
-				m_device.Command("touch 640 600");
-			}
-
-			Assert.Contains("went well", Result(UIAssetManager.Type.EvPic3003RootMenu));
-		}
-
 		/// <summary>
-		/// 3003: taps kept up past the win don't cut short the result's wait, so its telop's screen (CmnMovie) is in before
-		/// the result replaces it, and the popup's OK returns to the root menu.
+		/// 3003: after the countdown, quick taps carry the camera to its goal before she reaches hers: the cleaning went well; taps
+		/// kept up past the win don't cut short the result's wait, and the popup's OK returns to the root menu.
 		/// </summary>
 		[Fact]
-		public void TapsKeptUpPastTheWinLeaveTheCleaning()
+		public void QuickTapsWinTheCleaning()
 		{
 			BaseRootMenu menu = OpenEvent<BaseRootMenu>(DyConst.QuestType.PickUp, 3003, UIAssetManager.Type.EvPic3003RootMenu);
 			menu.OnClick_UseEventItem();
