@@ -577,7 +577,7 @@ namespace LandeLor.Start
 			}
 			if (type.IsEnum)
 			{
-				// A name that is none of the enum's is answered as a mistyped number is (FormatException).
+				// A name that is none of the enum's is answered as any mistyped argument is (FormatException).
 				object member;
 				return Enum.TryParse(type, s, true, out member) ? member : throw new FormatException();
 			}
