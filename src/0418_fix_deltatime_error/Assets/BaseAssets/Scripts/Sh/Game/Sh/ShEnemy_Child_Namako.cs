@@ -39,7 +39,7 @@ namespace LandeLor.Game.Sh
             base.Create();
 			ShBulletManager.Instance.RegisterEnemyExtraPool( ( int )EnemyBulletType.Namako, this.bulletPool );
 			var r = GetComponentInChildren<MeshRenderer>();
-			mMaterial = r.sharedMaterial;
+			mMaterial = r.material;
 			mTimer = new ShDemoTimer();
 		}
         public override void Alloc() {
