@@ -43,8 +43,12 @@ namespace LandeLor.Game.Sh
 				{
 					elapsed = 0.0f;
 				}
-				elapsed += ShTimeBehaviour.deltaTime_PauseScale;
 				return success;
+			}
+
+			public void Tick()
+			{
+				elapsed += ShTimeBehaviour.deltaTime_PauseScale;
 			}
 
 			public FxSpanData data;
@@ -128,6 +132,11 @@ namespace LandeLor.Game.Sh
 
         private void Update()
 		{
+			foreach (var span in mSpanDic.Values)
+			{
+				span.Tick();
+			}
+
 			var node = mActiveList.First;
 			int safeIndex = 0;
 			while (node != null)
@@ -251,7 +260,16 @@ namespace LandeLor.Game.Sh
 					obj.Kill();
 				}
 			});
-			mActiveList.Clear();
+			var node = mActiveList.First;
+			while (node != null)
+			{
+				var nextNode = node.Next;
+				if (node.Value == null || !node.Value.disableAllKill)
+				{
+					mActiveList.Remove(node);
+				}
+				node = nextNode;
+			}
 		}
 		
 		public void SetPlaybackSpeed(float speed)
