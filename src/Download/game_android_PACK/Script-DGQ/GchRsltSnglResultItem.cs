@@ -196,9 +196,12 @@ namespace LandeLor.Game.Dy
             this.m_execCharaID = this.m_tempDatabase.GetGachaEquipCharacterID(_resultData.itemID);
             this.m_uiCharaImage.isVisible = true;
             this.m_uiCharaImage.SetImage(TextureLoader.TextureType.GachaBG, this.m_execCharaID);
-            this.m_uiStatus.useType = CmnEquipStatusItem.UseType.Gacha;
-            this.m_uiStatus.equipData = DyUtility.GetEquipLvData(this.m_resultData.itemID, 1);
-            this.m_uiStatus.UpdateDisplay();
+            if (this.m_uiStatus != null)
+            {
+                this.m_uiStatus.useType = CmnEquipStatusItem.UseType.Gacha;
+                this.m_uiStatus.equipData = DyUtility.GetEquipLvData(this.m_resultData.itemID, 1);
+                this.m_uiStatus.UpdateDisplay();
+            }
             int costItemID = this.m_tempDatabase.GetCostCurrencyItemID();
             bool isPayCost = this.m_tempDatabase.IsPayCost();
             GachaCostType costType = this.m_tempDatabase.GetGachaCostTypeSelectedGacha();

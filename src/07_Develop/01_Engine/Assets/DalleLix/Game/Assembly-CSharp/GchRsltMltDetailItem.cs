@@ -216,9 +216,11 @@ namespace LandeLor.Game.Dy
 			m_uiCharaImage.SetImage( TextureLoader.TextureType.GachaBG, m_execCharaID );
 
 			// ステータス
-			m_uiStatus.useType	= CmnEquipStatusItem.UseType.Gacha;
-			m_uiStatus.equipData	= DyUtility.GetEquipLvData( m_resultData.itemID, 1 );
-			m_uiStatus.UpdateDisplay();
+			if( m_uiStatus != null ){
+				m_uiStatus.useType	= CmnEquipStatusItem.UseType.Gacha;
+				m_uiStatus.equipData	= DyUtility.GetEquipLvData( m_resultData.itemID, 1 );
+				m_uiStatus.UpdateDisplay();
+			}
 
 			// NEWマーク
 			m_animNewAbs.enabled = m_resultData.isFirstGet;

@@ -297,9 +297,12 @@ namespace LandeLor.Game.Dy
 
 			// 各表示を更新
 			m_uiCharaImage.SetImage(TextureLoader.TextureType.GachaBG, m_execCharaID);
-			m_uiStatus.useType = CmnEquipStatusItem.UseType.Gacha11Shot;
-			m_uiStatus.equipData = DyUtility.GetEquipLvData(m_resultData.itemID, 1);
-			m_uiStatus.UpdateDisplay();
+			if(m_uiStatus != null)
+			{
+				m_uiStatus.useType = CmnEquipStatusItem.UseType.Gacha11Shot;
+				m_uiStatus.equipData = DyUtility.GetEquipLvData(m_resultData.itemID, 1);
+				m_uiStatus.UpdateDisplay();
+			}
 
 			// New発生
 			m_animNewAbs.enabled = m_resultData.isFirstGet;
