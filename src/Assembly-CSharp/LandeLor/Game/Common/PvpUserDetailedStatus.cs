@@ -57,6 +57,7 @@ namespace LandeLor.Game.Common
 			_to.latestBattleResult = this.latestBattleResult;
 			_to.crntAp = this.crntAp;
 			_to.maxAp = this.maxAp;
+			_to.maxAutoRecoveryAp = this.maxAutoRecoveryAp;
 			_to.crntApRecoveryTime = this.crntApRecoveryTime;
 			_to.allApRecoveryTime = this.allApRecoveryTime;
 			_to.crntBattleCount = this.crntBattleCount;
