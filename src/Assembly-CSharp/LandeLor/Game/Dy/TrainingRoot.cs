@@ -89,6 +89,8 @@ namespace LandeLor.Game.Dy
                 if (charaTrainingData == null)
                 {
                     Debug.LogError("not exist character training data. ID = " + tempDatabase.trainingResult.reqCharacterID);
+                    tempDatabase.trainingResult = null;
+                    return;
                 }
 
                 // トレーニング情報の反映
@@ -97,7 +99,10 @@ namespace LandeLor.Game.Dy
                 {
                     Debug.LogError("not exist training data. ID = " + tempDatabase.trainingResult.reqCharacterID);
                 }
-                trainingData.isNew = false;
+                else
+                {
+                    trainingData.isNew = false;
+                }
                 
                 // ゴールトレーニングかどうか
                 if (tempDatabase.trainingResult.retIsGoalTraining)
