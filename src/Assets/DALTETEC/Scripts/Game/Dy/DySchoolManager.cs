@@ -469,6 +469,7 @@ namespace LandeLor.Game.Dy
 		private void EndCrossFadePicture(FadePicture fp)
 		{
 			m_pictureImage[0].texture = m_pictureImage[1].texture;
+			m_fade[0].SetPos(m_pictureImage[1].rectTransform.anchoredPosition);
 			m_pictureImage[1].texture = null;
 			m_pictureImage[1].gameObject.SetActive(false);
 		}
