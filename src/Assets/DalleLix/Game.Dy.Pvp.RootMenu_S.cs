@@ -385,7 +385,8 @@ namespace LandeLor.Game.Dy.Pvp
 			RefreshAp();
 
 			// モデル読み込み
-			yield return StartCoroutine(Co_LoadModel());
+			m_workLoad = Co_LoadModel();
+			yield return StartCoroutine(m_workLoad);
 
 			isRefreshing_ = false;
 
