@@ -243,6 +243,7 @@ namespace LandeLor.Game.Dy
 			// カメラ視野角を補正
 			m_camera.fieldOfView = CONTROL_FOV_START;
 			// 一度補正をかけることで値を確定させる
+			m_currentControlParam = controlNo;
 			UpdateCamera();
 
 			// キャラクター用の視野角補正
