@@ -59,6 +59,7 @@ namespace LandeLor.Game.Common
 
                 yield break;
             }
+            m_isExecuting = true;
 
             //タッチを無効化
             MenuTouchManager.Instance.SetEnableApply(1, false);
@@ -98,6 +99,7 @@ namespace LandeLor.Game.Common
 
             //タッチを有効化
             MenuTouchManager.Instance.SetEnableApply(1, true);
+            m_isExecuting = false;
         }
 
         //ホームルームかのフラグゲッター
