@@ -68,6 +68,11 @@ namespace LandeLor.Game.Common
                 {
                     yield return www;
 
+                    if (!string.IsNullOrEmpty(www.error))
+                    {
+                        continue;
+                    }
+
                     CsvReader.encodeType = CsvReader.EncodeType.UTF8;
 
                     ArrayList table = CsvReader.LoadCsvFromBytes(www.bytes);
