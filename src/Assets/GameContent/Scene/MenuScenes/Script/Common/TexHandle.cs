@@ -4,7 +4,7 @@ namespace LandeLor.Game.Common
 {
     public class TexHandle : IDisposable
     {
-        public TexResInfo resInfo { get; private set; }
+        public TexResInfo resInfo { get; internal set; }
 
         public bool isLoaded
         {
@@ -58,17 +58,20 @@ namespace LandeLor.Game.Common
     {
         public static void SetHandle(this TexHandle dest, TexHandle src)
         {
-            if (dest != null)
+            if (dest == null)
             {
-                dest.Dispose();
+                return;
             }
 
-            dest = src;
+            TexResInfo info = src != null ? src.resInfo : null;
 
-            if (dest != null)
+            if (info != null)
             {
-                dest.resInfo.AddRefCount();
+                info.AddRefCount();
             }
+
+            dest.Dispose();
+            dest.resInfo = info;
         }
     }
 }
