@@ -49,6 +49,8 @@ namespace LandeLor.Game.Common
 		public EquipLvData(EquipLvData src)
 			: base(src)
 		{
+			m_nextVersionMatDic = new Dictionary<int, int>();
+			m_nextGradeMatDic = new Dictionary<int, int>();
 			src.CopyTo(this);
 		}
 
