@@ -91,7 +91,7 @@ namespace LandeLor.Game.Common
 		// ステータス.
 		public override float attackNear { get { return m_attack; } }
 
-		public override float attackFar { get { return m_attack; } }
+		public override float attackFar { get { return m_attackFar; } }
 
 		/// <summary>フィニッシャーの火力.</summary>
 		public float finisherPower
