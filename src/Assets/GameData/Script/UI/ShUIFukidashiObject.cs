@@ -120,7 +120,7 @@ namespace LandeLor.Game.Sh
             {
                 pos.x = -SystemManager.BaseScreenHalfSize.x + half;
             }
-            else if (SystemManager.BaseScreenHalfSize.x < left)
+            else if (SystemManager.BaseScreenHalfSize.x < (pos.x + half))
             {
                 pos.x = SystemManager.BaseScreenHalfSize.x - half;
             }
