@@ -271,7 +271,7 @@ namespace LandeLor.Game.Sh
                 Vector2 dragVector = (mDragPosiList.Last.Value.posi - mDragPosiList.First.Value.posi);
                 float dragTime = mDragPosiList.Last.Value.time - mDragPosiList.First.Value.time;
                 mDragPosiList.Clear();
-                Vector2 velocity = (dragVector * 1 / dragTime);
+                Vector2 velocity = (dragTime > 0f) ? (dragVector * 1 / dragTime) : Vector2.zero;
                 const float VELOCITY_MAG = 500;
                 if (velocity.magnitude > VELOCITY_MAG)
                 {
