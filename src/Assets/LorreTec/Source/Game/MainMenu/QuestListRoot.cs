@@ -219,6 +219,7 @@ namespace LandeLor.Game.Dy
 				}
 
 				DyUtility.SetParent(this.transform, child, false);
+				m_doReplaceChild = true;
 
 				CalcListSize();
 
@@ -244,6 +245,7 @@ namespace LandeLor.Game.Dy
 				if (child.parent == this.transform)
 				{
 					child.SetParent(null, false);
+					m_doReplaceChild = true;
 
 					CalcListSize();
 					return true;
@@ -316,7 +318,10 @@ namespace LandeLor.Game.Dy
 
 				pos.x = 0;
 
-				pos.y = -i * childSize.y;
+				if (arrangement == Arrangement.Vertical)
+					pos.y = -i * childSize.y;
+				else
+					pos.x = i * childSize.x;
 				
 				RectTransform rectTrans = transform.GetChild(i) as RectTransform;
 				rectTrans.anchorMin = new UnityEngine.Vector2(0.0f, 1.0f);
