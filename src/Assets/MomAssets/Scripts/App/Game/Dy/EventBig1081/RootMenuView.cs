@@ -356,7 +356,7 @@ namespace LandeLor.Game.Dy.EventBig1081
 
 		private void update_state_boss_button ()
 		{
-			m_vbRareBoss.enabled = m_bRareBoss;
+			m_vbRareBoss.enabled = m_bExistRareBoss;
 			
 			if ( m_bExistBoss ) {
 				m_bossBtn.ForceOffIdle ();
