@@ -79,7 +79,11 @@ namespace LandeLor.Game.Dy
 
 			if (m_uiEmptyMessage != null)
 			{
-				m_uiEmptyMessage.text = msgBank.GetMessageByLabel("user_class_history_empty", 0);
+				m_uiEmptyMessage.text = string.Empty;
+				if( msgBank != null)
+				{
+					m_uiEmptyMessage.text = msgBank.GetMessageByLabel("user_class_history_empty", 0);
+				}
 				m_uiEmptyMessage.enabled = false;
 			}
 			
