@@ -78,7 +78,7 @@ namespace LandeLor.Game.Dy
 			
 			if (m_uiEmptyMessage != null)
 			{
-				m_uiEmptyMessage.text = msgBank.GetMessageByLabel("user_title_history_empty", 0);
+				m_uiEmptyMessage.text = msgBank != null ? msgBank.GetMessageByLabel("user_title_history_empty", 0) : string.Empty;
 				m_uiEmptyMessage.enabled = false;
 			}
 			
