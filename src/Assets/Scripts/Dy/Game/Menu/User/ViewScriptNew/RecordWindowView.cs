@@ -79,7 +79,11 @@ namespace LandeLor.Game.Dy
 			
 			if (m_uiEmptyMessage != null)
 			{
-				m_uiEmptyMessage.text = msgBank.GetMessageByLabel("event_record_empty_message", 0);
+				m_uiEmptyMessage.text = string.Empty;
+				if( msgBank != null)
+				{
+					m_uiEmptyMessage.text = msgBank.GetMessageByLabel("event_record_empty_message", 0);
+				}
 				m_uiEmptyMessage.enabled = false;
 			}
 			
