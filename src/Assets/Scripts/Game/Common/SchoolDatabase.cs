@@ -1309,7 +1309,7 @@ namespace LandeLor.Game.Common
             }
             if (_args != null)
             {
-                this.m_returnMenuArgs.Add(_args);
+                this.m_returnMenuArgs.AddRange(_args);
             }
         }
 
@@ -1323,7 +1323,7 @@ namespace LandeLor.Game.Common
             this.m_reserveReturnMenu = _menu;
             if (_args != null)
             {
-                this.m_reserveReturnMenuArgs.Add(_args);
+                this.m_reserveReturnMenuArgs.AddRange(_args);
             }
         }
 
