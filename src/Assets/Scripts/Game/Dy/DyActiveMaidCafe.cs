@@ -230,7 +230,9 @@ namespace LandeLor.Game.Dy
 		{
 			if (m_coroutineTouch != null) {
 				StopCoroutine (m_coroutineTouch);
+				m_coroutineTouch = null;
 			}
+			m_swipePoint = DyPlayerManager.PartsTouchCounter.eTouchPoint.NONE;
 
 			if (m_coroutineRestart != null) {
 				StopCoroutine (m_coroutineRestart);
