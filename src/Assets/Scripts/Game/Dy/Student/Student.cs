@@ -73,7 +73,7 @@ namespace LandeLor.Game.Dy
 						DataUtility.FilterDataList(sdb.charaFilterKey, m_charaDataList, m_appliedCharaDataList);
 						DataUtility.SortDataList(sdb.charaSortKey, sdb.charaSortOrder, m_appliedCharaDataList);
 
-						selectedCharacterID = m_appliedCharaDataList[0].id;
+						selectedCharacterID = (0 < m_appliedCharaDataList.Count ? m_appliedCharaDataList[0] : m_charaDataList[0]).id;
 					}
 				}
 
