@@ -48,7 +48,9 @@ namespace LandeLor.Game.Dy
 			AddRefreshCount();
 			yield return	StartCoroutine( Co_SetupNewIcon() );	// new icon setup
 			m_uiImage.RemoveImage();
-			m_uiNewIcon.SetEnable( false );
+			if( m_uiNewIcon != null ){
+				m_uiNewIcon.SetEnable( false );
+			}
 			m_animInOutAbs.StartSiblingAnimGoStop( ViewBase.ANIMLABEL_DEFAULT, ViewBase.ANIMLABEL_DEFAULT );
 			SubRefreshCount();
 		}
