@@ -455,6 +455,7 @@ namespace LandeLor.Game.Common
 		    if (www.error != null)
 			{
 			  isError = true;
+			  si.PreloadFailed();
 			  yield break;
 			}
 			
@@ -464,6 +465,7 @@ namespace LandeLor.Game.Common
 		    if( null == abr.asset )
 		    {
 			    isError = true;
+				si.PreloadFailed();
 				yield break;
 		    }
 
@@ -471,6 +473,7 @@ namespace LandeLor.Game.Common
 				var clip = abr.asset as AudioClip;
 				if(null == clip) {
 					isError = true;
+					si.PreloadFailed();
 					yield break;
 				}
 
@@ -583,11 +586,23 @@ namespace LandeLor.Game.Common
 			/// プリロード完了報告を受ける
 			/// </summary>
 			public void Preloaded(WWW www_, AudioClip clip_)	{
+				if(state != State.Preload) {
+					www_.assetBundle.Unload(true);
+					www_.Dispose();
+					return;
+				}
 				www			= www_;
 				nextState	= State.Play;
 				PreloadedInner(clip_);
 			}
 			protected abstract void PreloadedInner(AudioClip clip_);
+
+			/// <summary>
+			/// プリロード失敗報告を受ける(待避中の再生情報は残す)
+			/// </summary>
+			public void PreloadFailed()	{
+				nextState	= State.Stop;
+			}
 
 			/// <summary>
 			/// Play
@@ -640,6 +655,7 @@ namespace LandeLor.Game.Common
 			/// </summary>
 			/// <param name="fadeTime_">停止時間</param>
 			public void Stop(float fadeTime_ = 0) {
+				mNextRequest.ClearRequest();
 				switch(state) {
 				case State.Idle:
 					switch(nextState) {
