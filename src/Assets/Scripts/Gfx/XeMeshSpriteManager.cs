@@ -168,6 +168,9 @@ namespace LanbeTix.Gfx
 		public void AddSpriteNewGroup(XeSprite spr) {
 			// 新規XeMeshに
 			var oi = CreateSpriteObject();
+			oi.meshSprite.SetRenderType(spr.renderType);
+			oi.meshSprite.SetTexture(spr.texture);
+			oi.meshSprite.SetRenderQueue(spr.renderQueue);
 			EnqueueSprite(oi, spr);
 		}
 
@@ -186,7 +189,7 @@ namespace LanbeTix.Gfx
 					// テクスチャ設定
 					oi.meshSprite.SetRenderType(spr.renderType);
 					oi.meshSprite.SetTexture(spr.texture);
-					oi.meshSprite.SetRenderQueue(oi.renderQueue);
+					oi.meshSprite.SetRenderQueue(spr.renderQueue);
 					// スプライトを追加
 					EnqueueSprite(oi, spr);
 					return;
