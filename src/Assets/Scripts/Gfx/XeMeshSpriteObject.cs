@@ -151,7 +151,10 @@ namespace LanbeTix.Gfx
 		/// </summary>
 		public void Clear() {
 			if(mMeshRenderer.material == null) return;
-			Destroy(mMeshRenderer.material);
+			var mat = mMeshRenderer.material;
+			int idx = mMaterials != null ? System.Array.IndexOf(mMaterials, mat) : -1;
+			Destroy(mat);
+			if(idx >= 0) mMaterials[idx] = Object.Instantiate(materialPrefab[idx]);
 			mSpriteRenderType = XeSpriteRenderType.Unknown;
 		}
 
