@@ -236,8 +236,11 @@ namespace LandeLor.Game.Dy
                     break;
 
                 case EvntBgConst.DetailMenu.Ranking:
-                    m_currentMenu.SetNetRankingData(m_latestNetRanking);
-                    m_currentMenu.SetUserList(m_latestNetRanking.retRankList);
+                    if(m_latestNetRanking != null)
+                    {
+                        m_currentMenu.SetNetRankingData(m_latestNetRanking);
+                        m_currentMenu.SetUserList(m_latestNetRanking.retRankList);
+                    }
                     break;
 
                 case EvntBgConst.DetailMenu.FriendRanking:
@@ -350,7 +353,10 @@ namespace LandeLor.Game.Dy
         /// </summary>
         public void OnClick_GoEvent()
         {
-
+            if(m_latestNetRanking == null)
+            {
+                return;
+            }
             int endFlag = m_latestNetRanking.retEndFlag;
             if (endFlag == (int)Kernel.eOpenEndFlag.OPENING)
             {

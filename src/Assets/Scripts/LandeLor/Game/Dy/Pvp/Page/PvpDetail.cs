@@ -174,12 +174,16 @@ namespace LandeLor.Game.Dy.Pvp
 				}
 				break;
 			case EvntBgConst.DetailMenu.Ranking:
-				this.m_currentMenu.SetNetRankingData(this.m_latestNetRanking);
-				this.m_currentMenu.SetUserList(this.m_latestNetRanking.retRankList);
+				if(this.m_latestNetRanking != null) {
+					this.m_currentMenu.SetNetRankingData(this.m_latestNetRanking);
+					this.m_currentMenu.SetUserList(this.m_latestNetRanking.retRankList);
+				}
 				break;
 			case EvntBgConst.DetailMenu.FriendRanking:
-				this.m_currentMenu.SetNetRankingData(this.m_latestNetRanking);
-				this.m_currentMenu.SetUserList(this.m_latestNetRanking.retFriendList);
+				if(this.m_latestNetRanking != null) {
+					this.m_currentMenu.SetNetRankingData(this.m_latestNetRanking);
+					this.m_currentMenu.SetUserList(this.m_latestNetRanking.retFriendList);
+				}
 				break;
 			case EvntBgConst.DetailMenu.History:
 				break;
@@ -241,6 +245,9 @@ namespace LandeLor.Game.Dy.Pvp
 		}
 
 		public void OnClick_GoEvent() {
+			if(this.m_latestNetRanking == null) {
+				return;
+			}
 			int endFlag = this.m_latestNetRanking.retEndFlag;
 			if(endFlag == 1) {
 				LandeLor.Game.Common.SchoolDatabase school = LanbeTix.SingletonBehaviour<Common.Database>.Instance.school;
