@@ -107,7 +107,7 @@ namespace LandeLor.Game.Dy
                 do
                 {
                     yield return null;
-                } while (m_item.IsMove);
+                } while (m_item != null && m_item.IsMove);
             }
 
             protected override void DoExecute(DyEventScheduler es, DyEventItem item, bool isSkip)
