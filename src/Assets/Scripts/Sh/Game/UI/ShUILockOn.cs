@@ -76,6 +76,7 @@ namespace LandeLor.Game.Sh
             gameObject.SetActive(false);
 
             enemy = null;
+            mUpdate = Update_Idle;
         }
 
         #endregion
