@@ -71,7 +71,7 @@ namespace LandeLor.Game.Sh
         public void SetRate(float rate)
         {
             if (mPrevRate == rate) return;
-            mPrevRate = m_rate;
+            mPrevRate = rate;
             m_rate = rate;
             if (0.0f >= rate)
             {
