@@ -54,7 +54,7 @@ namespace LandeLor.Game.Sh
 			float time_Rate = mCurrentTime / mTime;
 			mCycle += ShTimeBehaviour.deltaTime_Pause * cycle;
 			mCycle = Mathf.Repeat( mCycle, 1 );
-			float ampl = amplitude * time_Rate;
+			float ampl = amplitude * ( 1 - Mathf.Clamp01( time_Rate ) );
 			// x1周するサインカーブ
 			float rate = Mathf.Sin( mCycle * Mathf.PI * 2 ) * ampl;
 			Vector3 pos = Vector3.Lerp( mStartPosition, mTargetPosition, time_Rate );
@@ -71,6 +71,7 @@ namespace LandeLor.Game.Sh
 			if( 0 >= time )
 			{
 				transform.localPosition = target;
+				mUpdate = (Action)Update_Idle;
 				return;
 			}
 
