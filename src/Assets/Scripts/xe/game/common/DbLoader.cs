@@ -301,7 +301,7 @@ namespace LandeLor.Game.Common
 
 			float value = 0.0f;
 			if ( ! string.IsNullOrEmpty( str ) ) {
-				value = float.Parse( str );
+				value = float.Parse( str, System.Globalization.CultureInfo.InvariantCulture );
 			}
 			return value;
 		}
