@@ -154,8 +154,10 @@ namespace LandeLor.Game.Common
 		{
 			while (m_isLoading) yield return null;
 
-			PlayerPrefs.SetInt(PREF_BASE_VERSION, version);
-			PlayerPrefs.Save();
+			if (!this.IsFailedInstall) {
+				PlayerPrefs.SetInt(PREF_BASE_VERSION, version);
+				PlayerPrefs.Save();
+			}
 			this.IsExecuting = false;
 		}
 
