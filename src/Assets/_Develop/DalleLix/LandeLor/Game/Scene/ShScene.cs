@@ -572,6 +572,7 @@ namespace LandeLor.Game.Sh
 
 			if (resultMenuController.doContinue)
 			{
+				UnloadEX();
 				GameManager.Instance.uiAssetManager.UnloadAssetBundleWithout(new UIAssetManager.AssetBundle[] { UIAssetManager.AssetBundle.battle }, false);
 				SingletonBehaviour<ShCutSceneController>.Instance.UnregisterAllData();
 				ShPlayerController.Instance.FreeForNextPlay();
