@@ -402,6 +402,10 @@ namespace LandeLor.Game.Dy.EventCommon
         /// <param name="_index">カテゴリ内での配置</param>
         public void OnClick_Execute(EvCmnApBattleMenuBtnParts.CategoryType _cate, int _index)
         {
+            if (m_bossinfo == null && _cate != EvCmnApBattleMenuBtnParts.CategoryType.Shop)
+            {
+                return;
+            }
             switch (_cate)
             {
                 case EvCmnApBattleMenuBtnParts.CategoryType.ApRecover:

@@ -183,6 +183,11 @@ namespace LandeLor.Game.Dy.EventBig1051
 		{
 			yield return StartCoroutine(Co_RequestBossInfo());
 
+			if (m_bossinfo == null)
+			{
+				yield break;
+			}
+
 			if (m_bossinfo.retBossEscapeDate < 0)
 			{
 				open_evnet_system_popup("boss_menu_escape_already");
@@ -303,6 +308,10 @@ namespace LandeLor.Game.Dy.EventBig1051
 		/// </summary>
 		public override void OnClick_Execute(BaseMenuBtnParts.CategoryType _cate, int _index)
 		{
+			if (m_bossinfo == null)
+			{
+				return;
+			}
 			switch (_cate)
 			{
 				// スタミナ回復
