@@ -359,6 +359,7 @@ namespace LandeLor.Game.Dy
 			m_animSwitchAbs.StartSiblingAnimGoStop("st_wait");
 			m_animNewAbs.StartAllAnimGoStop("st_wait");
 			SetEnabelSkip(false);
+			m_isPlayTransition = false;
 		}
 
 		/// <summary>
@@ -527,7 +528,7 @@ namespace LandeLor.Game.Dy
 			var sdb = Database.Instance.school;
 
 			// モデルに任意の位置を指定
-			dyPlayer.transform.localPosition = gachaSetting.gachaResultModelPosition;
+			dyPlayer.transform.localPosition = gachaSetting.gachaResultModelPosition + gachaSetting.gachaResultOffsetPosition;
 			dyPlayer.transform.localRotation = Quaternion.Euler(gachaSetting.gachaResultModelRotation);
 			GachaResult.CallGachaMotion(dyPlayer, dyPlayer.CharacterID, equipType);
 
