@@ -520,22 +520,22 @@ namespace LandeLor.Game.Dy
 			m_update = UpdateIdle;
 			if (m_groupState.IsActiveEvent) {
 				if (m_isPvp) {
-					DyScene.Instance.MenuTransition(UIAssetManager.Type.ActivePvp, true, new object[] {m_groupState.Member[0]});
+					DyScene.Instance.MenuTransition(UIAssetManager.Type.ActivePvp, true, new object[] {m_touchCharaID});
 					return; // DyScene側が閉じるからここでreturn
 				}
 				else {
 					SchoolDatabase sdb = Database.Instance.school;
 					if (sdb.currentHomeBigEvent == 1001) { // 夏イベ編（1st_a）
-						DyScene.Instance.MenuTransition(UIAssetManager.Type.ActiveSuika, true, new object[] {m_groupState.Member[0]});
+						DyScene.Instance.MenuTransition(UIAssetManager.Type.ActiveSuika, true, new object[] {m_touchCharaID});
 						return; // DyScene側が閉じるからここでreturn
 					}
 					if (sdb.currentHomeBigEvent == 1021) { // 夏ハロイベ（1st_c）
-						DyScene.Instance.MenuTransition(UIAssetManager.Type.ActiveTrickOrTreat, true, new object[] {m_groupState.Member[0]});
+						DyScene.Instance.MenuTransition(UIAssetManager.Type.ActiveTrickOrTreat, true, new object[] {m_touchCharaID});
 						return; // DyScene側が閉じるからここでreturn
 					}
 				}
 			}
-			DyScene.Instance.MenuTransition(UIAssetManager.Type.ActiveDepress, true, new object[] {m_groupState.Member[0]});
+			DyScene.Instance.MenuTransition(UIAssetManager.Type.ActiveDepress, true, new object[] {m_touchCharaID});
 		}
 
 
