@@ -44,6 +44,7 @@ namespace LandeLor.Game.Dy
 			{
 				isOver = true;
 				number = (int)Mathf.Pow(10f, m_digitMax) - 1; 
+				Utility.SepalateDigit(number, m_digit);
 			}
 
 			int viewMax = Mathf.Min(m_digit.Count, m_digitMax);
