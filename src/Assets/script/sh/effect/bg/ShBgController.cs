@@ -433,6 +433,9 @@ namespace LandeLor.Game.Sh
 
 			mFadeTargetColor = Color.white;
 
+			if (null == mGimmick)
+				return;
+
 			mGimmick.ResetGimmick();
 			mGimmick.StartGimmick(ShMissionEventController.Instance.stageGimmickId);
 		}
@@ -487,7 +490,8 @@ namespace LandeLor.Game.Sh
 			SetPause(true);
 			PauseScroller(false);
 			SetScrollerScale(-1.0f);
-			mGimmick.isCutSceneMode = true;
+			if (null != mGimmick)
+				mGimmick.isCutSceneMode = true;
 
 			// スロー時間でカットシーン再生するのに合わせてスロー時間で動かせるようにする。
 
@@ -495,23 +499,28 @@ namespace LandeLor.Game.Sh
 			mCameraNode.gameObject.SetActive(false);
 			for (int i = 0; i < mModelList.Count; i++)
 			{
-				if (mGimmick.IsCutSceneDisplayTarget(mModelList[i]))
+				if (null != mGimmick && mGimmick.IsCutSceneDisplayTarget(mModelList[i]))
 					continue;
 
 				mModelList[i].SetActive(false);
 			}
 
-			mGimmick.StartCutScene();
+			if (null != mGimmick)
+				mGimmick.StartCutScene();
 		}
 
 		public void DetachFromCutScene()
 		{
 			SetPause(false);
 			SetScrollerScale(1.0f);
-			mGimmick.isCutSceneMode = false;
+			if (null != mGimmick)
+				mGimmick.isCutSceneMode = false;
 
 			modelRoot.SetParent(transform, false);
 			mCameraNode.gameObject.SetActive(true);
+
+			if (null == mGimmick)
+				return;
 
 			mGimmick.EndCutScene();
 			// 一応ここで再度ギミックを呼んでおく。
