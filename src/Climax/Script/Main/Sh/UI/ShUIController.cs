@@ -252,7 +252,10 @@ namespace LandeLor.Game.Sh
 
 		IEnumerator Co_LoadedTexBattle(UnityEngine.Object[] objlist)
 		{
-			m_defenceGauge.SetupAssetBundle(objlist);
+			if (null != m_defenceGauge)
+			{
+				m_defenceGauge.SetupAssetBundle(objlist);
+			}
 			yield return null;
 		}
 		#endregion 
