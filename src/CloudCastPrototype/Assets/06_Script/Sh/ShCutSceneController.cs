@@ -3574,7 +3574,7 @@ namespace LandeLor.Game.Sh {
 				StandbyOneCharacterNode(pi, 1, 0);
 			}
 
-			while (0 > csd.currentFrameData.frame)
+			while (csd.currentFrameData != null && 0 > csd.currentFrameData.frame)
 			{
 				switch (csd.currentFrameData.frameEvent)
 				{
