@@ -251,6 +251,10 @@ namespace LandeLor.Game.Dy.EventCommon
 
             // ボス情報取得
             yield return StartCoroutine(Co_RequestBossInfo());
+            if (m_bossinfo == null)
+            {
+                yield break;
+            }
 
             // 逃げている？
             if (m_bossinfo.retBossEscapeDate < 0)
