@@ -349,6 +349,10 @@ namespace LandeLor.Game.Dy.EventBig1071
 				DyScene.Instance.IsNeedGenerateGroup = true;
 				MenuTransition(UIAssetManager.Type.ActiveSengokuNabe, true, new object[]{_chara_id, guzais});
 			}
+			else
+			{
+				SingletonBehaviour<MenuTouchManager>.Instance.SetEnableApply(1, true);
+			}
 		}
 
 		//-----------------------------------------------------------------------------------------
