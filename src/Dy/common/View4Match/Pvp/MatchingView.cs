@@ -170,7 +170,7 @@ namespace LandeLor.Game.Dy.Pvp
 				MtchngListItem matchingItem = go.GetComponent<MtchngListItem>();
 				matchingItem.matchingData	= matchingData;
 				matchingItem.UpdateDisplay();
-				matchingItem.onClickSelect	= onClickPlayer;
+				matchingItem.onClickSelect	= OnClick_Player;
 			}
 		}
 	
