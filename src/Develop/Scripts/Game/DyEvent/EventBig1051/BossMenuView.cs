@@ -331,6 +331,11 @@ namespace LandeLor.Game.Dy.EventBig1051
 			}
 
 			// 回復時間計算.
+			if (m_recoverTimeWorker != null)
+			{
+				StopCoroutine(m_recoverTimeWorker);
+				m_recoverTimeWorker = null;
+			}
 			if (recoverDate >= 0)
 			{
 				m_recoverTimeWorker = Co_RecoverTimeWork();

@@ -529,6 +529,11 @@ namespace LandeLor.Game.Dy.EventCommon
             }
 
             // AP回復時間
+            if (m_recoverTimeWorker != null)
+            {
+                StopCoroutine(m_recoverTimeWorker);
+                m_recoverTimeWorker = null;
+            }
             if (recoverDate >= 0)
             {
                 m_recoverTimeWorker = Co_RecoverTimeWork();

@@ -84,6 +84,7 @@ namespace LandeLor.Game.Dy.EventBig1041
 			SetApRefresh();
 
 			if(endDate >= 0){ m_bossTimeWorker = Co_RemTimeWork(); }
+			if(m_recoverTimeWorker != null){ StopCoroutine(m_recoverTimeWorker); m_recoverTimeWorker = null; }
 			if(recoverDate >= 0){ m_recoverTimeWorker = Co_RecoverTimeWork(); }
 			if(m_recoverTimeWorker != null){ StartCoroutine(m_recoverTimeWorker); }
 
