@@ -329,7 +329,7 @@ namespace LandeLor.Game.Dy {
 					}
 				} else {
 					// イベントキャラの読み込み＆初期化
-					DyPlayerBase playerBase = GetPlayerScript(info.charaId);
+					DyPlayerBase playerBase = GetPlayerScriptBase(info.charaId);
 					if (playerBase == null) {
 						GameObject rootObj = Object.Instantiate(m_eventModelRoot) as GameObject;
 						str.Length = 0;
@@ -792,7 +792,7 @@ namespace LandeLor.Game.Dy {
 
 		public void RollToCamera(float rollSpeed) {
 			for (int i = 0; i < m_playerScript.Count; ++i) {
-				RollToCamera(i, rollSpeed);
+				RollToCamera(m_playerScript[i].CharacterID, rollSpeed);
 			}
 		}
 
