@@ -236,6 +236,8 @@ namespace LandeLor.Game.Common
 				while(GameAssetManager.Instance.isLoading || m_b_woking)
 					yield return null;
 
+				if(!IsLoaded(_e_font)) {
+
 				//作業中を設定
 				m_b_woking = true;
 
@@ -251,6 +253,7 @@ namespace LandeLor.Game.Common
 				if(m_loaded_objects != null)
 				{
 					m_imgFontSettings.Add(_e_font,new loadAssets(m_loaded_objects,hash));
+				}
 				}
 			}
 
