@@ -156,8 +156,7 @@ namespace LandeLor.Game.Sh
         public void OnDrag( PointerEventData ped )
         {
             dragVector = ped.position - mDragStartPointerPosition;
-        	dragVector *= LanbeTix.Gfx.RenderManager.renderingScale;
-            position = mDragStartButtonPosition + dragVector;
+            position = mDragStartButtonPosition + dragVector * LanbeTix.Gfx.RenderManager.renderingScale;
             position = controller.CheckMovableRange( position );
 
             mDragCurrentWorldPosition = GetDragWorldPosition();
