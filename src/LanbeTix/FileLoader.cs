@@ -133,7 +133,18 @@ namespace LanbeTix
 					string full = Path.IsPathRooted(path) ? path : Path.Combine(Application.persistentDataPath, path);
 					if (File.Exists(full))
 					{
-						result.bytes = File.ReadAllBytes(full);
+						try
+						{
+							result.bytes = File.ReadAllBytes(full);
+						}
+						catch (IOException e)
+						{
+							result.error = e.Message;
+						}
+						catch (System.UnauthorizedAccessException e)
+						{
+							result.error = e.Message;
+						}
 					}
 					else
 					{
