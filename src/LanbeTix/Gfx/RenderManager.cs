@@ -48,8 +48,7 @@ namespace LanbeTix.Gfx
 		public static void ChangeResolution(Vector2 size, int refreshRate)
 		{
 			Initialize();
-			Screen.width = (int)size.x;
-			Screen.height = (int)size.y;
+			Screen.SetResolution((int)size.x, (int)size.y, Screen.fullScreen, refreshRate);
 		}
 
 		/// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Screen, SleepTimeout and SystemInfo (Unity engine): the screen's size (a host sets it;
+// Stand-in for UnityEngine.Screen, SleepTimeout and SystemInfo (Unity engine): the screen's size (the game sets it;
 // 1280 x 720 until then), the sleep setting, and facts about the machine read from .NET.
 using System;
 
@@ -10,18 +10,27 @@ namespace UnityEngine
 		static int s_width = 1280;
 		static int s_height = 720;
 
-		/// <summary>Width in pixels (a host may set it).</summary>
+		/// <summary>Width in pixels.</summary>
 		public static int width
 		{
 			get { return s_width; }
-			set { s_width = value; }
 		}
 
-		/// <summary>Height in pixels (a host may set it).</summary>
+		/// <summary>Height in pixels.</summary>
 		public static int height
 		{
 			get { return s_height; }
-			set { s_height = value; }
+		}
+
+		/// <summary>Whether the game fills the whole screen.</summary>
+		public static bool fullScreen { get; set; } = true;
+
+		/// <summary>Sets the screen's size and mode (the refresh rate has no meaning here).</summary>
+		public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
+		{
+			s_width = width;
+			s_height = height;
+			fullScreen = fullscreen;
 		}
 
 		/// <summary>Seconds without input before the device dims (SleepTimeout.NeverSleep: never).</summary>
