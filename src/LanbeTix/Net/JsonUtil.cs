@@ -13,6 +13,10 @@ namespace LanbeTix.Net
 				return 0;
 			}
 			JsonData value = json[key];
+			if (value == null)
+			{
+				return 0;
+			}
 			if (value.IsInt || value.IsLong)
 			{
 				return (int)value;
@@ -29,6 +33,10 @@ namespace LanbeTix.Net
 				return null;
 			}
 			JsonData value = json[key];
+			if (value == null)
+			{
+				return null;
+			}
 			return value.IsString ? (string)value : value.ToJson();
 		}
 	}
