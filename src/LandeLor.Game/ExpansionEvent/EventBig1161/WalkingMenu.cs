@@ -123,10 +123,6 @@ namespace LandeLor.Game.Dy.EventBig1161
 			{
 				isBegin = (bool)TransitionArgs [0];
 			}
-			if( isBegin == true )
-			{
-				UpdatePatrolPlace (true);
-			}
 			OpenEventSettingAssetManager.openEventSettingAssets settingAssets = null;
 			SingletonBehaviour<OpenEventSettingAssetManager>.Instance.LoadStart (schoolDB.joinOpenEventData.EventID, (assets) =>
 				{
@@ -137,6 +133,10 @@ namespace LandeLor.Game.Dy.EventBig1161
 				yield return null;
 			}
 			m_patrolSetting = settingAssets.GetAssetObject ("PatrolSetting") as PatrolSetting;
+			if( isBegin == true )
+			{
+				UpdatePatrolPlace (true);
+			}
 			m_soundSetting = settingAssets.GetAssetObject("OpenEventSoundSetting") as OpenEventSoundSetting;
 			if (null != m_soundSetting)
 			{
@@ -294,7 +294,10 @@ namespace LandeLor.Game.Dy.EventBig1161
 
 					if( isBonusStart )
 					{
-						OpenEventSoundSetting.PlaySimple( m_soundSetting, "Se_BonusAreaStart");
+						if( null != m_soundSetting )
+						{
+							OpenEventSoundSetting.PlaySimple( m_soundSetting, "Se_BonusAreaStart");
+						}
 						yield return myView.Co_BonusTimeStartDisplay();
 					}
 
@@ -1131,6 +1134,10 @@ namespace LandeLor.Game.Dy.EventBig1161
         private void PlayBGM(bool isBonus)
         {
             OpenEventSoundSetting.Data soundData = null;
+            if (null == m_soundSetting)
+            {
+                return;
+            }
             if (isBonus)
             {
                 soundData = m_soundSetting.GetSoundSetting("BGM_BonusArea");
