@@ -286,6 +286,11 @@ namespace LandeLor.Core
 		protected virtual void PlayBgmInner( int channel, float volume, bool loop )
 		{
 			AudioSource			source			= mBgmSourceList[channel];
+			if( source == mFadeBgmSouce )
+			{
+				mFadeBgmSouce					= null;
+				mFadeBgmOnStop					= null;
+			}
 			source.loop							= loop;
 			source.clip							= this.bgmClips[channel];
 			source.volume						= volume;
@@ -313,6 +318,14 @@ namespace LandeLor.Core
 			}
 			else
 			{
+				if( null != mFadeBgmSouce && mFadeBgmSouce != mBgmSourceList[channel] )
+				{
+					mFadeBgmSouce.Stop();
+					if( null != mFadeBgmOnStop )
+					{
+						mFadeBgmOnStop();
+					}
+				}
 				mFadeBgmSouce		= mBgmSourceList[channel];
 				mFadeBgmStartVolume	= mFadeBgmSouce.volume;
 				mFadeBgmEndVolume	= 0.0f;
@@ -519,6 +532,7 @@ namespace LandeLor.Core
 
 			AudioSource				source	= mLoopSeSourceList[channel];
 			source.clip							= clipList[seId];
+			source.volume						= volume;
 			source.Play();
 		}
 
@@ -571,6 +585,7 @@ namespace LandeLor.Core
 			{
 				AudioSource				source	= mSeSourceList[channel];
 				source.clip							= clipList[seId];
+				source.volume						= volume;
 				source.Play();
 			}
 		}
