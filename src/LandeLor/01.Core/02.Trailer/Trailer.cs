@@ -41,8 +41,8 @@ namespace LandeLor.Core
 				Vector3 left, right;
 				Color color = Color.white;
 
-				left		= transform.localRotation * (leftOffset * scale);
-				right		= transform.localRotation * (rightOffset * scale);
+				left		= transform.rotation * (leftOffset * scale);
+				right		= transform.rotation * (rightOffset * scale);
 				left		+= transform.position;
 				right		+= transform.position;
 				VertexInfo vertexInfo = new VertexInfo(left, right, color, Time.time);
@@ -95,9 +95,9 @@ namespace LandeLor.Core
 			float alphaRate				= 1.0f / (length - mDecayStartingTime);
 			
 			// 揺れに影響されないよう回転を考慮して逆行列にしておく
-			Quaternion rotation			= transform.localRotation;
+			Quaternion rotation			= transform.rotation;
 			Quaternion inversedRate		= Quaternion.Inverse(rotation);
-			Vector3 scale				= transform.localScale;
+			Vector3 scale				= transform.lossyScale;
 			scale.x						= 1.0f / scale.x;
 			scale.y						= 1.0f / scale.y;
 			scale.z						= 1.0f / scale.z;
