@@ -419,6 +419,13 @@ namespace LandeLor.Game.Common
 					}
 					else
 					{
+						if (mAssetFrom == AssetFrom.Storage)
+						{
+							string realFileName;
+							GameManager.Instance.fileUpdateManager.GetRealFileName(assetPath, out realFileName);
+							path = AppEnv.GetFileServerPath(realFileName);
+							mAssetFrom = AssetFrom.Server;
+						}
 						yield return new WaitForSeconds(1f);
 						if (retryCount <= 0)
 						{
@@ -437,7 +444,7 @@ namespace LandeLor.Game.Common
 
 		private IEnumerator Co_Loaded(byte[] loadedBytes)
 		{
-			string storagePath = null;
+			string storagePath = MakeStorageFullPath(assetPath);
 			if (mAssetFrom == AssetFrom.Server)
 			{
 				storagePath = MakeStorageFullPath(assetPath);
