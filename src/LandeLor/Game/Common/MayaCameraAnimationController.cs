@@ -31,6 +31,7 @@ namespace LandeLor.Game.Common
 		private readonly List<PlayData> m_playList = new List<PlayData>();
 		private int m_playIndex = -1;
 		private int m_playedLoop;
+		private int m_loopBase;
 		private int m_changeIndex = -1;
 		private Action<int, int> m_onChanged;
 
@@ -172,6 +173,7 @@ namespace LandeLor.Game.Common
 			}
 			m_playIndex = _index;
 			m_playedLoop = 0;
+			m_loopBase = 0;
 			m_animator.speed = m_speed;
 			m_animator.Play(m_playList[_index].stateName, 0, 0f);
 			m_animator.Update(0f);
@@ -221,7 +223,7 @@ namespace LandeLor.Game.Common
 
 		private void UpdatePlayList(AnimatorStateInfo info)
 		{
-			int loop = (int)Mathf.Floor(info.normalizedTime);
+			int loop = (int)Mathf.Floor(info.normalizedTime) + m_loopBase;
 			if (loop <= m_playedLoop)
 			{
 				return;
@@ -248,7 +250,7 @@ namespace LandeLor.Game.Common
 				if (!info.loop)
 				{
 					m_animator.Play(data.stateName, 0, 0f);
-					m_playedLoop = 0;
+					m_loopBase = m_playedLoop;
 				}
 				return;
 			}
