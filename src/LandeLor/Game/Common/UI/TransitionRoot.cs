@@ -428,6 +428,8 @@ namespace LandeLor.Game.Dy
 				parent.childMenus.Remove( this );
 			}
 
+			CmnMenuMask exitMask = menuMask;
+
 			//	親自身でない場合
 			if( !isParent ) {
 				if( IsDestroyAfter ) {
@@ -442,8 +444,8 @@ namespace LandeLor.Game.Dy
 				}
 			}
 
-			if( menuMask != null ) {
-				TransitionManager.FreeMenuMask( menuMask );
+			if( exitMask != null ) {
+				TransitionManager.FreeMenuMask( exitMask );
 			}
 		}
 		private IEnumerator CoroutineExitTree( bool isParent ) {
