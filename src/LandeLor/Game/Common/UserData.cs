@@ -712,7 +712,11 @@ namespace LandeLor.Game.Common
             {
                 if(data != null)
                 {
-                    _list.Remove(data);
+                    data.quantity += _quantity;
+                    if(data.quantity <= 0)
+                    {
+                        _list.Remove(data);
+                    }
                 }
             }
 
