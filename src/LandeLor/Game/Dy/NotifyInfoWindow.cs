@@ -68,6 +68,12 @@ namespace LandeLor.Game.Dy {
                 sysPop.SetupButtonText(PopupWindow.ButtonTextType.Yes);
                 sysPop.SetupItemQuantity(itemData.itemID, itemData.quantity);
                 sysPop.SetupText(string.Empty, data.message);
+                if (j < data.itemList.Count - 1) {
+                  sysPop.Open();
+                  while (sysPop.visible) {
+                    yield return null;
+                  }
+                }
               }
             } else {
               sysPop.SetupWindowStyle(PopupWindow.WindowType.Body, PopupWindow.ButtonType.Single);
