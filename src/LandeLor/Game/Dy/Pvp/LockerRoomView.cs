@@ -598,6 +598,12 @@ namespace LandeLor.Game.Dy.Pvp
 			SetApRefresh();
 
 			// 回復時間の情報.
+			if(m_recoverTimeWorker != null)
+			{
+				StopCoroutine(m_recoverTimeWorker);
+				m_recoverTimeWorker = null;
+			}
+
 			if(recoverDate >= 0)
 			{
 				m_recoverTimeWorker = Co_RecoverTimeWork();
