@@ -545,7 +545,7 @@ namespace LandeLor.Game.Dy.EventBig1051
 					this.myView.msgFrame.AddMessage(msg, -1.0f, queryCharaID);
 
 					// NOTE: 回答者がいるなら、回答者の一言も出す
-					if (talkType == ChristmasTalkSetting.eTalkType.Teacher && answerCharaID != -1)
+					if (talkType == ChristmasTalkSetting.eTalkType.Student && answerCharaID != -1)
 					{
 						label =ChristmasTalkSetting.GenResTextHeaderString((Character.Enum)answerCharaID);
 						label += ChristmasTalkSetting.GenTextString(talkType, (Character.Enum)queryCharaID, talkIndex);
