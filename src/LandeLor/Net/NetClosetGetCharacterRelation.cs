@@ -77,6 +77,7 @@ namespace LandeLor.Net
 
 				if( i == 0 )
 				{
+					relationCount = rd.characterID;
 					for( int j = 0; j < rd.mindList.Count; ++j )
 					{
 						if( relationCount < rd.mindList[j].toCharacterID )
