@@ -137,12 +137,8 @@ namespace LandeLor.Net
 						var _data = _school.notifyActiveEventList[j];
 						if( _data.eventID == _eventData.eventID )
 						{
-							if( _data.activeEventItemID != _eventData.activeEventItemID 
-								|| _eventData.activeEventItemQuantity < _data.activeEventItemQuantity )
-							{
-								_seachResult = _data;
-								break;
-							}
+							_seachResult = _data;
+							break;
 						}
 					}
 
