@@ -20,6 +20,7 @@ namespace LandeLor.Game.Dy
 		{
 			S,			//待機
 			L,			//出撃
+			O,			//その他
 		}
 		#region 設定一覧
 		[SerializeField]
