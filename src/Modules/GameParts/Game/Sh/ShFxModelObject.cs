@@ -101,6 +101,7 @@ namespace LandeLor.Game.Sh
 				}
 			}			
 			
+			this.transform.localPosition -= mOffsetPosition;
 			if(enablePositionX)
 			{
 				mOffsetPosition.x = positionX.Evaluate(t);
