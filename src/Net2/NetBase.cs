@@ -341,7 +341,7 @@ namespace LandeLor.Net{
 			T value	= defaultValue;
 			{
 				object wf;
-				if( result.TryGetValue((object)mAnalyzeKey, out wf)){
+				if( result.TryGetValue((object)mAnalyzeKey, out wf) && wf != null){
 					value = (T)wf;
 				}
 			}
@@ -377,7 +377,7 @@ namespace LandeLor.Net{
 		protected T GetElementValue<T>(Dictionary<object, object> elem, int index, T defaultValue)
 		{
 			T value	= defaultValue;
-			if(elem.Count <= index){ return value; }	// ＮＧ素通り
+			if(elem.Count <= index || elem[(object)(long)index] == null){ return value; }	// ＮＧ素通り
 			value	= (T)(elem[(object)(long)index]);
 			return value;
 		}
