@@ -138,7 +138,7 @@ namespace LandeLor.Game.Dy.Pvp {
                 mPlayingCheckLayout = null;
                 return false;
             }
-            return true;
+            return isPlaying;
         }
 
         public void ForceStop()
