@@ -65,7 +65,7 @@ namespace LandeLor.Game.Dy
 			// クリスタルアイテムの開放
 			if (crystalItem != null)
 			{
-				yield return StartCoroutine(Co_FreePrefab(UIAssetManager.Type.CmnListCrystalItem, crystalItem.gameObject));
+				yield return StartCoroutine(Co_FreePrefab(UIAssetManager.Type.Crystal, crystalItem.gameObject));
 				crystalItem = null;
 			}
 			// DragDropBoxの開放
@@ -117,7 +117,7 @@ namespace LandeLor.Game.Dy
 		/// <param name="time">移動時間</param>
 		public void StartTransition(UnityEngine.Vector3 target, float time)
 		{
-			StartTransition(transform.position, target, time);
+			StartTransition((UnityEngine.Vector3)((UnityEngine.RectTransform)transform).anchoredPosition, target, time);
 		}
 
 		/// <summary>
