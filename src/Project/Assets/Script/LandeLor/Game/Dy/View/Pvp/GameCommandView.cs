@@ -331,7 +331,7 @@ namespace LandeLor.Game.Dy.Pvp
 					ViewBase v = mRuntime.Layout.FindViewByExId(string.Format("sw_pvp_btl_common_formation_{0:D2}_chara{1}_{2}", t + 1, (pos.y + 1), (pos.x + 1)));
 					if (v != null)
 					{
-						m_CharacterViewList.Add(item, v);
+						m_CharacterViewList[item] = v;
 					}
 					SetAttach(item.transform, rt);
 					item.UpdateDisplay();
@@ -742,7 +742,7 @@ namespace LandeLor.Game.Dy.Pvp
 					{
 						m_HitEffectList[i].SetEnabled(false);
 					}
-					while (attackCharaItem.IsAttackEffectPlaying())
+					while (null != attackCharaItem && attackCharaItem.IsAttackEffectPlaying())
 					{
 						yield return null;
 					}
@@ -753,7 +753,10 @@ namespace LandeLor.Game.Dy.Pvp
 					{
 						m_HitEffectList[i].SetEnabled(false);
 					}
-					attackCharaItem.SkipAttackEffect();
+					if (null != attackCharaItem)
+					{
+						attackCharaItem.SkipAttackEffect();
+					}
 					gameView.ClearSkipFlag();
 				}
 				yield return StartCoroutine(Co_CheckDamageAnimation());
