@@ -324,6 +324,7 @@ namespace LandeLor.Game.Sh
 					vanishCounts[i] = num;
 					if( 0 >= vcount ) break;
 				}
+				if ( 0 < vcount ) vanishCounts[0] += vcount;
 				int index = this.mTargetList.Count;
 				for (int i = 0; i < this.mTargetList.Count; i++)
 				{
