@@ -320,6 +320,7 @@ namespace LandeLor.Game.Sh
 				{
 					int num = (int)(remainCount * (this.mTargetList[i].currentHealth / healthTotal));
 					if ( num <= 0 ) num = 1;
+					if ( num > vcount ) num = vcount;
 					vcount -= num;
 					vanishCounts[i] = num;
 					if( 0 >= vcount ) break;
