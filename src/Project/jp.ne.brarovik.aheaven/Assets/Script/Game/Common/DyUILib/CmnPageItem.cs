@@ -162,7 +162,7 @@ namespace LandeLor.Game.Dy
 
         private void RefreshInfo( int _index )
         {
-            m_loveItem.SetEnable( false );
+            if ( m_loveItem != null ) m_loveItem.SetEnable( false );
 
             string name = string.Empty; 
             // キャラデータのリフレッシュ
@@ -172,7 +172,7 @@ namespace LandeLor.Game.Dy
                 name = MessageManager.Instance.GetMessage( "day", "CLOSET_TITLE" );
                 name = string.Format( name, SingletonBehaviour<Database>.Instance.chara.GetFullName(charaId) );
 
-                if( m_targetData != -1 && m_targetData != charaId )
+                if( m_targetData != -1 && m_targetData != charaId && m_loveItem != null )
                 {
                     var chara = SingletonBehaviour<Database>.Instance.chara;
                     m_loveItem.SetEnable( true );
