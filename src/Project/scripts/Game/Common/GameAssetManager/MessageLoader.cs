@@ -118,6 +118,9 @@ public class MessageLoader : LanbeTix.SingletonBehaviour<MessageLoader>, IDispos
 	IEnumerator Co_Request(eSheet sheet)
 	{
 		Release(sheet);
+		while (IsLoading) {
+			yield return null;
+		}
 		m_bankName = sheet.ToString();
 		if (sheet == eSheet.system) {
 			m_hash = 0;
