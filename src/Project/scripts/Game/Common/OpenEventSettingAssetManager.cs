@@ -111,22 +111,25 @@ namespace LandeLor.Game.Common
 					yield return null;
 				}
 
-				this.m_b_woking = true;
-
-				// GameAssetManagerに読み込みを要求
-				GameAssetManager.FileType type = GameAssetManager.FileType.OpenEventSetting;
-				SingletonBehaviour<GameAssetManager>.Instance.loadedCallback = this.Co_LoadedSettings;
-
-				this.m_loaded_objects = null;
-				int hash = SingletonBehaviour<GameAssetManager>.Instance.Load(type, _eventID);
-				while (SingletonBehaviour<GameAssetManager>.Instance.isLoading)
+				if (this.IsLoaded(_eventID) == false)
 				{
-					yield return null;
-				}
+					this.m_b_woking = true;
 
-				if (this.m_loaded_objects != null)
-				{
-					this.m_openEventSettings.Add(_eventID, new openEventSettingAssets(this.m_loaded_objects, hash));
+					// GameAssetManagerに読み込みを要求
+					GameAssetManager.FileType type = GameAssetManager.FileType.OpenEventSetting;
+					SingletonBehaviour<GameAssetManager>.Instance.loadedCallback = this.Co_LoadedSettings;
+
+					this.m_loaded_objects = null;
+					int hash = SingletonBehaviour<GameAssetManager>.Instance.Load(type, _eventID);
+					while (SingletonBehaviour<GameAssetManager>.Instance.isLoading)
+					{
+						yield return null;
+					}
+
+					if (this.m_loaded_objects != null)
+					{
+						this.m_openEventSettings.Add(_eventID, new openEventSettingAssets(this.m_loaded_objects, hash));
+					}
 				}
 			}
 
