@@ -162,8 +162,9 @@ namespace LandeLor.Game.Sh
 
         private void OnTriggerExit(Collider collider)
         {
-            if (this.onTriggerExit != null) {
-                this.onTriggerExit(this.mEnemyColli.enemy);
+            ShEnemyCollision enemyColli = collider.GetComponent<ShEnemyCollision>();
+            if (this.onTriggerExit != null && null != enemyColli) {
+                this.onTriggerExit(enemyColli.enemy);
             }
             return;
         }
