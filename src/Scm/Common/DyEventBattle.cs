@@ -189,6 +189,7 @@ namespace LandeLor.Game.Dy
 
 		public void Load(int weaponId, DyPlayer player)
 		{
+			Unload();
 			mWeaponId = weaponId;
 			mPlayer = player;
 			mPlayerParent = mPlayer.transform.parent;
