@@ -37,7 +37,7 @@ namespace LandeLor.Game.Dy
 
         public void SetState(State state)
         {
-            if (this.m_animSwitchAbs == null) { return; }
+            if (this.m_animSwitchAbs == null || this.m_parentView == null) { return; }
 
             this.m_parentView.enabled = (state != State.None);
 
