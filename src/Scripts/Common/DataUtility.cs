@@ -75,13 +75,13 @@ namespace LandeLor.Game.Common
 				switch( sortKey )
 				{
 					case DataConst.SortKey.Level:	result = x.level - y.level;	break;
-					case DataConst.SortKey.HP:		result = (int)( x.hp - y.hp );	break;
-					case DataConst.SortKey.Attack:	result = (int)( x.attack - y.attack );	break;
-					case DataConst.SortKey.Defense:	result = (int)( x.defense - y.defense );	break;
-					case DataConst.SortKey.Evasion:	result = (int)( x.evasion - y.evasion );	break;
-					case DataConst.SortKey.Reload:	result = (int)( x.reload - y.reload );	break;
-					case DataConst.SortKey.Precision:	result = (int)( x.precision - y.precision );	break;
-					case DataConst.SortKey.FOV:		result = (int)( x.fov - y.fov );	break;
+					case DataConst.SortKey.HP:		result = x.hp.CompareTo( y.hp );	break;
+					case DataConst.SortKey.Attack:	result = x.attack.CompareTo( y.attack );	break;
+					case DataConst.SortKey.Defense:	result = x.defense.CompareTo( y.defense );	break;
+					case DataConst.SortKey.Evasion:	result = x.evasion.CompareTo( y.evasion );	break;
+					case DataConst.SortKey.Reload:	result = x.reload.CompareTo( y.reload );	break;
+					case DataConst.SortKey.Precision:	result = x.precision.CompareTo( y.precision );	break;
+					case DataConst.SortKey.FOV:		result = x.fov.CompareTo( y.fov );	break;
 					case DataConst.SortKey.Friendship: result = x.friendship - y.friendship; break;
 					case DataConst.SortKey.Rarity:	result = x.rarity - y.rarity;	break;
 					case DataConst.SortKey.Rank:	result = x.rank - y.rank;	break;
