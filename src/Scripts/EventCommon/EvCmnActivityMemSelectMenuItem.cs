@@ -430,7 +430,7 @@ namespace LandeLor.Game.Dy.EventCommon
 
 		private static IEnumerator co_work_update_attach(EvCmnActivityMemSelectMenuView _view, EvCmnActivityMemSelectMenuItem _menuItem, Action _end_callback)
 		{
-			UIAssetManager.Type reqUIAsset = _menuItem.spInfo.ConditionAttach;
+			UIAssetManager.Type reqUIAsset = (_menuItem.spInfo != null) ? _menuItem.spInfo.ConditionAttach : UIAssetManager.Type.UNDEFINED;
 			if (reqUIAsset == UIAssetManager.Type.UNDEFINED)
 			{
 				if (null != _menuItem.m_attachedCondIcon)
@@ -470,7 +470,7 @@ namespace LandeLor.Game.Dy.EventCommon
 			}
 			if (null != _menuItem.m_attachedCondIcon)
 			{
-				if (_menuItem.spInfo.ConditionAttach == _menuItem.m_attachedCondIcon.GetAssetType())
+				if (_menuItem.spInfo != null && _menuItem.spInfo.ConditionAttach == _menuItem.m_attachedCondIcon.GetAssetType())
 				{
 					_menuItem.m_attachedCondIcon.EnableUI();
 					_menuItem.m_attachedCondIcon.SyncAnim();
