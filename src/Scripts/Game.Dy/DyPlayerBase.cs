@@ -108,6 +108,11 @@ namespace LandeLor.Game.Dy
 		virtual public void Reset()
 		{
 			m_move.Reset();
+			if (m_idleVariationCoroutine != null)
+			{
+				StopCoroutine(m_idleVariationCoroutine);
+				m_idleVariationCoroutine = null;
+			}
 			ClearIdleVariationMotionName();
 			
 			ResetLookAt();
