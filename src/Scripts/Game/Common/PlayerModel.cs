@@ -520,6 +520,7 @@ namespace LandeLor.Game.Common
 		{
 			// onoff.
 			mHeadOnOffMeshRoot = null;
+			mHeadOnOffMeshList.Clear();
 			{
 				for(int i = 0, imax = facialAnim.meshRoot.transform.childCount; i < imax; ++i)
 				{
