@@ -128,7 +128,7 @@ namespace LandeLor.Game.Dy.EventBig1161
 		{
 			isRefreshing_	= true;
 
-			int	numItemMax	= m_attachItemList.Count;
+			int	numItemMax	= Mathf.Min( m_attachItemList.Count, m_getDataList.Count );
 
 			m_itemList	= new List<CorsageItem>();
 			m_selectFlagList.Clear();

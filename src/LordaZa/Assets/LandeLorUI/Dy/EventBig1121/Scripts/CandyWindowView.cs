@@ -128,7 +128,7 @@ namespace LandeLor.Game.Dy.EventBig1121 {
 
 			//-------------------------------
 			// アイテムオブジェクトを作成する場所の数だけ用意
-			int numItemMax = m_attachItemList.Count;
+			int numItemMax = Mathf.Min(m_attachItemList.Count, m_getDataList.Count);
 			// アイテム
 			m_itemList = new List<CandyItem>();
 			m_selectFlagList.Clear();

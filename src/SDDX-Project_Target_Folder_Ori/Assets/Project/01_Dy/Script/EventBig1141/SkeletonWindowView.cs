@@ -166,7 +166,7 @@ namespace LandeLor.Game.Dy.EventBig1141 {
 		/// </summary>
 		private System.Collections.IEnumerator Co_Rebuild() {
 			isRefreshing_ = true;
-			int numItemMax = m_attachItemList.Count;
+			int numItemMax = Mathf.Min(m_attachItemList.Count, m_getDataList.Count);
 
 			m_itemList = new List<SkeletonItem>();
 			m_selectFlagList.Clear();
