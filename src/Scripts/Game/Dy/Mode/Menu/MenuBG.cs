@@ -33,6 +33,7 @@ namespace LandeLor.Game.Dy
 		public GameObject		goBG { get { return m_goBG; } }
 
 		private static int		syncCnt = 0;
+		private bool			m_ownSync = false;
 		public bool isExecSetup { get { return 0 < syncCnt; } }
 
 		#region Show/Hide
@@ -54,6 +55,7 @@ namespace LandeLor.Game.Dy
 		}
 		protected override void OnDisable()
 		{
+			if (m_ownSync) { syncCnt = 0; m_ownSync = false; }
 			Reset();
 			if(DyScene.Instance != null) DyScene.Instance.MenuBG = null;
 			m_bgType = BGType.None;
@@ -72,6 +74,7 @@ namespace LandeLor.Game.Dy
 		{
 			while (syncCnt != 0)yield return null;
 			syncCnt = 1;
+			m_ownSync = true;
 
 			//今どのBGを表示すべきか判定
 			BGType nextBG = GetMenuBGType(toMenu);
@@ -140,6 +143,7 @@ namespace LandeLor.Game.Dy
 			this.isShow = (BGType.None != m_bgType);
 
 			syncCnt = 0;
+			m_ownSync = false;
 		}
 
 		public void Remove()
