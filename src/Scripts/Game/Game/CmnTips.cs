@@ -299,7 +299,7 @@ namespace LandeLor.Game.Dy
               break;
             }
           }
-          if (ng == false)
+          if ((ng == false) || (tmp.Count >= num))
           {
             tmp.Add(r);
           }
