@@ -167,7 +167,7 @@ namespace LandeLor.Game.Dy
 
         for (int i=0; i<m_uiBoxImgList.Length; i++)
         {
-          m_uiBoxImgList[i].uvRect = m_boxUVList[i, (int)stateType];
+          m_uiBoxImgList[i].uvRect = m_boxUVList[(int)stateType, i];
         }
       }
     }
