@@ -395,9 +395,9 @@ namespace LandeLor.Game.Common
         /// <summary>条件付きのキャラ攻撃力</summary>
         public float netCharaAttack { get { return (charaLvData != null) ? charaLvData.attack : 0.0f; } }
         /// <summary>条件付きのキャラ近距離攻撃力</summary>
-        public float netCharaAttackNear { get { return (charaAttack); } }
+        public float netCharaAttackNear { get { return (netCharaAttack); } }
         /// <summary>条件付きのキャラ遠距離攻撃力</summary>
-        public float netCharaAttackFar { get { return (charaAttack); } }
+        public float netCharaAttackFar { get { return (netCharaAttack); } }
         /// <summary>条件付きのキャラ防御力</summary>
         public float netCharaDefense { get { return (charaLvData != null) ? charaLvData.defense : 0.0f; } }
         /// <summary>条件付きのキャラ回避</summary>
