@@ -186,6 +186,10 @@ namespace LandeLor.Game.Dy
 
     private void OnDisable()
     {
+      if (m_scrollSupport != null)
+      {
+        m_scrollSupport.RemoveAllView(false);
+      }
       for (int i = 0; i < m_buttonPool.Count; ++i)
       {
         GameManager.Instance.uiAssetManager.FreePrefab(Common.UIAssetManager.Type.CommonMenuGroupButton, m_buttonPool[i]);
