@@ -302,7 +302,7 @@ namespace LandeLor.Game.Dy
         /// </summary>
         public static int GetItemIndex(int id)
         {
-            return id % 10000;
+            return id % 100000;
         }
 
         /// <summary>
