@@ -547,6 +547,7 @@ namespace LandeLor.Game.Dy
 				myWindow.onClosed = delegate()
 				{
 					myWindow.onClosed = null;
+					SingletonBehaviour<MenuTouchManager>.Instance.SetEnableApply(MenuTouchManager.eTouchType.Gacha, true);
 					// ガシャ開始
 					if (isOK)
 					{
