@@ -46,6 +46,7 @@ namespace LandeLor.Net
 				voluntarilyData_.characterID = (int)GetElementValue<long>(curr_, 0); //  参加キャラクターID
 				voluntarilyData_.trainingID = (int)GetElementValue<long>(curr_, 1);  //  トレーニングID
 				voluntarilyData_.supportCharacterID = (int)GetElementValue<long>(curr_, 2);  //  サポートキャラクターID
+				schoolDB.voluntarilyTrainingList.Add(voluntarilyData_);
 			}
 
 			schoolDB.entryCharaList.Clear();
