@@ -171,6 +171,10 @@ namespace LandeLor.Game.Dy
 							{
 								StartCoroutine(Co_RegistAge(registAgeType));
 							}
+							else
+							{
+								LanbeTix.SingletonBehaviour<MenuTouchManager>.Instance.SetEnableApply(1, true);
+							}
 						};
 					});
 				}
