@@ -84,13 +84,18 @@ public class ShPlayerSpShot_Sword : ShPlayerSpShot
 	/// </summary>
 	protected override void UpdateInner()
 	{
+		bool anyPlaying = false;
 		for( int i = 0; mCurrentSlashList.Count > i; ++i )
 		{
 			mCurrentSlashList[i].Update();
 			if( mCurrentSlashList[i].isPlaying )
 			{
-				return;
+				anyPlaying = true;
 			}
+		}
+		if( anyPlaying )
+		{
+			return;
 		}
 		Stop();
 	}
