@@ -317,7 +317,8 @@ namespace LandeLor.Game.Dy.StudentData
         /// </summary>
         public void ChangeEquipPush()
         {
-            pushData = nextStatus;
+            pushData = new CharacterStatusData();
+            nextStatus.CopyTo( pushData );
         }
 
         /// <summary>
@@ -393,7 +394,7 @@ namespace LandeLor.Game.Dy.StudentData
             if ( _state == NetOwnEquipData.EquipState.Equip )
             {
                 NetOwnEquipData preData = null;
-                if ( m_preEquipDic.TryGetValue( _equipType, out preData ) )
+                if ( m_nextEquipDic.TryGetValue( _equipType, out preData ) )
                 {
                     preDataID = preData.dataID;
                 }
@@ -421,7 +422,7 @@ namespace LandeLor.Game.Dy.StudentData
             {
                 oldPanelData = GetPreDataByDataID( _equipType, _state );
             }
-            if( newPanelData == null )
+            if( newPanelData == null && _dataID != -1 )
             {
                 newPanelData = GetPreDataByDataID( _equipType, _state );
             }
@@ -788,7 +789,7 @@ namespace LandeLor.Game.Dy.StudentData
                 }
 
 
-                for ( int index = netIndex; index < dataList.Count; index++ )
+                for ( int index = netIndex; index < dataList.Count && _ret.Count < numPerPage; index++ )
                 {
                     // データが該当しない番号の場合はnullが入る
                     if ( 0 <= index && index < dataList.Count )
@@ -1096,9 +1097,9 @@ namespace LandeLor.Game.Dy.StudentData
                     }
                     else
                     {
-                        if( pair.Value.Count < numPerPage )
+                        if( pair.Value.Count < netNumPerPage )
                         {
-                            orderStartCount = numPerPage - pair.Value.Count;
+                            orderStartCount = netNumPerPage - pair.Value.Count;
                         }
                     }
                 }
