@@ -657,6 +657,9 @@ namespace LandeLor.Game.Common
 			{
 				// エラー.
 				message = msgBank.GetMessageByLabel("recover_error", 0);
+
+				// ロード画像Visible OFF.
+				LanbeTix.Singleton<IndicatorController>.Instance.Hide();
 				
 				// メッセージウィンドウ表示
 				popup.SetupWindowStyle(
@@ -675,6 +678,7 @@ namespace LandeLor.Game.Common
 					yield return null;
 				}
 				
+				this.Exit();
 				yield break;
 			}
 			
@@ -705,6 +709,15 @@ namespace LandeLor.Game.Common
 				}
 
 				yield return StartCoroutine(SingletonBehaviour<NetController>.Instance.CoroutineRequest(net));
+
+				if (net.returnCode != 0)
+				{
+					// ロード画像Visible OFF.
+					LanbeTix.Singleton<IndicatorController>.Instance.Hide();
+					this.isSuccess = false;
+					this.Exit();
+					yield break;
+				}
 			}
 
 			// コンディション情報を取得.
@@ -766,6 +779,7 @@ namespace LandeLor.Game.Common
 			}
 
 			// ポップアップ終わったので終了.
+			this.isSuccess = true;
 			this.Exit();
 			this.doRefresh = true;
 		}
