@@ -371,7 +371,7 @@ namespace LandeLor.Game.Sh
 			mCoreModeIndex++;
 			if( mCoreModeIndex >= m_coreModeDataTable.Length )
 			{
-				mCoreModeIndex		= 0;
+				mCoreModeIndex		= m_coreModeDataTable.Length - 1;
 				condition			|= COND_SHOT_END;
 			}
 			else
