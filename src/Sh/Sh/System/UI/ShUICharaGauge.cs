@@ -73,6 +73,7 @@ namespace LandeLor.Game.Sh
         {
             UpdatePlayer();
             mLifeRate.Update();
+            mBulletRate.Update();
             mSpRate.Update();
         }
 
