@@ -178,7 +178,7 @@ namespace LandeLor.Game.Sh
             }
 
             var upEnd = SystemManager.BaseScreenSize.y - 100f;
-            if (applicationPosition.y < upEnd)
+            if (applicationPosition.y > upEnd)
             {
                 applicationPosition.y = upEnd;
             }
