@@ -36,6 +36,10 @@ namespace LandeLor.Game.Sh
 				int index = LanbeTix.XmlUtil.GetIntAttribute(reader, "id", -1);
 
 				ShMissionWaveShotInfo shotInfo = ShMissionWaveShotInfo.Create(reader);
+				if (null == shotInfo)
+				{
+					continue;
+				}
 
 				// 座標は別に解析する.
 				shotInfo.offset = ShMissionWaveEnemyData.CreateOffset(reader);
