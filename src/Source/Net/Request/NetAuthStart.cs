@@ -44,6 +44,7 @@ namespace LandeLor.Net
 		protected override bool AnalyzeResult()
 		{
 			base.AnalyzeResult();
+			if( onlyCommonResponse ) { return true; }
 
 			// 解析
 			{
