@@ -7,6 +7,8 @@ namespace LandeLor.Game.Common
 	public class TutorialButtonTrainingCharaSelect : TutorialButton
 	{
 		private CmnCharaItem m_charaItem;
+		private bool m_hasNormalTouchLayer;
+		private int m_normalTouchLayer;
 
 		public override bool InitializeFromLayout(Layout layout, TexUVListManager uvMan)
 		{
@@ -23,6 +25,13 @@ namespace LandeLor.Game.Common
 			{
 				return;
 			}
+
+			if (m_hasNormalTouchLayer == false)
+			{
+				m_normalTouchLayer = m_button.touchLayer;
+				m_hasNormalTouchLayer = true;
+			}
+			m_button.touchLayer = m_normalTouchLayer;
 
 			if (m_validStep.Contains(step) == true)
 			{
