@@ -418,7 +418,7 @@ namespace LandeLor.Game.Dy
 
             if (m_animProgressAbs != null)
             {
-                int parsent = clearConditionCount * 100 / conditionCount;
+                int parsent = conditionCount > 0 ? clearConditionCount * 100 / conditionCount : 0;
 
                 m_animProgressAbs.StartSiblingAnimGoStop(parsent, parsent);
             }
