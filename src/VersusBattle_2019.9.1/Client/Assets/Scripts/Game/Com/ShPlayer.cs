@@ -923,6 +923,8 @@ namespace LandeLor.Game.Sh
         if( time > mInvincibleTimer.GetRemainingTime() ) {
           mInvincibleTimer.Begin( time );
         }
+      } else {
+        mInvincibleTimer.Begin( 0.0f );
       }
       damageCollider.enabled = !invincibled;
     }
