@@ -95,6 +95,7 @@ public class LinkButtonUIC : LanbeTix.BaseUIC
             }
             else if( info.state == TouchState.ENDED && is_same_btn )
             {
+                bool is_release_in = false;
                 for( int i=0; i<mTouchedInfoList.Count; ++i )
                 {
                     if( mTouchedInfoList[i].is_touch )
@@ -106,7 +107,7 @@ public class LinkButtonUIC : LanbeTix.BaseUIC
                             imgbtn.SetState( ImageButton.State.untouch );
                         }
 
-                        eventTouchReleaseIn( id, info );
+                        is_release_in = true;
                     }
                     else
                     {
@@ -118,6 +119,10 @@ public class LinkButtonUIC : LanbeTix.BaseUIC
 
                         mTouchedInfoList[i].ResetState();
                     }
+                }
+
+                if( is_release_in ){
+                    eventTouchReleaseIn( id, info );
                 }
             }
             else if( info.state == TouchState.ENDED )
