@@ -509,6 +509,11 @@ namespace LandeLor.Game.Sh
 
         public void ActionCallback(ShMissionEventData_Action data)
         {
+            if (mNextEvent == null)
+            {
+                mUpdate = Update_Idle;
+                return;
+            }
             mNextConditionFunc = NextCondition_Time;
             mGenerateTimer.Begin(mNextEvent.time);
         }
@@ -534,7 +539,7 @@ namespace LandeLor.Game.Sh
             {
                 case MissionNextEventCondition.Time:
                     mNextConditionFunc = NextCondition_Time;
-                    mGenerateTimer.Begin(mNextEvent.time);
+                    mGenerateTimer.Begin(mCurrentEvent.time);
                     break;
                 case MissionNextEventCondition.Manual:
                     mNextConditionFunc = NextCondition_Manual;
