@@ -436,7 +436,7 @@ namespace LandeLor
 					preventDamageRatio = Mathf.Min(preventDamageRatio, 100);
 					if (preventDamageRatio < 0)
 					{
-						preventDamageRatio = 100 - preventDamageRatio;
+						preventDamageRatio = 0;
 					}
 
 					float value = this.damage * (100 - preventDamageRatio) / MAX_SPSKILL;
