@@ -186,7 +186,7 @@ namespace LandeLor.Game.Dy
 				yield return null;
 			}
 
-			if(m_animLvUpAbs.enabled)
+			if(m_animLvUpAbs != null && m_animLvUpAbs.enabled)
 			{
 				m_animLvUpAbs.StartSiblingAnimLoop("logo_");
 			}
