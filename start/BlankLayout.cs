@@ -57,6 +57,13 @@ namespace LandeLor.Start
 					}
 					top.Add(root.GetChild(i).name);
 					Mirror(root.GetChild(i), 1, sb);
+					foreach (KeyValuePair<string, string> view in views)
+					{
+						if (view.Key.StartsWith(root.GetChild(i).name + "/", StringComparison.Ordinal))
+						{
+							sb.Append("\t\t").Append(view.Value).Append(' ').Append(view.Key.Substring(view.Key.IndexOf('/') + 1)).Append('\n');
+						}
+					}
 				}
 			}
 			Dictionary<string, List<KeyValuePair<string, string>>> nested = new Dictionary<string, List<KeyValuePair<string, string>>>();
