@@ -144,10 +144,10 @@ namespace LandeLor.Start
 				if (name.TrimStart('m', '_').Equals("rectTransform", StringComparison.OrdinalIgnoreCase))
 				{
 					// The script's own RectTransform.
-					return owner.gameObject.AddComponent<RectTransform>();
+					return owner as RectTransform;
 				}
 				Transform child = Child(owner, name);
-				return type == typeof(RectTransform) ? (object)child.gameObject.AddComponent<RectTransform>() : child;
+				return type == typeof(RectTransform) ? (object)(child as RectTransform ?? child.gameObject.AddComponent<RectTransform>()) : child;
 			}
 			if (type.IsAbstract || type.IsInterface || type.IsGenericTypeDefinition)
 			{
