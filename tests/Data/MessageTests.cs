@@ -52,6 +52,24 @@ namespace LandeLor.Tests.Data
 			}
 		}
 
+		/// <summary>Two screens asking for their sheets in the same frame each get their own bank.</summary>
+		[Fact]
+		public void SheetsRequestedTogetherKeepTheirOwnNames()
+		{
+			using (FileServer files = new FileServer())
+			{
+				GameWorld.Start();
+				Singleton<MessageManager>.Instance.ReleaseBank("day");
+				Singleton<MessageManager>.Instance.ReleaseBank("item");
+				MessageLoader.Instance.Request(MessageLoader.eSheet.day);
+				MessageLoader.Instance.Request(MessageLoader.eSheet.item);
+				RunUntil(() => Singleton<MessageManager>.Instance.IsExistBank("item") && !MessageLoader.Instance.IsLoading, 30f, "the item sheet");
+
+				Assert.Equal("Mail address", Singleton<MessageManager>.Instance.GetMessage("day", "ENTRY_INPUT_MAIL_ADDRESS_TITLE"));
+				Assert.Equal("A MC.", Singleton<MessageManager>.Instance.GetMessage("item", "item_desc_1000000"));
+			}
+		}
+
 		[Theory]
 		[InlineData("title", 0, "LandeLor")]
 		[InlineData("two_lines", 0, "one\ntwo\\three\tfour")]
