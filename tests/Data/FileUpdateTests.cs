@@ -69,6 +69,23 @@ namespace LandeLor.Tests.Data
 			Assert.Equal("database/database_00000000_v6", real);
 		}
 
+		[Fact]
+		public void AListThatFailedToDownloadIsFetchedOnTheNextLoad()
+		{
+			FileUpdateManager manager = NewManager();
+			LoadList(manager, 7, "database/database_00000000,0,database/database_00000000_v5,5,0\n");
+			// Version 8's list is not on the server yet: the load fails.
+			manager.LoadFileInfo(8);
+			RunUntil(() => !manager.IsExecuting, 30f, "the missing base list");
+			Assert.True(manager.IsFailedInstall);
+
+			LoadList(manager, 8, "database/database_00000000,0,database/database_00000000_v6,6,0\n");
+			Assert.False(manager.IsFailedInstall);
+			string real;
+			Assert.True(manager.GetRealFileName("database/database_00000000", out real));
+			Assert.Equal("database/database_00000000_v6", real);
+		}
+
 		[Theory]
 		[InlineData("texture/icon_0001", true, "texture/v3/icon_0001")]
 		[InlineData("texture/other", false, "texture/other")]
