@@ -41,6 +41,19 @@ namespace LandeLor.Tests.Pvp
 		}
 
 		[Fact]
+		public void ADoubleTapOnAnOpponentFetchesItsTeamOnce()
+		{
+			MatchingView view = OpenMatching();
+			MtchngListItem item = Array.Find(view.GetComponentsInChildren<MtchngListItem>(), i => i.userID == RIVAL);
+
+			item.OnClick_Select();
+			item.OnClick_Select();
+			RunUntil(() => TransitionManager.Get(UIAssetManager.Type.PvpFormation) != null, 60f, "the PvP formation");
+
+			Assert.Single(m_server.requests.FindAll(r => r.action == "pvp/pvpGetEntry"));
+		}
+
+		[Fact]
 		public void ReloadAsksFirstThenAsksForNewOpponents()
 		{
 			MatchingView view = OpenMatching();
