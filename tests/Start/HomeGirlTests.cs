@@ -76,6 +76,23 @@ namespace LandeLor.Tests.Start
 		}
 
 		/// <summary>
+		/// The girls' friendliness (closet/getCharacterRelation) is kept for each of them, whichever girl the list names
+		/// first.
+		/// </summary>
+		[Fact]
+		public void TheGirlsFriendlinessIsKeptWhicheverGirlComesFirst()
+		{
+			ServeGirls(1, 2);
+			m_server.On("closet/getCharacterRelation", r => new object[] { new object[]
+			{ new object[] { 2L, new object[] { new object[] { 1L, 300L, 0L, 0L } } }, new object[] { 1L, new object[] { new object[] { 2L, 200L, 0L, 0L } } } } });
+			OpenHome();
+
+			Assert.Equal(2, Database.Instance.chara.GetData_(1).GetFriendlyLevel(2));
+			Assert.Equal(3, Database.Instance.chara.GetData_(2).GetFriendlyLevel(1));
+			AssertNoErrors();
+		}
+
+		/// <summary>
 		/// A long tap on girl 1 (a finger held a second on her) hits her body on the Player layer: the camera comes to her
 		/// and the flower menu opens on her; its Profile panel opens her profile.
 		/// </summary>
