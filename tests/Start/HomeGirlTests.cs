@@ -93,6 +93,30 @@ namespace LandeLor.Tests.Start
 		}
 
 		/// <summary>
+		/// A notice of event/getEvent with two items shows a popup for each item, one after the other, before Home goes on.
+		/// </summary>
+		[Fact]
+		public void ANoticeWithTwoItemsShowsEachItem()
+		{
+			m_server.On("event/getEvent", r => new object[] { new object[0], new object[] { new object[] { "Gift", new object[] { new object[] { 1000001L, 2L }, new object[] { 1000001L, 3L } }, 0L } }, new object[0] });
+			SaveAccount("login-9", 9);
+			Title title = OpenTitle();
+			PopupWindow popup = LandeLor.Game.GameManager.Instance.systemPopup;
+			var quantities = new System.Collections.Generic.List<int>();
+
+			title.GetComponent<TtlView>().OnClick_Start();
+			for (int i = 0; i < 2; i++)
+			{
+				RunUntil(() => popup.visible && popup.bodyText == "Gift", 30f, "the item " + i);
+				quantities.Add(popup.itemNum);
+				Press(0, "the item " + i);
+			}
+
+			Assert.Equal(new[] { 2, 3 }, quantities);
+			AssertNoErrors();
+		}
+
+		/// <summary>
 		/// A long tap on girl 1 (a finger held a second on her) hits her body on the Player layer: the camera comes to her
 		/// and the flower menu opens on her; its Profile panel opens her profile.
 		/// </summary>
