@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using LandeLor.Game;
 using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
+using LandeLor.Net;
+using LandeLor.Servers;
 using UnityEngine;
 using Xunit;
 
@@ -67,6 +69,25 @@ namespace LandeLor.Tests.Quests
 			// Now the team can go.
 			formation.frmView.onClickDecide();
 			RunUntil(() => m_shooter, 30f, "the shooter scene");
+			AssertNoErrors();
+		}
+
+		/// <summary>When the server refuses the item (too few), the team stays down and no success is told.</summary>
+		[Fact]
+		public void ARefusedRecoveryLeavesTheGirlDown()
+		{
+			m_server.On("closet/useConditionRecoveryItem", r => new GameServer.Reply { returnCode = (long)NetConst.ReturnCode.EXCHANGE_SHORTAGE_ITEM });
+			Formation formation = OpenFormationWithADownGirl();
+			int n = m_server.requests.Count;
+
+			formation.frmView.onClickDecide();
+			Press(1, "the recovery offer");
+			Press(0, "the error");
+			RunUntil(() => formation.GetComponent<RecoverPopupWindow>() == null, 30f, "the recovery to end");
+
+			Assert.Equal("friend/getBattlePartnerList,closet/getCharacterConditionList,user/getItemList,closet/useConditionRecoveryItem", ActionsSince(n));
+			Assert.False(GameManager.Instance.systemPopup.visible);
+			Assert.Equal(DyConst.Condition.Down, Database.Instance.chara.GetData_(12).condition);
 			AssertNoErrors();
 		}
 
