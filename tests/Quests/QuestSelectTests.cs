@@ -23,7 +23,7 @@ namespace LandeLor.Tests.Quests
 		public void QuestSelectListsTheQuestsAndOpensTheChosenStory()
 		{
 			QuestSelect screen = OpenQuestSelect();
-			Assert.EndsWith("battle/getQuest,event/getEventQuest,event/getEventQuest,event/getEventList", Actions());
+			Assert.EndsWith("battle/getQuest,event/getEventQuest,event/getEventList", Actions());
 			Assert.Equal((long)BannerSceneType.Battle, Convert.ToInt64(Sent("event/getEventList")[^1].parameters[0]));
 
 			// The user touches the normal story's chapter 1 (its list item calls the view's quest callback).

@@ -177,7 +177,6 @@ namespace LandeLor.Game.Dy
 
 			// イベントクエストリストへの通信
 			NetEventGetEventQuest net_getEvQuest = new NetEventGetEventQuest();
-			StartCoroutine(Co_RequestNet(net_getEvQuest));				// 並列で通信開始
 			yield return StartCoroutine(Co_RequestNet(net_getEvQuest));	// 通信終了を待つ
 			if (!isLatestRequestNetSuccess) {
 				m_e_netresult_on_menu_start = eNetResult.Fail;
