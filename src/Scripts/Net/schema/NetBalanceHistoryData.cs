@@ -1,18 +1,10 @@
-using LandeLor.Game.Common;
+using System.Collections.Generic;
 
 namespace LandeLor.Net
 {
-	public class NetBalanceData
+	public class NetBalanceHistoryData
 	{
-		public BalanceType type;
-		public int price;
-		public int contentID = -1;
-		public string content = string.Empty;
-		public int grade;
-
-		public NetBalanceData()
-		{
-			this.contentID = -1;
-		}
+		public int historyNumber;
+		public List<NetBalanceData> balanceList;
 	}
 }
