@@ -1,46 +1,12 @@
 using System.Collections.Generic;
-using LandeLor.Game.Common;
 
 namespace LandeLor.Net
 {
-	public class NetProductAdditionData
+	public class NetProductData
 	{
-		public int itemID;
-		public int quantity;
-
-		public NetProductAdditionData(int id, int qu)
-		{
-			this.itemID = id;
-			this.quantity = qu;
-		}
-
-		public NetProductAdditionData()
-			: this(0, 0)
-		{
-		}
-	}
-
-	public class NetProductItemData
-	{
-		public long endSaleDate = -1;
-		public string productID = string.Empty;
-		public bool isOnSale;
+		public long beginSaleDate;
+		public long endSaleDate;
+		public List<NetProductItemData> itemDataList;
 		public bool isSale;
-		public int limitCount = -1;
-		public ProductPack packType;
-		public List<NetProductAdditionData> additionItemList;
-
-		public NetProductItemData()
-		{
-			this.limitCount = -1;
-		}
-
-		public bool IsSoldout
-		{
-			get
-			{
-				return (this.limitCount == 0);
-			}
-		}
 	}
 }
