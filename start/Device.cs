@@ -553,8 +553,7 @@ namespace LandeLor.Start
 		/// <summary>The typed argument as the parameter's type; a number may also be named by a member of an enum of the script.</summary>
 		static object Convert(string s, System.Type type, System.Type script)
 		{
-			long number;
-			if ((type == typeof(int) || type == typeof(long)) && !long.TryParse(s, out number))
+			if ((type == typeof(int) || type == typeof(long)) && !long.TryParse(s, out _))
 			{
 				for (System.Type t = script; t != null; t = t.BaseType)
 				{

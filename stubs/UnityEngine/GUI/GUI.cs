@@ -157,8 +157,7 @@ namespace UnityEngine
 
 		internal static bool TakeClick(Rect? rect, string text)
 		{
-			Vector2 point;
-			return TakeClick(rect, text, out point);
+			return TakeClick(rect, text, out _);
 		}
 
 		/// <summary>The text a field shows after the queued typing meant for it (text itself if none), cut to maxLength.</summary>
