@@ -441,12 +441,12 @@ namespace LandeLor.Game.Dy
 			// 経験値バーのアニメ
 			if(m_animExpBarAbs != null)
 			{
-				int remainExp = 0;
+				int calcLevel = 0;
 				int haveExp = 0;
 				int maxExp = 0;
-				DyUtility.CalcCharaLevelExp(characterID, characterLevel, characterExp, 0, out remainExp, out haveExp, out maxExp);
+				DyUtility.CalcCharaLevelExp(characterID, characterLevel, characterExp, 0, out calcLevel, out haveExp, out maxExp);
 				int barPer = 100;
-				if(remainExp < SingletonBehaviour<Database>.Instance.chara.maxLevel && 0 < maxExp)
+				if(calcLevel < SingletonBehaviour<Database>.Instance.chara.maxLevel && 0 < maxExp)
 				{
 					barPer = haveExp*100 / maxExp;
 				}
