@@ -47,25 +47,6 @@ namespace LandeLor.Start
 		{
 			StringBuilder sb = new StringBuilder("abs blank_root\n");
 			HashSet<string> top = new HashSet<string>();
-			if (root != null)
-			{
-				for (int i = 0; i < root.childCount; i++)
-				{
-					if (Array.Exists(root.GetComponents<MonoBehaviour>(), script => besideLayout.Contains(script.GetType().Name + "." + root.GetChild(i).name)))
-					{
-						continue;
-					}
-					top.Add(root.GetChild(i).name);
-					Mirror(root.GetChild(i), 1, sb);
-					foreach (KeyValuePair<string, string> view in views)
-					{
-						if (view.Key.StartsWith(root.GetChild(i).name + "/", StringComparison.Ordinal))
-						{
-							sb.Append("\t\t").Append(view.Value).Append(' ').Append(view.Key.Substring(view.Key.IndexOf('/') + 1)).Append('\n');
-						}
-					}
-				}
-			}
 			Dictionary<string, List<KeyValuePair<string, string>>> nested = new Dictionary<string, List<KeyValuePair<string, string>>>();
 			foreach (KeyValuePair<string, string> view in views)
 			{
@@ -80,22 +61,41 @@ namespace LandeLor.Start
 					nested[parent].Add(new KeyValuePair<string, string>(view.Key.Substring(slash + 1), view.Value));
 				}
 			}
+			if (root != null)
+			{
+				for (int i = 0; i < root.childCount; i++)
+				{
+					if (Array.Exists(root.GetComponents<MonoBehaviour>(), script => besideLayout.Contains(script.GetType().Name + "." + root.GetChild(i).name)))
+					{
+						continue;
+					}
+					top.Add(root.GetChild(i).name);
+					Mirror(root.GetChild(i), 1, sb);
+					Children(nested, root.GetChild(i).name, sb);
+				}
+			}
 			foreach (KeyValuePair<string, string> view in views)
 			{
 				if (view.Key.IndexOf('/') < 0 && top.Add(view.Key))
 				{
 					sb.Append('\t').Append(view.Value).Append(' ').Append(view.Key).Append('\n');
-					List<KeyValuePair<string, string>> children;
-					if (nested.TryGetValue(view.Key, out children))
-					{
-						foreach (KeyValuePair<string, string> child in children)
-						{
-							sb.Append("\t\t").Append(child.Value).Append(' ').Append(child.Key).Append('\n');
-						}
-					}
+					Children(nested, view.Key, sb);
 				}
 			}
 			return sb.ToString();
+		}
+
+		/// <summary>The "parent/child" views named under the parent's view.</summary>
+		static void Children(Dictionary<string, List<KeyValuePair<string, string>>> nested, string parent, StringBuilder sb)
+		{
+			List<KeyValuePair<string, string>> children;
+			if (nested.TryGetValue(parent, out children))
+			{
+				foreach (KeyValuePair<string, string> child in children)
+				{
+					sb.Append("\t\t").Append(child.Value).Append(' ').Append(child.Key).Append('\n');
+				}
+			}
 		}
 
 		static void Mirror(Transform t, int depth, StringBuilder sb)

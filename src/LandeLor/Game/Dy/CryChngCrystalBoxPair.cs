@@ -117,7 +117,7 @@ namespace LandeLor.Game.Dy
 		/// <param name="time">移動時間</param>
 		public void StartTransition(UnityEngine.Vector3 target, float time)
 		{
-			StartTransition((UnityEngine.Vector3)((UnityEngine.RectTransform)transform).anchoredPosition, target, time);
+			StartTransition(rectTransform.anchoredPosition, target, time);
 		}
 
 		/// <summary>
