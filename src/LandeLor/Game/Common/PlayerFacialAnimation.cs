@@ -246,13 +246,13 @@ namespace LandeLor.Game.Common
 					this.UpdatePartsFromMotion(FacialPartsID.Eye, list[0].localPosition.z, true);
 					this.UpdatePartsFromMotion(FacialPartsID.Highlight, list[1].localPosition.x, true);
 					this.UpdatePartsFromMotion(FacialPartsID.Tear, list[2].localPosition.z, true);
+					this.UpdateEyelidFromMotion(list[2].localPosition.x);
 				}
 				if (overwriteMouth)
 				{
 					this.UpdatePartsFromMotion(FacialPartsID.Mouth, list[1].localPosition.y, true);
 					this.UpdatePartsFromMotion(FacialPartsID.Nose, list[1].localPosition.z, true);
 					this.UpdatePartsFromMotion(FacialPartsID.Cheek, list[2].localPosition.y, true);
-					this.UpdateEyelidFromMotion(list[2].localPosition.x);
 				}
 			}
 		}
