@@ -133,13 +133,6 @@ namespace LandeLor.Game.Dy.EventBig1141
                 isBegin = (bool)TransitionArgs[0];
             }
 
-            // 開始の場合は先に選出.
-            if (isBegin)
-            {
-                // 場所決める.
-                UpdatePatrolPlace(true);
-            }
-
             // 事前情報リスト.
             var assets = null as OpenEventSettingAssetManager.openEventSettingAssets;
             SingletonBehaviour<OpenEventSettingAssetManager>.Instance.LoadStart(schoolDB.joinOpenEventData.EventID, (s) =>
@@ -153,6 +146,13 @@ namespace LandeLor.Game.Dy.EventBig1141
 
             this.m_patrolSetting = assets.GetAssetObject("PatrolSetting") as PatrolSetting;
             this.m_soundSetting = assets.GetAssetObject("OpenEventSoundSetting") as OpenEventSoundSetting;
+
+            // 開始の場合は先に選出.
+            if (isBegin)
+            {
+                // 場所決める.
+                UpdatePatrolPlace(true);
+            }
 
             if (null != m_soundSetting)
             {
