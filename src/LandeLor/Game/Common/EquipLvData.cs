@@ -209,6 +209,15 @@ namespace LandeLor.Game.Common
 		{
 			base.CopyTo(dest);
 
+			dest.m_version = this.m_version;
+			dest.m_hp = this.m_hp;
+			dest.m_attack = this.m_attack;
+			dest.m_defense = this.m_defense;
+			dest.m_evasion = this.m_evasion;
+			dest.m_reload = this.m_reload;
+			dest.m_precision = this.m_precision;
+			dest.m_fov = this.m_fov;
+
 			dest.ClearMaterials();
 
 			foreach (var i in this.m_nextVersionMatDic)
