@@ -18,6 +18,11 @@ namespace LandeLor.Game.Sh
 		 */
 		protected override void Awake()
 		{
+			// コードから追加した場合はAddTargetでマテリアル生成する
+			if (null == m_targetRenderers || 0 == m_targetRenderers.Count)
+			{
+				return;
+			}
 			var renderer = m_targetRenderers[0];
 			// 初期化前はNULLになっているのでAwakeの最初でマテリアル生成している
 			this.material = new Material(renderer.sharedMaterial);
@@ -60,6 +65,10 @@ namespace LandeLor.Game.Sh
                 m_targetRenderers = new List<Renderer>(8);
             }
             m_targetRenderers.Add(target);
+            if (null == this.material)
+            {
+                this.material = new Material(target.sharedMaterial);
+            }
         }
 
         public void AddTarget(Renderer[] targets)
@@ -71,6 +80,10 @@ namespace LandeLor.Game.Sh
             for (int i_i = 0; i_i < targets.Length; i_i++)
             {
                 m_targetRenderers.Add(targets[i_i]);
+            }
+            if (null == this.material && 0 < m_targetRenderers.Count)
+            {
+                this.material = new Material(m_targetRenderers[0].sharedMaterial);
             }
         }
 	}
