@@ -21,8 +21,8 @@ namespace LandeLor.Game.Sh
 			currentTime = 0f;
 			currentIndex = 0;
 			sliceWidth = 1f / slices;
-			SetOffset();			
 			mMeshRenderer = GetComponent<UnityEngine.MeshRenderer>();
+			SetOffset();
 		}
 	
 		// Update is called once per frame
