@@ -16,17 +16,21 @@ namespace LandeLor.Tests.Menus
 		/// <summary>The girl who holds all the crystals she can (3 of 3), or 0.</summary>
 		long m_fullGirl;
 
+		/// <summary>The level of the girls' training 1.</summary>
+		long m_level = 1;
+
 		const int TRAINING = 19;
+		const int COSTUME = 11;
 
 		public TrainingTests()
 		{
 			// The master DB's training 1: no cost, no skill, gains and exp per level, no skill chance, the show of event 0.
 			m_db.Pack(TRAINING).Int(1, 0, 0).Ints(18, 1).Int(0);
 			ServeCharacters(1, 2);
-			// Each girl: no crystals of 3 (but the full girl), training 1 (level 1, costume 0 version 1), no history.
+			// Each girl: no crystals of 3 (but the full girl), training 1 (level 1 or m_level, costume 0 version 1), no history.
 			m_server.On("training/getTraining", r => new object[] { Array.ConvertAll(new[] { 1L, 2L }, id => (object)new object[]
 			{
-				id, id == m_fullGirl ? 3L : 0L, 3L, new object[] { new object[] { 1L, 1L, 0L, 0L, 1L } }, new object[0],
+				id, id == m_fullGirl ? 3L : 0L, 3L, new object[] { new object[] { 1L, m_level, 0L, 0L, 1L } }, new object[0],
 			}) });
 			// Normal success, 90 TP left, gains 1 to 4, no skill, 10 exp to 110 at level 20, no crystal.
 			m_server.On("training/execute", r => new object[] { 1L, 90L, 1L, 2L, 3L, 4L, 0L, 0L, 10L, 110L, 20L, new object[0] });
@@ -66,6 +70,30 @@ namespace LandeLor.Tests.Menus
 			Assert.Equal(0L, Convert.ToInt64(sent[4]));
 			Assert.Equal(90, Database.Instance.user.trainingPoint);
 			Assert.Equal(4, root.tempDatabase.trainingResult.retGainedGirlPower);
+			AssertNoErrors();
+		}
+
+		/// <summary>With the support item's costume switched off, the training's show dresses her in the training's costume at the training's level.</summary>
+		[Fact]
+		public void TheTrainingsShowDressesHerAtTheTrainingsLevel()
+		{
+			m_level = 2;
+			// Girl 2's costume of training 1 (DbCostume, as PvpTest has it).
+			m_db.Pack(COSTUME).Int(200002).String("Jersey").Int(1, 0, 0, 50, 0, 0, 3, 2, 0, 0).Short(0).Int(0).Ints(21, 0).Ints(20, 0).Ints(9, 0);
+			TrainigCharacterSelect girls = OpenTraining();
+			girls.OnClick_Select(2);
+			girls.OnClick_Decide();
+			WaitScreen<TrainingSelect>(UIAssetManager.Type.TrainingSelect).OnClick_Training(1);
+			RunUntil(() => TransitionManager.Get(UIAssetManager.Type.TrainingPopup) is TrainingPopup p && !p.IsExecTransition, 30f, "the training popup");
+			((TrainingPopup)TransitionManager.Get(UIAssetManager.Type.TrainingPopup)).OnClick_OK();
+			TrainingSupporterSelect supporters = WaitScreen<TrainingSupporterSelect>(UIAssetManager.Type.TrainingSupportSelect);
+			Value<TrnSprtSelView>(supporters, "myView").OnClick_SupportItemCostume();
+			Call(supporters, "OnClick_StartTraining");
+			DyTalkManager talk = DyScene.Instance.TalkManager;
+			RunUntil(() => Value<DyGroupSetting.GroupState>(talk, "m_groupState")?.CharaLoadInfo != null && !talk.IsLoadingShortEvent, 30f, "the training's show");
+
+			DyPlayerManager.CharaLoadInfo girl = Value<DyGroupSetting.GroupState>(talk, "m_groupState").CharaLoadInfo[0];
+			Assert.Equal((2, 200002, 2), (girl.charaId, girl.costumeId, girl.costumeLv));
 			AssertNoErrors();
 		}
 

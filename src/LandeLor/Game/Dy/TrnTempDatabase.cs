@@ -34,7 +34,7 @@ namespace LandeLor.Game.Dy
                 NetTrainingData data = GetSelectedTrainingData();
                 if (data != null)
                 {
-                    return data.costumeVersion;
+                    return data.level;
                 }
                 return -1;
             }
