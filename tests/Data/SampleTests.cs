@@ -6,6 +6,7 @@ using LandeLor.Net;
 using LandeLor.Sample;
 using LandeLor.Servers;
 using LandeLor.Start;
+using LandeLor.Test;
 using UnityEngine;
 using Xunit;
 
@@ -112,6 +113,26 @@ namespace LandeLor.Tests.Data
 			Application.quitting -= onQuit;
 
 			Assert.True(quit);
+		}
+
+		/// <summary>The weapon viewer's load fetches the weapon of the type and id typed in its fields, the asset it names.</summary>
+		[Fact]
+		public void WeaponViewerLoadsTheTypedWeapon()
+		{
+			using (FileServer files = new FileServer())
+			{
+				Scenes.Register();
+				Engine.LoadScene("TestWeaponViewer");
+				Frames(2);
+				TestWeaponViewer viewer = Object.FindObjectOfType<TestWeaponViewer>();
+				Value<TestUGUIInputItem>(viewer, "m_weaponType").OnEndEdit("1");
+				Value<TestUGUIInputItem>(viewer, "m_weaponID").OnEndEdit("5");
+				viewer.OnClickLoad();
+				RunUntil(() => Value<GameObject>(viewer, "mCurrentObject") != null, 30f, "the weapon");
+
+				Assert.Equal("we0001_0005", Value<UnityEngine.UI.Text>(viewer, "m_assetname").text);
+				Assert.Contains("files/weapon/we0001_0005", files.requests);
+			}
 		}
 
 		[Fact]

@@ -96,7 +96,7 @@ namespace LandeLor.Test
 			GameAssetManager.Instance.loadedCallback = this.InstanciateModel;
 
 			m_assetname.text = string.Format("we{0:D4}_{1:D4}", m_weaponType.GetValue(), m_weaponID.GetValue());
-			mHashCode = GameAssetManager.Instance.Load(GameAssetManager.FileType.Weapon, m_weaponType.GetValue());
+			mHashCode = GameAssetManager.Instance.Load(GameAssetManager.FileType.Weapon, m_weaponType.GetValue(), m_weaponID.GetValue());
 
 			while(GameAssetManager.Instance.isLoading)
 			{
