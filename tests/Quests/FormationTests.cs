@@ -100,6 +100,24 @@ namespace LandeLor.Tests.Quests
 			AssertNoErrors();
 		}
 
+		/// <summary>A partner's accessory (12, 13) and the accessory she wears (14, 15) reach the formation's partner list apart.</summary>
+		[Fact]
+		public void APartnersAccessoryAndTheOneSheWearsAreKeptApart()
+		{
+			m_server.On("friend/getBattlePartnerList", r => new object[] { new object[] { new object[]
+			{
+				501L, "Mio", 0L, "", 11L, 10L, 0L, 0L, 0L, 0L, 0L, 0L, 6200001L, 3L, -1L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, new object[0], 1L, 5L, 0L, 0L,
+			} } });
+			Formation formation = OpenFormation(11, 12);
+			formation.frmView.onClickDecide();
+			RunUntil(() => Sent("friend/getBattlePartnerList").Count == 1 && !formation.IsExecTransition, 30f, "the partners");
+			Engine.Run(30);
+
+			CharacterStatusData status = formation.prtnerView.GetPartnerData(501).characterStatus;
+			Assert.Equal(new[] { 6200001, 3, -1, 0 }, new[] { status.equipAccessoryID, status.equipAccessoryLv, status.wearAccessoryID, status.wearAccessoryLv });
+			AssertNoErrors();
+		}
+
 		[Fact]
 		public void AGirlTooTiredAtTheStartSendsTheUserBackHome()
 		{

@@ -174,8 +174,8 @@ namespace LandeLor.Net
 				data.characterStatus.wearDressLv = (int)GetElementValue<long>(chara, 11);
 				data.characterStatus.equipAccessoryID = (int)GetElementValue<long>(chara, 12);
 				data.characterStatus.equipAccessoryLv = (int)GetElementValue<long>(chara, 13);
-				data.characterStatus.equipAccessoryID = (int)GetElementValue<long>(chara, 14);
-				data.characterStatus.equipAccessoryLv = (int)GetElementValue<long>(chara, 15);
+				data.characterStatus.wearAccessoryID = (int)GetElementValue<long>(chara, 14);
+				data.characterStatus.wearAccessoryLv = (int)GetElementValue<long>(chara, 15);
 				data.characterStatus.equipWingID = (int)GetElementValue<long>(chara, 16);
 				data.characterStatus.equipWingLv = (int)GetElementValue<long>(chara, 17);
 				data.characterStatus.boostDefense = (int)GetElementValue<long>(chara, 18) / 100f;
