@@ -476,8 +476,8 @@ public class FrmEffectInfo : UIObject
 
 				lotteryRateUpValue += charaData.status.GetEquipTotalEffectPure(school.joinOpenEventData.EventID,LandeLor.Game.Common.EquipEffectType.LotteryRateUp);
 			}
-			lotteryRateUpValue /= 100;
 		}
+		lotteryRateUpValue /= 100;
 			
 		bool ret = false;
 		bool isLogic = (school.sortieData.fixRichBoxCount <= 0 && lotteryRateUpValue > 0);
