@@ -309,23 +309,23 @@ namespace LandeLor.Game.Dy
 		/// </summary>
 		public void SetEnableSelectGuide( bool _isEnable )
 		{
-			if( m_animSupporterGuideAbs != null ) {
+			if( m_animSelectGuideAbs != null ) {
 				if( !_isEnable ) {
-					m_animSupporterGuideAbs.StartSiblingAnimDefault();
+					m_animSelectGuideAbs.StartSiblingAnimDefault();
 					m_updater = null;
 				} else {
-					m_animSupporterGuideAbs.StartSiblingAnimIn();
+					m_animSelectGuideAbs.StartSiblingAnimIn();
 					m_updater = UpdateWaitSelectGuideAnim;
 				}
 			}
 		}
 		private void UpdateWaitSelectGuideAnim()
 		{
-			if( true == m_animSupporterGuideAbs.IsPlaying() )
+			if( true == m_animSelectGuideAbs.IsPlaying() )
 			{
 				return;
 			}
-			m_animSupporterGuideAbs.StartSiblingAnimLoop( "logo_" );
+			m_animSelectGuideAbs.StartSiblingAnimLoop( "logo_" );
 			m_updater = null;
 		}
 
@@ -334,11 +334,11 @@ namespace LandeLor.Game.Dy
 		/// </summary>
 		public void SetEnableSupporterGuide( bool _isEnable )
 		{
-			if( m_animSelectGuideAbs != null ) {
+			if( m_animSupporterGuideAbs != null ) {
 				if( !_isEnable ) {
-					m_animSelectGuideAbs.StartSiblingAnimDefault();
+					m_animSupporterGuideAbs.StartSiblingAnimDefault();
 				} else {
-					m_animSelectGuideAbs.StartSiblingAnimIn();
+					m_animSupporterGuideAbs.StartSiblingAnimIn();
 				}
 			}
 		}
