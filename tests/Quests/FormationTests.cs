@@ -126,16 +126,8 @@ namespace LandeLor.Tests.Quests
 		public void TheRichBoxPowerShowsAsTheLotteryBonusOutsideEvents()
 		{
 			m_server.On("battle/briefing", r => new object[] { new object[0], new object[0], 0L, 10000L, 10000L, 12000L, 0L });
-			QuestSelect quests = OpenQuestSelect();
-			ServeGirls(11, 12);
-			Call(quests.GetComponent<QstSelView>(), "OnClick_Quest", (int)DyConst.QuestType.Normal, 0);
-			StgSelView stages = WaitScreen<StageSelect>(UIAssetManager.Type.StageSelect).GetComponent<StgSelView>();
-			stages.OnClick_World(1);
-			RunUntil(() => stages.currentMode == StgSelConst.Mode.StageSelect && !stages.isRebuilding && !stages.isPlayTransition, 30f, "the stages");
-			stages.OnClick_Stage(1);
-			RunUntil(() => !stages.isOpenOrCloseArea, 30f, "the areas");
-			stages.OnClick_Area(m_area);
-			Formation formation = WaitScreen<FormationSwitcher>(UIAssetManager.Type.Formation).GetComponent<Formation>();
+			m_quest = 0;
+			Formation formation = OpenFormation(11, 12);
 			Engine.Run(30);
 
 			const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;

@@ -75,6 +75,9 @@ namespace LandeLor.Tests.Quests
 		/// <summary>The story's area that OpenFormation goes to.</summary>
 		protected int m_area = 2;
 
+		/// <summary>The story's row that OpenFormation chooses in the quest select.</summary>
+		protected int m_quest = 1;
+
 		/// <summary>
 		/// Logs in and goes to the formation of the story's area (quest select, world 1, stage 1, area m_area) with the girls
 		/// (they join after the login, whose first load would fetch their art).
@@ -83,7 +86,7 @@ namespace LandeLor.Tests.Quests
 		{
 			QuestSelect quests = OpenQuestSelect();
 			ServeGirls(girls);
-			Call(quests.GetComponent<QstSelView>(), "OnClick_Quest", (int)DyConst.QuestType.Normal, 1);
+			Call(quests.GetComponent<QstSelView>(), "OnClick_Quest", (int)DyConst.QuestType.Normal, m_quest);
 			StgSelView view = WaitScreen<StageSelect>(UIAssetManager.Type.StageSelect).GetComponent<StgSelView>();
 			view.OnClick_World(1);
 			RunUntil(() => view.currentMode == StgSelConst.Mode.StageSelect && !view.isRebuilding && !view.isPlayTransition, 30f, "the stages");
