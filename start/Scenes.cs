@@ -41,7 +41,7 @@ namespace LandeLor.Start
 			{ typeof(SampleInput), go => go.AddComponent<Camera>() },
 			{ typeof(TestPlayerWalkScene), WalkParts },
 			{ typeof(TestPlayerViewer), ViewerParts },
-			{ typeof(TestWeaponViewer), MainCamera },
+			{ typeof(TestWeaponViewer), WeaponViewerParts },
 		};
 
 		/// <summary>Registers every scene with the engine.</summary>
@@ -133,6 +133,18 @@ namespace LandeLor.Start
 		static void MainCamera(GameObject go)
 		{
 			new GameObject("Main Camera").AddComponent<Camera>();
+		}
+
+		/// <summary>The weapon viewer scene's main camera, and its input items' fields, whose end of edit sets their item's value (OnEndEdit).</summary>
+		static void WeaponViewerParts(GameObject go)
+		{
+			MainCamera(go);
+			MethodInfo persistent = typeof(UnityEngine.Events.UnityEventBase).GetMethod("AddPersistentCall", BindingFlags.Instance | BindingFlags.NonPublic);
+			foreach (TestUGUIInputItem item in go.GetComponentsInChildren<TestUGUIInputItem>(true))
+			{
+				object field = typeof(TestUGUIInputItem).GetField("m_inputField", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(item);
+				persistent.Invoke(((UnityEngine.UI.InputField)field).onEndEdit, new object[] { item, "OnEndEdit" });
+			}
 		}
 
 		/// <summary>Count children of the owner with the component.</summary>
