@@ -4,6 +4,7 @@ using LandeLor.Game.Common;
 using LandeLor.Game.Dy;
 using LandeLor.Game.Menu;
 using LandeLor.Net;
+using LandeLor.Servers;
 using Xunit;
 using AreaSelect1001 = LandeLor.Game.Dy.EventBig1001.AreaSelect;
 using AreaSelectView1001 = LandeLor.Game.Dy.EventBig1001.AreaSelectView;
@@ -64,6 +65,22 @@ namespace LandeLor.Tests.Events
 			Assert.Equal(2, Value<System.Collections.IList>(Menu<EventBigFriendRanking>(detail), "m_userList").Count);
 			AssertNoErrors();
 		}
+		/// <summary>
+		/// A detail setting that counts the held points (IsTotalPoint false) puts a point part on the top page: it shows the
+		/// held points of the ranking reply (1200), not the total (3400).
+		/// </summary>
+		[Fact]
+		public void ThePointPartShowsTheHeldPointsWhenTheSettingCountsThem()
+		{
+			m_files.Put("open_event_setting/id_1001", FileServer.Bundle(("EventDetailSetting.asset", System.Text.Encoding.UTF8.GetBytes(
+				"{\"type\": \"LandeLor.Game.Dy.EventDetailSetting\", \"TopMenuPartSettings\": [\"EventBigDetailRankItem\", \"EventBigDetailPointItem\"], " +
+				"\"MenuSettings\": [{\"MenuType\": \"Top\", \"MenuAsset\": \"EventBigDetailTop\"}], \"RelationalEventIDs\": [1001], \"IsTotalPoint\": false}"))));
+			m_server.On("event/getRanking", r => new object[] { 12L, 3400L, new object[0], new object[0], 1L, "2024/08/31", new object[0], 0L, "", 1200L });
+			EventBigDetail detail = OpenDetail();
+
+			Assert.Equal("1200", Value<UnityEngine.UI.Text>(detail.GetComponentInChildren<EventBigDetailPointItem>(), "m_uiHavePoint").text);
+		}
+
 		/// <summary>
 		/// "Go to the event": while the event runs it joins the event and goes where the settings say (back to its area
 		/// select); once it ended, or before it opens, a notice says so and the detail stays.

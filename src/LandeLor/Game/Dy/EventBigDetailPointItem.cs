@@ -93,7 +93,7 @@ namespace LandeLor.Game.Dy
 			// 所持ポイント
 			if (m_uiHavePoint != null)
 			{
-				m_uiHavePoint.text = this.totalPointText;
+				m_uiHavePoint.text = isTotalPoint ? this.totalPointText : this.havePointText;
 			}
 
 			// 次報酬対象アイテムのイメージ
