@@ -68,7 +68,7 @@ namespace LandeLor.Game.Dy.Pvp
             }
             if (null != m_uiTotalWin)
             {
-                m_uiTotalWin.text = rateText;
+                m_uiTotalWin.text = totalWinText;
             }
             if (null != m_uiHaveMedal)
             {

@@ -45,7 +45,7 @@ namespace LandeLor.Game.Dy.Pvp
             }
             if (null != m_uiRate)
             {
-                m_uiRate.text = totalWinText;
+                m_uiRate.text = rateText;
             }
         }
 
