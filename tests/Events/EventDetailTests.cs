@@ -81,6 +81,22 @@ namespace LandeLor.Tests.Events
 			Assert.Equal("1200", Value<UnityEngine.UI.Text>(detail.GetComponentInChildren<EventBigDetailPointItem>(), "m_uiHavePoint").text);
 		}
 
+		/// <summary>An event whose settings hold no detail setting opens the default top page, which asks for the event's ranking.</summary>
+		[Fact]
+		public void AnEventWithoutADetailSettingOpensTheDefaultTopPage()
+		{
+			m_files.Put("open_event_setting/id_1001", FileServer.Bundle(("OpenEventSoundSetting.asset", System.Text.Encoding.UTF8.GetBytes(
+				"{\"type\": \"LandeLor.Game.Dy.OpenEventSoundSetting\", \"SoundDefineList\": []}"))));
+			AreaSelect1001 areas = OpenEvent<AreaSelect1001>(DyConst.QuestType.BigEvent, EVENT, UIAssetManager.Type.EvBig1001AreaSelect);
+			areas.GetComponent<AreaSelectView1001>().NotifySelected(0);
+			EventBigDetail detail = WaitScreen<EventBigDetail>(UIAssetManager.Type.EventBigDetail);
+
+			RunUntil(() => Menu<EventBigDetailTop>(detail) != null && !Menu<EventBigDetailTop>(detail).isPlayTransition, 30f, "the detail's top page");
+			WaitRequest("event/getRanking", 2);
+			Assert.Equal(EVENT, Convert.ToInt32(Sent("event/getRanking")[1].parameters[0]));
+			AssertNoErrors();
+		}
+
 		/// <summary>
 		/// "Go to the event": while the event runs it joins the event and goes where the settings say (back to its area
 		/// select); once it ended, or before it opens, a notice says so and the detail stays.

@@ -546,7 +546,16 @@ namespace LandeLor.Game.Dy
         public UIAssetManager.Type getDetailMenuUIAssetType(EvntBgConst.DetailMenu _menu)
         {
             if (null == m_event_detail_setting)
+            {
+                switch (_menu)
+                {
+                    case EvntBgConst.DetailMenu.Top:            return UIAssetManager.Type.EventBigDetailTop;
+                    case EvntBgConst.DetailMenu.Ranking:        return UIAssetManager.Type.EventBigRanking;
+                    case EvntBgConst.DetailMenu.FriendRanking:  return UIAssetManager.Type.EventBigFriendRanking;
+                    case EvntBgConst.DetailMenu.History:        return UIAssetManager.Type.EventBigHistory;
+                }
                 return UIAssetManager.Type.UNDEFINED;
+            }
 
             EventDetailSetting.MenuInfo[] menuInfo = m_event_detail_setting.MenuSettings.ToArray();
             foreach (EventDetailSetting.MenuInfo ele in menuInfo)

@@ -332,6 +332,12 @@ namespace LandeLor.Game.Dy.Pvp
 
 			if( null == m_event_detail_setting )
 			{
+				switch( _menu )
+				{
+				case EvntBgConst.DetailMenu.Top:			return LandeLor.Game.Common.UIAssetManager.Type.PvpDetailTop;
+				case EvntBgConst.DetailMenu.Ranking:		return LandeLor.Game.Common.UIAssetManager.Type.PvpRanking;
+				case EvntBgConst.DetailMenu.FriendRanking:	return LandeLor.Game.Common.UIAssetManager.Type.PvpFriendRanking;
+				}
 				return LandeLor.Game.Common.UIAssetManager.Type.UNDEFINED;
 			}
 
