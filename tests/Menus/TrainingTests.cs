@@ -44,19 +44,24 @@ namespace LandeLor.Tests.Menus
 			return WaitScreen<TrainigCharacterSelect>(UIAssetManager.Type.TrainingCharacterSelect);
 		}
 
+		/// <summary>Chooses girl 2 and her training 1 and OKs the training's popup: the supporter select.</summary>
+		TrainingSupporterSelect ChooseTraining(TrainigCharacterSelect girls)
+		{
+			girls.OnClick_Select(2);
+			girls.OnClick_Decide();
+			WaitScreen<TrainingSelect>(UIAssetManager.Type.TrainingSelect).OnClick_Training(1);
+			RunUntil(() => TransitionManager.Get(UIAssetManager.Type.TrainingPopup) is TrainingPopup p && !p.IsExecTransition, 30f, "the training popup");
+			((TrainingPopup)TransitionManager.Get(UIAssetManager.Type.TrainingPopup)).OnClick_OK();
+			return WaitScreen<TrainingSupporterSelect>(UIAssetManager.Type.TrainingSupportSelect);
+		}
+
 		[Fact]
 		public void TrainingTheSelectedGirlSendsHerTrainingWithTheBestSupporter()
 		{
 			TrainigCharacterSelect girls = OpenTraining();
 			Assert.Equal("user/status,user/getItemList,closet/getCharacterList,training/getTraining,closet/getCharacterConditionList,event/getEvent", Since());
 
-			girls.OnClick_Select(2);
-			girls.OnClick_Decide();
-			TrainingSelect trainings = WaitScreen<TrainingSelect>(UIAssetManager.Type.TrainingSelect);
-			trainings.OnClick_Training(1);
-			RunUntil(() => TransitionManager.Get(UIAssetManager.Type.TrainingPopup) is TrainingPopup p && !p.IsExecTransition, 30f, "the training popup");
-			((TrainingPopup)TransitionManager.Get(UIAssetManager.Type.TrainingPopup)).OnClick_OK();
-			TrainingSupporterSelect supporters = WaitScreen<TrainingSupporterSelect>(UIAssetManager.Type.TrainingSupportSelect);
+			TrainingSupporterSelect supporters = ChooseTraining(girls);
 			Mark();
 			Call(supporters, "OnClick_StartTraining");
 			TrainingRoot root = (TrainingRoot)TransitionManager.Get(UIAssetManager.Type.TrainingRoot);
@@ -80,13 +85,7 @@ namespace LandeLor.Tests.Menus
 			m_level = 2;
 			// Girl 2's costume of training 1 (DbCostume, as PvpTest has it).
 			m_db.Pack(COSTUME).Int(200002).String("Jersey").Int(1, 0, 0, 50, 0, 0, 3, 2, 0, 0).Short(0).Int(0).Ints(21, 0).Ints(20, 0).Ints(9, 0);
-			TrainigCharacterSelect girls = OpenTraining();
-			girls.OnClick_Select(2);
-			girls.OnClick_Decide();
-			WaitScreen<TrainingSelect>(UIAssetManager.Type.TrainingSelect).OnClick_Training(1);
-			RunUntil(() => TransitionManager.Get(UIAssetManager.Type.TrainingPopup) is TrainingPopup p && !p.IsExecTransition, 30f, "the training popup");
-			((TrainingPopup)TransitionManager.Get(UIAssetManager.Type.TrainingPopup)).OnClick_OK();
-			TrainingSupporterSelect supporters = WaitScreen<TrainingSupporterSelect>(UIAssetManager.Type.TrainingSupportSelect);
+			TrainingSupporterSelect supporters = ChooseTraining(OpenTraining());
 			Value<TrnSprtSelView>(supporters, "myView").OnClick_SupportItemCostume();
 			Call(supporters, "OnClick_StartTraining");
 			DyTalkManager talk = DyScene.Instance.TalkManager;
