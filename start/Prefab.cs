@@ -239,8 +239,7 @@ namespace LandeLor.Start
 			MethodInfo listener = view is UnityEngine.Object ? ListRows.Listener(view.GetType(), type, name) : null;
 			if (onUpdate != null && listener != null)
 			{
-				typeof(UnityEngine.Events.UnityEventBase).GetMethod("AddPersistentCall", BindingFlags.Instance | BindingFlags.NonPublic)
-					.Invoke(onUpdate.GetValue(scroll), new object[] { view, listener.Name });
+				PersistentCall(onUpdate.GetValue(scroll), (UnityEngine.Object)view, listener.Name);
 			}
 			FieldInfo items = type.GetField("m_itemBaseList", BindingFlags.Instance | BindingFlags.NonPublic);
 			if (items != null && view is UnityEngine.Object)
@@ -248,6 +247,13 @@ namespace LandeLor.Start
 				((List<ScrollItemData>)items.GetValue(scroll)).AddRange(ListRows.Items(view.GetType(), name, type));
 			}
 			return scroll;
+		}
+
+		/// <summary>Adds to the event a persistent call of the target's method, as a prefab or scene file sets it.</summary>
+		public static void PersistentCall(object unityEvent, UnityEngine.Object target, string method)
+		{
+			typeof(UnityEngine.Events.UnityEventBase).GetMethod("AddPersistentCall", BindingFlags.Instance | BindingFlags.NonPublic)
+				.Invoke(unityEvent, new object[] { target, method });
 		}
 
 		/// <summary>Where a part of the type sits: a child of the owner (a uGUI part inside its own holder view, as a layout's art places it).</summary>

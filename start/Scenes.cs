@@ -139,11 +139,10 @@ namespace LandeLor.Start
 		static void WeaponViewerParts(GameObject go)
 		{
 			MainCamera(go);
-			MethodInfo persistent = typeof(UnityEngine.Events.UnityEventBase).GetMethod("AddPersistentCall", BindingFlags.Instance | BindingFlags.NonPublic);
 			foreach (TestUGUIInputItem item in go.GetComponentsInChildren<TestUGUIInputItem>(true))
 			{
 				object field = typeof(TestUGUIInputItem).GetField("m_inputField", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(item);
-				persistent.Invoke(((UnityEngine.UI.InputField)field).onEndEdit, new object[] { item, "OnEndEdit" });
+				Prefab.PersistentCall(((UnityEngine.UI.InputField)field).onEndEdit, item, "OnEndEdit");
 			}
 		}
 
